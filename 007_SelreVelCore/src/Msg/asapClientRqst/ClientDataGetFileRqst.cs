@@ -1,0 +1,31 @@
+using SelreVel.Core.Util;
+
+namespace SelreVel.Core.Msg.asapClientRqst
+{
+    internal class ClientDataGetFileRqst : BaseClientDataRqst
+    {
+        /// <summary>
+        /// Byte 19, after subtype and branch.
+        /// </summary>
+        private const int PATH_OFFSET = SUBTYPE_OFFSET + SUBTYPE_LEN + BRANCH_LEN;
+
+        /// <summary>
+        /// Path length plus one terminator byte; assumes one byte per character.
+        /// </summary>
+        public ClientDataGetFileRqst(int branch, string path)
+            : base(branch, PATH_OFFSET + path.Length + 1 /* 1 byte length */, ClientDataMsgType.GET_FILE)
+        {     
+            BytePacker.writeString(Bytes, path, PATH_OFFSET, path.Length + 1);
+        }
+
+        public string getPath()
+        {
+            return BytePacker.unpackString(Bytes, PATH_OFFSET);
+        }
+
+        public string toString()
+        {
+            return "ClientDataGetFileRqst path {" + getPath() + "} " + base.ToString();
+        }
+    }
+}

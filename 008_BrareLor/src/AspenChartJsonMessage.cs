@@ -1,0 +1,7 @@
+namespace BrareLor
+{
+    public class AspenChartJsonMessage : BaseAspenMessage
+    {
+        public string AspenChartMsg;
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrareLor
+{
+    public class BasFFLibrary : BaseAspenMessage
+    {
+        public int ErrorCode;
+    }
+}

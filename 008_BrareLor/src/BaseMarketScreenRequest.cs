@@ -1,0 +1,8 @@
+namespace BrareLor
+{
+	public class BaseMarketScreenRequest : BaseAspenMessage
+	{
+		public string ServiceID;
+		public string RequestID;
+	}
+}

@@ -1,0 +1,9 @@
+namespace BrareLor
+{
+    public class ClientDataGetFileRequest:BaseAspenMessage
+    {
+        public string ID;
+        public int Branch;
+        public string Filename;
+   };
+}

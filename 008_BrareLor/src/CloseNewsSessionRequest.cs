@@ -1,0 +1,7 @@
+namespace BrareLor
+{
+    public class CloseNewsSessionRequest : BaseAspenMessage
+    {
+        public int SessionID;
+    }
+}

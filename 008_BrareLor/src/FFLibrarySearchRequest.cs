@@ -1,0 +1,7 @@
+namespace BrareLor
+{
+    public class FFLibrarySearchRequest : BasFFLibrary
+    {
+        public string Query;
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrareLor
+{
+    public class FFLibrarySearchResponse : BasFFLibrary
+    {
+        public string Data;
+    }
+}

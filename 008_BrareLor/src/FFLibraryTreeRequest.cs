@@ -1,0 +1,7 @@
+namespace BrareLor
+{
+    public class FFLibraryTreeRequest : BasFFLibrary
+    {
+        public string Query;
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrareLor
+{
+    public class FFLibraryTreeResponse : BasFFLibrary
+    {
+        public string Data;
+    }
+}

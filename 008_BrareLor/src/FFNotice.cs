@@ -1,0 +1,8 @@
+namespace BrareLor
+{
+    public class FFNotice : BaseAspenMessage
+    {
+        public int PageID;
+        public string PageType;
+    }
+}

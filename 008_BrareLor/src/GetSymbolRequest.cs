@@ -1,0 +1,8 @@
+namespace BrareLor
+{
+	public class GetSymbolRequest : BaseAspenMessage
+	{
+		public string Symbol;
+		public string RequestID;
+	}
+}

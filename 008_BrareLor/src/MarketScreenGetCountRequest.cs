@@ -1,0 +1,7 @@
+namespace BrareLor
+{
+	public class MarketScreenGetCountRequest : BaseMarketScreenRequest
+	{
+		public string[] Query;
+	}
+}

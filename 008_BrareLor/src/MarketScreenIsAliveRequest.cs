@@ -1,0 +1,6 @@
+namespace BrareLor
+{
+	public class MarketScreenIsAliveRequest : BaseMarketScreenRequest
+	{
+	}
+}

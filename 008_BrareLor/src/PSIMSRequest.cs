@@ -1,0 +1,8 @@
+namespace BrareLor
+{
+	public class PSIMSRequest : BaseAspenMessage
+	{
+		public string PageName;
+		public string[] Params;
+	}
+}

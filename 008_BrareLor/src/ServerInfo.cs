@@ -1,0 +1,7 @@
+namespace BrareLor
+{
+    public class ServerInfo : BaseAspenMessage
+    {
+        public string ServerName;
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrareLor
+{
+    public class SystemError : BaseAspenMessage
+    {
+        public string ErrorMessage;
+    }
+}

@@ -1,0 +1,10 @@
+namespace SelreVel.TrendLines.Models
+{
+    /// <summary>
+    /// Kept by RemoveAllOnExpressionChanged when all other drawings are removed.
+    /// </summary>
+    public class AutoTrendLines : ChannelLines
+    {
+        public AutoTrendLines() { }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Runtime.Serialization;
+
+namespace SelreVel.TrendLines.Models
+{
+    /// <summary>
+    /// Arc segment with a numeric Value, saved in the transfer record's Value field.
+    /// </summary>
+    [DataContract]
+    public class RangeArcSegment : TrendArcSegment
+    {
+        private double value;
+
+        [DataMember]
+        public double Value
+        {
+            get { return this.value; }
+            set { this.value = value; }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace SelreVel.Charts
+{
+	public class ChartConfig
+	{
+		/// <summary>
+		/// Hiển thị chu kỳ ngày trên chu kỳ nhỏ hơn
+		/// </summary>
+		public static bool BuildBarDayFromMTAB
+		{
+			get;
+			set;
+		}
+	}
+}

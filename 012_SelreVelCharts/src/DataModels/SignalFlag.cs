@@ -1,0 +1,13 @@
+namespace SelreVel.Charts.DataModels
+{
+  /// <summary>
+  /// None is the default value, meaning no signal.
+  /// </summary>
+  public enum SignalFlag
+  {
+    None,
+    Up,
+    Down,
+    Neutral
+  }
+}

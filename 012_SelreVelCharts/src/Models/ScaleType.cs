@@ -1,0 +1,12 @@
+namespace SelreVel.Charts.Models
+{
+	/// <summary>
+	/// How price values are mapped onto the vertical axis.
+	/// </summary>
+	public enum ScaleType
+	{
+    Normal,
+    Log,
+    Percent
+	}
+}

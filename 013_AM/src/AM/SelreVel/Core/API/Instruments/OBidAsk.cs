@@ -1,0 +1,59 @@
+using System;
+using System.Reflection;
+
+
+namespace AM.SelreVel.Core.API.Instruments
+{
+    /// <summary>
+    /// Immutable delta, size and time-of-day triple, compared by value.
+    /// </summary>
+    public class OBidAsk
+    {
+        private int delta;
+        private int size;
+        private int tod;
+
+        public OBidAsk(int delta, int size, int tod)
+        {
+            this.delta = delta;
+            this.size = size;
+            this.tod = tod;
+        }
+
+        public override String ToString()
+        {
+            return MethodInfo.GetCurrentMethod().DeclaringType.Name + " delta:" + Delta + ", size:" + Size + ", tod:" + TOD;
+        }
+
+        public override bool Equals(Object obj)
+        {
+            OBidAsk bidask = obj as OBidAsk;
+
+            return bidask != null && Delta == bidask.Delta && Size == bidask.Size && TOD == bidask.TOD;
+        }
+
+        /// <summary>
+        /// Equals compares by value but the hash is by reference, so equal instances can hash
+        /// differently and will not match as dictionary keys.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
+        }
+
+        public int Delta
+        {
+            get { return delta; }
+        }
+
+        public int Size
+        {
+            get { return size; }
+        }
+
+        public int TOD
+        {
+            get { return tod; }
+        }
+    }
+}

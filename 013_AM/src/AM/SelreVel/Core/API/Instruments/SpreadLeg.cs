@@ -1,0 +1,73 @@
+using System;
+using System.Reflection;
+
+
+namespace AM.SelreVel.Core.API.Instruments
+{
+    /// <summary>
+    /// One leg of a spread, compared by value on all five fields.
+    /// </summary>
+    public class SpreadLeg
+    {
+        private int uinum;
+        private int strike;
+        private int expire;
+        private int count;
+        private int flags;
+
+        public SpreadLeg(int uinum, int strike, int expire, int count, int flags)
+        {
+            this.uinum = uinum;
+            this.strike = strike;
+            this.expire = expire;
+            this.count = count;
+            this.flags = flags;
+        }
+
+        public override String ToString()
+        {
+            return MethodInfo.GetCurrentMethod().DeclaringType.Name + " uinum:" + Uinum + ", strike:" + Strike + ", expire:" + Expire + ", count:" + Count + ", flags:" + Flags;
+        }
+
+        public override bool Equals(Object obj)
+        {
+            SpreadLeg leg = obj as SpreadLeg;
+
+            return leg != null && Uinum == leg.Uinum && Strike == leg.Strike && Expire == leg.Expire && Count == leg.Count && Flags == leg.Flags;
+        }
+
+        /// <summary>
+        /// Reference hash alongside value Equals, so equal legs are not found as the same key in
+        /// hash collections.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
+        }
+
+        public int Uinum
+        {
+            get { return uinum; }
+        }
+
+        public int Strike
+        {
+            get { return strike; }
+        }
+
+        public int Expire
+        {
+            get { return expire; }
+        }
+
+        public int Count
+        {
+            get { return count; }
+        }
+
+        public int Flags
+        {
+            get { return flags; }
+        }
+    }
+}

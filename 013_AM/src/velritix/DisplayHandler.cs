@@ -1,0 +1,13 @@
+using CefSharp;
+
+namespace velritix
+{
+    public class DisplayHandler
+    {
+
+        public DisplayHandler()
+        {
+
+        }
+    }
+}

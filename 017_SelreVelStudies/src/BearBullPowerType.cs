@@ -1,0 +1,9 @@
+namespace SelreVel.Studies
+{
+    public enum BearBullPowerType
+    {
+        ElderRay,
+        Livshin,
+        Gimelfarb,
+    }
+}

@@ -1,0 +1,18 @@
+using System.ComponentModel;
+
+using SelreVel.ComponentModel;
+
+namespace SelreVel.Studies
+{
+    /// <summary>
+    /// Names shown to users are localized by LocalizableEnumConverter.
+    /// </summary>
+    [TypeConverter(typeof(LocalizableEnumConverter))]
+    public enum LineType
+    {
+        Normal,
+        Connected,
+        StairStep,
+        Levels,
+    }
+}

@@ -1,0 +1,12 @@
+namespace SelreVel.Studies
+{
+    using System.Runtime.Serialization;
+
+    /// <summary>
+    /// Macdc parameters.
+    /// </summary>
+    [DataContract]
+    public class MacdcParameters : MacdParameters
+    {
+    }
+}

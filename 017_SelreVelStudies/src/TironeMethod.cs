@@ -1,0 +1,17 @@
+using System.ComponentModel;
+
+using SelreVel.ComponentModel;
+
+namespace SelreVel.Studies
+{
+    /// <summary>
+    /// Localized through LocalizableEnumConverter; chooses which Tirone levels are computed.
+    /// </summary>
+    [TypeConverter(typeof(LocalizableEnumConverter))]
+    public enum TironeMethod
+    {
+        Midpoint,
+        Mean,
+        MidpointAndMean,
+    }
+}

@@ -1,0 +1,11 @@
+namespace SelreVel.Studies
+{
+    public enum TradeVolumeDirection
+    {
+        /// <summary>
+        /// Accumulate is zero and so the default direction.
+        /// </summary>
+        Accumulate,
+        Distribute
+    }
+}

@@ -1,0 +1,9 @@
+namespace SelreVel.Formulas
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class FormulaCommands
+    {
+    }
+}
