@@ -22,6 +22,12 @@ namespace SelreVel.Logging.AspenLog
 			{
 				store = IsolatedStorageFile.GetUserStoreForApplication();
 			}
+			catch (IsolatedStorageException)
+			{
+				// Without an application identity (Mono, or desktop .NET outside ClickOnce) the
+				// per-user store of this assembly takes its place.
+				store = IsolatedStorageFile.GetUserStoreForAssembly();
+			}
 			catch (Exception ex)
 			{
 				// If no store is available, logging is switched off for the life of the process
