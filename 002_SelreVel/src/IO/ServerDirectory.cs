@@ -179,7 +179,7 @@ namespace SelreVel.IO
 			errString = null;
 			try
 			{
-				ServerFilePath fp = new ServerFilePath(path);
+				ServerFilePath fp = new ServerFilePath(FullName);
 				int branch = fp.Branch;
 				ClientDataResponse cdr = fileSystem.ClientDataHandler.ClientDataDir(
 					branch, fp.Path, false);

@@ -496,7 +496,7 @@ namespace SelreVel.Windows.Media
         {
             get
             {
-                return brushes[ThemeElement.ValueAreaBrush];
+                return brushes[ThemeElement.ValueArea];
             }
         }
 
@@ -504,7 +504,7 @@ namespace SelreVel.Windows.Media
         {
             get
             {
-                return brushes[ThemeElement.ValueAreaBarBrush];
+                return brushes[ThemeElement.ValueAreaBar];
             }
         }
 
