@@ -7,11 +7,12 @@ using System.Linq;
 
 /// <summary>
 /// A node kept in the user's roaming isolated storage. Each node is a directory named after its
-/// path with '\' as the separator, and each key is a file in that directory.
+/// path relative to the store's root, with '/' as the separator, and each key is a file in that
+/// directory; the root node's keys are files at the store's root.
 /// </summary>
 internal class ISPreferencesNode : AbstractPreferencesNode
 {
-    private const char IsolatedStoragePathSeparatorChar = '\\';
+    private const char IsolatedStoragePathSeparatorChar = '/';
     private static readonly IPreferencesNode isSystemRootNode;
     private static readonly IPreferencesNode isUserRootNode;
     private const string StarWildcard = "*";
@@ -61,14 +62,19 @@ internal class ISPreferencesNode : AbstractPreferencesNode
                 IsolatedStorageScope.Assembly | 
                 IsolatedStorageScope.Roaming, null, null);
 
-            // Replace the '/' with '\'
-            string isPath = absolutePath.Replace(PathSeparatorChar, IsolatedStoragePathSeparatorChar);
-            // Creating the directory at construction means that merely resolving a path makes it
-            // exist in storage.
-            isRepresentative.CreateDirectory(isPath);
+            // The node's directory relative to the store's root (no leading separator, which the
+            // store rejects); empty for the root node, whose keys sit at the store's root.
+            string isPath = absolutePath.Substring(1).Replace(PathSeparatorChar, IsolatedStoragePathSeparatorChar);
+            if (isPath.Length > 0)
+            {
+                // Creating the directory at construction means that merely resolving a path makes it
+                // exist in storage.
+                isRepresentative.CreateDirectory(isPath);
+                isPath += IsolatedStoragePathSeparatorChar;
+            }
 
             // Store the prefix
-            prefix = isPath + IsolatedStoragePathSeparatorChar;
+            prefix = isPath;
         }
         catch (Exception e)
         {
@@ -184,7 +190,7 @@ internal class ISPreferencesNode : AbstractPreferencesNode
     {
         // The path is converted the same way as in the constructor, so it points at this node's
         // directory.
-        RemoveNodeRecursive(absolutePath.Replace(PathSeparatorChar, IsolatedStoragePathSeparatorChar)); 
+        RemoveNodeRecursive(absolutePath.Substring(1).Replace(PathSeparatorChar, IsolatedStoragePathSeparatorChar)); 
     }
 
     private void RemoveNodeRecursive(string directoryPath)

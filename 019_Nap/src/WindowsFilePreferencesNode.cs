@@ -3,7 +3,6 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.Policy;
-using SelreVel.Framework;
 using log4net;
 using MethodBase = System.Reflection.MethodBase;
 
