@@ -199,9 +199,8 @@ internal class BeltaLiaPreferencesNode : AbstractPreferencesNode
         using (Stream stream = new MemoryStream())
         {
             SerializeObject(stream, key, val);
-            // GetBuffer returns the whole internal buffer, which can be longer than what was
-            // written, so trailing zero bytes may be stored.
-            StoragePutBinary(key, ((MemoryStream)stream).GetBuffer());
+            // Only the bytes written are stored, so the object reads back.
+            StoragePutBinary(key, ((MemoryStream)stream).ToArray());
         }
     }
 

@@ -145,7 +145,7 @@ namespace Nap
             using (MemoryStream ms = new MemoryStream())
             {
                 SerializeObject(ms, key, val);
-                byte[] valAsBytes = ms.GetBuffer();
+                byte[] valAsBytes = ms.ToArray();
                 registryRepresentative.SetValue(key, valAsBytes);
             }
         }
