@@ -87,6 +87,21 @@ namespace NORRORIX.Monitor
         MSG_TO_CLIENT,
 
         /// <summary>
+        /// Process start event.
+        /// </summary>
+        PROCESS_START,
+
+        /// <summary>
+        /// Process running information.
+        /// </summary>
+        PROCESS_INFO,
+
+        /// <summary>
+        /// Process stop event.
+        /// </summary>
+        PROCESS_STOP,
+
+        /// <summary>
         /// Marks the absence of a monitoring event type.
         /// </summary>
         NONE

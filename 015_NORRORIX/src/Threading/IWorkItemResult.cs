@@ -4,6 +4,14 @@ using System.Threading;
 namespace NORRORIX.Threading
 {
     /// <summary>
+    /// The work item result with an object return value, as returned by
+    /// IWorkItemsGroup.QueueWorkItem(WorkItemCallback, object).
+    /// </summary>
+    public interface IWorkItemResult : IWorkItemResult<object>
+    {
+    }
+
+    /// <summary>
     /// IWorkItemResult interface is a part of the SmartThreadPool library.
     /// The IWorkItemResult interface is used for the caller thread to get the 
     /// return value of the work item, to check its state and to wait for the 
