@@ -3,7 +3,6 @@ using SelreVel.SQLiteEntity.Message;
 using Newtonsoft.Json;
 using SQLite;
 using SQLiteEntity.Models;
-using SQLiteEntity.Utilities;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -93,7 +92,7 @@ namespace SQLiteEntity
         {
             // The native provider must be set up before sqlite3_config. Configuration only takes
             // effect before any connection is opened.
-            SQLitePCL.Batteries_V2.Init();
+            SQLitePCL.raw.SetProvider(new SQLitePCL.SQLite3Provider_e_sqlite3());
             SQLitePCL.raw.sqlite3_config(SQLitePCL.raw.SQLITE_CONFIG_MULTITHREAD);
 
             Initialize();

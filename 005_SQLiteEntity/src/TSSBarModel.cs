@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using SelreVel.Core.Extension;
 using SelreVel.Logging;
 using SQLite;
 using SQLiteEntity;

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using SQLite;
-using SelreVel.Core.Extension;
 using SQLiteEntity;
 
 
