@@ -1,7 +1,5 @@
 using System;
 using SelreVel.Core.API.Util;
-using SelreVel.Core.Msg.asap.Req;
-using SelreVel.Core.Msg.asap.Resp;
 using SelreVel.Core.Msg.asapNotice;
 using SelreVel.Core.Msg.asapServerResp;
 using SelreVel.Core.Util;

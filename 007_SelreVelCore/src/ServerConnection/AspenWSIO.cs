@@ -4,12 +4,9 @@ using System.Threading;
 using System.Xml.Serialization;
 using System.Diagnostics;
 
-using SelreVel.Framework.API.Util;
 using SelreVel.Core.Util;
 using SelreVel.Logging;
 using SelreVel.Core.API.Util;
-using SelreVel.WebService;
-using SelreVel.WebService.AspenService;
 
 namespace SelreVel.Core.ServerConnection
 {

@@ -8,7 +8,6 @@ using System.Threading;
 using SelreVel.Logging;
 
 using SelreVel.Core.Util;
-using SelreVel.Core.Exceptions;
 
 using SelreVel.Core.Msg;
 using SelreVel.Core.Msg.TQExtRqst;
@@ -18,7 +17,6 @@ using SelreVel.Core.Msg.asapNotice;
 
 using SelreVel.Core.API.Config;
 using SelreVel.Core.API.Main;
-using SelreVel.Core.API.Security;
 using SelreVel.Core.API.ServerConnection;
 using SelreVel.Core.API.GlobalEvent;
 using SelreVel.Core.API.TimeServices;

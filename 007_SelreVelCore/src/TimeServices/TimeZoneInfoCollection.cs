@@ -8,7 +8,6 @@ using System.Resources;
 
 using SelreVel.Core.API.Main;
 using SelreVel.Core.API.TimeServices;
-using SelreVel.Core.API.Utilities;
 using SelreVel.Logging;
 
 namespace SelreVel.Core.TimeServices

@@ -5,7 +5,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using SelreVel.Logging;
 using SelreVel.IO;
-using SelreVel.Core.API.Utilities;
 
 using SelreVel.Core.API.TimeServices;
 

@@ -6,6 +6,8 @@ namespace SelreVel.Core.Util
 	{
 		/* maximum value allowable in four byte input into packLong2Short() */
 		public const int MAX_FOUR_BYTE_2_TWO_BYTE_VAL = 3276750;
+		public const int TWO_BYTE_LEN = 2;
+		public const int FOUR_BYTE_LEN = 4;
 
 		internal BytePacker()
 		{

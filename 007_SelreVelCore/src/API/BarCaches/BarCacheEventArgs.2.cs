@@ -1,7 +1,7 @@
 using System;
 
 namespace SelreVel.Core.API.BarCaches {
-    public class BarCacheEventArgs : EventArgs {
+    public partial class BarCacheEventArgs : EventArgs {
 
         public enum ChangedVals { CUR_BAR_CHANGED, NEW_BAR_ADDED, REPLACE, VOCV_CHANGED, REQUEST_SATISFIED };
 

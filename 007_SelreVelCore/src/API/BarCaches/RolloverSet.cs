@@ -1,7 +1,6 @@
 using System;
 using SelreVel.Core.API.Util;
 using System.Runtime.Serialization;
-using SelreVel.Core.API.Preferences;
 
 namespace SelreVel.Core.API.BarCaches {
     [Serializable]

@@ -6,10 +6,7 @@ using SelreVel.Core.Msg.asapClientRqst;
 using SelreVel.IO;
 using SelreVel.Core.Msg.asapServerResp;
 using SelreVel.Core.Msg;
-using SelreVel.Filters;
 using SelreVel.Logging;
-using SelreVel.Filters.Locate;
-using SelreVel.Core.API.Logging;
 
 namespace SelreVel.Core.API.ClientData {
     /// <summary>

@@ -9,7 +9,6 @@ using SelreVel.Core.API;
 using SelreVel.Core.API.Util;
 using SelreVel.Core.API.Main;
 using SelreVel.Core.API.GlobalEvent;
-using SelreVel.Framework.Util;
 
 namespace SelreVel.Core.API.Config
 {

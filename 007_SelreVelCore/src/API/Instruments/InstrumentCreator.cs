@@ -6,9 +6,7 @@ using SelreVel.Core.API.Price;
 using SelreVel.Core.API.Util;
 using SelreVel.Core.Msg.asapClientRqst;
 using SelreVel.Core.API.Main;
-using SelreVel.Core.BaseCache.Barz;
 using SelreVel.Core.BaseCache.Instruments;
-using SelreVel.Core.BaseCache.Instruments.Legacy.Opt;
 
 namespace SelreVel.Core.API.Instruments
 {

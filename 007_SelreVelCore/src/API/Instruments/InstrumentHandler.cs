@@ -9,7 +9,6 @@ using SelreVel.Logging;
 using SelreVel.Core.API.Util;
 using SelreVel.Core.API.ServerConnection;
 using SelreVel.Core.API.Main;
-using SelreVel.Core.BaseCache.Barz;
 using SelreVel.Core.BaseCache.BarCacheHandler;
 using SelreVel.Core.BaseCache.Continuations;
 using SelreVel.Core.BaseCache.Instruments;

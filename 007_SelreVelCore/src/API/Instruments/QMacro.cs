@@ -37,6 +37,11 @@ namespace SelreVel.Core.API.Instruments
         /// </summary>
         private static int NextQMacroId = 1;
 
+        // Field widths of the QMacros request (QMacrosRqst): all-symbols, option-list and sort mode, 2 bytes each.
+        internal const int ALLS_LEN = 2;
+        internal const int OPTLIST_LEN = 2;
+        internal const int SORT_LEN = 2;
+
         /// <summary>Possibles states of a QMacro</summary>
         public enum QMacroState { 
             /// <summary>Pending</summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SelreVel.Core.API.Util;
-using SelreVel.Core.API.Transport;
 using SelreVel.Logging;
 using System.Resources;
 

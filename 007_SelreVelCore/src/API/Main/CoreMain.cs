@@ -5,27 +5,18 @@ using System.Resources;
 using System.Reflection;
 using System.IO;
 
-using SelreVel.Core.API.Collections;
 using SelreVel.Core.API.Currencies;
 using SelreVel.Core.API.GlobalEvent;
 using SelreVel.Core.API.Instruments;
 using SelreVel.Core.API.TSC;
 using SelreVel.Core.API.ServerConnection;
-using SelreVel.Core.API.SymbolNext;
 using SelreVel.Core.API.TimeServices;
 using SelreVel.Core.API.Util;
 using SelreVel.Core.API.ClientData;
 using SelreVel.Core.API.Config;
-using SelreVel.Core.Clock;
 using SelreVel.Core.BaseCache.BarCacheHandler;
-using SelreVel.Core.BarCache.BarCache;
 using SelreVel.Core.Msg;
-using SelreVel.Core.LiveUpdate;
 using SelreVel.Core.ServerConnection;
-using SelreVel.Core.SymbolMap;
-using SelreVel.Core.TSCTrans;
-using SelreVel.Core.ConfigSettings;
-using SelreVel.Core.ThrottleSub;
 
 using Nap;
 using SelreVel.IO;

@@ -15,7 +15,7 @@ using SelreVel.Core.API.Util;
 using SelreVel.Core.API.Price;
 using SelreVel.Core.API.ClientData;
 using SelreVel.IO;
-using SelreVel.Nap;
+using Nap;
 
 namespace SelreVel.Core.API.Main
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using SelreVel.Core.API.Instruments;
 using SelreVel.Core.API.BarCaches;
-using SelreVel.Core.API.Symbol;
 using SelreVel.Core.BaseCache.TimeSeries.DataManagers;
 using SelreVel.Core.API.Price;
 

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Reflection;
 using SelreVel.Core.API.BarCaches;
-using SelreVel.Core.API.DpiServices;
 using SelreVel.Core.API.Holiday;
 using SelreVel.Core.API.Instruments;
 using SelreVel.Core.API.Main;
@@ -15,7 +14,6 @@ using SelreVel.Core.BaseCache.Instruments;
 using SelreVel.Core.BaseCache.Instruments.Legacy;
 using SelreVel.Core.Util;
 using SelreVel.Logging;
-using Aspen.Core.Framework;
 using PrimitiveBarWidth = SelreVel.Core.BaseCache.Instruments.BaseInst.PrimitiveBarWidth;
 
 

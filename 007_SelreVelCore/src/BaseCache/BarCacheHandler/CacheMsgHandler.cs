@@ -1,7 +1,5 @@
-using SelreVel.Core.API.GlobalConfig;
 using SelreVel.Core.API.News;
 using SelreVel.Core.API.ThaiNews;
-using SelreVel.Core.API.Server;
 using SelreVel.Core.Msg;
 using SelreVel.Core.Msg.asapClientRqst;
 using SelreVel.Core.Msg.asapServerResp;
@@ -13,7 +11,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
-using SelreVel.Core.API.News.Message;
 using SelreVel.Core.API.Main;
 using SelreVel.Core.API.Util;
 using SelreVel.Core.API.Instruments;
@@ -21,7 +18,6 @@ using SelreVel.Core.API.BarCaches;
 using SelreVel.Core.BaseCache.Instruments;
 using SelreVel.Core.BaseCache.Instruments.Legacy;
 using SelreVel.Core.API.GlobalEvent;
-using SelreVel.Core.API.RMI;
 
 using SelreVel.Core.API.XTicker;
 using SelreVel.Core.API.FFPage;
@@ -31,7 +27,6 @@ using System.Linq;
 using SelreVel.Core.API.TimeServices;
 using SelreVel.Logging;
 using SelreVel.IO;
-using SelreVel.Core.Msg.asapClientRqst.ClientData;
 
 namespace SelreVel.Core.BaseCache.BarCacheHandler {
 

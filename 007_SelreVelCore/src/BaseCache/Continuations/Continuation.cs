@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using SelreVel.Core.BaseCache.Instruments;
-using SelreVel.Core.BaseCache.Charts;
 using SelreVel.Core.API.TimeServices;
 
 using SelreVel.Core.API.Util;
@@ -18,7 +17,6 @@ using SelreVel.Core.API.BarCaches;
 
 using SelreVel.Logging;
 using System.Reflection;
-using SelreVel.Core.BaseCache.SymbolHandler;
 using SelreVel.Core.API.TSC;
 using SelreVel.Core.Msg.asapClientRqst;
 

@@ -6,8 +6,6 @@ using System.Windows.Media;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using Lorlavio.Ats.Asapi.Common;
-using Lorlavio.Ats.Asapi.Common.Thrift;
 using SelreVel.Core.API.BarCaches;
 using SelreVel.Core.API.Exchange;
 using SelreVel.Core.API.Currencies;
@@ -18,11 +16,10 @@ using SelreVel.Core.API.TimeServices;
 using SelreVel.Core.API.Util;
 using SelreVel.Core.API.TSC;
 using SelreVel.Core.BaseCache.BarCacheHandler;
-using SelreVel.Core.Msg.asapClientRqst.ApplyBarsDataRqst;
+using static SelreVel.Core.Msg.asapClientRqst.ApplyBarsDataRqst;
 using SelreVel.Core.Util;
 using SelreVel.Logging;
 using SelreVel.Core.API.Holiday;
-using Lorlavio.Ats.Asapi.Common.Types;
 
 namespace SelreVel.Core.BaseCache.Instruments
 {

@@ -23,7 +23,7 @@ namespace SelreVel.Core.BaseCache.Instruments
         /// Extended notices from the feed are ignored. Returning null tells the caller that no
         /// updated instrument was produced, so this object never changes from feed traffic.
         /// </summary>
-        internal override InstrumentData UpdateFromFlexExtendedNotice(FlexNetNotice.FlexExtendedNotice notice, bool flexLargeVolume)
+        internal override InstrumentData UpdateFromFlexExtendedNotice(Msg.FlexNetNotice.FlexExtendedNotice notice, bool flexLargeVolume)
         {
             return null;
         }
@@ -32,7 +32,7 @@ namespace SelreVel.Core.BaseCache.Instruments
         /// Price notices are ignored in the same way, whatever the server info. A caller that swaps
         /// in the returned instrument has to check for null first.
         /// </summary>
-        internal override InstrumentData UpdateFromFlexPriceNotice(FlexNetNotice.FlexPriceNotice notice, API.ServerConnection.ServerInfo serverInfo)
+        internal override InstrumentData UpdateFromFlexPriceNotice(Msg.FlexNetNotice.FlexPriceNotice notice, API.ServerConnection.ServerInfo serverInfo)
         {
             return null;
         }

@@ -1,6 +1,5 @@
 using System;
 using SelreVel.Core.API.Instruments;
-using SelreVel.Core.API.Quotes;
 using SelreVel.Core.API.Util;
 namespace SelreVel.Core.BaseCache.Instruments
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 
 using SelreVel.Core.API.BarCaches;
-using SelreVel.Core.API.Exceptions;
 using SelreVel.Core.API.Instruments;
 using SelreVel.Core.API.Price;
 using SelreVel.Core.API.ServerConnection;

@@ -12,7 +12,6 @@ using SelreVel.Core.BaseCache.Instruments;
 using SelreVel.Core.BaseCache.TimeSeries.DataManagers;
 using SelreVel.Core.BaseCache.TimeSeries.TimeManagers;
 using SelreVel.Core.Util;
-using SelreVel.Core.API.TSC.BarTypes;
 
 namespace SelreVel.Core.BaseCache.TimeSeries {
 	internal class TSCRenko : TSCBarTypeBase {

@@ -1,5 +1,4 @@
 using SelreVel.Core.API.BarCaches;
-using SelreVel.Core.API.Exceptions;
 using SelreVel.Core.API.Instruments;
 using SelreVel.Core.API.ServerConnection;
 using SelreVel.Core.API.TimeServices;

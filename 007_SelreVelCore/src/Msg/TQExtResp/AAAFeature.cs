@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Concurrent;
-using SelreVel.Core.API.Recal;
 using SelreVel.Core.API.Util;
-using SelreVel.Core.BulkTransfer;
-using SelreVel.Core.ClientSide.TimeSeriesSvc.TimeSeriesMsgs;
-using SelreVel.Core.ClientSide.TimeSeriesSvc.TimeSeriesRqstResp;
-using SelreVel.Core.ClientSide.TimeSeriesSvc.TimeSeriesRqstResp.Constants;
 using SelreVel.Core.Msg.TQExtResp;
 
 namespace SelreVel.Core.Msg.TQExtResp {

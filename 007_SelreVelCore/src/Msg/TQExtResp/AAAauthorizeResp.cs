@@ -1,4 +1,3 @@
-using SelreVel.Core.API.Recal;
 using SelreVel.Core.API.Util;
 using SelreVel.Core.Util;
 

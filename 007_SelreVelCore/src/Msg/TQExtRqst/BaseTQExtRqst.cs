@@ -1,9 +1,6 @@
 using System;
 using System.Text;
 using SelreVel.Core.API.Util;
-using SelreVel.Core.ClientSide.TimeSeriesSvc.TimeSeriesMsgEncoders;
-using SelreVel.Core.ClientSide.TimeSeriesSvc.TimeSeriesMsgs;
-using SelreVel.Core.ClientSide.TimeSeriesSvc.TimeSeriesRqstResp.Constants;
 using SelreVel.Core.Msg.TQExtResp;
 using SelreVel.Core.Util;
 

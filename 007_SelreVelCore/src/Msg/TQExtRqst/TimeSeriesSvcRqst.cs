@@ -1,7 +1,4 @@
 using SelreVel.Core.API.Util;
-using SelreVel.Core.ClientSide.TimeSeriesSvc.TimeSeriesMsgEncoders;
-using SelreVel.Core.ClientSide.TimeSeriesSvc.TimeSeriesMsgs;
-using SelreVel.Core.ClientSide.TimeSeriesSvc.TimeSeriesRqstResp.Constants;
 using SelreVel.Core.Util;
 
 namespace SelreVel.Core.Msg.TQExtRqst {

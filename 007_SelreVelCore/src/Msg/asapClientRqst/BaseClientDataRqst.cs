@@ -11,6 +11,8 @@ namespace SelreVel.Core.Msg.asapClientRqst
         protected const int SUBTYPE_LEN = 1;
         protected const int BRANCH_OFFSET = SUBTYPE_OFFSET + SUBTYPE_LEN;
         protected const int BRANCH_LEN = 1;
+        /// <summary>Client data bodies start after the subtype and branch bytes.</summary>
+        internal new const int FIRST_DATA_OFFSET = BRANCH_OFFSET + BRANCH_LEN;
 
         /// <summary>
         /// Branch overwrites byte 18 of the received buffer.

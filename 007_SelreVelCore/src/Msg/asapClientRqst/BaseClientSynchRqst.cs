@@ -22,6 +22,11 @@ namespace SelreVel.Core.Msg.asapClientRqst {
 		internal const int SEQ_NUM_OFFSET = 6;
 		internal const int EXPANSION_OFFSET = 8;
 		internal const byte ZPAD = 0;
+		/// <summary>The 17-byte asap header (length, type, service, qdata, seq, expansion); the body starts here.</summary>
+		internal const int full_network_header_len = 17;
+		internal const int HEADER_LEN = full_network_header_len;
+		internal const int FIRST_DATA_OFFSET = full_network_header_len;
+		internal const int START_OFFSET = full_network_header_len;
 
 		private bool isTimedOut;
 		private ushort reRequestCnt;

@@ -125,6 +125,8 @@ namespace SelreVel.Core.Msg.asapNotice
         internal const int QDATA_OFFSET = 5;
         internal const int RESERVED_OFFSET = 6;
         internal const int EXPANSION_OFFSET = 8;
+        /// <summary>A notice's body starts after the 17-byte header.</summary>
+        internal const int NOTICE_HEADER_LEN = 17;
 
         protected internal virtual int ExpansionLong
         {

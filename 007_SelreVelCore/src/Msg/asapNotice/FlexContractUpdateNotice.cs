@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SelreVel.Core.BaseCache.Instruments.ClientTime;
 using SelreVel.Core.Util;
 
 using SelreVel.Core.Msg.FlexNetNotice;

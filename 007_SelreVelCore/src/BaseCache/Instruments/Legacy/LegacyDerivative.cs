@@ -1,6 +1,7 @@
 using SelreVel.Core.API.TimeServices;
 using SelreVel.Core.API.Util;
 using SelreVel.Core.Util;
+using static SelreVel.Core.API.Util.InstEnums;
 using System;
 
 namespace SelreVel.Core.BaseCache.Instruments.Legacy

@@ -1,6 +1,6 @@
 using SelreVel.Core.API.Instruments;
 using SelreVel.Core.API.Price;
-using SelreVel.Core.API.Util.InstEnums;
+using static SelreVel.Core.API.Util.InstEnums;
 using SelreVel.Core.Util;
 using Bid = SelreVel.Core.API.Instruments.BidAsk;
 

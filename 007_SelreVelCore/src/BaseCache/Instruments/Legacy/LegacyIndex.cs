@@ -1,7 +1,6 @@
 using System;
-using SelreVel.Core.API.Indices;
 using SelreVel.Core.API.Price;
-using SelreVel.Core.API.Util.InstEnums;
+using static SelreVel.Core.API.Util.InstEnums;
 using SelreVel.Core.Util;
 
 namespace SelreVel.Core.BaseCache.Instruments.Legacy

@@ -10,7 +10,7 @@ using SelreVel.Core.API.BarCaches;
 using SelreVel.Core.API.Util;
 using SelreVel.Core.API.Price;
 using System.Collections.Concurrent;
-using SelreVel.Core.API.TSC.BarWidthVal;
+using static SelreVel.Core.API.TSC.BarWidthVal;
 
 namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers
 {

@@ -4,7 +4,7 @@ using SelreVel.Core.API.TSC;
 using SelreVel.Core.API.BarCaches;
 using SelreVel.Core.API.Util;
 using SelreVel.Core.API.Instruments;
-using SelreVel.Core.API.Util.AspenBate;
+using static SelreVel.Core.API.Util.AspenBate;
 using SelreVel.Core.BaseCache.BarCacheHandler;
 using SelreVel.Logging;
 using System.Reflection;

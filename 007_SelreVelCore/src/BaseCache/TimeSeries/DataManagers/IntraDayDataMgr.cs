@@ -9,7 +9,7 @@ using SelreVel.Core.API.TSC;
 using SelreVel.Core.API.Util;
 using SelreVel.Core.BaseCache.BarCacheHandler;
 using SelreVel.Core.BaseCache.Instruments;
-using SelreVel.Core.BaseCache.Instruments.VOCVBuilder;
+using static SelreVel.Core.BaseCache.Instruments.VOCVBuilder;
 using SelreVel.Core.Util;
 using SelreVel.Logging;
 

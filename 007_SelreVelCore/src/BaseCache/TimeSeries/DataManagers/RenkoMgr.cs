@@ -4,8 +4,6 @@ using System.Reflection;
 using SelreVel.Logging;
 using SelreVel.Core.API.BarCaches;
 using SelreVel.Core.API.Price;
-using SelreVel.Core.API.Relationships;
-using SelreVel.Core.API.Studies;
 using SelreVel.Core.API.TSC;
 using SelreVel.Core.BaseCache.BarCacheHandler;
 using SelreVel.Core.API.Util;

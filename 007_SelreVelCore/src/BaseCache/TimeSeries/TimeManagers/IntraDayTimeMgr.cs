@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using SelreVel.Core.API.TimeServices;
 using SelreVel.Core.API.TSC;
-using SelreVel.Core.BaseCache.Instruments.VOCVBuilder;
+using static SelreVel.Core.BaseCache.Instruments.VOCVBuilder;
 
 namespace SelreVel.Core.BaseCache.TimeSeries.TimeManagers
 {

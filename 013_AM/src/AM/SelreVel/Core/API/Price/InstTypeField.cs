@@ -1,7 +1,7 @@
 using System;
-using AM.SelreVel.Core.API.Instruments;
+using SelreVel.Core.API.Instruments;
 
-namespace AM.SelreVel.Core.API.Price
+namespace SelreVel.Core.API.Price
 {
    /// <summary>
    /// Wraps an instrument type; the gap holds UNKNOWN.

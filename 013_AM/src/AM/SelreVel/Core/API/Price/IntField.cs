@@ -1,7 +1,7 @@
 using System;
 
 
-namespace AM.SelreVel.Core.API.Price
+namespace SelreVel.Core.API.Price
 {
    /// <summary>
    /// Unlike the other fields, the gap here is a value: any IntField holding Int32.MinValue + 2

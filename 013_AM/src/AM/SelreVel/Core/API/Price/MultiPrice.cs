@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace AM.SelreVel.Core.API.Price
+namespace SelreVel.Core.API.Price
 {
 	/// <summary>
 	/// Holds a copied list of fields; the gap is any instance whose list is null, including one

@@ -1,7 +1,7 @@
 using System;
 
 
-namespace AM.SelreVel.Core.API.Price
+namespace SelreVel.Core.API.Price
 {
 	public class StringField : BaseFieldUpdate
 	{

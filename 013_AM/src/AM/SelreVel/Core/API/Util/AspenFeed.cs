@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 
-namespace AM.SelreVel.Core.API.Util {
+namespace SelreVel.Core.API.Util {
 
   public class AspenFeed {
 

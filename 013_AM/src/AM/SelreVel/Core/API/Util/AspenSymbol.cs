@@ -1,6 +1,6 @@
 using System;
 
-namespace AM.SelreVel.Core.API.Util {
+namespace SelreVel.Core.API.Util {
   public class AspenSymbol : IComparable {
     private string symbol;
     private bool isQuoted;

@@ -1,4 +1,4 @@
-namespace AM.SelreVel.Core.API.Util {
+namespace SelreVel.Core.API.Util {
   public class BTSearchType {
     /// <summary>
     /// The single bits 0x01 to 0x100 are the basic operations and the rest are ORs of them. For

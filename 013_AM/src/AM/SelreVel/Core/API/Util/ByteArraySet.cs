@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace AM.SelreVel.Core.API.Util {
+namespace SelreVel.Core.API.Util {
 
   /// <summary>
   /// A pool of equal-size arrays that are handed out and taken back by reference.

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
-namespace AM.SelreVel.Core.API.Util
+namespace SelreVel.Core.API.Util
 {
     /// <summary>
     /// Lists enum members by reflection. Aliased members share a value, so they appear once per
@@ -39,7 +39,7 @@ namespace AM.SelreVel.Core.API.Util
             return values.ToArray();
         }
 
-        public static object[] GetValues(System.Type enumType)
+        public static System.Array GetValues(System.Type enumType)
         {
             if (!enumType.IsEnum)
             {
@@ -61,7 +61,11 @@ namespace AM.SelreVel.Core.API.Util
                 values.Add(value);
             }
 
-            return values.ToArray();
+            // An array of the enum type itself, so callers can cast it to E[].
+            System.Array result = System.Array.CreateInstance(enumType, values.Count);
+            for (int i = 0; i < values.Count; i++)
+                result.SetValue(values[i], i);
+            return result;
         }
     }
 }

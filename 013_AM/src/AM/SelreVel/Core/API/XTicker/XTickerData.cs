@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using AM.SelreVel.Core.Msg.asapNotice.XTickerNotice;
+using static AM.SelreVel.Core.Msg.asapNotice.XTickerNotice;
 
 namespace AM.SelreVel.Core.API.XTicker
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using AM.SelreVel.Core.API.Util;
 using AM.SelreVel.Core.API.BarCaches;
 using AM.SelreVel.Core.API.TSC;
-using AM.SelreVel.Core.BaseCache.Instruments.BaseInst;
+using static AM.SelreVel.Core.BaseCache.Instruments.BaseInst;
 using AM.SelreVel.Core.API.TimeServices;
 using AM.SelreVel.Core.Util;
 

@@ -1,9 +1,11 @@
-using TORBEDOR.SelreVel.Core.API.Util;
+using SelreVel.Core.API.Util;
 using System;
 using System.Globalization;
-using TORBEDOR.SelreVel.Core.API.TimeServices;
+using SelreVel.Core.API.TimeServices;
+using SelreVel.Core.API.Holiday;
+using SelreVel.Core.BaseCache.Instruments;
 
-namespace TORBEDOR.SelreVel.Core.API.Price
+namespace SelreVel.Core.API.Price
 {
     public sealed class TimeField : BaseFieldUpdate {
         private DateTime time;
@@ -59,6 +61,21 @@ namespace TORBEDOR.SelreVel.Core.API.Price
                     return new TimeField(tod, isTZAdjust, curDateStart);
                 }
             }
+        }
+
+        /// <summary>
+        /// As above, on the last trading day at or before curDate: days outside the instrument's
+        /// trading days of week (a DayOfWeekMap mask; 0 means every day) and its holidays are passed over.
+        /// </summary>
+        public static TimeField TimeFieldFactory(int tod, AspenTimeZoneInfo tz, bool isTZAdjust, DateTime curDate, int holidayID, int tradingDOWs) {
+            DateTime day = curDate.Date;
+            for (int i = 0; i < 14 && day > DateTime.MinValue.Date && day < DateTime.MaxValue.Date; i++) {
+                bool tradingDow = tradingDOWs == 0 || day.IsTradingDOW((DayOfWeekMap)tradingDOWs);
+                if (tradingDow && !HolidayCollection.Instance.isHoliday(holidayID, day))
+                    break;
+                day = day.AddDays(-1);
+            }
+            return TimeFieldFactory(tod, tz, isTZAdjust, day);
         }
 
         public bool IsDateField {

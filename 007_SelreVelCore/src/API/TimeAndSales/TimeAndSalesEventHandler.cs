@@ -1,0 +1,4 @@
+namespace SelreVel.Core.API.TimeAndSales
+{
+    public delegate void TimeAndSalesEventHandler(object sender, TimeAndSalesEventArgs e);
+}
