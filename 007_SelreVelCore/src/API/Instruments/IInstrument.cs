@@ -1,3 +1,4 @@
+using SelreVel.Core.API.Util;
 using SelreVel.Core.BaseCache.Instruments;
 
 namespace SelreVel.Core.API.Instruments
@@ -5,7 +6,7 @@ namespace SelreVel.Core.API.Instruments
     /// <summary>
     /// An instrument as watchers see it (BaseInst plays it): its symbol, lookup state and data.
     /// </summary>
-    public interface IInstrument
+    public interface IInstrument : IAspenDisposable
     {
         string Symbol { get; }
         string LookupSymbol { get; }

@@ -95,6 +95,17 @@ namespace SelreVel.Core.API.TSC {
         /// Ids from this value up are handed out by GetNextId, so built-in ids must stay below it.
         /// </summary>
         protected const int CUSTOM_ID = 2000;
+        // The price series of point-and-figure, Renko and line-break bars are the plain price
+        // series; their direction series is PF_DIRECTION.
+        public const int PF_OPEN_ID = OPEN_ID;
+        public const int PF_HIGH_ID = HIGH_ID;
+        public const int PF_LOW_ID = LOW_ID;
+        public const int PF_CLOSE_ID = LAST_ID;
+        public const int pitOpenID = OPEN_ID;
+        public const int pitHighID = HIGH_ID;
+        public const int pitLowID = LOW_ID;
+        public const int pitCloseID = LAST_ID;
+        public const int pitPFDirectionID = PF_DIRECTION_ID;
         private static int tscId = CUSTOM_ID;
         
         protected string mappingName;

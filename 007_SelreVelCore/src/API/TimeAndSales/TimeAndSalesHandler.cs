@@ -22,7 +22,7 @@ namespace SelreVel.Core.API.TimeAndSales {
 	/// delegate queue; public methods only enqueue work, and results reach the client as
 	/// TimeAndSalesEventArgs.
 	/// </summary>
-	public class TimeAndSalesHandler : IBarCacheWatcher {
+	public class TimeAndSalesHandler : IBarCacheWatcher, IAspenDisposable {
 		private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 		/// <summary>
 		/// PRUNE_INTERVAL_MINUTES = 5

@@ -11,7 +11,7 @@ namespace SelreVel.Core.Msg.FlexNetNotice
     /// Base of every typed feed field. It holds the numeric field id, and the nested subclasses add
     /// the value in its typed form.
     /// </summary>
-    internal abstract class FlexMTabField
+    internal abstract class FlexMTabField : FlexFieldNotice
     {
         public const int MTAB_high = 0;
         public const int MTAB_low = 1;

@@ -27,6 +27,35 @@ namespace SelreVel.Core.Msg.asapClientRqst {
 		internal const int HEADER_LEN = full_network_header_len;
 		internal const int FIRST_DATA_OFFSET = full_network_header_len;
 		internal const int START_OFFSET = full_network_header_len;
+		// QData bits: real-time updates of a contract (legacy record, flex fields) as the program's
+		// FindMultipleRqst gives them; the real-time bit of an object request.
+		internal const byte Q_GET_CONTRACT_RQST_ORIG_RT = 0x01;
+		internal const byte Q_GET_CONTRACT_RQST_FLEX_RT = 0x02;
+		internal const byte Q_GET_OBJECT_REQUEST_RT = 0x01;
+		// QData bits of a multi-packet upload; given nowhere, bit 0 marks the last packet as in a
+		// blackbox request, bit 1 the first.
+		internal const byte QDATA_LAST_PACKET = 0x01;
+		internal const byte QDATA_INIT_PACKET = 0x02;
+		// Service codes under the names the request classes use.
+		internal const byte MT_GET_SERVER_VERSION_RQST = Services.GET_VERSION;
+		internal const byte MT_GET_SERVER_INFO_RQST = Services.GET_AWDSINFO;
+		internal const byte MT_GET_SERVER_TIME_RQST = Services.GET_AWDSTIME;
+		internal const byte MT_GET_SERVR_TIME_ZONE_RQST = Services.GET_TZ_TEXT;
+		internal const byte MT_GET_HLDY_RQST = Services.GET_HOLIDAYS;
+		internal const byte MT_GET_EXCHANGE_INFO_RQST = Services.GET_XCHG_INFO;
+		internal const byte MT_GET_CONTRACT_RQST = Services.GET_CONTRACT;
+		internal const byte MT_GET_SYMBOL_RQST = Services.QFIND;
+		internal const byte MT_GET_TICKS_RQST = Services.GET_TS;
+		internal const byte MT_GET_BARS_RQST = Services.GET_BARS;
+		internal const byte MT_NEWS_GET_NEWS_INDEX_REQUEST = Services.GET_NEWS_INDEX;
+		internal const byte MT_NEWS_GET_STORY_STAT_REQUEST = Services.GET_STORY_INFO;
+		internal const byte MT_NEWS_GET_STORIES_STAT_REQUEST = Services.GET_STORY_INFO_BATCH;
+		internal const byte MT_GET_NEWS_STORY_RQST = Services.GET_NEWS_STORY;
+		internal const byte MT_NEWS_GET_NUMBERED_STORY_BY_ID = Services.GET_NUMBERED_STORY;
+		internal const byte MT_GET_FF_RQST = Services.GET_FF_PAGE;
+		internal const byte MT_BT_GET_OBJECT = Services.GET_OBJECT;
+		internal const byte MT_GET_DTN_NEWS_CATEGORIES_RQST = Services.DTN_GET_NEWS_KEY_LIST;
+		internal const byte MT_BT_GET_FUND = Services.GET_FUND;
 
 		private bool isTimedOut;
 		private ushort reRequestCnt;

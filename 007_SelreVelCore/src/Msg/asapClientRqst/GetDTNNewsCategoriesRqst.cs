@@ -16,7 +16,7 @@ namespace SelreVel.Core.Msg.asapClientRqst {
             // 17 is message length
             // 57 is message type
             // 0 is QData
-            base(17, Msg.MT_GET_DTN_NEWS_CATEGORIES_RQST, 0, mySeqNum)
+            base(17, MT_GET_DTN_NEWS_CATEGORIES_RQST, 0, mySeqNum)
         {}
 
 

@@ -22,7 +22,7 @@ namespace SelreVel.Core.Msg.asapClientRqst {
             // 17 is message length
             // 7 is message type
             // 0 is QData
-            base(17, Msg.MT_GET_EXCHANGE_INFO_RQST, 0, mySeqNum)
+            base(17, MT_GET_EXCHANGE_INFO_RQST, 0, mySeqNum)
         {}
 
 

@@ -19,7 +19,7 @@ namespace SelreVel.Core.Msg.asapClientRqst {
 			// 17 is message length
 			// 3 is message type
 			// 0 is QData
-			base(17, Msg.MT_GET_SERVER_INFO_RQST, 0, mySeqNum)
+			base(17, MT_GET_SERVER_INFO_RQST, 0, mySeqNum)
 		{}
 
 

@@ -23,7 +23,7 @@ namespace SelreVel.Core.Msg.asapClientRqst {
             // 17 is message length
             // 5 is message type
             // 0 is QData
-            base(17, Msg.MT_GET_SERVR_TIME_ZONE_RQST, 0, mySeqNum)
+            base(17, MT_GET_SERVR_TIME_ZONE_RQST, 0, mySeqNum)
         {}
 
 

@@ -20,7 +20,7 @@ namespace SelreVel.Core.Msg.asapClientRqst {
             // 17 is message length
             // 0 is message type
             // 0 is QData
-            base(17, Msg.MT_GET_SERVER_VERSION_RQST, 0, mySeqNum)
+            base(17, MT_GET_SERVER_VERSION_RQST, 0, mySeqNum)
         {}
 
 
