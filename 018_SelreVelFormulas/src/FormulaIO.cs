@@ -46,7 +46,7 @@ namespace SelreVel.Formulas
                 }
                 else
                 {
-                    fileSystem.CreateDirectory(FormulaDirectory, ref msg);
+                    fileSystem.CreateDirectory(FormulaDirectory, out msg);
                 }
 
                 if (fileSystem.DirectoryExists(StudyDirectory))
@@ -55,7 +55,7 @@ namespace SelreVel.Formulas
                 }
                 else
                 {
-                    fileSystem.CreateDirectory(StudyDirectory, ref msg);
+                    fileSystem.CreateDirectory(StudyDirectory, out msg);
                 }
             }   
         }
@@ -72,7 +72,7 @@ namespace SelreVel.Formulas
             result.Name = name;
             // Path is the bare name under the Formulas folder; a name holding "/" lands in a
             // subfolder.
-            IAspenFile file = fileSystem.CreateFile(FormulaDirectory + "/" + name, ref msg);
+            IAspenFile file = fileSystem.CreateFile(FormulaDirectory + "/" + name, out msg);
             byte[] mem = file.ReadBytes();
             // An empty file only sets msg; the null then reaches MemoryStream, which throws inside
             // the try, so Code stays "" from the default.
@@ -100,7 +100,7 @@ namespace SelreVel.Formulas
             String msg = null;
             // Non-recursive listing; subfolders are skipped because only IAspenFile nodes are
             // loaded.
-            IList<IAspenNode> list = fileSystem.GetDirectoryListing(FormulaDirectory, false, ref msg);
+            IList<IAspenNode> list = fileSystem.GetDirectoryListing(FormulaDirectory, false, out msg);
             foreach (IAspenNode node in list)
             {
                 if (node is IAspenFile)
@@ -124,8 +124,8 @@ namespace SelreVel.Formulas
             if(fileSystem.FileExists(path))
             {
                 String msg = null;
-                var file = fileSystem.CreateFile(path, ref msg);
-                file.Delete(ref msg);
+                var file = fileSystem.CreateFile(path, out msg);
+                file.Delete(out msg);
             }
         }
 
@@ -134,7 +134,7 @@ namespace SelreVel.Formulas
             String msg = null;
             try
             {
-                IAspenFile file = fileSystem.CreateFile(FormulaDirectory + "/" + formula.Name, ref msg);
+                IAspenFile file = fileSystem.CreateFile(FormulaDirectory + "/" + formula.Name, out msg);
                 // The writer must be disposed before ToArray so its buffered text is flushed into
                 // ms.
                 MemoryStream ms = new MemoryStream();
@@ -143,7 +143,7 @@ namespace SelreVel.Formulas
                     sr.Write(formula.Code);
                 }
                 byte[] mem = ms.ToArray();
-                file.WriteBytes(mem, ref msg);
+                file.WriteBytes(mem, out msg);
             }
             catch (Exception e)
             {
@@ -155,7 +155,7 @@ namespace SelreVel.Formulas
         {
             String msg = null;
 
-            IList<IAspenNode> list = fileSystem.GetDirectoryListing(StudyDirectory, false, ref msg);
+            IList<IAspenNode> list = fileSystem.GetDirectoryListing(StudyDirectory, false, out msg);
             foreach(IAspenNode node in list)
             {
                 if(node is IAspenFile)
@@ -165,7 +165,7 @@ namespace SelreVel.Formulas
                     {
                         // A file that fails to deserialize is logged and skipped, so one bad study
                         // does not stop the rest.
-                        var result = (FormulaData)file.ReadObject(typeof(FormulaData), ref msg);
+                        var result = (FormulaData)file.ReadObject(typeof(FormulaData), out msg);
                         formulaManager.AddFormulaStudy(result);
                     }
                     catch (Exception e)
@@ -182,8 +182,8 @@ namespace SelreVel.Formulas
             if (fileSystem.FileExists(path))
             {
                 String msg = null;
-                var file = fileSystem.CreateFile(path, ref msg);
-                file.Delete(ref msg);
+                var file = fileSystem.CreateFile(path, out msg);
+                file.Delete(out msg);
             }
         }
 
@@ -208,8 +208,8 @@ namespace SelreVel.Formulas
             String msg = null;
             try
             {
-                IAspenFile file = fileSystem.CreateFile(StudyDirectory + "/" + formula.Name, ref msg);
-                file.WriteObject(formula, ref msg);
+                IAspenFile file = fileSystem.CreateFile(StudyDirectory + "/" + formula.Name, out msg);
+                file.WriteObject(formula, out msg);
             }
             catch (Exception e)
             {

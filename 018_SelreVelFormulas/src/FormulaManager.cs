@@ -5,7 +5,6 @@ using SelreVel.Formulas.Models;
 using SelreVel.Core.API.ServerConnection;
 using SelreVel.Core.API.GlobalEvent;
 using SelreVel.Core.API.Main;
-using SelreVel.Core.API.File;
 using SelreVel.Studies;
 
 namespace SelreVel.Formulas
@@ -34,13 +33,20 @@ namespace SelreVel.Formulas
 
         public event EventHandler FormulasChanged;
 
+        /// <summary>
+        /// The core's own manager, made by UberMgr through reflection once the core has started.
+        /// </summary>
+        private FormulaManager() : this(UberMgr.Instance.CoreMain)
+        {
+        }
+
         public FormulaManager(CoreMain coreMain)
         {
             this.coreMain = coreMain;
             this.lockObj = new object();
             // Formulas are loaded from the connection state event rather than here, because
             // loading needs the connection to be up.
-            coreMain.GlobalEvents.Register(null, GlobalEvents.EventVals.ConnectionState, new Core.API.Util.DQDelegateOld(OnConnectionChanged));
+            coreMain.GlobalEvents.Register(null, GlobalEvents.EventVals.CONNECTION, new Core.API.Util.DQDelegateOld(OnConnectionChanged));
             runtime = new FormulaRuntime();
             LoadStoredFormulas();
         }
@@ -56,7 +62,7 @@ namespace SelreVel.Formulas
 
             conState = cs;
 
-            bool connected = cs == ConnectionInfo.ConState.Connected ? true : false;
+            bool connected = cs == ConnectionInfo.ConState.READY ? true : false;
 
             // Only a change between connected and not connected starts or stops loading; moves
             // between other non-connected states do nothing.
@@ -187,7 +193,7 @@ namespace SelreVel.Formulas
 
         internal void ShowAlertMsg(string msg, int timeout)
         {
-            coreMain.GlobalEvents.RaiseEvent(GlobalEvents.EventVals.Alert, new AlertMsgEventArgs(msg, timeout, false));
+            coreMain.GlobalEvents.RaiseEvent(GlobalEvents.EventVals.ALERT_MSG, new AlertMsgEventArgs(msg, timeout, false));
         }
 
         /// <summary>

@@ -67,7 +67,7 @@ namespace SelreVel.Formulas
         public IList<double> savg(Object input, int period)
         {
             IList<double> list = FormulaUtils.ConvertArray(input);
-            return MovingAverage.CalculateMovingAverage(list, MovingAverageType.Smoothed, period, false);
+            return MovingAverage.CalculateMovingAverage(list, MovingAverageType.Modified, period, false);
         }
 
         public IList<double> mavg(Object input, int period)
@@ -91,25 +91,25 @@ namespace SelreVel.Formulas
         public IList<double> havg(Object input, int period)
         {
             IList<double> list = FormulaUtils.ConvertArray(input);
-            return MovingAverage.CalculateMovingAverage(list, MovingAverageType.Hull, period, false);
+            return MovingAverage.CalculateMovingAverage(list, MovingAverageType.HamWeight, period, false);
         }
 
         public IList<double> navg(Object input, int period)
         {
             IList<double> list = FormulaUtils.ConvertArray(input);
-            return MovingAverage.CalculateMovingAverage(list, MovingAverageType.McNicholl, period, false);
+            return MovingAverage.CalculateMovingAverage(list, MovingAverageType.NoLagExponential, period, false);
         }
 
         public IList<double> aavg(Object input, int period)
         {
             IList<double> list = FormulaUtils.ConvertArray(input);
-            return MovingAverage.CalculateMovingAverage(list, MovingAverageType.Arditti, period, false);
+            return MovingAverage.CalculateMovingAverage(list, MovingAverageType.Adaptive, period, false);
         }
 
         public IList<double> wmma(Object input, int period)
         {
             IList<double> list = FormulaUtils.ConvertArray(input);
-            return MovingAverage.CalculateMovingAverage(list, MovingAverageType.WilderMarketMemory, period, false);
+            return MovingAverage.CalculateMovingAverage(list, MovingAverageType.WildersSmoothing, period, false);
         }
 
         /// <summary>

@@ -64,7 +64,7 @@ namespace SelreVel.Formulas
         {
             // The delay passed in is that of a simple average of the same period.
             return CommodityChannelIndex.Calculate(cache.AverageSeries,
-                period, MovingAverage.CalculateDelay(MovingAverageType.SMA, period));
+                period, MovingAverage.CalculateDelay(MovingAverageType.Simple, period));
         }
 
         public IList<double> avgcci(int period1, int period2)
@@ -129,14 +129,14 @@ namespace SelreVel.Formulas
         }
 
         /// <summary>
-        /// savg, mavg, eavg, wavg, havg and navg differ only in average type: SMA, EMA, WEMA, WMA,
-        /// HMA and ENV.
+        /// savg, mavg, eavg, wavg, havg and navg differ only in average type: Simple, Exponential,
+        /// WildersSmoothing, Weighted, HamWeight and NoLagExponential.
         /// </summary>
         public IList<double> savg(int period)
         {
             Study study = new MovingAverage();
             var param = (MovingAverageParameters)study.Parameters;
-            param.AverageType = MovingAverageType.SMA;
+            param.AverageType = MovingAverageType.Simple;
             param.Period = (double)period;
 
             study.Calculate(cache);
@@ -147,7 +147,7 @@ namespace SelreVel.Formulas
         {
             Study study = new MovingAverage();
             var param = (MovingAverageParameters)study.Parameters;
-            param.AverageType = MovingAverageType.EMA;
+            param.AverageType = MovingAverageType.Exponential;
             param.Period = (double)period;
 
             study.Calculate(cache);
@@ -158,7 +158,7 @@ namespace SelreVel.Formulas
         {
             Study study = new MovingAverage();
             var param = (MovingAverageParameters)study.Parameters;
-            param.AverageType = MovingAverageType.WEMA;
+            param.AverageType = MovingAverageType.WildersSmoothing;
             param.Period = (double)period;
 
             study.Calculate(cache);
@@ -168,7 +168,7 @@ namespace SelreVel.Formulas
         {
             Study study = new MovingAverage();
             var param = (MovingAverageParameters)study.Parameters;
-            param.AverageType = MovingAverageType.WMA;
+            param.AverageType = MovingAverageType.Weighted;
             param.Period = (double)period;
 
             study.Calculate(cache);
@@ -178,7 +178,7 @@ namespace SelreVel.Formulas
         {
             Study study = new MovingAverage();
             var param = (MovingAverageParameters)study.Parameters;
-            param.AverageType = MovingAverageType.HMA;
+            param.AverageType = MovingAverageType.HamWeight;
             param.Period = (double)period;
 
             study.Calculate(cache);
@@ -189,7 +189,7 @@ namespace SelreVel.Formulas
         {
             Study study = new MovingAverage();
             var param = (MovingAverageParameters)study.Parameters;
-            param.AverageType = MovingAverageType.ENV;
+            param.AverageType = MovingAverageType.NoLagExponential;
             param.Period = (double)period;
 
             study.Calculate(cache);
@@ -285,12 +285,12 @@ namespace SelreVel.Formulas
             return study.Output;
         }
         /// <summary>
-        /// Unlike atr, this averages true range with the WEMA2 type.
+        /// Unlike atr, this averages true range with the WildersSmoothing type.
         /// </summary>
         public IList<double> atr2(int period)
         {
             return MovingAverage.CalculateMovingAverage(cache.TrueRangeSeries,
-                            MovingAverageType.WEMA2, (double)period, false);
+                            MovingAverageType.WildersSmoothing, (double)period, false);
         }
     }
 }

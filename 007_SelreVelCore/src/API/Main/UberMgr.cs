@@ -103,6 +103,7 @@ namespace SelreVel.Core.API.Main
                 // Runs before the managers so their UberInit calls see the configuration, culture
                 // and started core services.
                 InitCoreManagers();
+                CreateManagersUsingReflection();
                 foreach (object obj in initManagerList)
                 {
                     Type objType = null;
@@ -306,7 +307,7 @@ namespace SelreVel.Core.API.Main
             {
                 alarmManager = CreateObject("AGAlarmManager", "AGAlarmManager.AlarmManager");
                 chartTextManager = CreateObject("AGChartText","AGChartText.ChartTextManager");
-                formulaMgr = CreateObject("AGFormula", "AGFormula.FormulaManager");
+                formulaMgr = CreateObject("SelreVel.Formulas", "SelreVel.Formulas.FormulaManager");
                 worksheetMgr = CreateObject("AGWorkstation", "Workstation.WorksheetManager");
             }
             catch (Exception e)
