@@ -4,8 +4,6 @@ using SelreVel.Core.API.TSC;
 using SelreVel.Core.BaseCache;
 using SelreVel.Core.BaseCache.BarCacheHandler;
 using SelreVel.Core.BaseCache.Instruments;
-using SelreVel.Core.Data;
-using SelreVel.Core.Studies;
 using SelreVel.Core.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

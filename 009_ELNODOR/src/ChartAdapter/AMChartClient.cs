@@ -7,23 +7,19 @@ using Newtonsoft.Json;
 
 using SelreVel.Core;
 using SelreVel.Core.API.Main;
-using SelreVel.Core.API.Data;
 using SelreVel.Core.API.TSC;
 using SelreVel.Core.ServerConnection;
 
 using SelreVel.Charts;
-using SelreVel.Charts.API.Data;
-using SelreVel.Charts.API.Utilities;
 using SelreVel.Charts.DataModels;
 using SelreVel.Charts.ViewModels;
-using SelreVel.Charts.Xceed.Wpf.Toolkit;
 
 using SelreVel.Studies;
 using SelreVel.TrendLines.DataModels;
 using SelreVel.WebServer;
 using NORRORIX.Threading;
 using ELNODOR.ChartAdapter.Message;
-using SelreVel.SQLiteEntity;
+using SQLiteEntity;
 using SelreVel.SQLiteEntity.Message;
 
 namespace ELNODOR.ChartAdapter {
@@ -633,7 +629,7 @@ namespace ELNODOR.ChartAdapter {
                         group.LayerIndex = 0;
                         group.PanelIndex = 0;
                         group.GroupIndex = 0;
-                        group.PriceAxisPosition = PriceAxisPositionFlags.Right;
+                        group.PriceAxisPosition = PriceAxisPositionFlags.RIGHT;
                         group.StackIndex = 0;
 
                         this.SetGroupSetting(cmds.ChartID, group);
@@ -806,7 +802,7 @@ namespace ELNODOR.ChartAdapter {
                         string chartType = cmds.ChartType;
                         // A new layer's price axis defaults to the right, so it is moved only when
                         // another side is asked for.
-                        if (cmds.PriceAxisPosition != PriceAxisPositionFlags.Right) {
+                        if (cmds.PriceAxisPosition != PriceAxisPositionFlags.RIGHT) {
                             this.SetPriceAxisPosition(cmds.ChartID, layerIndex, 0, cmds.PriceAxisPosition);
                         }
 

@@ -932,7 +932,7 @@ namespace ELNODOR.ChartAdapter
 
             SQLiteEntity.GetBarsRequestMessage getBarsReq = new SQLiteEntity.GetBarsRequestMessage();
             getBarsReq.ChartId = this.chartID;
-            getBarsReq.UpdateType = SQLiteEntity.GetBarsUpdateType.DownloadBars;
+            getBarsReq.UpdateType = SQLiteEntity.GetBarsUpdateType.NORMAL;
             // Extra-symbol requests get the EXTRA_SYMBOL prefix on their id. OnTSSDataResponse
             // uses that prefix to send the reply to the waiting study callback instead of
             // refreshing the whole chart.

@@ -1,7 +1,6 @@
 using System;
 using SelreVel.Core.API.Main;
 using SelreVel.Core.ServerConnection;
-using SelreVel.Core.Threading;
 using NORRORIX.Threading;
 
 

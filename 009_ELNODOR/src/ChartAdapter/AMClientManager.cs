@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using SelreVel.Core.API.Main;
 using SelreVel.WebServer;
 using System.Linq;
-using SelreVel.Core.Threading;
 using System.Threading;
 using System.Collections.Concurrent;
 

@@ -1,6 +1,5 @@
 using SelreVel.Charts.DataModels;
 using SelreVel.Charts.ViewModels;
-using SelreVel.Collections;
 using SelreVel.Core.BaseCache;
 using SelreVel.Quotes;
 using SelreVel.Studies;

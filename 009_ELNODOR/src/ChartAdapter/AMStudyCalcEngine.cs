@@ -149,7 +149,7 @@ namespace ELNODOR.ChartAdapter
 
                 // Only a multi-layer (or NaN) chart with a real bar width goes through pruning.
                 // Everything else is recalculated as a plain single layer.
-                if (chart.IsMultipleLayerOrNaN && chartLayerViewModel.BarWidthType != BarWidthVal.BarWidthType.BarWidthNone)
+                if (chart.IsMultipleLayerOrNaN && chartLayerViewModel.BarWidthType != BarWidthVal.BarWidthType.UNKNOWN)
                 {
                     ChartExpression expression = chartLayerViewModel.Expressions[0];
                     StudyCache expressionCache = PrepareStudyCache(expression.StudyCache); // Workaround cache not update by StudyGrouop.
@@ -498,7 +498,7 @@ namespace ELNODOR.ChartAdapter
             }
 
             // Instruments are required only when the primary layer has a bar width.
-            if (chart.Layers[chart.PrimaryLayerIndex].BarWidthType != BarWidthVal.BarWidthType.BarWidthNone)
+            if (chart.Layers[chart.PrimaryLayerIndex].BarWidthType != BarWidthVal.BarWidthType.UNKNOWN)
             {
                 // Check if instrument is empty.
                 if (chart.Layers.Where(layer => layer.Expressions[0].Instrument == null || layer.Expressions[0].Instrument.InstData == null).Count() > 0)
@@ -544,7 +544,7 @@ namespace ELNODOR.ChartAdapter
             {
                 if (chart.Layers[i].Expressions.Count > 0)
                 {
-                    if (chart.Layers[i].BarWidthType != BarWidthVal.BarWidthType.BarWidthNone)
+                    if (chart.Layers[i].BarWidthType != BarWidthVal.BarWidthType.UNKNOWN)
                     {
                         StudyCache studyCache = chart.Layers[i].Expressions[0].StudyCache;
                         // Every layer with a bar width needs a non-empty time series at least as
@@ -593,7 +593,7 @@ namespace ELNODOR.ChartAdapter
         {
             int firstTick = -1;
             ChartLayerViewModel primaryChartLayer = chart.Layers[chart.PrimaryLayerIndex];
-            if (primaryChartLayer.BarWidthType != BarWidthVal.BarWidthType.BarWidthNone)
+            if (primaryChartLayer.BarWidthType != BarWidthVal.BarWidthType.UNKNOWN)
             {
                 ChartExpressionCollection expressions = primaryChartLayer.Expressions;
                 // Expressions are searched in order, stopping at the first one that has any real
@@ -637,7 +637,7 @@ namespace ELNODOR.ChartAdapter
                 {
                     if (barWidthVal.BarWidth > 0)
                     {
-                        if (barWidthVal.WidthType == BarWidthVal.BarWidthType.BarWidthMinute)
+                        if (barWidthVal.WidthType == BarWidthVal.BarWidthType.MINUTE)
                         {
                             // A minute bar is marked only once its period has ended. For example,
                             // with a 10:00 bar of width 5, the bar is kept at 10:03 and marked
@@ -645,7 +645,7 @@ namespace ELNODOR.ChartAdapter
                             if (!(timeSeries[i].AddMinutes(barWidthVal.BarWidth) > tk.UtcNow))
                                 nanIndexList.Add(i);
                         }
-                        else if (barWidthVal.WidthType == BarWidthVal.BarWidthType.BarWidthDaily)
+                        else if (barWidthVal.WidthType == BarWidthVal.BarWidthType.DAILY)
                         {
                             // Daily bars are compared with today's date, so a bar for the current
                             // day is not marked until the day has passed.
@@ -696,12 +696,12 @@ namespace ELNODOR.ChartAdapter
                     {
                         if (barWidthVal.BarWidth > 0)
                         {
-                            if (barWidthVal.WidthType == BarWidthVal.BarWidthType.BarWidthMinute)
+                            if (barWidthVal.WidthType == BarWidthVal.BarWidthType.MINUTE)
                             {
                                 if (!(timeSeries[i].AddMinutes(barWidthVal.BarWidth) > tk.UtcNow))
                                     nanIndexList.Add(i);
                             }
-                            else if (barWidthVal.WidthType == BarWidthVal.BarWidthType.BarWidthDaily)
+                            else if (barWidthVal.WidthType == BarWidthVal.BarWidthType.DAILY)
                             {
                                 if (!(timeSeries[i].AddDays(barWidthVal.BarWidth) > tk.UtcNow.Date))
                                     nanIndexList.Add(i);

@@ -1,15 +1,9 @@
-using ELNODOR.ChartAdapter.AM;
 using SelreVel.Charts;
 using SelreVel.Charts.DataModels;
 using SelreVel.Charts.Models;
 using SelreVel.Charts.ViewModels;
-using SelreVel.Developer;
 using SelreVel.Studies;
 using SelreVel.Utilities;
-using SelreVel.Utilities.Collections;
-using SelreVel.Utilities.Security;
-using SelreVel.Utilities.Services;
-using SelreVel.Utilities.Threading;
 using SQLiteEntity;
 using System;
 using System.Collections.Concurrent;
@@ -953,7 +947,7 @@ namespace ELNODOR.ChartAdapter
                 {
                     if (primaryBarWidth.BarWidth > 0)
                     {
-                        if (primaryBarWidth.WidthType == BarWidthVal.BarWidthType.Minutely)
+                        if (primaryBarWidth.WidthType == BarWidthVal.BarWidthType.MINUTE)
                         {
                             // A minute bar is a gap only when its interval has already ended by
                             // UtcNow; the still-open bar is kept.
@@ -964,7 +958,7 @@ namespace ELNODOR.ChartAdapter
                             }
                             continue;
                         }
-                        else if (primaryBarWidth.WidthType == BarWidthVal.BarWidthType.Daily)
+                        else if (primaryBarWidth.WidthType == BarWidthVal.BarWidthType.DAILY)
                         {
                             // A daily bar whose interval reaches past today's UTC date is kept;
                             // other daily and all other bar types are gaps.
@@ -1043,7 +1037,7 @@ namespace ELNODOR.ChartAdapter
                     {
                         if (primaryBarWidth.BarWidth > 0)
                         {
-                            if (primaryBarWidth.WidthType == BarWidthVal.BarWidthType.Minutely)
+                            if (primaryBarWidth.WidthType == BarWidthVal.BarWidthType.MINUTE)
                             {
                                 if (primaryTimeSeries[i].AddMinutes(primaryBarWidth.BarWidth) <= timeKeeper.UtcNow) // If is the latest non-gap interval
                                 {
@@ -1052,7 +1046,7 @@ namespace ELNODOR.ChartAdapter
                                 }
                                 continue;
                             }
-                            else if (primaryBarWidth.WidthType == BarWidthVal.BarWidthType.Daily)
+                            else if (primaryBarWidth.WidthType == BarWidthVal.BarWidthType.DAILY)
                             {
                                 if (primaryTimeSeries[i].AddDays(primaryBarWidth.BarWidth) > timeKeeper.UtcNow.Date) // If is the latest non-gap interval
                                 {

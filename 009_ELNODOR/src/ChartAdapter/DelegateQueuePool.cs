@@ -5,7 +5,6 @@ using System.Linq;
 
 using SelreVel.Core.API.Main;
 using SelreVel.Core.API.Util;
-using SelreVel.Core.API.Define;
 
 namespace ELNODOR.ChartAdapter
 {

@@ -1,6 +1,5 @@
 using System;
 using SelreVel.Charts.DataModels;
-using SelreVel.Core.API.QM;
 using SelreVel.Core.API.TSC;
 using SelreVel.Core.ServerConnection;
 using Newtonsoft.Json;

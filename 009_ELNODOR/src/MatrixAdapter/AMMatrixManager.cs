@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Concurrent;
 using SelreVel.Charts.DataModels;
 using SelreVel.Core;
-using SelreVel.Core.API.DCS;
-using SelreVel.Core.API.QAS;
-using SelreVel.Core.API.QM;
 using SelreVel.Core.API.TSC;
-using SelreVel.Core.Message.TSC;
 using ELNODOR.ChartAdapter;
 using ELNODOR.ChartAdapter.Message;
 using SelreVel.Utilities;
@@ -401,7 +397,7 @@ namespace ELNODOR.MatrixAdapter {
 							
 			// Start of today in UTC, which bounds gap fill on big day bars.
 			double todayTimestamp = DateTime.UtcNow.Date.ToTimestamp();
-			Boolean isBigRange = cDataResp.BarWidth.WidthType == BarWidthVal.BarWidthType.BAR_WIDTH_TYPE_BIG_DAY;
+			Boolean isBigRange = cDataResp.BarWidth.WidthType == BarWidthVal.BarWidthType.DAILY;
 
 			CacheData sData = mData.CData[chartId];
 			// A replace rebuilds the history from the sent lists; otherwise values are written

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ELNODOR.ChartAdapter;
 using NORRORIX;
-using ELNODOR.LOGGER;
-using LoggingInterface4NET;
 using SelreVel.Core;
 
 namespace ELNODOR.QuoteAdapter

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using NORRORIX;
-using ELNODOR.LOGGER;
-using LoggingInterface4NET;
 using ELNODOR.ChartAdapter;
-using ELNODOR.StudiesVFormula;
 using SelreVel.Core.ServerConnection;
 using SelreVel.Core.API.Util;
 

@@ -14,6 +14,8 @@ namespace ELNODOR.QuoteAdapter
     {
         AMQuoteHub _quoteHub;
         AMExtSymbolController _extensionController;
+        // Set to 1 each time symbols are queued for watching.
+        int AddValues;
 
         public AMQuoteManager(AMQuoteHub quoteHub):base(quoteHub.Client.CoreMain)
         {
@@ -488,7 +490,7 @@ namespace ELNODOR.QuoteAdapter
         {
             IInstrument baseInst = e.BaseInst;
             InstEventArgs.ChangedVals whatChanged = e.WhatChanged;
-            if (whatChanged == InstEventArgs.ChangedVals.INST_CHANGE_TYPE)
+            if (whatChanged == InstEventArgs.ChangedVals.STATE_CHANGED)
             {
                 AspenSymbolResponse response;
                 #region State or data changed
@@ -547,7 +549,7 @@ namespace ELNODOR.QuoteAdapter
                 }
                 #endregion
             }
-            else if (whatChanged == InstEventArgs.ChangedVals.INST_CHANGE_DATA)
+            else if (whatChanged == InstEventArgs.ChangedVals.DATA_CHANGED)
             {
                 #region Field updated
                 if (baseInst.State != InstState.Error && baseInst.InstData != null && baseInst.InstData.InstType != InstrumentType.UNKNOWN)
@@ -590,20 +592,20 @@ namespace ELNODOR.QuoteAdapter
         {
             SelreVel.Core.API.Instruments.QMacro qMacro = e.MyQMacro;
             QMacroEventArgs.ChangedVals whatChanged = e.WhatChanged;
-            if (whatChanged != QMacroEventArgs.ChangedVals.changeType) return;
+            if (whatChanged != QMacroEventArgs.ChangedVals.STATE_CHANGED) return;
 
             AspenSymbolResponse response = null;
 
-            if (e.State != QMacro.QMacroState.InitialState)
+            if (e.State != QMacro.QMacroState.PENDING)
             {
                 response = new AspenSymbolResponse();
                 response.MsgType = "RANKING";
                 response.Symbol = e.MyQMacro.Symbol;
                 response.State = e.State.ToString();
-                response.ErrorMessage = e.State == QMacro.QMacroState.Error ? e.Message : "";
+                response.ErrorMessage = e.State == QMacro.QMacroState.NOT_FOUND ? e.Message : "";
             }
 
-            if (e.State == QMacro.QMacroState.OK)
+            if (e.State == QMacro.QMacroState.FOUND)
             {
                 // Only rankings still pending are expanded. Their sorted members become the symbol
                 // list and are watched in addition, with default fields.
@@ -629,7 +631,7 @@ namespace ELNODOR.QuoteAdapter
                     }
                 }
             }
-            else if (e.State == QMacro.QMacroState.Error)
+            else if (e.State == QMacro.QMacroState.NOT_FOUND)
             {
                 ProcessSymbols();
             }

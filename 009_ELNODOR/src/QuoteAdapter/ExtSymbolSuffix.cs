@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using ELNODOR.ChartAdapter;
 using NORRORIX;
-using ELNODOR.LOGGER;
-using LoggingInterface4NET;
 using SelreVel.Core;
 
 namespace ELNODOR.QuoteAdapter

@@ -10,7 +10,7 @@ namespace ELNODOR.ChartAdapter.Message
 		public string Symbol;
 		public SetBarWidthRequest BarWidthRequest;
 		public SetBarWindowRequest BarWindowRequest;
-		public PriceAxisPositionFlags PriceAxisPosition = PriceAxisPositionFlags.Right;
+		public PriceAxisPositionFlags PriceAxisPosition = PriceAxisPositionFlags.RIGHT;
 		public string ChartType = "line";
 		public int GroupIndex;
 

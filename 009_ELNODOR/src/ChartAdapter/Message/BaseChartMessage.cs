@@ -5,7 +5,6 @@ using SelreVel.Charts.ViewModels;
 using SelreVel.Studies;
 using SelreVel.TrendLines.DataModels;
 using SelreVel.Core.API.Main;
-using SelreVel.Charts.SignalModels;
 using SelreVel.Charts;
 using System;
 using System.Collections.Concurrent;

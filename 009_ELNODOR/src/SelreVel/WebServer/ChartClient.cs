@@ -1,6 +1,5 @@
 namespace SelreVel.WebServer
 {
-    using SelreVel.Charts.Color;
     using SelreVel.Charts.DataModels;
     using SelreVel.Charts.Models;
     using SelreVel.Charts.ViewModels;
@@ -172,7 +171,7 @@ namespace SelreVel.WebServer
             {
                 for (int i = 0; i < chartManager.Chart.Layers.Count; i++)
                 {
-                    chartManager.Chart.Layer(i).SetDataRules(gapFill, noGaps, allData, allTimes, SelreVel.Core.API.TSC.DataRules.SessionFlags.Regular | SelreVel.Core.API.TSC.DataRules.SessionFlags.PreMarket | SelreVel.Core.API.TSC.DataRules.SessionFlags.PostMarket | SelreVel.Core.API.TSC.DataRules.SessionFlags.Boundary, (OpenCloseTime)null, cacheBar);
+                    chartManager.Chart.Layer(i).SetDataRules(gapFill, noGaps, allData, allTimes, SelreVel.Core.API.TSC.DataRules.SessionFlags.DEFAULT_SESSIONS, (OpenCloseTime)null, cacheBar);
                 }
             }
         }
@@ -341,6 +340,16 @@ namespace SelreVel.WebServer
             {
                 chartManager.Chart.AddStudy(layer, panel, study, options, (CustomProperties)null);
             }
+        }
+
+        public void AddStudy(string id, int layer, int panel, string study, object parms)
+        {
+            AddStudy(id, layer, panel, study, parms, null, null);
+        }
+
+        public void AddStudy(string id, int layer, int panel, string study, object parms, List<StudyLineFullUpdate> lines)
+        {
+            AddStudy(id, layer, panel, study, parms, lines, null);
         }
 
         public void AddStudy(string id, int layer, int panel, string study, object parms, List<StudyLineFullUpdate> lines, AddStudyOptions options, CustomProperties customProperties = null)
@@ -872,7 +881,7 @@ namespace SelreVel.WebServer
             }
         }
 
-        public void ClearChart(string id, bool remainFirstStudy, bool resetToDefault, bool remainTrendlineAndDrawing)
+        public void ClearChart(string id, bool remainFirstStudy, bool resetToDefault, bool remainTrendlineAndDrawing = false)
         {
             AMChartManager chartManager = _charts.GetObject(id);
             if (chartManager != null)

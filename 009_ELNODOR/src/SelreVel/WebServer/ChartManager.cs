@@ -4,28 +4,21 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using SelreVel.Charts;
-using SelreVel.Charts.Controls;
 using SelreVel.Charts.DataModels;
 using SelreVel.Charts.Models;
 using SelreVel.Charts.ViewModels;
-using SelreVel.Charts.ViewModels.Serialization;
 using SelreVel.Core;
 using SelreVel.Core.API;
 using SelreVel.Core.API.Price;
-using SelreVel.Core.API.DAL.AspenQuotes;
-using SelreVel.Graphics;
 using SelreVel.Quotes;
 using SelreVel.Studies;
 using SelreVel.Utilities;
-using SelreVel.TrendLines.Framework;
-using SelreVel.Studies.Primitives;
 using SelreVel.Logging;
 using System.Windows.Threading;
 using SelreVel.Windows.Media;
 
 using VerticalAlignment = System.Windows.VerticalAlignment;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
-using SelreVel.Windows.Converters;
 using Newtonsoft.Json;
 
 namespace SelreVel.WebServer
@@ -455,7 +448,7 @@ namespace SelreVel.WebServer
                                     textData.Color = textItem.Color.ToHexColor();
                                     textData.IsUp = textItem.VerticalAlignment == VerticalAlignment.Top;
                                     textData.Price = Math.Round(textItem.Price,decimalDigit);
-                                    textData.Sentiment = textItem.Sentiment;
+                                    textData.Sentiment = (SelreVel.Charts.DataModels.SentimentFlag)textItem.Sentiment;
                                     switch (textItem.VerticalAlignment)
                                     {
                                         case VerticalAlignment.Top:
@@ -500,6 +493,11 @@ namespace SelreVel.WebServer
                 
             }
             return data;
+        }
+
+        public StudyData ConvertToStudyData(Study study, string id)
+        {
+            return ConvertToStudyData(study, id, UpdateFlag.FULL, Chart.PrimaryLayerIndex);
         }
 
         public StudyData ConvertToStudyData(Study study,string id,UpdateFlag flag, int layerIndex)
@@ -797,7 +795,7 @@ namespace SelreVel.WebServer
                                 {
                                     System.Object value = null;
 
-                                    if (template.Type.Equals(ChartTableFieldTemplate.FieldType.STUDY_DATA))
+                                    if (template.Type.Equals(ChartTableFieldTemplate.FieldType.StudyLine))
                                     {
                                         foreach (StudyLine line in study.Lines)
                                         {
@@ -830,7 +828,7 @@ namespace SelreVel.WebServer
                                                             textData.Color = textItem.Color.ToHexColor();
                                                             textData.IsUp = textItem.VerticalAlignment == VerticalAlignment.Top;                                
                                                             textData.Price = Math.Round(textItem.Price,decimalPlace);
-                                                            textData.Sentiment = textItem.Sentiment;
+                                                            textData.Sentiment = (SelreVel.Charts.DataModels.SentimentFlag)textItem.Sentiment;
                                                             switch (textItem.VerticalAlignment)
                                                             {
                                                                 case VerticalAlignment.Top:
@@ -881,15 +879,15 @@ namespace SelreVel.WebServer
                                     }
                                     else if (!flag.Equals(UpdateFlag.FULLWITHOUTDATA))
                                     {
-                                        if (template.Type.Equals(ChartTableFieldTemplate.FieldType.TRIGGER_PRICE))
+                                        if (template.Type.Equals(ChartTableFieldTemplate.FieldType.TriggerPrice))
                                         {
                                             value = study.TriggerPrice;
                                         }
-                                        else if (template.Type.Equals(ChartTableFieldTemplate.FieldType.TRIGGER_TREND))
+                                        else if (template.Type.Equals(ChartTableFieldTemplate.FieldType.TriggerTrend))
                                         {
                                             value = study.TriggerTrend;
                                         }
-                                        else if (template.Type.Equals(ChartTableFieldTemplate.FieldType.BAR_WINDOW_REF_TIME))
+                                        else if (template.Type.Equals(ChartTableFieldTemplate.FieldType.RefBarTime))
                                         {
                                             DateTime refTime = chart.Layer(ii).BarWindow.RefBarTime;
                                             // MinValue and MaxValue mean no time is set, so the
@@ -897,19 +895,19 @@ namespace SelreVel.WebServer
                                             if (refTime != DateTime.MaxValue && refTime != DateTime.MinValue)
                                                 value = refTime.ToTimestamp();
                                         }
-                                        else if (template.Type.Equals(ChartTableFieldTemplate.FieldType.INTRADAY_TRADING_DATE))
+                                        else if (template.Type.Equals(ChartTableFieldTemplate.FieldType.TradingDate))
                                         {
                                             DateTime tradingDate = chart.Layer(ii).IntradayTradingDate;
                                             if (tradingDate != DateTime.MaxValue && tradingDate != DateTime.MinValue)
                                                 value = tradingDate.ToTimestamp();
                                         }
-                                        else if (template.Type.Equals(ChartTableFieldTemplate.FieldType.INTRADAY_NEXT_OPENING_TIME))
+                                        else if (template.Type.Equals(ChartTableFieldTemplate.FieldType.NextOpenTime))
                                         {
                                             DateTime nextOpeningTime = chart.Layer(ii).IntradayNextOpeningTime;
                                             if (nextOpeningTime != DateTime.MaxValue && nextOpeningTime != DateTime.MinValue)
                                                 value = nextOpeningTime.ToTimestamp();
                                         }
-                                        else if (template.Type.Equals(ChartTableFieldTemplate.FieldType.GROUP_SCALE))
+                                        else if (template.Type.Equals(ChartTableFieldTemplate.FieldType.Scale))
                                         {
                                             if (group.Expression != null && group.Expression.Scale != null)
                                                 value = (int)group.Expression.Scale.Scale;
