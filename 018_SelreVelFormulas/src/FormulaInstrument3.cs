@@ -348,7 +348,6 @@ namespace SelreVel.Formulas
                                 break;
                             }
                         case InstState.ON:
-                        case InstState.LOADING:
                         case InstState.PENDING:
                             {
                                 valid++;
