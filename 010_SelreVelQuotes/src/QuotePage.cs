@@ -378,7 +378,7 @@ namespace SelreVel.Quotes
         #region Event Handler
 
         /// <summary>
-        /// Only state-change notifications (NONE) matter. A resolved or failed lookup may complete
+        /// Only state-change notifications (STATE_CHANGED) matter. A resolved or failed lookup may complete
         /// the pending set, so the queue is retried; failures also raise an alert.
         /// </summary>
         protected virtual void OnInstChanged(object sender, InstEventArgs e)
@@ -387,19 +387,19 @@ namespace SelreVel.Quotes
             InstEventArgs.ChangedVals whatChanged = e.WhatChanged;
             switch (whatChanged)
             {
-                case InstEventArgs.ChangedVals.NONE:
+                case InstEventArgs.ChangedVals.STATE_CHANGED:
                     {
                         switch (e.State)
                         {
-                            case InstState.UNKNOWN:
+                            case InstState.PENDING:
                                 break;
                             case InstState.NOT_FOUND:
                                 ProcessSymbols();
                                 ShowAlertMsg(inst.NotFoundReason, 0);
                                 break;
-                            case InstState.VALID:
-                            case InstState.OLD:
-                            case InstState.OVER:
+                            case InstState.FOUND:
+                            case InstState.WATCHING:
+                            case InstState.STALE_DATA:
                                 ProcessSymbols();
                                 break;
                             default:
@@ -426,11 +426,11 @@ namespace SelreVel.Quotes
             QMacroEventArgs.ChangedVals whatChanged = e.WhatChanged;
             switch (whatChanged)
             {
-                case QMacroEventArgs.ChangedVals.NONE:
+                case QMacroEventArgs.ChangedVals.STATE_CHANGED:
                     {
                         switch (e.State)
                         {
-                            case SelreVel.Core.API.Instruments.QMacro.QMacroState.READY:
+                            case SelreVel.Core.API.Instruments.QMacro.QMacroState.FOUND:
                                 // Ready events for macros not in the pending set are ignored. This
                                 // assumes pendingSymbols is non-null when the event arrives.
                                 if (pendingSymbols.Contains(qmacro.Symbol))
@@ -445,7 +445,7 @@ namespace SelreVel.Quotes
                                     ProcessSymbols();
                                 }
                                 break;
-                            case QMacro.QMacroState.ERROR:
+                            case QMacro.QMacroState.NOT_FOUND:
                                 ProcessSymbols();
                                 ShowAlertMsg(e.Message, 0);
                                 break;
@@ -478,7 +478,7 @@ namespace SelreVel.Quotes
         /// </summary>
         internal void ShowAlertMsg(string msg, int timeout)
         {
-            coreMain.GlobalEvents.RaiseEvent(GlobalEvents.EventVals.NewAlert, new AlertMsgEventArgs(msg, timeout, false));
+            coreMain.GlobalEvents.RaiseEvent(GlobalEvents.EventVals.ALERT_MSG, new AlertMsgEventArgs(msg, timeout, false));
         }
         #endregion
     }

@@ -102,15 +102,15 @@ namespace SelreVel.Quotes
         public bool IsQMacro { get { return qmacro != null; } }
 
         /// <summary>
-        /// VALID, OLD and OVER all count as found. Calling this before Evaluate throws, because
+        /// FOUND, WATCHING and STALE_DATA all count as found. Calling this before Evaluate throws, because
         /// instrument is still null.
         /// </summary>
         public bool IsFound
         {
             get
             {
-                if (qmacro != null) return qmacro.State == QMacro.QMacroState.READY;
-                return (instrument.State == InstState.VALID || instrument.State == InstState.OLD || instrument.State == InstState.OVER);
+                if (qmacro != null) return qmacro.State == QMacro.QMacroState.FOUND;
+                return (instrument.State == InstState.FOUND || instrument.State == InstState.WATCHING || instrument.State == InstState.STALE_DATA);
             }
         }
 
@@ -118,8 +118,8 @@ namespace SelreVel.Quotes
         {
             get
             {
-                if (qmacro != null) return qmacro.State == QMacro.QMacroState.UNKNOWN;
-                return (instrument.State == InstState.UNKNOWN);
+                if (qmacro != null) return qmacro.State == QMacro.QMacroState.PENDING;
+                return (instrument.State == InstState.PENDING);
             }
         }
 
@@ -127,7 +127,7 @@ namespace SelreVel.Quotes
         {
             get
             {
-                if (qmacro != null) return qmacro.State == QMacro.QMacroState.ERROR;
+                if (qmacro != null) return qmacro.State == QMacro.QMacroState.NOT_FOUND;
                 return (instrument.State == InstState.NOT_FOUND); 
             }
         }
@@ -185,7 +185,7 @@ namespace SelreVel.Quotes
         }
 
         /// <summary>
-        /// A macro that is READY but has no InstrumentList yet still counts as pending, so the page
+        /// A macro that is FOUND but has no InstrumentList yet still counts as pending, so the page
         /// waits for the ready event before applying the set.
         /// </summary>
         public bool IsPending

@@ -13,7 +13,6 @@ using SelreVel.Core.API.TSC;
 using SelreVel.Core.API.Main;
 
 using SelreVel.Studies;
-using SelreVel.Studies.Analysis;
 using SelreVel.Windows.Media;
 using SelreVel.TrendLines.DataModels;
 using SelreVel.Utilities;
@@ -449,16 +448,16 @@ namespace SelreVel.Charts {
             // "mo..." means MONTH, any other "m..." means MINUTE, and an unknown letter falls back
             // to DAY.
             switch(Char.ToLower(type[0])) {
-                case 'd': widthType = BarWidthVal.BarWidthType.DAY; break;
-                case 'w': widthType = BarWidthVal.BarWidthType.WEEK; break;
+                case 'd': widthType = BarWidthVal.BarWidthType.DAILY; break;
+                case 'w': widthType = BarWidthVal.BarWidthType.WEEKLY; break;
                 case 'm':
                     widthType = type.Length > 1 && Char.ToLower(type[1]) == 'o'
-                        ? BarWidthVal.BarWidthType.MONTH
+                        ? BarWidthVal.BarWidthType.MONTHLY
                         : BarWidthVal.BarWidthType.MINUTE; 
                     break;
-                case 'q': widthType = BarWidthVal.BarWidthType.QUARTER; break;
-                case 'y': widthType = BarWidthVal.BarWidthType.YEAR; break;
-                default: widthType = BarWidthVal.BarWidthType.DAY; break;
+                case 'q': widthType = BarWidthVal.BarWidthType.QUARTERLY; break;
+                case 'y': widthType = BarWidthVal.BarWidthType.YEARLY; break;
+                default: widthType = BarWidthVal.BarWidthType.DAILY; break;
             }
             // The parsed width is applied to every layer, including the primary one.
             for(int i = 0; i < layers.Count; i++) {

@@ -2,6 +2,7 @@ using SelreVel.ApplicationModel;
 using SelreVel.Core.API.Main;
 using SelreVel.Core.API.ServerConnection;
 using SelreVel.Core.API.Util;
+using AM.SelreVel.Core.API.Util;
 using SelreVel.Logging;
 using System;
 using System.IO;
@@ -81,8 +82,8 @@ namespace SelreVel.Controls
 			while (!coreMain.Initialized)
 				System.Threading.Thread.Sleep(10);
 
-			coreMain.GlobalEvents.Register(null, Core.API.GlobalEvent.GlobalEvents.EventVals.ConnectionChangedEvent, new DQDelegateOld(OnConnectionChanged));
-			coreMain.GlobalEvents.Register(null, Core.API.GlobalEvent.GlobalEvents.EventVals.ConnectionInfoChangedEvent, new DQDelegateOld(OnConnectionInfoChanged));
+			coreMain.GlobalEvents.Register(null, Core.API.GlobalEvent.GlobalEvents.EventVals.CONNECTION, new DQDelegateOld(OnConnectionChanged));
+			coreMain.GlobalEvents.Register(null, Core.API.GlobalEvent.GlobalEvents.EventVals.CONNECTION_INFO, new DQDelegateOld(OnConnectionInfoChanged));
 			// Captured once here; Status and ConInfo read this reference rather than
 			// coreMain.ConInfo.
 			this.conInfo = coreMain.ConInfo;
@@ -532,18 +533,18 @@ namespace SelreVel.Controls
 			// The state is stored before the switch, which reads conState.
 			ConnectionState = state;
 
-			IsConnected = state == ConnectionInfo.ConState.LoggedIn;
+			IsConnected = state == ConnectionInfo.ConState.READY;
 
 			switch (conState)
 			{
-				case ConnectionInfo.ConState.Idle:
+				case ConnectionInfo.ConState.CLOSED:
 					loginPending = false;
 					// Applies the model that arrived while a login was pending.
 					if (_data != null)
 						Model = _data;
 					break;
 
-				case ConnectionInfo.ConState.TcpFailure:
+				case ConnectionInfo.ConState.TCP_FAIL:
 					loginPending = false;
 					// Falls back to the web service only once: useWebService stays true, so a
 					// second TCP failure does not loop.
@@ -553,12 +554,13 @@ namespace SelreVel.Controls
 						Login();
 					}
 					break;
-				case ConnectionInfo.ConState.LoggedInFailure:
-					loginPending = false;
-					// A model parked during a failed login is dropped, not applied.
-					if (_data != null)
-						_data = null;
-					break;
+				// The core's ConState has no login-failure state: a refused login ends as CLOSED (above).
+				//case ConnectionInfo.ConState.LoggedInFailure:
+				//	loginPending = false;
+				//	// A model parked during a failed login is dropped, not applied.
+				//	if (_data != null)
+				//		_data = null;
+				//	break;
 			}
 		}
 

@@ -12,13 +12,13 @@ namespace SelreVel.Charts.Converters
         static DataSeriesConverter()
         {
             dictionary = new Dictionary<String, DataSeries>();
-            dictionary.Add("high", DataSeries.HIGH);
-            dictionary.Add("low", DataSeries.LOW);
-            dictionary.Add("open", DataSeries.OPEN);
-            dictionary.Add("close", DataSeries.CLOSE);
-            dictionary.Add("midpoint", DataSeries.MIDPOINT);
-            dictionary.Add("average", DataSeries.AVERAGE);
-            dictionary.Add("firststudy", DataSeries.FIRST_STUDY);
+            dictionary.Add("high", DataSeries.High);
+            dictionary.Add("low", DataSeries.Low);
+            dictionary.Add("open", DataSeries.Open);
+            dictionary.Add("close", DataSeries.Close);
+            dictionary.Add("midpoint", DataSeries.MidPoint);
+            dictionary.Add("average", DataSeries.Average);
+            dictionary.Add("firststudy", DataSeries.FirstStudy);
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace SelreVel.Charts.Converters
             // back.
             if(!dictionary.TryGetValue(key, out value))
             {
-                value = DataSeries.CLOSE;
+                value = DataSeries.Close;
             }
 
             return value;

@@ -13,18 +13,18 @@ namespace SelreVel.Charts.Converters
         static MovingAverageTypeConverter()
         {
             dictionary = new Dictionary<String, MovingAverageType>();
-            dictionary.Add("simple", MovingAverageType.SIMPLE);
-            dictionary.Add("modified", MovingAverageType.MODIFIED);
-            dictionary.Add("exponential", MovingAverageType.EXPONENTIAL);
-            dictionary.Add("weighted", MovingAverageType.WEIGHTED);
-            dictionary.Add("hamweight", MovingAverageType.HAM_WEIGHTED);
-            dictionary.Add("nolag", MovingAverageType.NO_LAG);
-            dictionary.Add("double", MovingAverageType.DOUBLE_EXP_SMOOTHED);
-            dictionary.Add("triple", MovingAverageType.TRIPLE_EXP_SMOOTHED);
-            dictionary.Add("adaptive", MovingAverageType.ADAPTIVE);
-            dictionary.Add("leastsquares", MovingAverageType.LEAST_SQUARES);
-            dictionary.Add("triangular", MovingAverageType.TRIANGULAR);
-            dictionary.Add("wilder", MovingAverageType.WILDER);
+            dictionary.Add("simple", MovingAverageType.Simple);
+            dictionary.Add("modified", MovingAverageType.Modified);
+            dictionary.Add("exponential", MovingAverageType.Exponential);
+            dictionary.Add("weighted", MovingAverageType.Weighted);
+            dictionary.Add("hamweight", MovingAverageType.HamWeight);
+            dictionary.Add("nolag", MovingAverageType.NoLagExponential);
+            dictionary.Add("double", MovingAverageType.DoubleExponential);
+            dictionary.Add("triple", MovingAverageType.TripleExponential);
+            dictionary.Add("adaptive", MovingAverageType.Adaptive);
+            dictionary.Add("leastsquares", MovingAverageType.LeastSquares);
+            dictionary.Add("triangular", MovingAverageType.Triangular);
+            dictionary.Add("wilder", MovingAverageType.WildersSmoothing);
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace SelreVel.Charts.Converters
             // Unknown keys fall back to SIMPLE; a null key makes TryGetValue throw.
             if(!dictionary.TryGetValue(key, out value))
             {
-                value = MovingAverageType.SIMPLE;
+                value = MovingAverageType.Simple;
             }
 
             return value;

@@ -10,6 +10,8 @@ namespace SelreVel.Charts.DataModels
   {
     NONE,
     RIGHT,
-    LEFT
+    LEFT,
+    // Spelling used by the chart client requests.
+    Right = RIGHT
   }
 }

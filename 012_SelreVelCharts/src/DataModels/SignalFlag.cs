@@ -8,6 +8,8 @@ namespace SelreVel.Charts.DataModels
     None,
     Up,
     Down,
-    Neutral
+    Neutral,
+    // A centred study text carries no direction.
+    Center = Neutral
   }
 }

@@ -6,6 +6,8 @@ namespace SelreVel.Charts.DataModels
   public enum TextDataTypeFlag
   {
     None,
-    Signal
+    Signal,
+    // Text of an expert advisor study.
+    ExpTextData
   }
 }

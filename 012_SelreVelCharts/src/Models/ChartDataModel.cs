@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using System.Collections.ObjectModel;
 using SelreVel.Controls;
-using SelreVel.Charts.EventArguments;
 
 namespace SelreVel.Charts.Models
 {

@@ -5,7 +5,6 @@ using SelreVel.Core.API.Instruments;
 using SelreVel.Charts.DataModels;
 using SelreVel.Charts.ViewModels;
 using SelreVel.Studies;
-using SelreVel.Studies.Expert;
 
 namespace SelreVel.Charts.Models
 {

@@ -12,13 +12,13 @@ using SelreVel.Core;
 using SelreVel.Core.API.GlobalEvent;
 using SelreVel.Core.API.Main;
 using SelreVel.Core.API.Instruments;
-using SelreVel.Core.API.PNF;
 using SelreVel.Core.API.Price;
 using SelreVel.Core.API.TimeAndSales;
 using SelreVel.Core.API.TSC;
 using SelreVel.Core.API.Util;
 using SelreVel.Core.BaseCache.TimeSeries.DataManagers;
 using SelreVel.Logging;
+using SelreVel.Quotes;
 using SelreVel.Studies;
 using SelreVel.Windows.Media;
 
@@ -63,6 +63,8 @@ namespace SelreVel.Charts.ViewModels
         /// bars back instead of TSE_BARBACKS.
         /// </summary>
         private const int TSE_BARBACKS_DELAY = 30;
+        // Ticks per time-and-sales line (LineWindowState.MaxTicksPerLine): every trade is its own line.
+        private const int ALL_TRADES = 1;
         private TimeAxisDataModel timeAxis;
         private ChartPanelViewModel activePanel;
         private int layerIndex;
@@ -279,7 +281,7 @@ namespace SelreVel.Charts.ViewModels
                 if (type == typeof(DataEventArgs))
                 {
                     DataEventArgs ae = e as DataEventArgs;
-                    // Only UPDATE events are kept for replay. RESET and COMPLETE events are still
+                    // Only UPDATE events are kept for replay. CLEAR and REPLACE events are still
                     // processed but not stored.
                     if (ae != null && ae.EventType == DataEventArgs.DataEventType.UPDATE)
                         lastDataEvent = ae;
@@ -313,7 +315,7 @@ namespace SelreVel.Charts.ViewModels
             this.barDateCalc = e.BarDateCalc;
 
             // While a bar width change is pending, events for the old width are dropped. Only a
-            // matching width, or a COMPLETE event, gets through. A matching width becomes the
+            // matching width, or a REPLACE event, gets through. A matching width becomes the
             // confirmed barWidth.
             if (pendingBarWidth != null)
             {
@@ -322,7 +324,7 @@ namespace SelreVel.Charts.ViewModels
                     barWidth = e.BarWidthVal;
                     pendingBarWidth = null;
                 }
-                else if (e.EventType != DataEventArgs.DataEventType.COMPLETE)
+                else if (e.EventType != DataEventArgs.DataEventType.REPLACE)
                     return;
             }
 
@@ -378,8 +380,8 @@ namespace SelreVel.Charts.ViewModels
                 this.CurBar = i;
             }
             this.EventType = (int)e.EventType;
-            // RESET marks everything from RefBar as changed. Any other event marks from bar 0.
-            if (e.EventType == DataEventArgs.DataEventType.RESET)
+            // CLEAR marks everything from RefBar as changed. Any other event marks from bar 0.
+            if (e.EventType == DataEventArgs.DataEventType.CLEAR)
                 this.ChgBar = this.RefBar;
             else
                 this.ChgBar = 0;
@@ -397,7 +399,7 @@ namespace SelreVel.Charts.ViewModels
                 return;
             
             // Same pending-width rule as the bar path: events are dropped until the time-and-sales
-            // width is confirmed, except COMPLETE.
+            // width is confirmed, except SEARCH_COMPLETE.
             if (pendingBarWidth != null)
             {
                 if (pendingBarWidth.Equals(BarWidthVal.TimeAndSalesBarWidth))
@@ -405,7 +407,7 @@ namespace SelreVel.Charts.ViewModels
                     barWidth = BarWidthVal.TimeAndSalesBarWidth;
                     pendingBarWidth = null;
                 }
-                else if (e.ChangedVal != TimeAndSalesEventArgs.ChangedVals.COMPLETE)
+                else if (e.ChangedVal != TimeAndSalesEventArgs.ChangedVals.SEARCH_COMPLETE)
                     return;
             }
 
@@ -420,25 +422,25 @@ namespace SelreVel.Charts.ViewModels
             this.RefBar = minIndex;
             this.CurBar = minIndex;
 
-            // EventType is set to 0 for RESET or ESTABLISHED, 1 for UPDATE and 2 for COMPLETE.
+            // EventType is set to 0 for CLEAR or REPLACE, 1 for a new tick or line and 2 for SEARCH_COMPLETE.
             // Other changes leave EventType as it was.
-            if (e.ChangedVal.Equals(TimeAndSalesEventArgs.ChangedVals.RESET) || e.ChangedVal.Equals(TimeAndSalesEventArgs.ChangedVals.ESTABLISHED))
+            if (e.ChangedVal.Equals(TimeAndSalesEventArgs.ChangedVals.CLEAR) || e.ChangedVal.Equals(TimeAndSalesEventArgs.ChangedVals.REPLACE))
             {
                 this.EventType = 0;
                 this.ChgBar = minIndex;
             }
-            else if (e.ChangedVal.Equals(TimeAndSalesEventArgs.ChangedVals.UPDATE))
+            else if (e.ChangedVal.Equals(TimeAndSalesEventArgs.ChangedVals.NEW_TICK_ADDED) || e.ChangedVal.Equals(TimeAndSalesEventArgs.ChangedVals.NEW_LINE_ADDED))
             {
                 this.EventType = 1;
                 this.ChgBar = 0;
 
-                // On UPDATE the bar window follows the handler's line window, and the intraday
+                // On a new tick or line the bar window follows the handler's line window, and the intraday
                 // dates are refreshed.
                 barWindow = new BarWindowState(tns.LineWindow.RefBarTime, tns.LineWindow.LinesBack, tns.LineWindow.LinesForward);
                 this.intradayTradingDate = tns.IntradayTradingDate;
                 this.intradayNextOpeningTime = tns.IntradayNextOpeningTime;
             }
-            else if (e.ChangedVal.Equals(TimeAndSalesEventArgs.ChangedVals.COMPLETE))
+            else if (e.ChangedVal.Equals(TimeAndSalesEventArgs.ChangedVals.SEARCH_COMPLETE))
             {
                 this.EventType = 2;
                 this.ChgBar = 0;
@@ -665,13 +667,13 @@ namespace SelreVel.Charts.ViewModels
                 TimeSpan ts = TimeSpan.Zero;
                 switch (tsc.BarWidth.WidthType)
                 {
-                    case BarWidthVal.BarWidthType.DAY:
+                    case BarWidthVal.BarWidthType.DAILY:
                         ts = TimeSpan.FromDays(tsc.BarWidth.BarWidth);
                         break;
                     case BarWidthVal.BarWidthType.MINUTE:
                         ts = TimeSpan.FromMinutes(tsc.BarWidth.BarWidth);
                         break;
-                    case BarWidthVal.BarWidthType.MONTH:
+                    case BarWidthVal.BarWidthType.MONTHLY:
                         ts = TimeSpan.FromHours(tsc.BarWidth.BarWidth);
                         break;
                 }
@@ -801,11 +803,11 @@ namespace SelreVel.Charts.ViewModels
         {
             return barWidth.WidthType == BarWidthVal.BarWidthType.MINUTE && barWidth.BarWidth == minutes;
         }
-        public bool IsDaily { get { return barWidth.WidthType == BarWidthVal.BarWidthType.DAY; } }
-        public bool IsWeekly { get { return barWidth.WidthType == BarWidthVal.BarWidthType.WEEK; } }
-        public bool IsMonthly { get { return barWidth.WidthType == BarWidthVal.BarWidthType.MONTH; } }
-        public bool IsQuarterly { get { return barWidth.WidthType == BarWidthVal.BarWidthType.QUARTER; } }
-        public bool IsYearly { get { return barWidth.WidthType == BarWidthVal.BarWidthType.YEAR; } }
+        public bool IsDaily { get { return barWidth.WidthType == BarWidthVal.BarWidthType.DAILY; } }
+        public bool IsWeekly { get { return barWidth.WidthType == BarWidthVal.BarWidthType.WEEKLY; } }
+        public bool IsMonthly { get { return barWidth.WidthType == BarWidthVal.BarWidthType.MONTHLY; } }
+        public bool IsQuarterly { get { return barWidth.WidthType == BarWidthVal.BarWidthType.QUARTERLY; } }
+        public bool IsYearly { get { return barWidth.WidthType == BarWidthVal.BarWidthType.YEARLY; } }
 
         public bool IsLessThanThirtyMinute
         {
@@ -886,7 +888,7 @@ namespace SelreVel.Charts.ViewModels
                         if (tsc != null)
                             tsc.SetBarWindow(value.RefBarTime, value.BarsBack, value.BarsForward);
                         if (tns != null)
-                            tns.SetLineWindow(new LineWindowState(value.RefBarTime, value.BarsBack, value.BarsForward, (int)TimeAndSalesHandler.LineType.ALL_TRADES));
+                            tns.SetLineWindow(new LineWindowState(value.RefBarTime, value.BarsBack, value.BarsForward, ALL_TRADES));
                     }
                     else
                     {
@@ -911,11 +913,11 @@ namespace SelreVel.Charts.ViewModels
                             // lines back.
                             if ((int)PendingBarWidth.WidthType < (int)BarWidthVal.BarWidthType.MINUTE || (PendingBarWidth.WidthType == BarWidthVal.BarWidthType.MINUTE && PendingBarWidth.BarWidth == 0))
                             {
-                                tns.SetLineWindow(new LineWindowState(value.RefBarTime, value.BarsBack, value.BarsForward, (int)TimeAndSalesHandler.LineType.ALL_TRADES));
+                                tns.SetLineWindow(new LineWindowState(value.RefBarTime, value.BarsBack, value.BarsForward, ALL_TRADES));
                             }
                             else
                             {
-                                tns.SetLineWindow(new LineWindowState(value.RefBarTime, TSE_BARBACKS, value.BarsForward, (int)TimeAndSalesHandler.LineType.ALL_TRADES));
+                                tns.SetLineWindow(new LineWindowState(value.RefBarTime, TSE_BARBACKS, value.BarsForward, ALL_TRADES));
                             }
                         }
                     }
@@ -965,9 +967,9 @@ namespace SelreVel.Charts.ViewModels
         {
             get
             {
-                return PendingBarWidth.WidthType == BarWidthVal.BarWidthType.POINT_FIGURE
+                return PendingBarWidth.WidthType == BarWidthVal.BarWidthType.POINT_AND_FIGURE
                     || PendingBarWidth.WidthType == BarWidthVal.BarWidthType.RENKO
-                    || PendingBarWidth.WidthType == BarWidthVal.BarWidthType.LINE_BREAK
+                    || PendingBarWidth.WidthType == BarWidthVal.BarWidthType.LINEBREAK
                     || this.FirstStudy as RenkoStudy != null
                     || this.FirstStudy as KagiStudy != null
                     || this.FirstStudy as LineBreakStudy != null;
@@ -1162,9 +1164,9 @@ namespace SelreVel.Charts.ViewModels
                 {
                     DataRules.SessionFlags newSessions = dataRules.IncludedSessions;
                     if (value)
-                        newSessions |= DataRules.SessionFlags.DAY;
+                        newSessions |= DataRules.SessionFlags.DAY_SESSION;
                     else
-                        newSessions &= ~DataRules.SessionFlags.DAY;
+                        newSessions &= ~DataRules.SessionFlags.DAY_SESSION;
 
                     DataRules = new DataRules(dataRules.GapFill, dataRules.NoGap, dataRules.AllData, dataRules.AllTimes, newSessions, dataRules.UserSession, dataRules.CacheBar);
                 }
@@ -1172,7 +1174,7 @@ namespace SelreVel.Charts.ViewModels
         }
 
         /// <summary>
-        /// Turning night on adds PRE, POST and OVERNIGHT. Turning it off clears the NIGHT flag.
+        /// Turning night on adds sessions 2 to 4. Turning it off clears the NIGHT_SESSION flags.
         /// </summary>
         public bool NightSession
         {
@@ -1183,9 +1185,9 @@ namespace SelreVel.Charts.ViewModels
                 {
                     DataRules.SessionFlags newSessions = dataRules.IncludedSessions;
                     if (value)
-                        newSessions |= DataRules.SessionFlags.PRE | DataRules.SessionFlags.POST | DataRules.SessionFlags.OVERNIGHT;
+                        newSessions |= DataRules.SessionFlags.SESSION2 | DataRules.SessionFlags.SESSION3 | DataRules.SessionFlags.SESSION4;
                     else
-                        newSessions &= ~DataRules.SessionFlags.NIGHT;
+                        newSessions &= ~DataRules.SessionFlags.NIGHT_SESSION;
 
                     DataRules = new DataRules(dataRules.GapFill, dataRules.NoGap, dataRules.AllData, dataRules.AllTimes, newSessions, dataRules.UserSession, dataRules.CacheBar);
                 }
@@ -1282,9 +1284,9 @@ namespace SelreVel.Charts.ViewModels
                 BarWidthVal bw = pendingBarWidth != null ? pendingBarWidth : barWidth;
                 return (bw.WidthType == BarWidthVal.BarWidthType.MINUTE && bw.BarWidth == 0) ||
                     bw.WidthType == BarWidthVal.BarWidthType.TIME_AND_SALES ||
-                    bw.WidthType == BarWidthVal.BarWidthType.POINT_FIGURE ||
+                    bw.WidthType == BarWidthVal.BarWidthType.POINT_AND_FIGURE ||
                     bw.WidthType == BarWidthVal.BarWidthType.RENKO ||
-                    bw.WidthType == BarWidthVal.BarWidthType.LINE_BREAK;
+                    bw.WidthType == BarWidthVal.BarWidthType.LINEBREAK;
             }
         }
 
@@ -1551,7 +1553,7 @@ namespace SelreVel.Charts.ViewModels
             get 
             {
                 StringBuilder builder = new StringBuilder();
-                foreach (Symbol symbol in symbols.Values)
+                foreach (Symbol symbol in symbols)
                 {
                     if (builder.Length > 0)
                         builder.Append(", ");
@@ -2050,7 +2052,7 @@ namespace SelreVel.Charts.ViewModels
 
             switch (e.WhatChanged)
             {
-                case InstEventArgs.ChangedVals.NOT_VALID:
+                case InstEventArgs.ChangedVals.STATE_CHANGED:
                 {
                     // An unauthorized symbol that an extra-symbol study uses raises a message box.
                     // Otherwise it only updates the title.
@@ -2072,32 +2074,32 @@ namespace SelreVel.Charts.ViewModels
                         {
                             ChartExpression expression = this.expressions[e.BaseInst];
                             expression.State = e.State;
-                            // The not-found reason is kept only for INVALID. Other states clear
+                            // The not-found reason is kept only for NOT_FOUND. Other states clear
                             // it.
-                            expression.NotFoundReason = e.State == InstState.INVALID ? inst.NotFoundReason : "";
+                            expression.NotFoundReason = e.State == InstState.NOT_FOUND ? inst.NotFoundReason : "";
                         }
                         switch (e.State)
                         {
-                            case InstState.UNINITIALIZED:
+                            case InstState.PENDING:
                                 break;
-                            case InstState.VALID:
+                            case InstState.FOUND:
                                 OnTitleChanged(this, EventArgs.Empty);
                                 ProcessSymbols();
                                 SetCallbackChartExpression(e.BaseInst);
                                 ProcessExtraSymbols(e.BaseInst.LookupSymbol);
                                 break;
-                            case InstState.NEW:
-                            case InstState.UPDATED:
+                            case InstState.WATCHING:
+                            case InstState.STALE_DATA:
                                 ProcessSymbols();
                                 SetCallbackChartExpression(e.BaseInst);
-                                //EnableTSE && New or Updated => SetSymbol to call TSSDB
+                                //EnableTSE && Watching or Stale => SetSymbol to call TSSDB
                                 if (EnableTSE && inst.Symbol != inst.LookupSymbol)
                                 {
                                     OnTSSExtraSymbolRequest(layerIndex, inst.Symbol, (int)this.PendingBarWidth.WidthType, PendingBarWidth.BarWidth
                                         , ActualBarWindow.BarsBack, ActualBarWindow.BarsForward, null);
                                 }
                                 break;
-                            case InstState.INVALID:
+                            case InstState.NOT_FOUND:
                                 
                                 SymbolEventArgs eventArgs = new SymbolEventArgs();
                                 eventArgs.Message = inst.NotFoundReason;
@@ -2118,7 +2120,7 @@ namespace SelreVel.Charts.ViewModels
                     }
                     break;
                 }
-                case InstEventArgs.ChangedVals.STATE_CHANGED:
+                case InstEventArgs.ChangedVals.DATA_CHANGED:
                     bool hasTypeChanged = false;
                     if (this.expressions.Contains(e.BaseInst))
                     {
@@ -2171,12 +2173,12 @@ namespace SelreVel.Charts.ViewModels
         }
 
         /// <summary>
-        /// Returns an empty text for any state other than INVALID or an unauthorized message.
+        /// Returns an empty text for any state other than NOT_FOUND or an unauthorized message.
         /// </summary>
         private string GetSymbolAlertMessageBox(SymbolEventArgs symbolEvent)
         {
             string message = "";
-            if (symbolEvent.State == InstState.INVALID)
+            if (symbolEvent.State == InstState.NOT_FOUND)
                 message = symbolEvent.Symbol + " not found";
             else
                 if (symbolEvent.Message.Equals("CHART_UNAUTHORIZED"))
@@ -2281,7 +2283,7 @@ namespace SelreVel.Charts.ViewModels
             {
                 case QMacroEventArgs.ChangedVals.STATE_CHANGED:
                 {
-                    if (e.State == QMacro.QMacroState.VALID)
+                    if (e.State == QMacro.QMacroState.FOUND)
                     {
                         if (pendingSymbols.Contains(qmacro.Symbol))
                         {
@@ -2294,7 +2296,7 @@ namespace SelreVel.Charts.ViewModels
                             ProcessSymbols();
                         }
                     }
-                    else if (e.State == QMacro.QMacroState.INVALID)
+                    else if (e.State == QMacro.QMacroState.NOT_FOUND)
                     {
                         ProcessSymbols();
                         ShowAlertMsg(e.Message, 0);

@@ -13,7 +13,6 @@ using SelreVel.TrendLines.ViewModels;
 using Newtonsoft.Json;
 using SelreVel.Core.API.Instruments;
 using SelreVel.Charts.DataModels;
-using AG_Charts_Web.Web;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
 
@@ -734,19 +733,19 @@ namespace SelreVel.Charts.ViewModels
 
 			switch (bw.WidthType)
 			{
-				case BarWidthVal.BarWidthType.TICK:
+				case BarWidthVal.BarWidthType.EQUITICK:
 				case BarWidthVal.BarWidthType.MINUTE:
 					sVal = dt.ToString("g"); break;
-				case BarWidthVal.BarWidthType.DAY:
-				case BarWidthVal.BarWidthType.WEEK:
+				case BarWidthVal.BarWidthType.DAILY:
+				case BarWidthVal.BarWidthType.WEEKLY:
 					sVal = dt.ToString("d"); break;
-				case BarWidthVal.BarWidthType.MONTH:
-				case BarWidthVal.BarWidthType.QTR:
+				case BarWidthVal.BarWidthType.MONTHLY:
+				case BarWidthVal.BarWidthType.QUARTERLY:
 					sVal = dt.ToString("M/yy"); break;
-				case BarWidthVal.BarWidthType.YEAR:
+				case BarWidthVal.BarWidthType.YEARLY:
 					sVal = dt.ToString("yy"); break;
-				case BarWidthVal.BarWidthType.VOLUME:
-				case BarWidthVal.BarWidthType.DOLLAR:
+				case BarWidthVal.BarWidthType.EQUIVOL:
+				// (no dollar bars in BarWidthType; such widths take the default "g" below)
 					sVal = dt.ToString("g"); break;
 				case BarWidthVal.BarWidthType.LINEBREAK:
 					if (bw.isDaily)

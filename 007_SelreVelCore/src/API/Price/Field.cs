@@ -26,7 +26,12 @@ namespace SelreVel.Core.API.Price
 			STRING = 11,
 			TIME = 12,
 			LONG = 13,
-			SPLIT_INFO = 14
+			SPLIT_INFO = 14,
+			// Kinds of study line the chart manager sends to the page (StudyLineFullUpdate.FieldType).
+			SIMPLE = 15,
+			STUDY_DIRECTION = 16,
+			STUDY_TEXT = 17,
+			VIEW_TIC = 18
 		};
 
         /// <summary>
