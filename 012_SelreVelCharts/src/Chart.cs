@@ -976,7 +976,7 @@ namespace SelreVel.Charts {
                         // type is reapplied with recalculation, except when TSE is enabled.
                         if (!layer.EnableTSE) {
                             if (study is RenkoStudy || study is KagiStudy || study is LineBreakStudy) {
-                                layer.ChangeChartType(panelIndex, study, recalculate: true);
+                                layer.ChangeChartType(panelIndex, study, editStudy: true);
                             }
                         }
                     }
