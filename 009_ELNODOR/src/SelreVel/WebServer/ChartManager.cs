@@ -363,7 +363,7 @@ namespace SelreVel.WebServer
             // instrument data is present.
             if (data.Scale == 0 && group.Expression.Instrument != null && group.Expression.Instrument.InstData != null && group.Expression.Instrument.InstData.Scale > 0)
             {
-                data.Scale = group.Expression.Instrument.InstData.Scale;
+                data.Scale = (int)group.Expression.Instrument.InstData.Scale;
             }
 
             foreach (Study study in group.Studies) {
