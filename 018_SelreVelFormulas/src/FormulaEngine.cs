@@ -209,9 +209,10 @@ namespace SelreVel.Formulas
             for (int i = 0; i < size; i++)
             {
                 var value = engine.Evaluate(script);
-                if (value is double)
+                // V8 hands whole numbers back as int.
+                if (value is double || value is int)
                 {
-                    result.Add((double)value);
+                    result.Add(Convert.ToDouble(value));
                 }
                 else
                 {
@@ -261,9 +262,10 @@ namespace SelreVel.Formulas
                 close.Insert(0, closeArray[i]);
                 
                 var value = engine.Evaluate(script);
-                if (value is double)
+                // V8 hands whole numbers back as int.
+                if (value is double || value is int)
                 {
-                    result.Add((double)value);
+                    result.Add(Convert.ToDouble(value));
                 }
                 else
                 {

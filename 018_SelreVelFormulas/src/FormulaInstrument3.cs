@@ -177,11 +177,11 @@ namespace SelreVel.Formulas
                 for (int i = 0; i <= barCount; i++)
                 {
                     Object result = engine.Evaluate(formula.Script);
-                    // Any non-double result, including undefined or null, becomes NaN so output
-                    // keeps one entry per pass.
-                    if (result is double)
+                    // Any non-numeric result, including undefined or null, becomes NaN so output
+                    // keeps one entry per pass; V8 hands whole numbers back as int.
+                    if (result is double || result is int)
                     {
-                        output.Add((double)result);
+                        output.Add(Convert.ToDouble(result));
                     }
                     else
                     {
