@@ -132,9 +132,9 @@ namespace SelreVel.Charts.Converters
                             {
                                 parameters = new MacdcParameters();
                             }
-                            else // MACDD
+                            else // MACDD: its MacddParameters is no MacdParameters, so the study keeps its own
                             {
-                                parameters = new MacddParameters();
+                                break;
                             }
 
                             // Each MACD period falls back to the parameter object's default when

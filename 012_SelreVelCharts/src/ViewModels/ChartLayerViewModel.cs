@@ -2359,10 +2359,10 @@ namespace SelreVel.Charts.ViewModels
                     {
                        // Each filter is on when all bits of its flag are set in p.Filter. The last
                        // three arguments are fixed.
-                       FilterState f = new FilterState((int)(p.Filter & TimeAndSalesRawIndex.PRINTABLE) == (int)TimeAndSalesRawIndex.PRINTABLE,
-                                                       (int)(p.Filter & TimeAndSalesRawIndex.OTC) == (int)TimeAndSalesRawIndex.OTC,
-                                                       (int)(p.Filter & TimeAndSalesRawIndex.PLAIN) == (int)TimeAndSalesRawIndex.PLAIN,
-                                                       (int)(p.Filter & TimeAndSalesRawIndex.TRADE_THRU) == (int)TimeAndSalesRawIndex.TRADE_THRU,
+                       FilterState f = new FilterState((int)(p.Filter & AspenBate.BateFilter.INCLUDE_BID) == (int)AspenBate.BateFilter.INCLUDE_BID,
+                                                       (int)(p.Filter & AspenBate.BateFilter.INCLUDE_ASK) == (int)AspenBate.BateFilter.INCLUDE_ASK,
+                                                       (int)(p.Filter & AspenBate.BateFilter.INCLUDE_TRADE) == (int)AspenBate.BateFilter.INCLUDE_TRADE,
+                                                       (int)(p.Filter & AspenBate.BateFilter.INCLUDE_SETTLE) == (int)AspenBate.BateFilter.INCLUDE_SETTLE,
                                                        false,
                                                        0,
                                                        int.MaxValue);
