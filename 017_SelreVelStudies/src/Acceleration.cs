@@ -22,8 +22,8 @@ namespace SelreVel.Studies
       this.DefaultScale = AspenScale.AspenScaleDecimal2;
       this.Lines.AddRange(new StudyLine[] 
       {
-        new StudyLine(Properties.Resources.Acc, 1, ThemeColor.ThemeColorNumber16, PlotType.Line),
-        new HorizontalLine(Properties.Resources.Zero, 0, ThemeColor.ThemeColorNumber11, System.Windows.Media.DashStyles.Dash),
+        new StudyLine(SelreVel.Studies.Properties.Resources.Acc, 1, ThemeColor.ThemeColorNumber16, PlotType.Line),
+        new HorizontalLine(SelreVel.Studies.Properties.Resources.Zero, 0, ThemeColor.ThemeColorNumber11, System.Windows.Media.DashStyles.Dash),
       });
     }
 

@@ -1,6 +1,6 @@
 namespace SelreVel.Studies
 {
-  using SelreVel.ComponentModel;
+  using SelreVel.Core.API.Util;
   using System;
   using System.Runtime.Serialization;
 

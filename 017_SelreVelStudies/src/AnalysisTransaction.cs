@@ -204,37 +204,25 @@ namespace SelreVel.Studies
             // Intraday bar times are converted from UTC for display. Daily bars are shown as
             // stored.
             if (!bw.isDaily)
-                dt = BravilioTimeZoneInfo.ConvertFromUTCToDisplay(dt);
+                dt = AspenTimeZoneInfo.ConvertFromUTCToDisplay(dt);
             switch (bw.WidthType)
             {
-                case BarWidthVal.BarWidthType.Dynamic:
+                case BarWidthVal.BarWidthType.TIME_AND_SALES:
                     result = dt.ToString("g");
                     break;
-                case BarWidthVal.BarWidthType.Secs:
-                case BarWidthVal.BarWidthType.Mins:
+                case BarWidthVal.BarWidthType.MINUTE:
                     result = dt.ToString("d");
                     break;
-                case BarWidthVal.BarWidthType.Hours:
-                case BarWidthVal.BarWidthType.Days:
+                case BarWidthVal.BarWidthType.DAILY:
                     // The custom "M/yy" pattern gives month and two-digit year, for example 3/24.
                     result = dt.ToString("M/yy");
                     break;
-                case BarWidthVal.BarWidthType.Years:
+                case BarWidthVal.BarWidthType.YEARLY:
                     result = dt.ToString("yy");
                     break;
-                case BarWidthVal.BarWidthType.Ticks:
-                case BarWidthVal.BarWidthType.Volume:
+                case BarWidthVal.BarWidthType.EQUITICK:
+                case BarWidthVal.BarWidthType.EQUIVOL:
                     result = dt.ToString("g");
-                    break;
-                case BarWidthVal.BarWidthType.Session:
-                    {
-                        // Session bars show only the date when daily and the date with time
-                        // otherwise.
-                        if (bw.isDaily)
-                            result = dt.ToString("d");
-                        else
-                            result = dt.ToString("g");
-                    }
                     break;
                 default:
                     result = dt.ToString("g");

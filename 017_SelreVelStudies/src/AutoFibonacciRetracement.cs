@@ -274,7 +274,7 @@ namespace SelreVel.Studies
             switch (currentBarType)
             {
                 // minute bars
-                case BarWidthVal.BarWidthType.Minute:
+                case BarWidthVal.BarWidthType.MINUTE:
                     // Minute bars of 60 or less use the 60-minute threshold first. Widths from 61
                     // to 120 fall through to the 120-minute threshold.
                     if ((currentBarWidth <= 60) && (Counter < BAR_60MIN))
@@ -288,7 +288,7 @@ namespace SelreVel.Studies
 
                     break;
                     // day bars
-                case BarWidthVal.BarWidthType.Day:
+                case BarWidthVal.BarWidthType.DAILY:
                     if (Counter < BAR_DAY)
                     {
                         jumpoutfunction = false;
@@ -296,7 +296,7 @@ namespace SelreVel.Studies
 
                     break;
                     // week bars
-                case BarWidthVal.BarWidthType.Week:
+                case BarWidthVal.BarWidthType.WEEKLY:
                     if (Counter < BAR_WEEK)
                     {
                         jumpoutfunction = false;
@@ -304,7 +304,7 @@ namespace SelreVel.Studies
 
                     break;
                     // month bars
-                case BarWidthVal.BarWidthType.Month:
+                case BarWidthVal.BarWidthType.MONTHLY:
                     if (Counter < BAR_MONTH)
                     {
                         jumpoutfunction = false;

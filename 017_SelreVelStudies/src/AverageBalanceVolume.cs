@@ -18,7 +18,7 @@ namespace SelreVel.Studies
     {
       this.Parameters = new PeriodParameters(10); // default period 10
       this.DefaultScale = AspenScale.AspenScaleInteger;
-      this.Lines.Add(new StudyLine(Properties.Resources.Abv, 1, ThemeColor.ThemeColorNumber16, PlotType.Line));
+      this.Lines.Add(new StudyLine(SelreVel.Studies.Properties.Resources.Abv, 1, ThemeColor.ThemeColorNumber16, PlotType.Line));
     }
 
     /// <summary>

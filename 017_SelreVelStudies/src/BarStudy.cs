@@ -4,7 +4,7 @@ using System.Windows.Media;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using SelreVel.Core.API.Price;
-using SelreVel.ComponentModel;
+using SelreVel.Core.API.Util;
 using System.ComponentModel;
 using Color=SelreVel.Windows.Media.ThemeColor;
 
@@ -25,17 +25,17 @@ namespace SelreVel.Studies
             // The order fixes the indices used by the OPEN, HIGH, LOW and CLOSE constants below,
             // so reordering this list changes what each accessor returns.
             Lines.AddRange(new StudyLine[] { 
-                new StudyLine(Properties.Resources.Open, 1, Color.PlotLine1Color, PlotType.Bars),
-                new StudyLine(Properties.Resources.High, 1, Color.PlotLine1Color, PlotType.Bars),
-                new StudyLine(Properties.Resources.Low, 1, Color.PlotLine1Color, PlotType.Bars),
-                new StudyLine(Properties.Resources.Close, 1, Color.PlotLine1Color, PlotType.Bars)});
+                new StudyLine(SelreVel.Studies.Properties.Resources.Open, 1, Color.PlotLine1Color, PlotType.Bars),
+                new StudyLine(SelreVel.Studies.Properties.Resources.High, 1, Color.PlotLine1Color, PlotType.Bars),
+                new StudyLine(SelreVel.Studies.Properties.Resources.Low, 1, Color.PlotLine1Color, PlotType.Bars),
+                new StudyLine(SelreVel.Studies.Properties.Resources.Close, 1, Color.PlotLine1Color, PlotType.Bars)});
 
             // UpColor paints High and Open, and DownColor paints Low and Close, so a bar takes its
             // colors from those line pairs.
             UpColor = Color.PlotBarUpColor;
             DownColor = Color.PlotBarDownColor;
 
-            Close.CurrentLabel = Properties.Resources.Last;
+            Close.CurrentLabel = SelreVel.Studies.Properties.Resources.Last;
         }
 
 		private static int OPEN = 0;
@@ -94,14 +94,14 @@ namespace SelreVel.Studies
 		public bool DrawOpen
         {
         	get	  { return Open.IsBars; }
-        	set { Open.PlotType = value ? PlotType.Bars : PlotType.None; }
+        	set { Open.PlotType = value ? PlotType.Bars : PlotType.NotDrawn; }
         }
 
         [IgnoreDataMember]
 		public bool DrawClose
         {
         	get	  { return Close.IsBars; }
-        	set { Close.PlotType = value ? PlotType.Bars : PlotType.None; }
+        	set { Close.PlotType = value ? PlotType.Bars : PlotType.NotDrawn; }
         }
 
         [IgnoreDataMember]

@@ -79,7 +79,7 @@ namespace SelreVel.Studies
             {
                 // For an EMA-based method the delay comes from the EMA period. Any other method
                 // delays by a single bar.
-                var delay = this.method == BearBullPowerType.VsEma
+                var delay = this.method == BearBullPowerType.ElderRay
                                 ? MovingAverage.CalculateDelay(MovingAverageType.Exponential, this.period)
                                 : 1;
 

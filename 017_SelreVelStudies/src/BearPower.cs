@@ -22,8 +22,8 @@ namespace SelreVel.Studies
         {
             Parameters	= new BearBullPowerParameters();
             DefaultScale = AspenScale.AspenScaleDecimal2;
-            Lines.Add(new StudyLine(Properties.Resources.Bear, 1, Color.PlotLine1Color, PlotType.Histogram));
-            Lines.Add(new HorizontalLine(Properties.Resources.Zero, 0, Color.PlotLine2Color, System.Windows.Media.DashStyles.Dash));
+            Lines.Add(new StudyLine(SelreVel.Studies.Properties.Resources.Bear, 1, Color.PlotLine1Color, PlotType.Histogram));
+            Lines.Add(new HorizontalLine(SelreVel.Studies.Properties.Resources.Zero, 0, Color.PlotLine2Color, System.Windows.Media.DashStyles.Dash));
             Lines[0].UseDownColor = true;
             Lines[0].Color = Color.PlotUpColor;
             Lines[0].DownColor = Color.PlotBarDownColor;

@@ -24,7 +24,7 @@ namespace SelreVel.Studies
         {
             Parameters = new BollingerParameters();
             DefaultScale = AspenScale.AspenScaleDecimal2;
-            Lines.Add(new StudyLine(Properties.Resources.Bbw, 1, Color.PlotLine1Color, PlotType.Line));
+            Lines.Add(new StudyLine(SelreVel.Studies.Properties.Resources.Bbw, 1, Color.PlotLine1Color, PlotType.Line));
 		}
 
 		/// <summary>

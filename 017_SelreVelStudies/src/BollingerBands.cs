@@ -24,10 +24,10 @@ namespace SelreVel.Studies
       this.Parameters = new BollingerParameters();
       this.Lines.AddRange(new StudyLine[] 
       {
-        new StudyLine(Properties.Resources.Avg, 1, ThemeColor.ThemeColorNumber12, PlotType.Line),
-        new StudyLine(Properties.Resources.Top, 1, ThemeColor.ThemeColorNumber9, PlotType.Line),
-        new StudyLine(Properties.Resources.Btm, 1, ThemeColor.ThemeColorNumber13, PlotType.Line),
-        new StudyLine(Properties.Resources.BBSignal, 1, ThemeColor.ThemeColorNumber16, PlotType.NotDrawn),
+        new StudyLine(SelreVel.Studies.Properties.Resources.Avg, 1, ThemeColor.ThemeColorNumber12, PlotType.Line),
+        new StudyLine(SelreVel.Studies.Properties.Resources.Top, 1, ThemeColor.ThemeColorNumber9, PlotType.Line),
+        new StudyLine(SelreVel.Studies.Properties.Resources.Btm, 1, ThemeColor.ThemeColorNumber13, PlotType.Line),
+        new StudyLine(SelreVel.Studies.Properties.Resources.BBSignal, 1, ThemeColor.ThemeColorNumber16, PlotType.NotDrawn),
       });
     }
 

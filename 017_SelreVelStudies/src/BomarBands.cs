@@ -24,9 +24,9 @@ namespace SelreVel.Studies
       this.Parameters = new BomarParameters();
       this.Lines.AddRange(new StudyLine[] 
       {
-        new StudyLine(Properties.Resources.Avg, 1, ThemeColor.ThemeColorNumber12, PlotType.Line),
-        new StudyLine(Properties.Resources.Top, 1, ThemeColor.ThemeColorNumber12, PlotType.Line),
-        new StudyLine(Properties.Resources.Btm, 1, ThemeColor.ThemeColorNumber12, PlotType.Line),
+        new StudyLine(SelreVel.Studies.Properties.Resources.Avg, 1, ThemeColor.ThemeColorNumber12, PlotType.Line),
+        new StudyLine(SelreVel.Studies.Properties.Resources.Top, 1, ThemeColor.ThemeColorNumber12, PlotType.Line),
+        new StudyLine(SelreVel.Studies.Properties.Resources.Btm, 1, ThemeColor.ThemeColorNumber12, PlotType.Line),
       });
     }
 

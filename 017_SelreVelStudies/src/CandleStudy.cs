@@ -1,7 +1,6 @@
 namespace SelreVel.Studies
 {
   using SelreVel.Core.API.Price;
-  using SelreVel.Core.API.Rendering;
   using SelreVel.Windows;
   using System.Runtime.Serialization;
   using System.Windows.Media;
@@ -32,14 +31,14 @@ namespace SelreVel.Studies
       // changing them swaps the lines.
       this.Lines.AddRange(new StudyLine[] 
       {
-        new StudyLine(Properties.Resources.Open, 1, ThemeColor.ThemeColorNumber12, PlotType.Candlesticks),
-        new StudyLine(Properties.Resources.High, 1, ThemeColor.ThemeColorNumber16, PlotType.Candlesticks),
-        new StudyLine(Properties.Resources.Low, 1, ThemeColor.ThemeColorNumber16, PlotType.Candlesticks),
-        new StudyLine(Properties.Resources.Close, 1, ThemeColor.ThemeColorNumber13, PlotType.Candlesticks),
+        new StudyLine(SelreVel.Studies.Properties.Resources.Open, 1, ThemeColor.ThemeColorNumber12, PlotType.Candlesticks),
+        new StudyLine(SelreVel.Studies.Properties.Resources.High, 1, ThemeColor.ThemeColorNumber16, PlotType.Candlesticks),
+        new StudyLine(SelreVel.Studies.Properties.Resources.Low, 1, ThemeColor.ThemeColorNumber16, PlotType.Candlesticks),
+        new StudyLine(SelreVel.Studies.Properties.Resources.Close, 1, ThemeColor.ThemeColorNumber13, PlotType.Candlesticks),
       });
 
       // Only the label of the close line changes; its name and data are unchanged.
-      this.Close.CurrentLabel = Properties.Resources.Last;
+      this.Close.CurrentLabel = SelreVel.Studies.Properties.Resources.Last;
     }
 
     #region Overrides

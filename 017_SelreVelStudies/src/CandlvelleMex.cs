@@ -8,7 +8,6 @@ using System.Windows;
 using SelreVel.Windows.Media;
 
 using SelreVel.Utilities;
-using SelreVel.Core.API.Interface;
 using SelreVel.Core.API.Price;
 
 namespace SelreVel.Studies

@@ -21,8 +21,8 @@ namespace SelreVel.Studies
       this.DefaultScale = AspenScale.AspenScaleDecimal4;
       this.Lines.AddRange(new StudyLine[] 
       {
-        new StudyLine(Properties.Resources.Cmf, 1, ThemeColor.ThemeColorNumber16, PlotType.Histogram),
-        new HorizontalLine(Properties.Resources.Zero, 0, ThemeColor.ThemeColorNumber11, System.Windows.Media.DashStyles.Dash)
+        new StudyLine(SelreVel.Studies.Properties.Resources.Cmf, 1, ThemeColor.ThemeColorNumber16, PlotType.Histogram),
+        new HorizontalLine(SelreVel.Studies.Properties.Resources.Zero, 0, ThemeColor.ThemeColorNumber11, System.Windows.Media.DashStyles.Dash)
       });
       this.Lines[0].UseDownColor = true;
       this.Lines[0].Color = ThemeColor.ThemeColorNumber9;

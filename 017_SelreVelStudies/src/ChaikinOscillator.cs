@@ -20,8 +20,8 @@ namespace SelreVel.Studies
       this.DefaultScale = AspenScale.AspenScaleInteger;
       this.Lines.AddRange(new StudyLine[] 
       {
-        new StudyLine(Properties.Resources.CO, 1, ThemeColor.ThemeColorNumber16, PlotType.Line),
-        new HorizontalLine(Properties.Resources.Zero, 0, ThemeColor.ThemeColorNumber11, System.Windows.Media.DashStyles.Dash)
+        new StudyLine(SelreVel.Studies.Properties.Resources.CO, 1, ThemeColor.ThemeColorNumber16, PlotType.Line),
+        new HorizontalLine(SelreVel.Studies.Properties.Resources.Zero, 0, ThemeColor.ThemeColorNumber11, System.Windows.Media.DashStyles.Dash)
       });
 
       this.Lines[0].UseDownColor = true;

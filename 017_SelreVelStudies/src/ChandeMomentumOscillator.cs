@@ -22,11 +22,11 @@ namespace SelreVel.Studies
 			DefaultScale = AspenScale.AspenScaleDecimal2;
 			Lines.AddRange(new StudyLine[]
 			{
-				new StudyLine(Properties.Resources.Cmo, 1, ThemeColor.COLOR_PLOT15, PlotType.Line),
-				new StudyLine(Properties.Resources.Avg, 1, ThemeColor.COLOR_PLOT13, PlotType.Line),
-				new HorizontalLine(Properties.Resources.Top, 50, ThemeColor.COLOR_PLOT12, DashStyles.Dash),
-				new HorizontalLine(Properties.Resources.Zero, 0, ThemeColor.COLOR_PLOT12, DashStyles.Dash),
-				new HorizontalLine(Properties.Resources.Btm, -50, ThemeColor.COLOR_PLOT12, DashStyles.Dash),
+				new StudyLine(SelreVel.Studies.Properties.Resources.Cmo, 1, ThemeColor.COLOR_PLOT15, PlotType.Line),
+				new StudyLine(SelreVel.Studies.Properties.Resources.Avg, 1, ThemeColor.COLOR_PLOT13, PlotType.Line),
+				new HorizontalLine(SelreVel.Studies.Properties.Resources.Top, 50, ThemeColor.COLOR_PLOT12, DashStyles.Dash),
+				new HorizontalLine(SelreVel.Studies.Properties.Resources.Zero, 0, ThemeColor.COLOR_PLOT12, DashStyles.Dash),
+				new HorizontalLine(SelreVel.Studies.Properties.Resources.Btm, -50, ThemeColor.COLOR_PLOT12, DashStyles.Dash),
 			});
 			Lines[0].UseDownColor = true;
 			Lines[0].Color = ThemeColor.COLOR_PLOT15;

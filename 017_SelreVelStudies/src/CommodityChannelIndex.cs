@@ -12,7 +12,7 @@ namespace SelreVel.Studies
 		public CommodityChannelIndexAverage()
 		{
 			Parameters = new CciAvgParameters();
-			Lines.Add(new StudyLine(Properties.Resources.CciAvg, 1, ThemeColor.COLOR_PLOT13, PlotType.Line));
+			Lines.Add(new StudyLine(SelreVel.Studies.Properties.Resources.CciAvg, 1, ThemeColor.COLOR_PLOT13, PlotType.Line));
 		}
 		#endregion
 

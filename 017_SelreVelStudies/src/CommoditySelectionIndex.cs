@@ -14,7 +14,7 @@ namespace SelreVel.Studies
         {
             Parameters = new CommoditySelectionIndexDIParameters();
             DefaultScale = AspenScale.AspenScaleDecimal4;
-            Lines.Add(new StudyLine(Properties.Resources.Csi, 1, ThemeColor.COLOR_PLOT13, PlotType.Line));
+            Lines.Add(new StudyLine(SelreVel.Studies.Properties.Resources.Csi, 1, ThemeColor.COLOR_PLOT13, PlotType.Line));
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace SelreVel.Studies
         public CumulativeVolume()
             : base()
         {
-            this.DefaultScale = Price.AspenScale.AspenScaleInteger;
+            this.DefaultScale = Core.API.Price.AspenScale.AspenScaleInteger;
             this.Lines.Add(new StudyLine(Resources.Cvl, 1F, SelreVel.Windows.Media.ThemeColor.GraphOrange, PlotType.Line));
         }
 

@@ -1,7 +1,6 @@
 using System.Runtime.Serialization;
 
 using Res = SelreVel.Studies.Properties.Resources;
-using ObservableObject = SelreVel.ComponentModel.ObservableObject;
 
 namespace SelreVel.Studies
 {

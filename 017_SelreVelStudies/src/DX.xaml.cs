@@ -20,9 +20,9 @@ namespace SelreVel.Studies
             // they are assigned later.
             Parameters = new DirectionalMovementParameters();
 
-            DefaultScale = Core.API.Price.BravilioScale.BravilioScaleDecimal2;
+            DefaultScale = Core.API.Price.AspenScale.AspenScaleDecimal2;
 			// There is a single plotted line, so Line refers to this DX series.
-			Lines.Add(new StudyLine(Properties.Resources.Dmx, 1.0, Windows.Media.ThemeColor.Gray8, PlotType.Line));
+			Lines.Add(new StudyLine(SelreVel.Studies.Properties.Resources.Dmx, 1.0, Windows.Media.ThemeColor.Gray8, PlotType.Line));
 		}
 
         /// <summary>

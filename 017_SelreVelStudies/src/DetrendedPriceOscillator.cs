@@ -25,7 +25,7 @@ namespace SelreVel.Studies
             : base()
         {
             this.Parameters = new DetrendedPriceOscillatorParameters();
-            this.DefaultScale = Price.AspenScale.AspenScaleDecimal4;
+            this.DefaultScale = Core.API.Price.AspenScale.AspenScaleDecimal4;
 
             //.. dpo
             this.Lines.AddRange(new StudyLine[] {
@@ -35,7 +35,7 @@ namespace SelreVel.Studies
 
             this.Lines[0].UseDownColor = true;
             this.Lines[0].Color = ThemeColor.Primary;
-            this.Lines[0].DownColor = (ThemeColor)Core.API.Price.DOWN_COLOR; ;
+            this.Lines[0].DownColor = (ThemeColor)Price.DOWN_COLOR; ;
         }
 
         #endregion

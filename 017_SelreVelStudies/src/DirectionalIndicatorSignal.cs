@@ -4,7 +4,6 @@ using System.Windows;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using SelreVel.Core.API.Price;
-using SelreVel.Core.API.Session;
 using SelreVel.Windows.Media;
 using SelreVel.Utilities;
 using SelreVel.Studies.Properties;
@@ -130,7 +129,7 @@ namespace SelreVel.Studies
                 adx = ADX.Line.DataArray;
             }
 
-            IList<long> timeSeries = cache.TimeSeries;
+            IList<DateTime> timeSeries = cache.TimeSeries;
             IList<double> closePrices = cache.CloseSeries;
 
             if (plusDI == null || minusDI == null ||

@@ -5,7 +5,6 @@ using SelreVel.Core.API.Price;
 using SelreVel.Windows.Media;
 using SelreVel.Studies.Properties;
 using System.ComponentModel;
-using SelreVel.Framework;
 
 
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using SelreVel.Windows.Media;
 using SelreVel.Studies.Properties;
-using SelreVel.Framework;
 using SelreVel.Core.API.Price;
 
 namespace SelreVel.Studies

@@ -24,8 +24,8 @@ namespace SelreVel.Studies
 		public FastStochasticSignal()
 		{
 			Parameters = new FastStochasticSignalParameters();
-			DefaultScale = Core.API.Price.BravilioScale.BravilioScaleDecimal4;
-			Lines.Add(new TextLine(Properties.Resources.FastStochasticSignal_Label));
+			DefaultScale = Core.API.Price.AspenScale.AspenScaleDecimal4;
+			Lines.Add(new TextLine(SelreVel.Studies.Properties.Resources.FastStochasticSignal_Label));
 
 			GenerateSubStudy();
 
@@ -36,7 +36,7 @@ namespace SelreVel.Studies
 		/// 刻度
 		/// </summary>
 		[Browsable(false), IgnoreDataMember, TypeConverter(typeof(StudyScaleConverter))]
-		public override Core.API.Price.BravilioScale Scale
+		public override Core.API.Price.AspenScale Scale
 		{
 			get
 			{

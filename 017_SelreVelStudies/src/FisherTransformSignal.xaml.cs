@@ -26,8 +26,8 @@ namespace SelreVel.Studies
 			// Parameters must be set before GenerateSubStudy, which reads them. The override's
 			// sub-study sync is skipped here because ListSubStudy is still null.
 			Parameters = new FisherTransformSignalParameters();
-			DefaultScale = Core.API.Price.BravilioScale.BravilioScaleDecimal4;
-			Lines.Add(new TextLine(Properties.Resources.FisherTransformSignal_Label));
+			DefaultScale = Core.API.Price.AspenScale.AspenScaleDecimal4;
+			Lines.Add(new TextLine(SelreVel.Studies.Properties.Resources.FisherTransformSignal_Label));
 
 			// The sub-study plots the Fisher lines and limit levels in their own panel. These
 			// arrows overlay the price chart.
@@ -40,7 +40,7 @@ namespace SelreVel.Studies
 		/// 刻度
 		/// </summary>
 		[Browsable(false),IgnoreDataMember,TypeConverter(typeof(StudyScaleConverter))]
-		public override Core.API.Price.BravilioScale Scale
+		public override Core.API.Price.AspenScale Scale
 		{
 			get
 			{
@@ -78,11 +78,11 @@ namespace SelreVel.Studies
 					{
 						if (item is HorizontalLine)
 						{
-                            if (item.DataModel.Label == Properties.Resources.FisherTransformUpperLimit_Label)
+                            if (item.DataModel.Label == SelreVel.Studies.Properties.Resources.FisherTransformUpperLimit_Label)
                             {
                                 ((HorizontalLine)item).Model.Value = p.OverboughtLevel;
                             }
-                            else if (item.DataModel.Label == Properties.Resources.FisherTransformLowerLimit_Label)
+                            else if (item.DataModel.Label == SelreVel.Studies.Properties.Resources.FisherTransformLowerLimit_Label)
                             {
                                 ((HorizontalLine)item).Model.Value = p.OversoldLevel;
                             }
@@ -150,11 +150,11 @@ namespace SelreVel.Studies
 				{
 					// Lines are matched by label. A line whose label matches neither is left at
 					// its own value.
-					if (item.DataModel.Label == Properties.Resources.UpperLimit)
+					if (item.DataModel.Label == SelreVel.Studies.Properties.Resources.UpperLimit)
 					{
 						((HorizontalLine)item).Model.Value = p.OverboughtLevel;
 					}
-					else if (item.DataModel.Label == Properties.Resources.LowerLimit)
+					else if (item.DataModel.Label == SelreVel.Studies.Properties.Resources.LowerLimit)
 					{
 						((HorizontalLine)item).Model.Value = p.OversoldLevel;
 					}

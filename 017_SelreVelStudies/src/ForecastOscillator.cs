@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using System.Collections.Generic;
 using SelreVel.Windows.Media;
 using SelreVel.Studies.Properties;
-using SelreVel.Framework;
 using SelreVel.Core.API.Price;
 
 namespace SelreVel.Studies

@@ -1,9 +1,6 @@
-using SelreVel.Core.API.Calculate;
 using SelreVel.Core.API.Instruments;
 using SelreVel.Core.API.Price;
-using SelreVel.Core.API.Studies;
 using SelreVel.Core.API.TSC;
-using SelreVel.Core.Helpers;
 using SelreVel.Windows.Media;
 
 namespace SelreVel.Studies
@@ -16,7 +13,7 @@ namespace SelreVel.Studies
         public FundFlowForeign()
         {
             this.Parameters = new FundFlowForeignParameters();
-            this.Lines.Add(new StudyLine(Properties.Resources.Line, 1, ThemeColor.InstrumentDefault, PlotType.Histogram));
+            this.Lines.Add(new StudyLine(SelreVel.Studies.Properties.Resources.Line, 1, ThemeColor.InstrumentDefault, PlotType.Histogram));
             this.DefaultScale = AspenScale.AspenScaleDecimal2;
             this.Lines[0].UseDownColor = true;
             this.Lines[0].Color = ThemeColor.InstrumentDefault;

@@ -800,12 +800,12 @@ namespace SelreVel.Studies
 							if (curValue >= 0)
 							{
 								colType = curValue > preValue ?
-									StudyLineModel.AltColorType.COLOR_UP : StudyLineModel.AltColorType.COLOR_UP_LIGHT;
+									StudyLineModel.AltColorType.COLOR_UP : StudyLineModel.AltColorType.COLOR_LIGHT_UP;
 							}
 							else
 							{
 								colType = curValue > preValue ?
-									StudyLineModel.AltColorType.COLOR_DOWN_LIGHT : StudyLineModel.AltColorType.COLOR_DOWN;
+									StudyLineModel.AltColorType.COLOR_LIGHT_DOWN : StudyLineModel.AltColorType.COLOR_DOWN;
 							}
 						}
 						else

@@ -1,7 +1,6 @@
 using System;
 
 using SelreVel.Core.API.Instruments;
-using SelreVel.Framework;
 
 namespace SelreVel.Studies
 {

@@ -1,5 +1,4 @@
 using SelreVel.Core.API.Instruments;
-using SelreVel.Framework;
 
 namespace SelreVel.Studies
 {

@@ -1,4 +1,3 @@
-using SelreVel.Framework;
 
 namespace SelreVel.Studies
 {

@@ -9,7 +9,6 @@ using System.ComponentModel;
 using SelreVel.Core.API.Price;
 
 using SelreVel.Utilities;
-using SelreVel.Windows.Serialization;
 using SelreVel.Windows.Media;
 using SelreVel.Studies.Properties;
 using SelreVel.Core.API.TSC;
@@ -137,8 +136,8 @@ namespace SelreVel.Studies
 
         #region Private Fields
 
-        private ThemeColor downColor = ThemeColors.DimGray;
-        private ThemeColor upColor = ThemeColors.Green;
+        private ThemeColor downColor = ThemeColor.DimGray;
+        private ThemeColor upColor = ThemeColor.Green;
 
         #endregion
         #region Public Properties

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.Serialization;
-using SelreVel.Framework.API;
 using SelreVel.Studies.Properties;
 using SelreVel.Windows.Media;
 
-using Trace = SelreVel.Framework.API.Trace;
 
 namespace SelreVel.Studies
 {

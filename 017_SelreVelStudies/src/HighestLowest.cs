@@ -4,9 +4,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Linq;
 using SelreVel.Core.API.TSC;
-using SelreVel.Core.API.Calculate;
 using SelreVel.Core.API.Instruments;
-using SelreVel.Core.API.Studies;
 using System.Collections;
 using SelreVel.Core.API.Price;
 using SelreVel.Utilities;
@@ -24,7 +22,7 @@ namespace SelreVel.Studies
         public HighestLowest()
         {
             this.Parameters = new HHLLParameters();
-            this.Lines.Add(new StudyLine(Properties.Resources.HHLL, 1, ThemeColor.Chart3, PlotType.Line));
+            this.Lines.Add(new StudyLine(SelreVel.Studies.Properties.Resources.HHLL, 1, ThemeColor.Chart3, PlotType.Line));
         }
 
         [Browsable(false)]

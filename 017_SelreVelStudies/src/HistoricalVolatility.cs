@@ -4,11 +4,9 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.Serialization;
 using System.Windows.Media;
 using SelreVel.Core.API.Price;
-using SelreVel.Framework.API;
 using SelreVel.Studies.Properties;
 using SelreVel.Windows.Media;
 
-using Trace = SelreVel.Framework.API.Trace;
 
 namespace SelreVel.Studies
 {
@@ -131,7 +129,7 @@ namespace SelreVel.Studies
                 prevInput = currInput;
             }
 
-            IList<double> stdDev = StandardDeviation.Calculate(logRates, parms.StdDevPeriod);
+            IList<double> stdDev = StandardDeviation.Calculate(logRates, parms.StdDevPeriod, 0, false);
             // Scale factor example: 253 trading periods and 1 deviation give sqrt(253) * 1 * 100,
             // about 1590.6.
             double temp = Math.Sqrt(parms.TradingPeriods);

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.Serialization;
-using SelreVel.Framework.API;
 using SelreVel.Studies.Properties;
 using SelreVel.Windows.Media;
 
-using Trace = SelreVel.Framework.API.Trace;
 
 #pragma warning disable
 

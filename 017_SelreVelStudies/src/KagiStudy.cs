@@ -9,7 +9,6 @@ using SelreVel.Core.API.TSC;
 using SelreVel.Studies.Properties;
 using SelreVel.Utilities;
 using SelreVel.Windows.Media;
-using SelreVel.Windows.Serialization;
 
 namespace SelreVel.Studies
 {
@@ -31,7 +30,7 @@ namespace SelreVel.Studies
                 new StudyLine(Resources.High, 2, (ThemeColor)12, PlotType.Kagi),
                 new StudyLine(Resources.Low, 1, (ThemeColor)13, PlotType.Kagi),
                 new DirectionLine(Resources.Direction, 1, (ThemeColor)16, PlotType.Kagi),
-                new StudyLine(Resources.Close, 1, ThemeColors.Transparent, PlotType.NotDrawn),
+                new StudyLine(Resources.Close, 1, ThemeColor.Transparent, PlotType.NotDrawn),
             });
         }
 
@@ -182,11 +181,11 @@ namespace SelreVel.Studies
             if (bar == null)
             {
                 // The first close opens a forward bar whose prices all equal that close.
-                bar = new PriceUnitBar(time, val, val, DirectionField.Direction.FORWARD, val, val, index);
+                bar = new PriceUnitBar(time, val, val, DirectionField.Direction.UP, val, val, index);
                 return ChangedVals.NEW_BAR_ADDED;
             }
 
-            if (bar.Dir == DirectionField.Direction.FORWARD)
+            if (bar.Dir == DirectionField.Direction.UP)
             {
                 if (val > bar.Close)
                 {
@@ -196,7 +195,7 @@ namespace SelreVel.Studies
                 }
                 else if (val < bar.Close - reversal)
                 {
-                    bar = new PriceUnitBar(time, bar.Close, val, DirectionField.Direction.BACKWARD, bar.Close, val, index);
+                    bar = new PriceUnitBar(time, bar.Close, val, DirectionField.Direction.DOWN, bar.Close, val, index);
                     return ChangedVals.NEW_BAR_ADDED;
                 }
             }
@@ -210,7 +209,7 @@ namespace SelreVel.Studies
                 }
                 else if (val > bar.Close + reversal)
                 {
-                    bar = new PriceUnitBar(time, val, bar.Close, DirectionField.Direction.FORWARD, bar.Close, val, index);
+                    bar = new PriceUnitBar(time, val, bar.Close, DirectionField.Direction.UP, bar.Close, val, index);
                     return ChangedVals.NEW_BAR_ADDED;
                 }
             }

@@ -1,10 +1,8 @@
 using SelreVel.Core;
-using SelreVel.Core.API.Settings;
 using SelreVel.Windows.Media;
 using SelreVel.Studies;
 using System.Collections.Generic;
 using System;
-using SelreVel.Core.API.DataStructures;
 using System.Runtime.Serialization;
 using SelreVel.ComponentModel;
 

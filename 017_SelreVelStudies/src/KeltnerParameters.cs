@@ -1,6 +1,5 @@
 using SelreVel.Studies;
 using System.Runtime.Serialization;
-using SelreVel.Core.API.WebStudies;
 
 namespace SelreVel.Studies
 {

@@ -5,11 +5,9 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.Serialization;
 using System.Windows.Media;
 using SelreVel.Core.API.Price;
-using SelreVel.Framework.API;
 using SelreVel.Studies.Properties;
 using SelreVel.Windows.Media;
 
-using Trace = SelreVel.Framework.API.Trace;
 
 namespace SelreVel.Studies
 {

@@ -15,7 +15,7 @@ namespace SelreVel.Studies
 	{
 		public Level() : base()
 		{
-             Lines.Add(new HorizontalLine(Properties.Resources.Level, 0.0, SelreVel.Windows.Media.ThemeColor.AspenBright, DashStyles.Dash)); 
+             Lines.Add(new HorizontalLine(SelreVel.Studies.Properties.Resources.Level, 0.0, SelreVel.Windows.Media.ThemeColor.AspenBright, DashStyles.Dash)); 
 		}
 
 		/// <summary>

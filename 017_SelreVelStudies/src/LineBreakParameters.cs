@@ -17,7 +17,7 @@ namespace SelreVel.Studies
     public class LineBreakParameters : StudyParameters
     {
         private int reversal = 3;
-        private BarWidthVal.PointAndFigureMethod method = BarWidthVal.PointAndFigureMethod.LOW_HIGH;
+        private BarWidthVal.PointAndFigureMethod method = BarWidthVal.PointAndFigureMethod.STANDARD;
         /// <summary>
         /// Set by the study on each calculation, not by the user; it is serialized along with the
         /// other settings.

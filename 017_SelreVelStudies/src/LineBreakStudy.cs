@@ -170,8 +170,8 @@ namespace SelreVel.Studies
                             break;
                         }
                         PriceUnitBar b2 = bars[j];
-                        max = b2.High() > max ? b2.High() : max;
-                        min = b2.Low() < min ? b2.Low() : min;
+                        max = b2.HighBox > max ? b2.HighBox : max;
+                        min = b2.LowBox < min ? b2.LowBox : min;
                     }
                     price = curPrice;
                 }
@@ -241,7 +241,7 @@ namespace SelreVel.Studies
                     {
                         // A new up bar starts at the previous bar's high, so consecutive up bars
                         // stack without gaps.
-                        bar = new PriceUnitBar(time, curPrice, bar.High(), DirectionField.Direction.UP, bar.High(), curPrice, index);
+                        bar = new PriceUnitBar(time, curPrice, bar.HighBox, DirectionField.Direction.UP, bar.HighBox, curPrice, index);
                         return ChangedVals.NEW_BAR_ADDED;
                     }
                 }
@@ -250,7 +250,7 @@ namespace SelreVel.Studies
                 {
                     if (curPrice < minReversal) //we have a new bar!
                     {
-                        bar = new PriceUnitBar(time, bar.Low(), curPrice, DirectionField.Direction.DOWN, bar.Low(), curPrice, index);
+                        bar = new PriceUnitBar(time, bar.LowBox, curPrice, DirectionField.Direction.DOWN, bar.LowBox, curPrice, index);
                         return ChangedVals.NEW_BAR_ADDED;
                     }
                 }
@@ -260,17 +260,17 @@ namespace SelreVel.Studies
                 {
                     if (bar.Dir == DirectionField.Direction.UP)
                     {
-                        if (curPrice < bar.Low())
+                        if (curPrice < bar.LowBox)
                         {
-                            bar = new PriceUnitBar(time, bar.Low(), curPrice, DirectionField.Direction.DOWN, bar.Low(), curPrice, index);
+                            bar = new PriceUnitBar(time, bar.LowBox, curPrice, DirectionField.Direction.DOWN, bar.LowBox, curPrice, index);
                             return ChangedVals.NEW_BAR_ADDED;
                         }
                     }
                     else
                     {
-                        if (curPrice > bar.High())
+                        if (curPrice > bar.HighBox)
                         {
-                            bar = new PriceUnitBar(time, curPrice, bar.High(), DirectionField.Direction.UP, bar.High(), curPrice, index);
+                            bar = new PriceUnitBar(time, curPrice, bar.HighBox, DirectionField.Direction.UP, bar.HighBox, curPrice, index);
                             return ChangedVals.NEW_BAR_ADDED;
                         }
                     }

@@ -19,7 +19,7 @@ namespace SelreVel.Studies
             : base()
         {
             this.Parameters = new LinearRegressionInterceptParameters();
-            this.DefaultScale = Price.AspenScale.AspenScaleDecimal2;
+            this.DefaultScale = Core.API.Price.AspenScale.AspenScaleDecimal2;
             this.Lines.Add(new StudyLine(Resources.LIntercept, 1F, SelreVel.Windows.Media.ThemeColor.GraphRed, PlotType.Line));
         }
 

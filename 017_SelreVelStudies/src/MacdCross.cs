@@ -57,10 +57,10 @@ namespace SelreVel.Studies
 
 			DefaultScale = AspenScale.AspenScaleDecimal4;
 			
-			Lines.Add(new TextLine(Properties.Resources.MacdCross_Label));
+			Lines.Add(new TextLine(SelreVel.Studies.Properties.Resources.MacdCross_Label));
 			// The default constructor names line 1 BarsCount and does not draw it. The other
 			// constructor uses a different label and plot type, but both keep index 1 for BCLine.
-			Lines.Add(new StudyLine(Properties.Resources.BarsCount, 1, SelreVel.Windows.Media.ThemeColor.AspenLight,
+			Lines.Add(new StudyLine(SelreVel.Studies.Properties.Resources.BarsCount, 1, SelreVel.Windows.Media.ThemeColor.AspenLight,
 				PlotType.NotDrawn));
             
 			GenerateSubStudy();
@@ -83,8 +83,8 @@ namespace SelreVel.Studies
 			Parameters = parameters;
 			DefaultScale = AspenScale.AspenScaleDecimal4;
 
-			Lines.Add(new TextLine(Properties.Resources.MacdCross_Label));
-			Lines.Add(new StudyLine(Properties.Resources.AD, 1, ThemeColor.AspenLight,
+			Lines.Add(new TextLine(SelreVel.Studies.Properties.Resources.MacdCross_Label));
+			Lines.Add(new StudyLine(SelreVel.Studies.Properties.Resources.AD, 1, ThemeColor.AspenLight,
 				PlotType.Line));
             
 			GenerateSubStudy();
@@ -142,7 +142,7 @@ namespace SelreVel.Studies
             IList<double> highs = cache.HighSeries;
 			IList<double> lows  = cache.LowSeries;
 			IList<double> close  = cache.CloseSeries;
-			IList<double> time  = cache.TimeSeries;
+			IList<System.DateTime> time  = cache.TimeSeries;
 			
 			IList<double> signalMacd;
 			IList<double> macd = Macd.Calculate(
@@ -175,7 +175,7 @@ namespace SelreVel.Studies
 				{
 					// An up cross is accepted when the filter is Disabled, or when MACD is on the
 					// side of zero the filter names. Exactly zero fails both Above and Below.
-					if (param.UpTrendZeroLine == HorizontalLineComparer.Disabled ||
+					if (param.UpTrendZeroLine == HorizontalLineComparer.None ||
 						param.UpTrendZeroLine == HorizontalLineComparer.Above && macd[i] > 0 ||
 						param.UpTrendZeroLine == HorizontalLineComparer.Below && macd[i] < 0)
 					{
@@ -193,7 +193,7 @@ namespace SelreVel.Studies
 				}
 				else if (value == -1)
 				{
-					if (param.DownTrendZeroLine == HorizontalLineComparer.Disabled ||
+					if (param.DownTrendZeroLine == HorizontalLineComparer.None ||
 						param.DownTrendZeroLine == HorizontalLineComparer.Below && macd[i] < 0 ||
 						param.DownTrendZeroLine == HorizontalLineComparer.Above && macd[i] > 0)
 					{

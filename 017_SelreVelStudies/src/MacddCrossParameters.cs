@@ -2,7 +2,7 @@ namespace SelreVel.Studies
 {
     using System.ComponentModel;
     using System.Runtime.Serialization;
-    using SelreVel.ComponentModel;
+    using SelreVel.Core.API.Util;
     using SelreVel.Utilities;
     using SelreVel.Windows.Media;
 

@@ -23,17 +23,17 @@ namespace SelreVel.Studies
 			: base()
 		{
 			//.. 정수 자릿수까지 표시.
-			DefaultScale = Price.AspenScale.AspenScaleInteger;
+			DefaultScale = Core.API.Price.AspenScale.AspenScaleInteger;
 			
-			this.Lines.Add(new StudyLine(Resources.MoneyInOut, 1F, ((ThemeColor)(Core.API.Price.UP_COLOR)), PlotType.Histogram));
-			this.Lines.Add(new StudyLine(Resources.MoneyIn, 1F, ((ThemeColor)(Core.API.Price.UP_COLOR)), PlotType.Line));
-			this.Lines.Add(new StudyLine(Resources.MoneyOut, 1F, ((ThemeColor)(Core.API.Price.DOWN_COLOR)), PlotType.Line));
+			this.Lines.Add(new StudyLine(Resources.MoneyInOut, 1F, ((ThemeColor)(Price.UP_COLOR)), PlotType.Histogram));
+			this.Lines.Add(new StudyLine(Resources.MoneyIn, 1F, ((ThemeColor)(Price.UP_COLOR)), PlotType.Line));
+			this.Lines.Add(new StudyLine(Resources.MoneyOut, 1F, ((ThemeColor)(Price.DOWN_COLOR)), PlotType.Line));
 
 			// The histogram takes the down color for negative bars, so buy-minus-sell below zero
 			// is drawn in the down color.
 			this.Lines[0].UseDownColor = true;
-			this.Lines[0].Color = (ThemeColor)Core.API.Price.UP_COLOR;
-			this.Lines[0].DownColor = (ThemeColor)Core.API.Price.DOWN_COLOR;
+			this.Lines[0].Color = (ThemeColor)Price.UP_COLOR;
+			this.Lines[0].DownColor = (ThemeColor)Price.DOWN_COLOR;
 			this.Lines[0].Opacity = 0.5; 
             
 		}

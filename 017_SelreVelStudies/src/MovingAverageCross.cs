@@ -60,7 +60,7 @@ namespace SelreVel.Studies
             // them.
             Parameters = new MovingAverageCrossParameters(5, 10, MovingAverageType.Exponential, MovingAverageType.Exponential);
 
-            Lines.Add(new TextLine(Properties.Resources.MavCross_Label));
+            Lines.Add(new TextLine(SelreVel.Studies.Properties.Resources.MavCross_Label));
 
 			GenerateSubStudy();
 
@@ -72,7 +72,7 @@ namespace SelreVel.Studies
         {
             Parameters = new MovingAverageCrossParameters(period1, period2, type1, type2);
 
-            Lines.Add(new TextLine(Properties.Resources.MavCross_Label));
+            Lines.Add(new TextLine(SelreVel.Studies.Properties.Resources.MavCross_Label));
 
 			GenerateSubStudy();
 

@@ -4,7 +4,7 @@ using SelreVel.Core.API.Price;
 using SelreVel.Core.API.TSC;
 using SelreVel.Windows.Media;
 using SelreVel.Studies.Properties;
-using SelreVel.ComponentModel;
+using SelreVel.Core.API.Util;
 
 namespace SelreVel.Studies
 {

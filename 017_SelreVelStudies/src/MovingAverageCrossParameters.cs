@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Runtime.Serialization;
-using SelreVel.ComponentModel;
+using SelreVel.Core.API.Util;
 using SelreVel.Utilities;
 
 namespace SelreVel.Studies

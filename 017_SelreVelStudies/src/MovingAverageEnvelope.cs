@@ -1,8 +1,6 @@
 using SelreVel.Core;
-using SelreVel.Core.API.Settings;
 using SelreVel.Windows.Media;
 using SelreVel.Studies;
-using SelreVel.Core.API.DataStructures;
 using System.Runtime.Serialization;
 using SelreVel.ComponentModel;
 

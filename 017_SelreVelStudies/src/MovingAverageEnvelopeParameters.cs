@@ -1,7 +1,5 @@
 using System.Runtime.Serialization;
-using SelreVel.ComponentModel;
-using SelreVel.Core.API.DataStructures;
-using SelreVel.Core.API.WebStudies;
+using SelreVel.Core.API.Util;
 using SelreVel.Studies;
 
 namespace SelreVel.Studies

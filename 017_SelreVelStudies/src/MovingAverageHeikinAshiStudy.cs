@@ -1,8 +1,6 @@
 using System.Runtime.Serialization;
-using SelreVel.Core.API.Calculate;
 using SelreVel.Core.API.Instruments;
 using SelreVel.Core.API.Price;
-using SelreVel.Core.API.Studies;
 using SelreVel.Core.API.TSC;
 using SelreVel.Windows.Media;
 using System;
@@ -45,9 +43,9 @@ namespace SelreVel.Studies
             this.DefaultScale = AspenScale.AspenScaleInteger;
             this.Parameters = new MovingAverageHeikinAshiParameters();
             this.Lines.AddRange(new StudyLine[] {  
-                new StudyLine(Properties.Resources.CurrentHABars,1,ThemeColor.Chart0,  PlotType.Dots),
-                new StudyLine(Properties.Resources.AverageHABars,1,ThemeColor.Chart4,  PlotType.Dots),
-                new StudyLine(Properties.Resources.SignalCrossCount,1,ThemeColor.Chart11,  PlotType.Dots)
+                new StudyLine(SelreVel.Studies.Properties.Resources.CurrentHABars,1,ThemeColor.Chart0,  PlotType.Dots),
+                new StudyLine(SelreVel.Studies.Properties.Resources.AverageHABars,1,ThemeColor.Chart4,  PlotType.Dots),
+                new StudyLine(SelreVel.Studies.Properties.Resources.SignalCrossCount,1,ThemeColor.Chart11,  PlotType.Dots)
             });
         }
 
@@ -77,7 +75,7 @@ namespace SelreVel.Studies
                 bool calcInThisBarType = true;
                 // Run counts are skipped for tick bars and minute bars under 120; the crossing
                 // count still runs.
-                if ((barType == BarWidthVal.BarWidthType.BW_MINUTE && barWidth < 120) || barType == BarWidthVal.BarWidthType.BW_TICK)
+                if ((barType == BarWidthVal.BarWidthType.MINUTE && barWidth < 120) || barType == BarWidthVal.BarWidthType.EQUITICK)
                 {
                     calcInThisBarType = false;
                 }

@@ -2,12 +2,10 @@ namespace SelreVel.Studies
 {
     using System.Runtime.Serialization;
 
-    using SelreVel.ComponentModel;
+    using SelreVel.Core.API.Util;
 
     using SelreVel.Core;
 
-    using SelreVel.Core.API.Misc;
-    using SelreVel.Framework.MessageBlock.Miscellaneous;
 
     /// <summary>
     /// Defaults are a 5-bar momentum of a 10-period average taken over the first study series.

@@ -4,7 +4,7 @@ namespace SelreVel.Studies
     using System.Linq;
     using System.Runtime.Serialization;
 
-    using SelreVel.ComponentModel;
+    using SelreVel.Core.API.Util;
 
     /// <summary>
     /// Parameters for a study built from two moving averages, each with its own price series,

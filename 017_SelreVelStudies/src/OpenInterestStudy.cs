@@ -37,9 +37,9 @@ namespace SelreVel.Studies
         /// <param name="cache">The data cache.</param>
         public override void Calculate(StudyCache cache)
         {
-            // A bar width that is missing, not period-based, or negative is treated as a
-            // non-time-frame chart.
-            bool nonTimeframe = cache.BarWidth == null || cache.BarWidth.WidthType != Core.API.TSC.BarWidthVal.BarWidthType.Period || cache.BarWidth.BarWidth < 0;
+            // A bar width that is missing, not a time frame (minute to yearly), or negative is
+            // treated as a non-time-frame chart.
+            bool nonTimeframe = cache.BarWidth == null || cache.BarWidth.WidthType < Core.API.TSC.BarWidthVal.BarWidthType.MINUTE || cache.BarWidth.WidthType > Core.API.TSC.BarWidthVal.BarWidthType.YEARLY || cache.BarWidth.BarWidth < 0;
             // Futures, and charts without a time frame, plot open interest. All other cases plot
             // the value series.
             if (cache.Instrument.InstData.InstType == InstrumentType.FUTURE || nonTimeframe)

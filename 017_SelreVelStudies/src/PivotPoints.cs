@@ -457,7 +457,7 @@ namespace SelreVel.Studies
                 // Daily bars are used as they are.
                 if (!cache.BarWidth.isDaily)
                 {
-                    curTime = curTime.ConvertFromUTCToDisplay();
+                    curTime = AspenTimeZoneInfo.ConvertFromUTCToDisplay(curTime);
                 }
                 curTime = curTime.Date;
 
@@ -602,7 +602,7 @@ namespace SelreVel.Studies
                     }
                     break;
                 case PivotType.Settle:
-                    time = time.ConvertFromUTCToDisplay();
+                    time = AspenTimeZoneInfo.ConvertFromUTCToDisplay(time);
                     break;
             }
             return time.DayOfYear;

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-using SelreVel.ComponentModel;
+using SelreVel.Core.API.Util;
 
 namespace SelreVel.Studies
 {

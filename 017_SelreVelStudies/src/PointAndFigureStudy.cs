@@ -19,7 +19,7 @@ namespace SelreVel.Studies
             PointAndFigureParameters pn = new PointAndFigureParameters();
             // The study defaults to a 3-box reversal using high and low prices.
             pn.Reversal = 3;
-            pn.Method = BarWidthVal.PointAndFigureMethod.HighLow;
+            pn.Method = BarWidthVal.PointAndFigureMethod.STANDARD;
             Parameters = pn;
             Lines.AddRange(new[]
                                {

@@ -6,9 +6,7 @@ namespace SelreVel.Studies
 
     using SelreVel.ComponentModel;
     using SelreVel.Core;
-    using SelreVel.Core.API.Misc;
     using SelreVel.Core.API.Price;
-    using SelreVel.Framework.Xml;
     using SelreVel.Studies.Properties;
     using SelreVel.Windows.Media;
     using System.Windows.Media;

@@ -51,7 +51,7 @@ namespace SelreVel.Studies
 			Parameters = new PriceCrossParameters();
 
 			DefaultScale = AspenScale.AspenScaleDecimal4;
-			Lines.Add(new TextLine(Properties.Resources.PriceCross_Label));
+			Lines.Add(new TextLine(SelreVel.Studies.Properties.Resources.PriceCross_Label));
 
 			GenerateSubStudy();
 
@@ -72,7 +72,7 @@ namespace SelreVel.Studies
 			Parameters = priceCrossParam;
 			DefaultScale = AspenScale.AspenScaleDecimal4;
 
-			Lines.Add(new TextLine(Properties.Resources.PriceCross_Label));
+			Lines.Add(new TextLine(SelreVel.Studies.Properties.Resources.PriceCross_Label));
 
 			GenerateSubStudy();
 

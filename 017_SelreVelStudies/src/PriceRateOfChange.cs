@@ -4,7 +4,6 @@ namespace SelreVel.Studies
     using System.Runtime.Serialization;
 
     using SelreVel.ComponentModel;
-    using SelreVel.Core.API.Misc;
     using SelreVel.Core.API.Price;
     using SelreVel.Studies.Properties;
     using SelreVel.Windows.Media;

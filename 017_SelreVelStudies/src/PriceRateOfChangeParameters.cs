@@ -4,11 +4,6 @@ namespace SelreVel.Studies
 
     using SelreVel.ComponentModel;
     using SelreVel.Core;
-    using SelreVel.Core.API.Misc;
-    using SelreVel.Framework.MessageBlock.Instrument;
-    using SelreVel.Framework.MessageBlock.Miscellaneous;
-    using SelreVel.Framework.MessageBlock.Preference.Common;
-    using SelreVel.Framework.Xml;
 
     [DataContract]
     public class PriceRateOfChangeParameters : StudyParameters

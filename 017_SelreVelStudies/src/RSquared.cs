@@ -1,12 +1,9 @@
 using SelreVel.Core;
-using SelreVel.Core.API.DataStructures;
 using SelreVel.Core.API.Price;
-using SelreVel.Core.API.Settings;
 using SelreVel.Windows.Media;
 using SelreVel.Studies;
 using System.Collections.Generic;
 using System;
-using SelreVel.Core.API.WebStudies;
 using System.Runtime.Serialization;
 using System.Windows.Media;
 using SelreVel.Studies.Properties;

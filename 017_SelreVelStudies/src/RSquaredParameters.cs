@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using SelreVel.Core.API.WebStudies;
 
 namespace SelreVel.Studies
 {

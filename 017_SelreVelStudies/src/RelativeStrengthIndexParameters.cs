@@ -2,12 +2,9 @@ using System;
 using System.ServiceModel;
 using System.Runtime.Serialization;
 using SelreVel.Core;
-using SelreVel.Core.API.DataStructures;
-using SelreVel.Core.API.Settings;
 using SelreVel.ComponentModel;
 using SelreVel.Windows.Media;
 using SelreVel.Studies;
-using SelreVel.Core.API.WebStudies;
 using System.Windows;
 using SelreVel.Studies.Properties;
 

@@ -1,10 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using SelreVel.Core;
-using SelreVel.Core.API.DataStructures;
 using SelreVel.Core.API.Price;
-using SelreVel.Core.API.Settings;
-using SelreVel.Core.API.WebStudies;
 using SelreVel.Windows.Media;
 using SelreVel.Studies;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using SelreVel.ComponentModel;
+using SelreVel.Core.API.Util;
 using System.Runtime.Serialization;
 
 namespace SelreVel.Studies

@@ -339,8 +339,7 @@ namespace SelreVel.Studies
             decimal result = decimal.MinusOne;
             switch (method)
             {
-                case BarWidthVal.PointAndFigureMethod.TRADITIONAL:
-                case BarWidthVal.PointAndFigureMethod.ATR:
+                case BarWidthVal.PointAndFigureMethod.STANDARD:
                     // Uses the last non-NaN ATR value. Zero, including an empty sequence through
                     // LastOrDefault, falls back to the BoxSize parameter.
                     result = (decimal)AverageTrueRange.Calculate(trueRangeInput, period).Where(item => !double.IsNaN(item)).
@@ -397,7 +396,7 @@ namespace SelreVel.Studies
                 newOpenInterestSeries.Add(cache.OpenInterestSeries[item.Index]);
                 newValueSeries.Add(noValueSeries ? double.NaN : cache.ValueSeries[item.Index]);
             }
-            DirectionField nonDirection = new DirectionField(DirectionField.Direction.NONE);
+            DirectionField nonDirection = new DirectionField(DirectionField.Direction.EMPTY);
             // Adds a placeholder entry at the current bar time unless a brick already carries that
             // time.
             if(!newTimeSeries.Contains(currentDateTime))

@@ -47,10 +47,10 @@ namespace SelreVel.Studies
 				    {
 				        if (line is HorizontalLine)
 				        {
-				            if (line.DataModel.Label == Properties.Resources.UpperLimit)
+				            if (line.DataModel.Label == SelreVel.Studies.Properties.Resources.UpperLimit)
 				            {
 				                ((HorizontalLine) line).Model.Value = rsiOverlayParam.OverboughtLevel;
-				            } else if (line.DataModel.Label == Properties.Resources.LowerLimit)
+				            } else if (line.DataModel.Label == SelreVel.Studies.Properties.Resources.LowerLimit)
 				            {
 				                ((HorizontalLine) line).Model.Value = rsiOverlayParam.OversoldLevel;
 				            }
@@ -65,7 +65,7 @@ namespace SelreVel.Studies
 			Parameters = new RsiOverlayParameters();
 
 			DefaultScale = AspenScale.AspenScaleDecimal4;
-			Lines.Add(new TextLine(Properties.Resources.RsiOverlay_Label));
+			Lines.Add(new TextLine(SelreVel.Studies.Properties.Resources.RsiOverlay_Label));
 			GenerateSubStudy();
 
 			IsExpertAdvisor = true; 
@@ -96,11 +96,11 @@ namespace SelreVel.Studies
 		    {
 		        if (line is HorizontalLine)
 		        {
-		            if (line.DataModel.Label == Properties.Resources.UpperLimit)
+		            if (line.DataModel.Label == SelreVel.Studies.Properties.Resources.UpperLimit)
 		            {
 		                ((HorizontalLine)line).Model.Value = parameters.OverboughtLevel;
 		            }
-		            else if (line.DataModel.Label == Properties.Resources.LowerLimit)
+		            else if (line.DataModel.Label == SelreVel.Studies.Properties.Resources.LowerLimit)
 		            {
 		                ((HorizontalLine)line).Model.Value = parameters.OversoldLevel;
 		            }

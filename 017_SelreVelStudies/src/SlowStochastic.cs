@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using SelreVel.ComponentModel;
-using SelreVel.Core.API.WebStudies;
 
 namespace SelreVel.Studies
 {

@@ -1,9 +1,6 @@
-using SelreVel.Core.API.Calculate;
 using SelreVel.Core.API.Instruments;
 using SelreVel.Core.API.Price;
-using SelreVel.Core.API.Studies;
 using SelreVel.Core.API.TSC;
-using SelreVel.Core.API.TSE;
 using SelreVel.Utilities;
 using SelreVel.Windows.Media;
 using System;
@@ -29,8 +26,8 @@ namespace SelreVel.Studies
         {
             this.Parameters = new SpreadParameters();
             this.Lines.AddRange(new StudyLine[] {
-                new StudyLine(Properties.Resources.Sprd,1,ThemeColor.Line2,  PlotType.Line),
-                new HorizontalLine(Properties.Resources.Zero, 0.0,ThemeColor.Line3,  DashStyles.Dash) 
+                new StudyLine(SelreVel.Studies.Properties.Resources.Sprd,1,ThemeColor.Line2,  PlotType.Line),
+                new HorizontalLine(SelreVel.Studies.Properties.Resources.Zero, 0.0,ThemeColor.Line3,  DashStyles.Dash) 
             });
             this.Lines[0].UseDownColor = true;
             this.Lines[0].Color = ThemeColor.InstrumentDefault;

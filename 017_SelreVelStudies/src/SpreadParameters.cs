@@ -1,4 +1,3 @@
-using SelreVel.Core.API.Studies;
 using System.Runtime.Serialization;
 
 namespace SelreVel.Studies

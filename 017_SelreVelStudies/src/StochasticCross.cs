@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using SelreVel.Studies.Properties;
 using SelreVel.Utilities;
-using SelreVel.ComponentModel;
+using SelreVel.Core.API.Util;
 using SelreVel.Windows.Media;
 using SelreVel.Core.API.Price;
 using System.Windows;

@@ -1,16 +1,13 @@
 using SelreVel.Core;
-using SelreVel.Core.API.Settings;
 using SelreVel.Windows.Media;
 using SelreVel.Studies;
 using System;
 using System.Collections.Generic;
-using SelreVel.Core.API.DataStructures;
 using System.ComponentModel;
 using System.Windows.Media;
 using System.Collections;
 using System.Runtime.Serialization;
 using SelreVel.Core.API.Price;
-using SelreVel.Core.API.WebStudies;
 using SelreVel.Studies.Properties;
 
 namespace SelreVel.Studies

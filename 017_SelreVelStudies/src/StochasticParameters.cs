@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 
 using Res = SelreVel.Studies.Properties.Resources;
-using ObservableObject = SelreVel.ComponentModel.ObservableObject;
 
 namespace SelreVel.Studies
 {

@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using SelreVel.ComponentModel;
-using SelreVel.Core.API.WebStudies;
 using SelreVel.Studies;
 using System.Collections.Generic;
 

@@ -10,9 +10,8 @@ using System.Windows.Controls;
 
 using SelreVel.Core.API.Price;
 using SelreVel.Utilities;
-using SelreVel.ComponentModel;
+using SelreVel.Core.API.Util;
 using SelreVel.Windows.Media;
-using SelreVel.Framework.Core;
 
 namespace SelreVel.Studies
 {

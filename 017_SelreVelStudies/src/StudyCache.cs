@@ -258,7 +258,7 @@ namespace SelreVel.Studies
         {
             get
             {
-                return (BarWidth.WidthType == BarWidthVal.BarWidthType.BY_MINUTE && BarWidth.BarWidth <= 30);
+                return (BarWidth.WidthType == BarWidthVal.BarWidthType.MINUTE && BarWidth.BarWidth <= 30);
             }
         }
 
@@ -637,8 +637,7 @@ namespace SelreVel.Studies
         /// </summary>
         public void Calculate(IInstrument inst, TimeAndSalesEventArgs e)
         {
-            if (e.ChangedVal.Equals(TimeAndSalesEventArgs.ChangedVals.NEW_LINE_OPEN) ||
-                e.ChangedVal.Equals(TimeAndSalesEventArgs.ChangedVals.NEW_LINE_TEST))
+            if (e.ChangedVal.Equals(TimeAndSalesEventArgs.ChangedVals.NEW_LINE_ADDED))
             {
                 // A full rebuild resets all other state, including the bar series and MasterCache.
                 ClearData();
@@ -669,7 +668,7 @@ namespace SelreVel.Studies
                                         normaltmpTick.Size = normaltmpTick.Size * 100;
                                         // When flag bit 2048 is set, 50 shares are taken off the
                                         // scaled size: 3 lots becomes 300, then 250.
-                                        if ((tmpTick.Bate.MyBateExtension & 2048) == 2048) normaltmpTick.Size = normaltmpTick.Size - 50;
+                                        if (((int)tmpTick.Bate.MyBateExtension & 2048) == 2048) normaltmpTick.Size = normaltmpTick.Size - 50;
                                         tnsSeries.Add(normaltmpTick);
 
                                         // Skips the plain add below so that the tick is not stored
@@ -683,8 +682,7 @@ namespace SelreVel.Studies
                     }
                 }
             }
-            else if (e.ChangedVal.Equals(TimeAndSalesEventArgs.ChangedVals.NEW_TICK_TRD) ||
-                e.ChangedVal.Equals(TimeAndSalesEventArgs.ChangedVals.NEW_TICK_NONTRD))
+            else if (e.ChangedVal.Equals(TimeAndSalesEventArgs.ChangedVals.NEW_TICK_ADDED))
             {
                 // A single new tick is appended without clearing; the series is created if no
                 // rebuild has run yet.
@@ -704,7 +702,7 @@ namespace SelreVel.Studies
                         {
                             ScaledTSTick normaltmpTick = new ScaledTSTick(tmpTick);
                             normaltmpTick.Size = normaltmpTick.Size * 100;
-                            if ((tmpTick.Bate.MyBateExtension & 2048) == 2048) normaltmpTick.Size = normaltmpTick.Size - 50;
+                            if (((int)tmpTick.Bate.MyBateExtension & 2048) == 2048) normaltmpTick.Size = normaltmpTick.Size - 50;
                             tnsSeries.Add(normaltmpTick);
                         }
                         else

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using SelreVel.Core.API.Instruments;
 using SelreVel.Core.API.TSC;
 using SelreVel.Core.API.Util;
-using SelreVel.Framework;
 using SelreVel.Windows.Media;
 
 namespace SelreVel.Studies

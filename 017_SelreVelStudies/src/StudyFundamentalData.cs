@@ -5,7 +5,6 @@ using SelreVel.Core.API.Price;
 using SelreVel.Core.API.Instruments;
 using SelreVel.Core.API.TSC;
 using SelreVel.Core.API.Util;
-using SelreVel.Framework;
 using SelreVel.Windows.Media;
 
 namespace SelreVel.Studies

@@ -1,7 +1,6 @@
 using SelreVel.Core.API.Price;
 using SelreVel.Core.API.TSC;
 using SelreVel.Core.API.Util;
-using SelreVel.Framework;
 using SelreVel.Windows.Media;
 using SelreVel.Studies.Properties;
 
@@ -16,7 +15,7 @@ namespace SelreVel.Studies
         public FundamentalMCAP()
         {
             Parameters = new FundamentalMCAPParameters();
-            Lines.Add(new StudyLine(Resources.Line, 1, ThemeColors.histogramUp3, PlotType.Line));
+            Lines.Add(new StudyLine(Resources.Line, 1, ThemeColor.histogramUp3, PlotType.Line));
             DefaultScale = AspenScale.AspenScaleDecimal2;
         }
         #endregion

@@ -37,7 +37,7 @@ namespace SelreVel.Studies
             _enableTSE = cache.EnableTSE;
             // Creating FirstTSC also creates the TSCs list when it is null, and otherwise replaces
             // entry 0 only.
-            FirstTSC = new TimeSeriesCache(cache.CoreMain, HandleDataChanged, Dispatcher, cache.BarQueue);
+            FirstTSC = new TimeSeriesCache(cache.CoreMain, HandleDataChanged, Dispatcher, cache.BarQueue, _enableTSE);
             if (barWidthVal == null)
                 FirstTSC.BarWidth = cache.BarWidth;
             else

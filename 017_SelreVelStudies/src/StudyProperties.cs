@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using System.ComponentModel;
-using SelreVel.ComponentModel;
+using SelreVel.Core.API.Util;
 using SelreVel.Core.API.Price;
 using Color=SelreVel.Windows.Media.ThemeColor;
 

@@ -1,4 +1,3 @@
-using SelreVel.Core.API.Calculate;
 using SelreVel.Core.API.Price;
 using SelreVel.Windows.Media;
 using System.Collections.Generic;
@@ -18,7 +17,7 @@ namespace SelreVel.Studies
         {
             this.Parameters = new SumPreviousVolumeParameters();
             this.DefaultScale = AspenScale.AspenScaleInteger;
-            this.Lines.Add(new StudyLine(Properties.Resources.Vol, 1, ThemeColor.Chart3, PlotType.Line));
+            this.Lines.Add(new StudyLine(SelreVel.Studies.Properties.Resources.Vol, 1, ThemeColor.Chart3, PlotType.Line));
             this.Lines[0].Color = ThemeColor.Chart3;
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Windows.Media;
-using SelreVel.Framework;
 using SelreVel.Windows.Media;
 using SelreVel.Studies.Properties;
 

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using SelreVel.ComponentModel;
+using SelreVel.Core.API.Util;
 using SelreVel.Core.API.BarCaches;
 using SelreVel.Utilities;
 using SelreVel.Studies.Properties;

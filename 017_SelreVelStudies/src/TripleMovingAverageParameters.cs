@@ -1,10 +1,9 @@
 using System;
 using System.Runtime.Serialization;
 
-using SelreVel.ComponentModel;
+using SelreVel.Core.API.Util;
 
 using Res = SelreVel.Studies.Properties.Resources;
-using ObservableObject = SelreVel.ComponentModel.ObservableObject;
 
 namespace SelreVel.Studies
 {

@@ -32,7 +32,7 @@ namespace SelreVel.Studies
         {
             // A block-volume bar width counts only when the bar width is not negative.
             bool isChartDataBlockType = cache.BarWidth != null &&
-                cache.BarWidth.WidthType == Core.API.TSC.BarWidthVal.BarWidthType.BLK_Vol &&
+                cache.BarWidth.WidthType == Core.API.TSC.BarWidthVal.BarWidthType.EQUIVOL &&
                 !(cache.BarWidth.BarWidth < 0);
 
             // Futures and block-volume charts plot the value series; every other case plots the

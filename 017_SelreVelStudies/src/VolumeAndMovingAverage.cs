@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 using System.Collections.Generic;
-using SelreVel.ComponentModel;
+using SelreVel.Core.API.Util;
 using SelreVel.Core.API.Price;
 using SelreVel.Windows.Media;
 using System.ComponentModel;
@@ -15,9 +15,9 @@ namespace SelreVel.Studies
 		{
 			Parameters = new VolumeAndMovingAverageParameters();
 			Lines.AddRange(new StudyLine[] {
-				new StudyLine( Properties.Resources.Vol, 1, ThemeColor.COLOR_PLOT11, PlotType.Histogram),
-				new StudyLine( Properties.Resources.Avg, 1, ThemeColor.COLOR_PLOT15, PlotType.Line),
-				new StudyLine( Properties.Resources.BarsCount, 1, ThemeColor.COLOR_PLOT15, PlotType.NotDrawn),
+				new StudyLine( SelreVel.Studies.Properties.Resources.Vol, 1, ThemeColor.COLOR_PLOT11, PlotType.Histogram),
+				new StudyLine( SelreVel.Studies.Properties.Resources.Avg, 1, ThemeColor.COLOR_PLOT15, PlotType.Line),
+				new StudyLine( SelreVel.Studies.Properties.Resources.BarsCount, 1, ThemeColor.COLOR_PLOT15, PlotType.NotDrawn),
 			});
 
 			Lines[0].UseDownColor = true;

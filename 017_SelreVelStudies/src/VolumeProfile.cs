@@ -43,9 +43,9 @@ namespace SelreVel.Studies
 
 			Parameters = new VolumeProfileParameters();
 			this.Lines.AddRange(new StudyLine[] {				
-				new StudyLine( Properties.Resources.Vol, 1, ThemeColor.COLOR_PLOT17,PlotType.NotDrawn),
-				new StudyLine(Properties.Resources.State, 1, ThemeColor.COLOR_PLOT16,PlotType.NotDrawn),
-				new StudyLine( Properties.Resources.Close, 1, ThemeColor.COLOR_PLOT21,PlotType.NotDrawn),
+				new StudyLine( SelreVel.Studies.Properties.Resources.Vol, 1, ThemeColor.COLOR_PLOT17,PlotType.NotDrawn),
+				new StudyLine(SelreVel.Studies.Properties.Resources.State, 1, ThemeColor.COLOR_PLOT16,PlotType.NotDrawn),
+				new StudyLine( SelreVel.Studies.Properties.Resources.Close, 1, ThemeColor.COLOR_PLOT21,PlotType.NotDrawn),
 			});
 
 

@@ -1,6 +1,4 @@
-using SelreVel.Core.API.Calculate;
 using SelreVel.Core.API.Price;
-using SelreVel.Core.Helpers;
 using SelreVel.Windows.Media;
 using System;
 using System.Collections.Generic;
@@ -24,9 +22,9 @@ namespace SelreVel.Studies
             Parameters = new VolumeProfileRangeParameters();
 
             Lines.AddRange(new StudyLine[] {  
-                new StudyLine(Properties.Resources.Vol, 1, ThemeColor.Chart0, PlotType.NotDrawn),
-                new StudyLine(Properties.Resources.State,1,ThemeColor.Chart9, PlotType.NotDrawn),
-                new StudyLine(Properties.Resources.Close,1,ThemeColor.Chart4, PlotType.NotDrawn)
+                new StudyLine(SelreVel.Studies.Properties.Resources.Vol, 1, ThemeColor.Chart0, PlotType.NotDrawn),
+                new StudyLine(SelreVel.Studies.Properties.Resources.State,1,ThemeColor.Chart9, PlotType.NotDrawn),
+                new StudyLine(SelreVel.Studies.Properties.Resources.Close,1,ThemeColor.Chart4, PlotType.NotDrawn)
             });
 
             this.Lines[0].Opacity = 0.25;

@@ -1,4 +1,3 @@
-using SelreVel.Core.Helpers;
 using SelreVel.Utilities;
 using SelreVel.Windows.Media;
 using System.Runtime.Serialization;

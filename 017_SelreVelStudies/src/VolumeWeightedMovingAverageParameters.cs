@@ -1,6 +1,6 @@
 using SelreVel.Core.API;
 using System.Runtime.Serialization;
-using SelreVel.ComponentModel;
+using SelreVel.Core.API.Util;
 using SelreVel.Windows;
 
 namespace SelreVel.Studies

@@ -172,7 +172,7 @@ namespace SelreVel.Studies
 
 
             IList<double> closeArr = cache.CloseSeries;
-            IList<double> timeArr = cache.TimeSeries;
+            IList<DateTime> timeArr = cache.TimeSeries;
 
             if (pctrArr == null || highArr == null || lowArr == null)
             {

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using SelreVel.Components;
 using SelreVel.Collections.ObjectModel;
 
 namespace SelreVel.Studies
