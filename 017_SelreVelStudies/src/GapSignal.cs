@@ -136,8 +136,8 @@ namespace SelreVel.Studies
 
         #region Private Fields
 
-        private ThemeColor downColor = ThemeColor.DimGray;
-        private ThemeColor upColor = ThemeColor.Green;
+        private ThemeColor downColor = ThemeColors.DimGray;
+        private ThemeColor upColor = ThemeColors.Green;
 
         #endregion
         #region Public Properties

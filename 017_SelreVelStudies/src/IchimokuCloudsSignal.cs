@@ -264,16 +264,16 @@ namespace SelreVel.Studies
         /// <summary>
         /// Default texts and colors for the plain, strong and weak signals in each direction.
         /// </summary>
-        private ThemeColor _downColor = ThemeColor.Red;
-        private ThemeColor _upColor = ThemeColor.Green; 
+        private ThemeColor _downColor = ThemeColors.Red;
+        private ThemeColor _upColor = ThemeColors.Green; 
         private string _downLabel = "Sell";
         private string _upLabel = "Buy";
-        private ThemeColor _strongdownColor = ThemeColor.Red;
-        private ThemeColor _strongupColor = ThemeColor.Green;
+        private ThemeColor _strongdownColor = ThemeColors.Red;
+        private ThemeColor _strongupColor = ThemeColors.Green;
         private string _strongDownLabel = "Strong Sell";
         private string _strongUpLabel = "Strong Buy";
-        private ThemeColor _weakdownColor = ThemeColor.DimGray;
-        private ThemeColor _weakupColor = ThemeColor.LightGreen;
+        private ThemeColor _weakdownColor = ThemeColors.DimGray;
+        private ThemeColor _weakupColor = ThemeColors.LightGreen;
         private string _weakDownLabel = "Weak Sell";
         private string _weakUpLabel = "Weak Buy";
 

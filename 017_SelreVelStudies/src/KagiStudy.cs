@@ -30,7 +30,7 @@ namespace SelreVel.Studies
                 new StudyLine(Resources.High, 2, (ThemeColor)12, PlotType.Kagi),
                 new StudyLine(Resources.Low, 1, (ThemeColor)13, PlotType.Kagi),
                 new DirectionLine(Resources.Direction, 1, (ThemeColor)16, PlotType.Kagi),
-                new StudyLine(Resources.Close, 1, ThemeColor.Transparent, PlotType.NotDrawn),
+                new StudyLine(Resources.Close, 1, ThemeColors.Transparent, PlotType.NotDrawn),
             });
         }
 

@@ -190,8 +190,8 @@ namespace SelreVel.Studies
         private double macdOverBought = 2;
         private double macdOverSold = -1.7d;
 
-        private ThemeColor downColor = ThemeColor.DimGray;
-        private ThemeColor upColor = ThemeColor.Green;
+        private ThemeColor downColor = ThemeColors.DimGray;
+        private ThemeColor upColor = ThemeColors.Green;
         #endregion
 
         #region Public Properties

@@ -15,7 +15,7 @@ namespace SelreVel.Studies
         public FundamentalMCAP()
         {
             Parameters = new FundamentalMCAPParameters();
-            Lines.Add(new StudyLine(Resources.Line, 1, ThemeColor.histogramUp3, PlotType.Line));
+            Lines.Add(new StudyLine(Resources.Line, 1, ThemeColors.histogramUp3, PlotType.Line));
             DefaultScale = AspenScale.AspenScaleDecimal2;
         }
         #endregion

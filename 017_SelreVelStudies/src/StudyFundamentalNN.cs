@@ -17,12 +17,12 @@ namespace SelreVel.Studies
             Parameters = new FundamentalNNParameters();
             DefaultScale = AspenScale.AspenScaleDecimal2;
 
-            Lines.Add(new StudyLine(Resources.Line, 1, ThemeColor.histogramUp3, PlotType.Histogram));
+            Lines.Add(new StudyLine(Resources.Line, 1, ThemeColors.histogramUp3, PlotType.Histogram));
 
             // Enable down color.
             Lines[0].UseDownColor = true;
-            Lines[0].Color = ThemeColor.histogramUp3;
-            Lines[0].DownColor = ThemeColor.histogramDown3;
+            Lines[0].Color = ThemeColors.histogramUp3;
+            Lines[0].DownColor = ThemeColors.histogramDown3;
         }
         #endregion
 

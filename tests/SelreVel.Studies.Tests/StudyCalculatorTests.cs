@@ -1,0 +1,147 @@
+using System.Collections.Generic;
+using SelreVel.Studies;
+using Xunit;
+
+namespace SelreVel.Studies.Tests
+{
+    /// <summary>
+    /// The static calculators on hand-made bars (WPF-free: no study object is built). Expected
+    /// values are worked out by hand in the comments.
+    /// </summary>
+    public class StudyCalculatorTests
+    {
+        const double N = double.NaN;
+
+        static void Near(double[] expected, IList<double> actual)
+        {
+            Assert.NotNull(actual);
+            Assert.Equal(expected.Length, actual.Count);
+            for (int i = 0; i < expected.Length; i++)
+            {
+                if (double.IsNaN(expected[i]))
+                    Assert.True(double.IsNaN(actual[i]), "index " + i + " should be NaN, is " + actual[i]);
+                else
+                    Assert.True(System.Math.Abs(expected[i] - actual[i]) < 1e-9, "index " + i + ": expected " + expected[i] + ", got " + actual[i]);
+            }
+        }
+
+        [Fact]
+        public void MovingAverageTypesWarmUpAndGapFill()
+        {
+            var x = new double[] { 2, 4, 6, 8, 10 };
+            // simple, 3 bars: (2+4+6)/3, (4+6+8)/3, (6+8+10)/3
+            Near(new[] { N, N, 4, 6, 8 }, MovingAverage.CalculateMovingAverage(x, MovingAverageType.Simple, 3, 0, false));
+            // exponential, 3 bars -> factor 2/(3+1) = 0.5, seeded with the first price: 2, 3, 4.5, 6.25, 8.125
+            Near(new[] { 2, 3, 4.5, 6.25, 8.125 }, MovingAverage.CalculateMovingAverage(x, MovingAverageType.Exponential, 3, 0, false));
+            // weighted, 3 bars, newest weighs 3/6: (3*6+2*4+1*2)/6 ...
+            Near(new[] { N, N, 28 / 6.0, 40 / 6.0, 52 / 6.0 }, MovingAverage.CalculateMovingAverage(x, MovingAverageType.Weighted, 3, 0, false));
+            // Wilder, 3 bars: y = (price + 2 * last) / 3 from a seed of 2
+            double w1 = (4 + 2 * 2) / 3.0, w2 = (6 + 2 * w1) / 3, w3 = (8 + 2 * w2) / 3, w4 = (10 + 2 * w3) / 3;
+            Near(new[] { 2, w1, w2, w3, w4 }, MovingAverage.CalculateMovingAverage(x, MovingAverageType.WildersSmoothing, 3, 0, false));
+            // without a delay given, a simple average hides its first `period` bars
+            Near(new[] { N, N, N, 6, 8 }, MovingAverage.CalculateMovingAverage(x, MovingAverageType.Simple, 3, false));
+
+            // a gap is skipped, or with gap fill carries the last price: (2+2)/2, (2+6)/2, (6+8)/2
+            var gap = new double[] { 2, N, 6, 8 };
+            Near(new[] { N, N, 4, 7 }, MovingAverage.CalculateMovingAverage(gap, MovingAverageType.Simple, 2, 0, false));
+            Near(new[] { N, 2, 4, 7 }, MovingAverage.CalculateMovingAverage(gap, MovingAverageType.Simple, 2, 0, true));
+        }
+
+        [Fact]
+        public void RelativeStrengthIndexDecaysItsSumsAndSkipsGaps()
+        {
+            // period 2: changes +1, (gap), +2 -> 100; sums then halve: up 1.5, down 0 + 1 -> 1.5/2.5 = 60;
+            // up 0.75 + 2 = 2.75, down 0.5 -> 2.75/3.25
+            var rsi = RelativeStrengthIndex.Calculate(new double[] { 1, 2, N, 4, 3, 5 }, 2);
+            Near(new[] { N, N, N, 100, 60, 100 * 2.75 / 3.25 }, rsi);
+        }
+
+        [Fact]
+        public void MacdIsShortAverageMinusLongWithASignalAverage()
+        {
+            var parms = new MacdParameters
+            {
+                AverageType1 = MovingAverageType.Simple, Period1 = 2,
+                AverageType2 = MovingAverageType.Simple, Period2 = 3,
+                SignalAverageType = MovingAverageType.Simple, SignalPeriod = 2,
+            };
+            var x = new double[] { 1, 2, 3, 4, 6 };
+            IList<double> signal;
+            // both averages wait the larger warm-up (3 bars): SMA2 3.5, 5 minus SMA3 3, 13/3
+            var macd = Macd.Calculate(x, x, parms, out signal);
+            Near(new[] { N, N, N, 0.5, 5 - 13 / 3.0 }, macd);
+            Near(new[] { N, N, N, N, (0.5 + 5 - 13 / 3.0) / 2 }, signal);
+
+            // the order of the periods does not change the sign: still the shorter minus the longer
+            parms.Period1 = 3;
+            parms.Period2 = 2;
+            Near(new[] { N, N, N, 0.5, 5 - 13 / 3.0 }, Macd.Calculate(x, x, parms, out signal));
+        }
+
+        [Fact]
+        public void BollingerBandsUsePopulationDeviationPerSide()
+        {
+            var parms = new BollingerParameters
+            {
+                AverageType = MovingAverageType.Simple, AveragePeriod = 3,
+                StdDevAverageType = MovingAverageType.Simple, StdDevAveragePeriod = 1,
+                TopDeviation = 2, BottomDeviation = 1,
+            };
+            List<double> top, bottom;
+            // windows 3,4,5 and 4,5,6: mean 4 and 5, population deviation sqrt(2/3);
+            // the warm-up is 3 (average) + 1 (deviation average) = 4 bars
+            var avg = BollingerBands.Calculate(new double[] { 1, 2, 3, 4, 5, 6 }, parms, out top, out bottom);
+            double sd = System.Math.Sqrt(2.0 / 3);
+            Near(new[] { N, N, N, N, 4, 5 }, avg);
+            Near(new[] { N, N, N, N, 4 + 2 * sd, 5 + 2 * sd }, top);
+            Near(new[] { N, N, N, N, 4 - sd, 5 - sd }, bottom);
+        }
+
+        [Fact]
+        public void ParabolicStartsShortAfterTheUpMoveAndFlipsLong()
+        {
+            var highs = new double[] { 10, 11, 12, 11, 10, 9, 11 };
+            var lows = new double[] { 8, 9, 10, 9.5, 8.5, 7, 9 };
+            // up move until the high falls (bar 3): short from that high, 11. Bar 4: 11 - 2.5 * 0.02
+            // is held at the previous high 11; bar 5: new low 7, factor 0.04: 11 - 4 * 0.04 = 10.84;
+            // bar 6: high 11 reaches the SAR -> long at the extreme low 7.
+            // Each SAR is written one slot later (it is the stop for the next bar).
+            var sar = Parabolic.Calculate(highs, lows, 0.02, 0.2);
+            Near(new[] { N, N, N, N, N, 11, 10.84, 7 }, sar);
+        }
+
+        [Fact]
+        public void ZigZagMovesPivotsAndCanExtendToTheLastBar()
+        {
+            var x = new double[] { 100, 105, 112, 108, 99, 101, 95, 104, 106, 103 };
+            // 10%: 112 confirms the rise from 100; 99 turns down, then 95 replaces it; 106 turns up
+            Near(new[] { 100, N, 112, N, N, N, 95, N, 106, N }, ZigZag.Calculate(x, x, 0.10, false));
+            Near(new[] { 100, N, 112, N, N, N, 95, N, 106, 103 }, ZigZag.Calculate(x, x, 0.10, true));
+        }
+
+        [Fact]
+        public void LinearRegressionSlopeAndInterceptOverTheWindow()
+        {
+            var x = new double[] { 1, 3, 2, 5, 1 };
+            // period 3, x numbered 1..3 oldest to newest, first fit at index 3:
+            // (1,3),(2,2),(3,5): slope (3*22 - 6*10)/(3*14 - 36) = 1, intercept (10 - 6)/3
+            // (1,2),(2,5),(3,1): slope (3*15 - 6*8)/6 = -0.5, intercept (8 + 3)/3
+            Near(new[] { N, N, N, 1, -0.5 }, LinearRegressionSlope.Calculate(x, 3));
+            Near(new[] { N, N, N, 4 / 3.0, 11 / 3.0 }, LinearRegressionIntercept.Calculate(x, 3));
+        }
+
+        [Fact]
+        public void FunctionAndMathExWindowsSkipGaps()
+        {
+            var a = new double[] { 1, N, 2, 3 };
+            // sums of the last two real values: 1, -, 1+2, 2+3
+            Near(new[] { 1, N, 3, 5 }, Function.RangeSum(a, 2));
+            // the rolling maximum of two real values reaches back over the gap at index 2
+            Near(new[] { 3, N, 3, 2 }, Function.RMax(new double[] { 3, N, 2, 1 }, 2));
+            Assert.Equal(2, MathEx.FindMin(a, 3, 2));
+            Assert.Equal(2.0, MathEx.Avg(1, N, 3));
+            // A crosses above B at index 2 and below at 3; the first bar has no previous one
+            Near(new[] { N, 0, 1, -1 }, Function.Cross(new double[] { 1, 1, 3, 1 }, new double[] { 2, 2, 2, 2 }));
+        }
+    }
+}
