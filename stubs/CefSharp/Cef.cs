@@ -191,3 +191,13 @@ namespace CefSharp.Internals
     // ServerHandler.4.cs names this namespace in a using and takes nothing from it.
     internal static class NamespaceHolder { }
 }
+
+namespace CefSharp.ResponseFilter
+{
+    /// <summary>Keeps a response body; the stand-in loads no web resources, so it stays empty here.</summary>
+    public class MemoryStreamResponseFilter : IResponseFilter
+    {
+        private readonly System.IO.MemoryStream _stream = new System.IO.MemoryStream();
+        public byte[] Data { get { return _stream.ToArray(); } }
+    }
+}

@@ -7,28 +7,20 @@ using CefSharp;
 using CefSharp.WinForms;
 using System.IO;
 
-using TQ.BUS.Aspen;
-using TQ.Models.Aspen;
 using mellaRex;
-using TQ.Utility.Network;
-using IFFLibrary.FileManager.IFF;
 
 using BrareLor;
 using Newtonsoft.Json.Linq;
 using Microsoft.Win32;
-using IFFLibrary.SymbolConvert;
 using System.Threading;
 
 using System.Runtime.InteropServices;
 using System.Drawing;
 using System.Web.UI;
-using AspenDesktop;
 
 using Newtonsoft.Json;
-using AspenDesktop.Report;
 using System.Data;
 using velritix.AAA;
-using TQ.Utility;
 
 namespace velritix
 {

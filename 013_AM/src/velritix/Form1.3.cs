@@ -1,5 +1,5 @@
 using CefSharp;
-using ChartAdapter;
+using ELNODOR.ChartAdapter;
 using CommandLine;
 using BrareLor;
 using Microsoft.Win32;

@@ -19,8 +19,8 @@ namespace velritix
     using System.Text;
     using System.Threading;
     using System.Windows.Forms;
-    using D = DESCrypt;
     using AM.SelreVel.Core.Util;
+    using mellaRex;
 
     public partial class Form1 : Form
     {

@@ -4,8 +4,6 @@ using CommandLine;
 using CommandLine.Text;
 using velritix.Module;
 using velritix.Module.common;
-using velritix.Module.dataRec;
-using velritix.Module.help;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -18,18 +16,8 @@ namespace velritix
 {
     class Options
     {
-        [Option("SSO", DefaultValue = "", Required = false, HelpText = "SSO parameters.")]
+        [Option("SSO", Default = "", Required = false, HelpText = "SSO parameters.")]
         public string SSO { get; set; }
-
-        [ParserState]
-        public IParserState LastParserState { get; set; }
-
-        [HelpOption]
-        public string GetUsage()
-        {
-            return HelpText.AutoBuild(this,
-              (HelpText current) => HelpText.DefaultParsingErrorsHandler(this, current));
-        }
     }
 
     public class JsHandler
@@ -77,7 +65,7 @@ namespace velritix
                     _run = new Runnable(webUrl, webView);
                     _run._evtGetMessage += _run__evtGetMessage;
                 }
-                else if (fnEvent == FN_HANDLE_RELOAD_STATE)
+                if (fnEvent == FN_HANDLE_RELOAD_STATE)
                 {
 
                     webUrl = String.Format("javascript:ListenerJavaInterface('{0}','{1}');", fnEvent, "");

@@ -1,5 +1,4 @@
 using AM.SelreVel.Core.Msg;
-using SelreVel.SQLiteEntity.Web;
 using CefSharp;
 using CefSharp.WinForms;
 using CommandLine;
@@ -74,8 +73,6 @@ namespace velritix
             _nCountTimeFailedToGetWebReqQueue = 0;
             LogForBlackbox("Start Load" + DateTime.Now.ToString("HH:mm:ss:fff"));
             LogForApp("Load start");
-            _prevURL = _currentURL;
-
             if (_cs != null && _cs.Server != null && !_prevURL.Equals(_currentURL))
             {
                 
@@ -89,6 +86,7 @@ namespace velritix
                 _cs.Server.CloseNewsSession(closeNewsSessionReq);
                 LogForApp("Close Newsession");
             }
+            _prevURL = _currentURL;
             LogForBlackbox("End Load" + DateTime.Now.ToString("HH:mm:ss:fff"));
         }
 
@@ -175,7 +173,7 @@ namespace velritix
             platformInfo.AppBuildVersion = _informationDevice.BuildVersion;
             platformInfo.Free_Storage = _informationDevice.FreeSpace;
             platformInfo.Total_Storage = _informationDevice.TotalSpace;
-            platformInfo.Server_Url = loginReq.Server_Url.ToString();
+            platformInfo.Server_Url = loginReq.Server_Url?.ToString();
             platformInfo.ScreenResolution = String.Format("{0}x{1}", this.Width, this.Height);
             platformInfo.TimeZone = 7;
 
@@ -451,7 +449,6 @@ namespace velritix
             changeStatusLabelText("JS", _JSLengthCounter, _JSPacketCounter);
 
 
-
             if (msg is FileServiceResponse)
             {
                 if ((_lstOfFileServiceCommand.Count > 0) && (_lstOfFileServiceCommand.ContainsKey(((FileServiceResponse)msg).RequestID)))
@@ -522,6 +519,8 @@ namespace velritix
                 LogForBlackbox(String.Format("Blackbox Response To Web Type : {0} , Data : {1}", bbRes.TypeOfService, bbRes.Data));
             }
 
+            if (ProcessDialogResponse(msg))
+                return;
             this._jsHandler.SendDataToWeb(Form1.FN_HANDLENATIVEEVENT, jsonString);
         }
 

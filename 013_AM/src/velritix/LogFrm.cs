@@ -12,7 +12,7 @@ namespace velritix
     using System.Reflection;
     using System.Text;
     using System.Windows.Forms;
-    using AM.SelreVel.Core.API.Exchange;
+    using SelreVel.Core.API.Exchange;
     using AM.SelreVel.Core.API.Holiday;
     using velritix.DebugKey;
     using System.Globalization;

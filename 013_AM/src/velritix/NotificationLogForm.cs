@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using BrareLor;
 using Newtonsoft.Json;
 using TSNS;
+using JSONTools = TSNS.JSONTools;
 using System.Security.Cryptography;
 
 namespace velritix

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Newtonsoft.Json;
-using AspenDesktop;
 namespace velritix
 {
     static class Program
@@ -17,7 +16,7 @@ namespace velritix
         {
             // Version 6 is the first Windows major version where SetProcessDPIAware exists in
             // user32.dll.
-            if (Environment.OSVersion.Version.Major >= 6)
+            if (Environment.OSVersion.Version.Major >= 6 && Environment.OSVersion.Platform == PlatformID.Win32NT)
                 SetProcessDPIAware();
 
             // File Newtonsoft.Json.dll,Version=13.0.0.0,Culture=neutral,PublicKeyToken=30ad4fe6b2a6aeed
