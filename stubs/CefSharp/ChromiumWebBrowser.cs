@@ -1,7 +1,7 @@
 // Stand-in for CefSharp.WinForms.ChromiumWebBrowser (not served, Windows-only). A plain Windows Forms
 // control with the members the program calls. No web page runs in it: when the address it loads is a
 // local page script (one JSON line per page call, {"fn":"promptUser","param":"<message JSON>"},
-// optional "waitMs" to pause after the call), it plays the page: it makes each call through the bound
+// optional "waitMs" to pause after the call; lines starting with # are comments), it plays the page: it makes each call through the bound
 // callBackObj (sendMessageToClient(fn, param)), polls webGetMessageFromClient() as the page does, and
 // writes every message the program hands to the page and every script the program runs to standard output.
 using System;
@@ -119,6 +119,8 @@ namespace CefSharp.WinForms
                 return null;
             Uri uri;
             string path = Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.IsFile ? uri.LocalPath : url;
+            if (!File.Exists(path) && !Path.IsPathRooted(path))
+                path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path);
             return File.Exists(path) ? path : null;
         }
 
@@ -155,7 +157,7 @@ namespace CefSharp.WinForms
             {
                 if (_stopped)
                     break;
-                if (line.Trim().Length == 0)
+                if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#"))
                     continue;
                 Dictionary<string, object> call = json.Deserialize<Dictionary<string, object>>(line);
                 object param;
