@@ -138,7 +138,6 @@ namespace velritix
 
             initLogConsole();
             SetDefaultConsoleTable();
-            serverSettingsToolStripMenuItem.Visible = IsBackDoor();
 
             _informationDevice.VersionOS = Environment.OSVersion.VersionString;
             _informationDevice.DeviceName = Environment.MachineName;
