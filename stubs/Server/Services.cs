@@ -403,7 +403,7 @@ namespace StubServer
             {
                 switch (sub)
                 {
-                    case 1: case 9:   // get file: chunks of (len u16, data); SignalBit = more to come
+                    case 1:           // get file: chunks of (len u16, data); SignalBit = more to come
                         var content = File.ReadAllBytes(CDPath(branch, path));
                         for (int i = 0; i == 0 || i < content.Length; i += 20480)
                         {
