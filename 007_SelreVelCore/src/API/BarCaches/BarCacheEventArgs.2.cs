@@ -3,7 +3,7 @@ using System;
 namespace SelreVel.Core.API.BarCaches {
     public partial class BarCacheEventArgs : EventArgs {
 
-        public enum ChangedVals { CUR_BAR_CHANGED, NEW_BAR_ADDED, REPLACE, VOCV_CHANGED, REQUEST_SATISFIED };
+        public enum ChangedVals { CUR_BAR_CHANGED, NEW_BAR_ADDED, REPLACE, VOCV_CHANGED, REQUEST_SATISFIED, NO_CHANGE, BAR_UPDATED = CUR_BAR_CHANGED };
 
         /// <summary>
         /// A requestID of 0 marks an event that no request asked for. The shorter constructors

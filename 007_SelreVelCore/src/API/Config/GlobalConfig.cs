@@ -763,7 +763,7 @@ namespace SelreVel.Core.API.Config
                         // to 20 KB. For example, 350 bytes written gives a 350-byte array.
                         byte[] newBfr = new byte[memory.Position];
                         Array.Copy(bfr, newBfr, newBfr.Length);
-                        if (!aspenFile.WriteBytes(newBfr, ref response))
+                        if (!aspenFile.WriteBytes(newBfr, out response))
                         {
                             log.Error("Failed to write <" + cfgFile + "> : " + response);
                             return;

@@ -12,6 +12,7 @@ using SelreVel.Core.API.Main;
 using SelreVel.Core.BaseCache.BarCacheHandler;
 using SelreVel.Core.BaseCache.Continuations;
 using SelreVel.Core.BaseCache.Instruments;
+using SelreVel.Core.API.Price;
 using System.Windows.Threading;
 
 namespace SelreVel.Core.API.Instruments

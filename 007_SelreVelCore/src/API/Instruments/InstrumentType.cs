@@ -65,6 +65,10 @@ namespace SelreVel.Core.API.Instruments
         /// option.
         /// </summary>
         internal const int T_PLATTS = 44;
+        /// <summary>Type bits of futures and options, the types with open interest.</summary>
+        internal const int DERIVATIVE = T_FUT | T_OPT;
+        /// <summary>Data the client loads itself (apply bars) sits on pseudo contracts.</summary>
+        internal const int BATCH = T_JACC_PSEUDO;
 
         /// <summary>
         /// This must be declared before the static instances below, because static fields

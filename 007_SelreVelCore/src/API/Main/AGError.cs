@@ -17,6 +17,7 @@ namespace SelreVel.Core.API.Main
             /// unchanged.
             /// </summary>
             OK_RETURN = 0,
+            OK = OK_RETURN,
             RC_IRREGULAR = 1,
             RC_TRANSPORT_ERROR = 2,
             RC_INCOMPLETE = 3,
@@ -57,6 +58,8 @@ namespace SelreVel.Core.API.Main
             PARSER_WATCHLIST_FULL = 121,
             EXCHANGES_NOT_SET = 122,
             NO_FUND = 123,
+            /// <summary>No permission for a chart of this symbol; given nowhere, it takes the next service code.</summary>
+            UNAUTHORIZED_CHART = 124,
             CREATE_NEW_CONNECTION = 256,
             CANT_READ_STREAM = 257,
             SERVER_CONNECT_FAILED = 258,

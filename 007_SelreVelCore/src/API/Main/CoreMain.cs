@@ -914,7 +914,7 @@ namespace SelreVel.Core.API.Main
             {
                 if (msgSender.Connected)
                 {
-                    msgSender.AspenWSMessage(null);
+                    msgSender.AspenWSMessage(null, 0);
                 }
                 else if (msgSender.ForceAttemptPoll)
                 {

@@ -415,8 +415,8 @@ namespace SelreVel.Core.API.ServerConnection
 			if( curConnectionEvent != prevConnectionEvent )
 			{
 				// The log level is raised only around this one entry and then restored, so the
-				// summary is written at LOG_INFO_L2.
-				LogManager.SetLogLevel(this, LogLevel.LOG_INFO_L2);
+				// summary is written at INFO.
+				LogManager.SetLogLevel(this, LogLevel.INFO);
 			  	// only log facts about what we are up to.
 				log.Info( curConnectionEvent );
 				LogManager.RestoreLogLevel(this);

@@ -65,7 +65,7 @@ namespace SelreVel.Core.API.ServerConnection
 
 		public void SaveToStore()
 		{
-			PreferencesFactory.GetProjectNode(projectName).set_Value(LOGIN_INFO_NAME, this);
+			PreferencesFactory.GetProjectNode(projectName)[LOGIN_INFO_NAME] = this;
 		}
 		
 		const string projectName = "Core";

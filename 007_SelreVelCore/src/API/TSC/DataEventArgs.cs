@@ -53,7 +53,12 @@ namespace SelreVel.Core.API.TSC
 			/// <summary>
 			/// A clear event has occured, subscribers should prepare for TimeArrayEvent and UpdateEvent
 			/// </summary>
-			CLEAR
+			CLEAR,
+			/// <summary>Names the data managers use: an update, and a recalculation that reloads the series as REPLACE does.</summary>
+			Update = UPDATE,
+			Recalculagte = REPLACE,
+			/// <summary>A refresh that changes no data; not logged.</summary>
+			RefreshOnly
 		}
 		internal DataEventArgs(List<DateTime> times, InstUpdateCollection instUpdates, int refBar, DataEventType eventType)
 		{

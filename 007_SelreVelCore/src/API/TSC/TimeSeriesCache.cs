@@ -748,7 +748,7 @@ namespace SelreVel.Core.API.TSC
 
         private void LogDataEvent(string reason, DataEventArgs args)
         {
-			if (args.EventType != DataEventType.RefreshOnly)
+			if (args.EventType != DataEventArgs.DataEventType.RefreshOnly)
             	log.Debug("DataEvent " + reason + " " + args);
         }
 

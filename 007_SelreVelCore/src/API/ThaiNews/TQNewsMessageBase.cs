@@ -19,6 +19,19 @@ namespace SelreVel.Core.API.ThaiNews
         public const byte MSG_HEADLINE_NOTICE           = 8;
 		public const byte MSG_STORY_REQUEST             = 9;
 		public const byte MSG_STORY_RESPONSE            = 10;
+        /// <summary>The one request with no reply type: it cancels the headline updates of a query.</summary>
+        public const byte REQUEST_HEADLINE_UPDATE       = MSG_QUERY_CANCEL;
+
+        /// <summary>The message types as the core's Thai news paths name them.</summary>
+        public enum MessageIds
+        {
+            OPEN_SERVICE_RQST = MSG_OPENSERVICE_REQUEST,
+            OPEN_SERVICE_RESP = MSG_OPENSERVICE_RESPONSE,
+            CLOSE_SERVICE_RQST = MSG_CLOSESERVICE_REQUEST,
+            CLOSE_SERVICE_RESP = MSG_CLOSESERVICE_RESPONSE,
+            /// <summary>A story comes in packets; the last one carries the signal bit.</summary>
+            HEADER_STORY_EOF_RESP = MSG_STORY_RESPONSE
+        }
         // Fields
         protected const int MSG_TYPE_OFFSET     = 0;
         protected const int MSG_TYPE_LEN        = 1;

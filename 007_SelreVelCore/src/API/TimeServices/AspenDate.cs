@@ -93,6 +93,10 @@ namespace SelreVel.Core.API.TimeServices {
         public const long TICKS_PER_WEEK = 6048000000000L;
         //1 minute = 60 seconds = 60 * 1000 Milliseconds = 60000
         public const int MILLISECS_PER_MINUTE = 60000;
+        public const int MINS_PER_MINUTE = 1;
+        public const int DAYS_PER_WEEK = 7;
+        public const int MONTHS_PER_QUARTER = 3;
+        public const int NUM_MONTHS = 12;
 
 
         //Calculates the number of week days since 1/1/1900

@@ -11,6 +11,11 @@ namespace SelreVel.Core.API.Util
 	/// </summary>
 	public static class InstEnumsExtension
 	{
+		public static bool IsNotANumber(this int number)
+		{
+			return InstEnums.IsNotANumber(number);
+		}
+
 		/// <summary>
 		/// Static method translating MarketStatus into user readable strings.
 		/// </summary>

@@ -109,6 +109,12 @@ namespace SelreVel.Core.API.Util
 		}
 
 
+		// A whole symbol, with no prefix or suffix parts.
+		public static string Process( string symbol )
+		{
+			return Process( symbol, "", "" );
+		}
+
 		// Convert a user-entered symbol parts to a symbol the feed will recognize
 		public static string Process( string symbol, string prefix, string suffix )
 		{

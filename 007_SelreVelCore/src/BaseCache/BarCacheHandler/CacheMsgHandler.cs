@@ -1875,7 +1875,7 @@ namespace SelreVel.Core.BaseCache.BarCacheHandler {
             }
 
             /// First pack the ticks up into initRqst messages
-            IList<BaseClientSynchRqst> rqsts = ApplyBarsInitRqst.GetApplyBarsMessages(inst.InstData.ServerInum, packedBars, bw);
+            ICollection<BaseClientSynchRqst> rqsts = ApplyBarsInitRqst.GetApplyBarsMessages(inst.InstData.ServerInum, packedBars, bw);
 
             /// Then send the rqsts off to the server
             foreach (BaseClientSynchRqst rqst in rqsts) {
@@ -1890,7 +1890,7 @@ namespace SelreVel.Core.BaseCache.BarCacheHandler {
             }
 
             /// First pack the ticks up into initRqst messages
-            IList<BaseClientSynchRqst> rqsts = ApplyBarsInitRqst.GetApplyBarsMessagesSingle(inst.InstData.ServerInum, packedBar, bw);
+            ICollection<BaseClientSynchRqst> rqsts = ApplyBarsInitRqst.GetApplyBarsMessagesSingle(inst.InstData.ServerInum, packedBar, bw);
 
             /// Then send the rqsts off to the server
             foreach (BaseClientSynchRqst rqst in rqsts) {

@@ -109,7 +109,7 @@ namespace SelreVel.Core.BaseCache.Instruments
 
         protected BarConflation _barConflation;
 
-        internal enum PrimitiveBarWidth { TIME_AND_SALES = 0, ZERO_MINUTE, ONE_MINUTE, INTRADAY, DAILY, MAX_PBW };
+        internal enum PrimitiveBarWidth { TIME_AND_SALES = 0, ZERO_MINUTE, ONE_MINUTE, INTRADAY, DAILY, MAX_PBW, MIN_WIDTH_1M = ONE_MINUTE, MAX_BAR_WIDTH = MAX_PBW };
 
         static private readonly DateTime dtAnyDay = DateTime.Now.Date;
 

@@ -16,6 +16,7 @@ using SelreVel.Logging;
 using SelreVel.Core.API.Main;
 using SelreVel.Core.API.Price;
 using System.Threading;
+using SelreVel.Framework.DataModel;
 
 namespace SelreVel.Core.BaseCache.Instruments {
 	/* ******************************************* */

@@ -6,6 +6,7 @@ namespace SelreVel.Core.BaseCache.Instruments
     using SelreVel.Core.API.Price;
     using SelreVel.Core.API.ServerConnection;
     using SelreVel.Core.API.Util;
+    using SelreVel.Framework.DataModel;
     using SelreVel.Core.Msg.FlexNetNotice;
     using SelreVel.Core.Util;
     using SelreVel.Logging;

@@ -583,6 +583,7 @@ namespace SelreVel.Core.BaseCache.Instruments
         MondayToFriday = Monday | Tuesday | Wednesday | Thursday | Friday,
         WeekDays = MondayToFriday,
         WeekEnds = Saturday | Sunday,
+        ALL_WEEK_NO_SUNDAY = MondayToFriday | Saturday,
     }
 
     /// <summary>

@@ -70,7 +70,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries
         // instead of keeping stale bars.
         if (this.instToSeries.Count == 0)
         {
-          DataEventArgs e = new DataEventArgs((DateTime[]) null, (InstUpdateCollection) null, 0, DataEventArgs.DataEventType.CLEAR);
+          DataEventArgs e = new DataEventArgs((List<DateTime>) null, (InstUpdateCollection) null, 0, DataEventArgs.DataEventType.CLEAR);
           this.tscParent.SendDataEventToStudiesAndParent(e);
         }
         else

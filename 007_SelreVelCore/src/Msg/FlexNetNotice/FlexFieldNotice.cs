@@ -3,9 +3,8 @@ namespace SelreVel.Core.Msg.FlexNetNotice
     /// <summary>
     /// A field of a flex notice, under the upper-case field ids the legacy contract record reads;
     /// each is the id of the FlexMTabField the record casts it to. The EX_ bid/ask extension ids
-    /// are the eight consecutive bid/ask extension fields (the record reads their offset from
-    /// EX_BID0: index = offset / 2, ask when odd). TRADEDUPLICATION, which the record skips, is
-    /// given nowhere and takes the trade-flags field.
+    /// are the eight consecutive bid/ask extension fields. TRADEDUPLICATION, which the record
+    /// skips, is given nowhere and takes the reserved field 256.
     /// </summary>
     internal abstract class FlexFieldNotice
     {
@@ -72,14 +71,6 @@ namespace SelreVel.Core.Msg.FlexNetNotice
         internal const int MTAB_EXPIRE = 60;   // MTAB_expire
         internal const int MTAB_TRADE_SIDE = 61;   // MTAB_trade_side
         internal const int MTAB_EX_UNION_REDEF = 63;   // MTAB_mflag
-        internal const int MTAB_EX_BID0 = 66;   // MTAB_bid_ext_1
-        internal const int MTAB_EX_ASK0 = 67;   // MTAB_ask_ext_1
-        internal const int MTAB_EX_BID_SIZE0 = 68;   // MTAB_bid_ext_2
-        internal const int MTAB_EX_ASK_SIZE0 = 69;   // MTAB_ask_ext_2
-        internal const int MTAB_EX_BID1 = 70;   // MTAB_bid_ext_3
-        internal const int MTAB_EX_ASK1 = 71;   // MTAB_ask_ext_3
-        internal const int MTAB_EX_BID_SIZE1 = 72;   // MTAB_bid_ext_4
-        internal const int MTAB_EX_ASK_SIZE1 = 73;   // MTAB_ask_ext_4
         internal const int MTAB_EX_VOL0 = 76;   // MTAB_idx_buyvol
         internal const int MTAB_EX_VOL1 = 77;   // MTAB_idx_volume
         internal const int MTAB_EX_ATO_VOLUME2 = 80;   // MTAB_ato_vol
@@ -89,6 +80,38 @@ namespace SelreVel.Core.Msg.FlexNetNotice
         internal const int MTAB_EX_ATO_VOLUME = 174;   // MTAB_status
         internal const int MTAB_EX_VAL0 = 233;   // MTAB_buy_value
         internal const int MTAB_EX_VAL1 = 235;   // MTAB_sell_value
-        internal const int MTAB_TRADEDUPLICATION = 260;   // MTAB_trade_flags
+        // The record reads the eight extension ids by their offset from EX_BID0, in this order.
+        internal const int MTAB_EX_BID0 = 66;   // MTAB_bid_ext_1
+        internal const int MTAB_EX_BID_SIZE0 = 67;   // MTAB_ask_ext_1
+        internal const int MTAB_EX_ASK0 = 68;   // MTAB_bid_ext_2
+        internal const int MTAB_EX_ASK_SIZE0 = 69;   // MTAB_ask_ext_2
+        internal const int MTAB_EX_BID1 = 70;   // MTAB_bid_ext_3
+        internal const int MTAB_EX_BID_SIZE1 = 71;   // MTAB_ask_ext_3
+        internal const int MTAB_EX_ASK1 = 72;   // MTAB_bid_ext_4
+        internal const int MTAB_EX_ASK_SIZE1 = 73;   // MTAB_ask_ext_4
+        internal const int MTAB_TRADEDUPLICATION = 256;   // MTAB_RESERVED_256
+        // Field ids of contract, tick and price notices.
+        internal const int INUM = 78;              // MTAB_inum
+        internal const int SYMBOL = 79;            // MTAB_symbol
+        internal const int TYPE = 80;              // MTAB_type
+        internal const int EXCHANGE = 85;          // MTAB_exchange
+        internal const int SCALE = 87;             // MTAB_scale_flds
+        internal const int HOL_ID = 88;            // MTAB_hol_id
+        internal const int SUB_EXCHANGE = 262;     // MTAB_sub_exchange
+        internal const int SettleFld = 17;         // MTAB_settle
+        internal const int BidFld = 26;            // MTAB_bid
+        internal const int AskFld = 27;            // MTAB_ask
+        internal const int TradeFld = 28;          // MTAB_trade
+        internal const int SETTLEMENT_PRICE = SettleFld;
+        internal const int BID_PRICE = BidFld;
+        internal const int ASK_PRICE = AskFld;
+        internal const int LAST_PRICE = TradeFld;
+        internal const int LAST_TIME = 30;         // MTAB_last_time
+        internal const int LAST_VOLUME = 151;      // MTAB_last_size
+        internal const int BID_VOLUME = 153;       // MTAB_bid_size
+        internal const int ASK_VOLUME = 154;       // MTAB_ask_size
+        internal const int LAST_EXCHANGE_ID = 159; // MTAB_last_exch
+        internal const int BID_EXCHANGE_ID = 161;  // MTAB_bid_exch
+        internal const int ASK_EXCHANGE_ID = 162;  // MTAB_ask_exch
     }
 }

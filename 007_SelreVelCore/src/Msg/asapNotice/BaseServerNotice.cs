@@ -127,6 +127,25 @@ namespace SelreVel.Core.Msg.asapNotice
         internal const int EXPANSION_OFFSET = 8;
         /// <summary>A notice's body starts after the 17-byte header.</summary>
         internal const int NOTICE_HEADER_LEN = 17;
+        // Notice types (byte 4), as MsgName names them.
+        internal const int CONTRACT_UPDATE = 0x00;
+        internal const int FIXED_FORMAT = 0x01;
+        internal const int NEWS = 0x02;
+        internal const int NEWS_DELETE = 0x03;
+        internal const int HISTORICAL_UPDATE = 0x04;
+        internal const int TIME_SET = 0x07;
+        internal const int SYMBOL_CHANGE = 0x08;
+        internal const int ALERT = 0x09;
+        internal const int CONTRACT_CLOSED = 0x0A;
+        internal const int OBJECT = 0x0B;
+        internal const int FUND_ACTIVE = 0x13;
+        internal const int NEWS_NOTIFY = 0x15;
+        internal const int FLEX_CONTRACT_UPDATE = 0x1A;
+        internal const int THAI_NEWS = 0x1C;
+        internal const int XTICKER_DATA = 0x1E;
+        internal const int NEWS_NOTICE = NEWS;
+        internal const int NEWS_DELETE_NOTICE = NEWS_DELETE;
+        internal const int NEWS_NOTIFY_NOTICE = NEWS_NOTIFY;
 
         protected internal virtual int ExpansionLong
         {

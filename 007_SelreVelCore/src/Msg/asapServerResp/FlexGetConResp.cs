@@ -104,7 +104,7 @@ namespace SelreVel.Core.Msg.asapServerResp
                             Type = BytePacker.unpack2ByteNum(msg, indx);
                             --fieldCnt;
                             break;
-                        case  FlexMTabField.OCA:
+                        case  FlexMTabField.MTAB_oca:
                             List<OpenCloseTime> ocaList =
                                 new List<OpenCloseTime>(4);
 

@@ -3,6 +3,8 @@ using SelreVel.Core.API.Util;
 using SelreVel.Core.Util;
 using static SelreVel.Core.API.Util.InstEnums;
 using System;
+using SelreVel.Framework.DataModel;
+using Price = SelreVel.Core.API.Price;
 
 namespace SelreVel.Core.BaseCache.Instruments.Legacy
 {

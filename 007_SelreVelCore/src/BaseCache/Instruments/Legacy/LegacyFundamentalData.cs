@@ -1,5 +1,6 @@
 using System;
 using SelreVel.Core.API.TimeServices;
+using static SelreVel.Core.API.Util.InstEnums;
 
 namespace SelreVel.Core.BaseCache.Instruments.Legacy
 {

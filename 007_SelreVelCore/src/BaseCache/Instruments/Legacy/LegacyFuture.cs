@@ -114,7 +114,7 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy {
             else if (indx == BID_ASK_COUNT && Bid5Price != NoNum)
                 offset = 243;
             else { // no quote, return Bid.Empty
-                return Bid.Empty;
+                return BidAsk.Empty;
             }
 
             // The price here is only a signed 2-byte delta; the full price is rebuilt below from
@@ -161,7 +161,7 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy {
             else if (indx == BID_ASK_COUNT && Ask5Price != NoNum)
                 offset = 249;
             else { // no quote, return Bid.Empty
-                return Bid.Empty;
+                return BidAsk.Empty;
             }
 
             int ask = BytePacker.unpack2ByteSigned(myRawData, offset);

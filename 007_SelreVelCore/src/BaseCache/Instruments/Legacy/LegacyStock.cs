@@ -216,7 +216,7 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy
                 return delta;
             }
 
-            ServerConnection.ServerVersionInfo verInfo = UberMgr.Instance.CoreMain.ConInfo.ConnectedServerVersion;
+            API.ServerConnection.ServerVersionInfo verInfo = UberMgr.Instance.CoreMain.ConInfo.ConnectedServerVersion;
             // In delta mode, a missing server version or a build below 100 yields MaxBidAskDelta
             // instead of reading the extension word.
             if ((verInfo == null) || (verInfo.BuildNumber < 100))

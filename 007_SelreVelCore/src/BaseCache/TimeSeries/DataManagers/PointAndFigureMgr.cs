@@ -296,6 +296,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers
 			/// </summary>
 			ERROR = ~0,
 			NO_CHANGE = 0,
+			NONE = NO_CHANGE,
 			/// <summary>
 			/// NEW_BAR_ADDED is returned alone; the other values may be OR-ed together.
 			/// </summary>

@@ -21,6 +21,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers
         internal enum ChangedVals
         {
             NO_CHANGE = 0,
+            NONE = NO_CHANGE,
             NEW_BAR_ADDED = 1,
             HIGH_CHANGED = 2,
             LOW_CHANGED = 4,

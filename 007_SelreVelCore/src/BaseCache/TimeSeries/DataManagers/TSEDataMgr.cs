@@ -520,7 +520,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers
 
                         // A one-minute external bar updated at its own bar time already is the
                         // whole bar, so no minutes are added.
-                        if ((tseExtBar.BarWidthType == (int)BarWidthType.MINUTES) && (tseExtBar.BarWidthVal == 1) &&
+                        if ((tseExtBar.BarWidthType == (int)BarWidthVal.BarWidthType.MINUTE) && (tseExtBar.BarWidthVal == 1) &&
                             (curBarTime == tseExtBar.LastTimeUpdate))
                         {
                             return resultBar;

@@ -39,7 +39,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers
         {
             try
             {
-                SelreVel.Core.API.BarCaches.BarCache bc = inst.ZeroMinuteCache;
+                SelreVel.Core.BaseCache.BarCacheHandler.BarCache bc = inst.ZeroMinuteCache;
 
                 // maxVol only limits a bar's volume in EQUIVOL mode. For the other width types it
                 // is set to int.MaxValue, so no volume cap applies.
