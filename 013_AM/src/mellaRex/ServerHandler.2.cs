@@ -8,29 +8,25 @@ using System.Text.RegularExpressions;
 using CommandLine;
 using CommandLine.Text;
 using AM.SelreVel.Core.Msg;
-using AM.SelreVel.Core.MetaData;
-using AM.SelreVel.Core.Log;
 using AM.SelreVel.Core.Util;
 using AM.SelreVel.Core.API.XTicker;
 using System.ComponentModel;
 using System.Drawing;
-using AM.SelreVel.Core.IFF;
-using AM.SelreVel.IO;
+using SelreVel.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using mellaRex;
 using BrareLor;
 using System.Data;
-using mellaRex.Web.WebEntity.JACCEntity;
-using mellaRex.Web.WebEntity.VandaEntity;
-using mellaRex.Web.WebAdmin;
 using CefSharp;
-using ITSNS;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Net.NetworkInformation;
 using ELNODOR.ChartAdapter;
 using velritix;
+using asapClientRqst = AM.SelreVel.Core.Msg.asapClientRqst;
+using asapServerResp = AM.SelreVel.Core.Msg.asapServerResp;
+using asapNotice = AM.SelreVel.Core.Msg.asapNotice;
 
 namespace mellaRex
 {
@@ -219,10 +215,10 @@ namespace mellaRex
             smsg.MetaData = Metadata;
 
             // When serialisation returns null, the subscription is not sent at all.
-            Metadata = TSNS.JSONTools.ObjectToJSON(smsg, out emsg);
+            Metadata = TSNS.JSONTools.ObjectToJSON(smsg, ref emsg);
             if (Metadata == null)
                 return;
-            ITSNS.ProviderEndDeviceRequest request = new ProviderEndDeviceRequest();
+            BlackboxRequest request = new BlackboxRequest();
             request.IsLast = true;
             request.RequestID = Guid.NewGuid().ToString("N");
             request.IsCompress = false;

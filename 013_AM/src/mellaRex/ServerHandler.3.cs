@@ -1,13 +1,9 @@
 using AM.SelreVel.Core;
-using AM.SelreVel.Core.API.Chart;
-using AM.SelreVel.Core.API.Exchange;
+using SelreVel.Core.API.Exchange;
 using AM.SelreVel.Core.API.Instruments;
-using AM.SelreVel.Core.API.Msg.CQ;
 using AM.SelreVel.Core.API.ThaiNews;
-using AM.SelreVel.Core.API.TIS.Request;
 using AM.SelreVel.Core.BaseCache;
 using AM.SelreVel.Core.BaseCache.BarCacheHandler;
-using AM.SelreVel.Core.BaseCache.Data;
 using AM.SelreVel.Core.BaseCache.Instruments;
 using AM.SelreVel.Core.Msg;
 using AM.SelreVel.Core.Msg.asapClientRqst;
@@ -15,7 +11,7 @@ using AM.SelreVel.Core.Msg.asapNotice;
 using AM.SelreVel.Core.Msg.asapServerResp;
 using AM.SelreVel.Core.TimeServices;
 using AM.SelreVel.Core.Util;
-using AM.SelreVel.IO;
+using SelreVel.IO;
 using BrareLor;
 using System;
 using System.Collections;
@@ -24,6 +20,7 @@ using System.Diagnostics;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using TQHilite = SelreVel.Core.API.ThaiNews.TQHilite;
 
 namespace mellaRex
 {

@@ -3,15 +3,11 @@ using System.IO;
 using System.Collections.Generic;
 using System.Threading;
 using AM.SelreVel.Core.API.Util;
-using AM.SelreVel.Core.API.PortData;
 using AM.SelreVel.Core.BaseCache;
-using AM.SelreVel.IO;
-using AM.SelreVel.Core.Math;
+using SelreVel.IO;
 using AM.SelreVel.Core.Msg.asapClientRqst;
 using AM.SelreVel.Core.Msg.asapServerResp;
 using AM.SelreVel.Core.Msg.asapNotice;
-using AM.SelreVel.Conn.ProxyTcp;
-using AM.SelreVel.SQLiteEntity.Interface;
 using Newtonsoft.Json;
 using System.Text;
 using CefSharp;
@@ -19,13 +15,9 @@ using CefSharp.WinForms;
 using CefSharp.Internals;
 using BrareLor;
 using AM.SelreVel.Core.Util;
-using AM.SelreVel.Core.Util.CSV;
-using AM.SelreVel.Core.Msg.asapClientReport;
-using AM.SelreVel.Core.Msg.asapClientRqst.FlowBoard;
-using AM.SelreVel.Core.Msg.asapClientRqst.Indice.AlertIndice;
-using AM.SelreVel.Core.Msg.asapClientRqst.BigLot.WebChart;
 using AM.SelreVel.Core.API.ThaiNews;
 using AM.SelreVel.Core.API;
+using BarCacheHandler = AM.SelreVel.Core.BaseCache.BarCacheHandler;
 
 namespace mellaRex
 {

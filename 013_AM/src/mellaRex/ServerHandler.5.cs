@@ -5,16 +5,16 @@ using AM.SelreVel.Core.Msg.asapServerResp;
 using AM.SelreVel.Core.Msg.asapClientRqst;
 using AM.SelreVel.Core.Msg;
 using AM.SelreVel.Core.API;
-using AM.SelreVel.Core.Msg.asapServerResp.asapSrvrPriceMsgs;
 using AM.SelreVel.Core.BaseCache.BarCacheHandler;
 using AM.SelreVel.Core.BaseCache.Instruments;
-using AM.SelreVel.Core.API.BarCaches;
+using SelreVel.Core.API.BarCaches;
 using AM.SelreVel.Core.API.Price;
 using AM.SelreVel.Core.BaseCache;
 using AM.SelreVel.Core.API.TimeServices;
 using AM.SelreVel.Core.API.Instruments;
 using AM.SelreVel.Core.API.TSC;
 using BrareLor;
+using BarCacheHandler = AM.SelreVel.Core.BaseCache.BarCacheHandler;
 
 namespace mellaRex
 {

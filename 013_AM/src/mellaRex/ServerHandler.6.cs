@@ -1,23 +1,17 @@
 using AM.SelreVel.Core.API;
-using AM.SelreVel.Core.API.BarCaches;
+using SelreVel.Core.API.BarCaches;
 using AM.SelreVel.Core.API.TimeServices;
 using AM.SelreVel.Core.API.TSC;
-using AM.SelreVel.Core.API.Util.InstEnums;
+using static AM.SelreVel.Core.API.Util.InstEnums;
 using AM.SelreVel.Core.BaseCache;
 using AM.SelreVel.Core.BaseCache.BarCacheHandler;
 using AM.SelreVel.Core.BaseCache.Instruments;
 using AM.SelreVel.Core.Msg;
 using AM.SelreVel.Core.Msg.asapClientRqst;
 using AM.SelreVel.Core.Msg.asapServerResp;
-using AspenAdapter;
-using AspenChartAdapter.GraphicsControl.Main;
-using AspenChartAdapter.GraphicsControl.Main.Util;
 using CefSharp;
 using CommandLine;
 using BrareLor;
-using BrareLor.Common.Logger;
-using BrareLor.Common.ModuleMessage;
-using BrareLor.Common.ModuleReponse;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -27,8 +21,6 @@ using System.Linq;
 using System.Management;
 using System.Web;
 using System.Windows.Forms;
-using Util;
-using static mellaRex.AbcNews;
 
 namespace mellaRex
 {

@@ -4,37 +4,22 @@ using System.Text;
 using System.Globalization;
 using System.IO;
 using System.Collections;
-using AM.SelreVel.IO;
+using SelreVel.IO;
 using AM.SelreVel.Core.BaseCache.BarCacheHandler;
 using AM.SelreVel.Core.BaseCache.Instruments;
 using AM.SelreVel.Core.Msg.asapClientRqst;
 using AM.SelreVel.Core.Msg.asapServerResp;
 using AM.SelreVel.Core.Msg;
 using AM.SelreVel.Core.API.Util;
-using AM.SelreVel.Core.API.Scheduling;
 using AM.SelreVel.Core.API.Instruments;
-using AM.SelreVel.Core.API.Logging;
-using AM.SelreVel.Core.API.Client;
 using AM.SelreVel.Core.API.Price;
 using AM.SelreVel.Core.BaseCache.Instruments.Legacy;
 using BrareLor;
+using AM.SelreVel.Core.BaseCache;
 namespace mellaRex
 {
-    public class ServerHandler
+    public partial class ServerHandler
     {
-        string m_strLoginName;
-        #region Member Variables
-        internal ClientSession ClientSession { get; set; }
-        private ClientDataResponse response;
-        private readonly CultureInfo _enUS = CultureInfo.GetCultureInfo("en-US");
-        private Dictionary<QMacrosRqst, QMacroBuilder> qMacroSet;
-        private readonly InstrumentCollection instCollection = new InstrumentCollection();
-        private List<string> _symbolStaleColletion = new List<string>();
-        private QMacroCollection _qMacroCollection = new QMacroCollection();
-        private int _numberOfSymbolStale = 0;
-        private IDictionary<int, MultiFindBatchElement> multiFindMap;
-        private int nextMultiFindID;
-        #endregion
 
         #region setGetBarRespTimeSeries
         /// <summary>

@@ -8,7 +8,6 @@ using AM.SelreVel.Core.Msg;
 using AM.SelreVel.Core.Msg.asapClientRqst;
 using AM.SelreVel.Core.BaseCache;
 using AM.SelreVel.Core.Msg.asapServerResp;
-using AM.SelreVel.Core.Util.Security;
 using AM.SelreVel.Core.Util;
 using System.IO;
 using AM.SelreVel.Core.API.FFPage;
@@ -16,7 +15,7 @@ using AM.SelreVel.Core.API.ThaiNews;
 using System.Globalization;
 
 using AM.SelreVel.Core.Msg.asapNotice;
-using AM.SelreVel.IO;
+using SelreVel.IO;
 using ELNODOR.ChartAdapter;
 using ELNODOR.ChartAdapter.Message;
 using System.Net.Sockets;
@@ -24,6 +23,8 @@ using BrareLor;
 
 using CefSharp;
 using CefSharp.WinForms;
+using BarCacheHandler = AM.SelreVel.Core.BaseCache.BarCacheHandler;
+using FFPageHolder = SelreVel.Core.API.FFPage.FFPageHolder;
 
 namespace mellaRex
 {
