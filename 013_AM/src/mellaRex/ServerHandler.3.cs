@@ -20,7 +20,6 @@ using System.Diagnostics;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using TQHilite = SelreVel.Core.API.ThaiNews.TQHilite;
 
 namespace mellaRex
 {
@@ -80,7 +79,7 @@ namespace mellaRex
 
             serverExchangeInfoRetryCount = 0;
 
-            if (ExchangeCollection.Instance.Parse(resp))
+            if (ExchangeCollection.Instance.Parse(new global::SelreVel.Core.Msg.asapServerResp.GetExchangeInfoResp(resp.Bytes)) == 1)
             {
                 Console.WriteLine("Parse exchange info");
                 return true;

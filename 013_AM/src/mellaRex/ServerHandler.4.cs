@@ -18,6 +18,7 @@ using AM.SelreVel.Core.Util;
 using AM.SelreVel.Core.API.ThaiNews;
 using AM.SelreVel.Core.API;
 using BarCacheHandler = AM.SelreVel.Core.BaseCache.BarCacheHandler;
+using TSC = AM.SelreVel.Core.API.TSC;
 
 namespace mellaRex
 {
@@ -93,7 +94,7 @@ namespace mellaRex
             // A news ID that does not parse as hex is answered locally with error -1 through the
             // message event and is never sent to the server. The method returns 0 whether the
             // request was rejected or sent.
-            if (AM.SelreVel.Core.Util.HexUtils.HexToByteArray(strNEWSID) == null)
+            if (HexUtils.HexToByteArray(strNEWSID) == null)
             {
                 StoryResponse resp = new StoryResponse();
                 resp.ErrorCode = -1;
@@ -112,7 +113,7 @@ namespace mellaRex
 
             // The hex ID is parsed a second time here. The value checked above is not reused.
             var stoyreq = new TQStoryRqst(NewsClientID, nSessionID, nSEQ,
-                AM.SelreVel.Core.Util.HexUtils.HexToByteArray(strNEWSID),
+                HexUtils.HexToByteArray(strNEWSID),
                 bSupportHTML,
                 bSupportHighlight,
                 bSupportCompanies,

@@ -25,7 +25,7 @@ namespace mellaRex
             // The reply carries its originating request, and that request object is the key into
             // both per-request dictionaries used below.
             var _getRqst = (GetBarsNativeRqst)resp.Rqst;
-            AM.SelreVel.Core.BaseCache.Instruments.Instrument inst = instCollection.Find(_getRqst.InstID);
+            AM.SelreVel.Core.BaseCache.Instrument inst = instCollection.Find(_getRqst.InstID);
             // A system-level failure ends the request. It is removed from the pending list and the
             // instrument is told the request ID is fulfilled, so nothing waits on it. Return code
             // 107 gets its own extra handling on both error paths.

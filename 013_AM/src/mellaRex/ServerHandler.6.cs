@@ -2,7 +2,7 @@ using AM.SelreVel.Core.API;
 using SelreVel.Core.API.BarCaches;
 using AM.SelreVel.Core.API.TimeServices;
 using AM.SelreVel.Core.API.TSC;
-using static AM.SelreVel.Core.API.Util.InstEnums;
+using static SelreVel.Core.API.Util.InstEnums;
 using AM.SelreVel.Core.BaseCache;
 using AM.SelreVel.Core.BaseCache.BarCacheHandler;
 using AM.SelreVel.Core.BaseCache.Instruments;
@@ -274,11 +274,11 @@ namespace mellaRex
 					{
 						if (InstEnums.IsNotANumber(bar.TicksOrVol))
 						{
-							bar.TicksOrVol = timeAndSales.Size;
+							bar.TicksOrVol = (int)timeAndSales.Size;
 						}
 						else
 						{
-							bar.TicksOrVol += timeAndSales.Size;
+							bar.TicksOrVol += (int)timeAndSales.Size;
 						}
 					}
 				}

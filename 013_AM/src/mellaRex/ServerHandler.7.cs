@@ -201,7 +201,7 @@ namespace mellaRex
             }
             // Sent outside the lock, and baseInst is never null here because it is either found or
             // created above.
-            GetSymbolRqst getSymbolRqst = new GetSymbolRqst(strSymbol.ToUpper(), baseInst.Id, isSendResponseToClient);
+            GetSymbolRqst getSymbolRqst = new GetSymbolRqst(strSymbol.ToUpper(), baseInst.Id, isSendResponseToClient, null);
             SendDataToServer(getSymbolRqst);
             return 0;
         }
@@ -513,7 +513,7 @@ namespace mellaRex
             }
             else if (inst.InstData == null && !isGetFund)
             {
-                GetContractRqst rqtContract = new GetContractRqst(inst.LookupInum, false, true, inst.Id);
+                GetContractRqst rqtContract = new GetContractRqst(inst.LookupInum, false, true, inst.Id, false, null);
                 SendDataToServer(rqtContract);
             }
             else

@@ -348,7 +348,7 @@ namespace mellaRex
                 //2. check if we need to get entire update from server
                 if (newbid == null)
                 {
-                    GetContractRqst getcon = new GetContractRqst(baseInst.LookupInum, false, true, baseInst.Id, false);
+                    GetContractRqst getcon = new GetContractRqst(baseInst.LookupInum, false, true, baseInst.Id, false, null);
                     SendDataToServer(getcon);
                     return false;
                 }
@@ -360,7 +360,7 @@ namespace mellaRex
                 }
 
                 //3. update field
-                bool bModified = baseInst.ApplyInstUpdate(newbid, false);
+                bool bModified = baseInst.ApplyInstUpdate(newbid, false, false);
                 if (!bModified)
                 {
                     // When an update changes nothing, the instrument is marked stale and refreshed
@@ -369,7 +369,7 @@ namespace mellaRex
                     if (baseInst.State != InstState.STALE_DATA)
                     {
                         baseInst.SetStaleData("Stale");
-                        GetContractRqst getcon = new GetContractRqst(baseInst.LookupInum, false, true, baseInst.Id, false);
+                        GetContractRqst getcon = new GetContractRqst(baseInst.LookupInum, false, true, baseInst.Id, false, null);
                         SendDataToServer(getcon);
                     }
                     return false;
@@ -439,13 +439,13 @@ namespace mellaRex
                 }
 
                 //2. update field
-                bool bModified = baseInst.ApplyInstUpdate(newbid, false);
+                bool bModified = baseInst.ApplyInstUpdate(newbid, false, false);
                 if (!bModified)
                 {
                     if (baseInst.State != InstState.STALE_DATA)
                     {
                         baseInst.SetStaleData("Stale");
-                        GetContractRqst getcon = new GetContractRqst(baseInst.LookupInum, false, true, baseInst.Id, false);
+                        GetContractRqst getcon = new GetContractRqst(baseInst.LookupInum, false, true, baseInst.Id, false, null);
                         SendDataToServer(getcon);
                     }
                     return false;

@@ -25,6 +25,7 @@ using CefSharp;
 using CefSharp.WinForms;
 using BarCacheHandler = AM.SelreVel.Core.BaseCache.BarCacheHandler;
 using FFPageHolder = SelreVel.Core.API.FFPage.FFPageHolder;
+using FFResponseEventArgs = SelreVel.Core.API.FFPage.FFResponseEventArgs;
 
 namespace mellaRex
 {
@@ -559,7 +560,7 @@ namespace mellaRex
         {
             // Page and page type are passed twice to the constructor. BtMode is cast straight to
             // the scan type without checking its range.
-            GetFFRqst ffRqst = new GetFFRqst(ffReq.Page, ffReq.PageType, new AM.SelreVel.Core.API.Util.BTSearchType((AM.SelreVel.Core.API.Util.BTSearchType.ScanType)ffReq.BtMode), ffReq.Page, ffReq.PageType);
+            GetFFRqst ffRqst = new GetFFRqst(ffReq.Page, ffReq.PageType, new BTSearchType((BTSearchType.ScanType)ffReq.BtMode), ffReq.Page, ffReq.PageType);
             ffRqst.RequestID = ffReq.RequestID;
             SendDataToServer(ffRqst);
         }
