@@ -8,6 +8,8 @@ namespace SelreVel.Core.Util
 		public const int MAX_FOUR_BYTE_2_TWO_BYTE_VAL = 3276750;
 		public const int TWO_BYTE_LEN = 2;
 		public const int FOUR_BYTE_LEN = 4;
+		public const int SHORT_LEN = TWO_BYTE_LEN;
+		public const int INT_LEN = FOUR_BYTE_LEN;
 
 		internal BytePacker()
 		{

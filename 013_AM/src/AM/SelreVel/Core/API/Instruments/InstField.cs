@@ -8,8 +8,8 @@ using System.Globalization;
 using AM.SelreVel.Core.API.Instruments;
 using mellaRex;
 using AM.SelreVel.Core.BaseCache.Instruments;
-using AM.SelreVel.Core.API.Price;
-using FieldType = AM.SelreVel.Core.API.Price.BaseFieldUpdate.FieldType;
+using SelreVel.Core.API.Price;
+using FieldType = SelreVel.Core.API.Price.BaseFieldUpdate.FieldType;
 
 namespace AM.SelreVel.Core.API.Instruments
 {

@@ -1,4 +1,4 @@
-using AM.SelreVel.Core.API.Price;
+using SelreVel.Core.API.Price;
 
 
 namespace AM.SelreVel.Core.API.Instruments

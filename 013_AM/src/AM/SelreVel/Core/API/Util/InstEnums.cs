@@ -1,4 +1,3 @@
-using AM.SelreVel.Core.API.Datafeed;
 
 namespace AM.SelreVel.Core.API.Util
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using AM.SelreVel.Core.API.Util;
-using AM.SelreVel.Core.API.BarCaches;
+using SelreVel.Core.API.BarCaches;
 using AM.SelreVel.Core.API.TSC;
 using static AM.SelreVel.Core.BaseCache.Instruments.BaseInst;
 using AM.SelreVel.Core.API.TimeServices;
@@ -16,6 +16,9 @@ namespace AM.SelreVel.Core.BaseCache.BarCacheHandler
     /// </summary>
     internal class BarCache : IBarCache
     {
+        /// <summary>Set while a change of this cache waits in a queue (IBarCache).</summary>
+        public bool InQueue { get; set; }
+
         BarWidthVal barWidthVal;
         PrimitiveBarWidth pbw;
         DateTimePairCache dateTimePairCache;

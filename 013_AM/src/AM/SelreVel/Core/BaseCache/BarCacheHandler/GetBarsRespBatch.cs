@@ -1,5 +1,4 @@
-using AM.SelreVel.Core.API.BarCaches;
-using AM.SelreVel.Core.API.Logging;
+using SelreVel.Core.API.BarCaches;
 using AM.SelreVel.Core.API.TSC;
 using AM.SelreVel.Core.Msg.asapClientRqst;
 using AM.SelreVel.Core.Msg.asapServerResp;

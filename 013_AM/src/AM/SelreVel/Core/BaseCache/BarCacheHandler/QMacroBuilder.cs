@@ -1,4 +1,3 @@
-using AM.SelreVel.Core.API.Logging;
 using AM.SelreVel.Core.API.Util;
 using AM.SelreVel.Core.Msg.asapServerResp;
 using AM.SelreVel.Core.Util;

@@ -6,13 +6,10 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.Threading;
-using AM.SelreVel.Core.API.BarCaches;
-using AM.SelreVel.Core.API.Exchange;
+using SelreVel.Core.API.BarCaches;
+using SelreVel.Core.API.Exchange;
 using AM.SelreVel.Core.API.Instruments;
-using AM.SelreVel.Core.API.Instruments.ObjLifetimeUtil;
-using AM.SelreVel.Core.API.Price;
-using AM.SelreVel.Core.API.BarCaches.BarConfiguration;
-using AM.SelreVel.Core.API.DataRetrieval;
+using SelreVel.Core.API.Price;
 using AM.SelreVel.Core.API.TimeServices;
 using AM.SelreVel.Core.API.Util;
 using AM.SelreVel.Core.BaseCache.Instruments.Legacy;
@@ -22,7 +19,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
     /// <summary>
     /// Generic instrument to move out of qquote; to prepare for architecture change
     /// </summary>
-    public abstract class BaseInst : IInstrument
+    public abstract class BaseInst
     {
         protected volatile InstrumentData instData = null;
         protected volatile FundamentalData fundData = null;
@@ -910,7 +907,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
                             // whichever field is being converted.
                             var esternTZ = instData.OpenCloseTimes[0].TZInfo;
 
-                            retVal1 = TimeField.TimeFieldFactory(milliSecFromMidnight, esternTZ, IsTZAdjustField(field), dtAnyDay);
+                            retVal1 = TimeField.TimeFieldFactory(milliSecFromMidnight, d => AspenTimeZoneInfo.ConvertToUTC(esternTZ, d), IsTZAdjustField(field), dtAnyDay);
                         }
                         else if (IsDateField(field))
                         {

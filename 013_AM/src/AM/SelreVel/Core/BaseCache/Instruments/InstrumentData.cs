@@ -1,6 +1,6 @@
-using AM.SelreVel.Core.API.BarCaches;
+using SelreVel.Core.API.BarCaches;
 using AM.SelreVel.Core.API.Instruments;
-using AM.SelreVel.Core.API.Price;
+using SelreVel.Core.API.Price;
 using AM.SelreVel.Core.API.Util;
 using System;
 using System.Collections.Generic;

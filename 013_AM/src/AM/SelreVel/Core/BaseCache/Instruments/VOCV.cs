@@ -6,6 +6,7 @@ using AM.SelreVel.Core.API.Holiday;
 using AM.SelreVel.Core.API.Util;
 using AM.SelreVel.Core.API.TimeServices;
 using AM.SelreVel.Core.Util;
+using SelreVel.Core.API.Util;
 
 namespace AM.SelreVel.Core.BaseCache.Instruments
 {

@@ -21,6 +21,10 @@ namespace AM.SelreVel.Core.Msg.asapClientRqst
         internal const int QDATA_OFFSET = 5;
         internal const int SEQ_NUM_OFFSET = 6;
         internal const int EXPANSION_OFFSET = 8;
+        /// <summary>A request's body starts after the 17-byte header.</summary>
+        internal const int SYNCH_MSG_OFFSET = 17;
+        /// <summary>The system return code the client fakes for a request that timed out.</summary>
+        internal const byte RTE_REQUEST_TIMEOUT = 3;
 
         internal const byte ZPAD = 0;
         #endregion

@@ -3,6 +3,7 @@ namespace AM.SelreVel.Core.Msg.asapClientRqst {
 	using System.Collections.Generic;
 	using AM.SelreVel.Core.API.Util;
 	using AM.SelreVel.Core.BaseCache.Instruments;
+	using AM.SelreVel.Core.BaseCache;
 	using AM.SelreVel.Core.Msg;
 	
 	

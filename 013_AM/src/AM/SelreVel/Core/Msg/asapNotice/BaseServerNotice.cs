@@ -22,6 +22,8 @@ namespace AM.SelreVel.Core.Msg.asapNotice
 
 		// Any rt_notice may add up to 16 bytes of additional info.
 		internal const int EXPANSION_OFFSET = 8;
+		/// <summary>A notice's body starts after the 17-byte header.</summary>
+		internal const int NOTICE_DATA_OFFSET = 17;
 
 		internal override string MsgName {
 			get {

@@ -12,6 +12,9 @@ namespace AM.SelreVel.Core.Msg.asapServerResp
         internal const int SERVICE_RET_CODE_OFFSET = 5;
         internal const int SEQNUM_OFFSET = 6;
         internal const int EXPANSION_OFFSET = 8;
+        /// <summary>A reply's body starts after the 17-byte header (the return codes are in it).</summary>
+        internal const int ASAP_ASSIGNED_LEN = 17;
+        internal const int RTN_LEN = ASAP_ASSIGNED_LEN;
 
         internal const int SERVICE_RET_CODE_MASK = 0xFE;
         internal const int SERVICE_RET_CODE_SHIFT = 1;

@@ -17,11 +17,11 @@ namespace SelreVel.Core.API.Price
         /// </summary>
         private int tod = Int32.MinValue; //Starts with bad tod!
 
-        public TimeField(DateTime time, bool isDateField):base(FieldType.TIME) {
+        public TimeField(DateTime time, bool isDate):base(FieldType.TIME) {
             this.time = time;
-            this.isDateField = isDateField;
+            this.isDateField = isDate;
             // Date-only fields are never time-zone adjusted by default.
-            this.isTZAdjustField = !isDateField;
+            this.isTZAdjustField = !isDate;
         }
 
         /// <summary>
@@ -41,6 +41,14 @@ namespace SelreVel.Core.API.Price
         /// is converted to UTC.
         /// </summary>
         public static TimeField TimeFieldFactory(int tod, AspenTimeZoneInfo tz, bool isTZAdjust, DateTime curDate) {
+            return TimeFieldFactory(tod, d => AspenTimeZoneInfo.ConvertToUTC(tz, d), isTZAdjust, curDate);
+        }
+
+        /// <summary>
+        /// As above, with the trading zone given by its conversion to UTC (the program's core copy
+        /// holds its own time zone class).
+        /// </summary>
+        public static TimeField TimeFieldFactory(int tod, Func<DateTime, DateTime> toUTC, bool isTZAdjust, DateTime curDate) {
             // Zero, negative and 1440-or-more are treated as unknown, so midnight itself also
             // yields Gap.
             if (tod >= 1440 || tod <= 0) {  //Time for this field isn't known/bad
@@ -54,7 +62,7 @@ namespace SelreVel.Core.API.Price
                     DateTime curDateStart = (curDate.Date).AddMinutes(tod);
 
                     // Convert from "trading" timezone into standard UTC time before saving in instrument...
-                    curDateStart = AspenTimeZoneInfo.ConvertToUTC(tz, curDateStart);
+                    curDateStart = toUTC(curDateStart);
 
                     // Stores the original tod next to the UTC instant, so TOD still reports
                     // trading-zone minutes.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using AM.SelreVel.Core.API.SessionServices.EntityInterfaces;
 using AM.SelreVel.Core.API.TimeServices;
 using AM.SelreVel.Core.BaseCache.Instruments;
 using AM.SelreVel.Core.Util;

@@ -5,7 +5,7 @@ using System.Text;
 using AM.SelreVel.Core.API;
 using AM.SelreVel.Core.API.Util;
 using AM.SelreVel.Core.API.Instruments;
-using AM.SelreVel.Core.API.BarCaches;
+using SelreVel.Core.API.BarCaches;
 using AM.SelreVel.Core.API.TimeServices;
 using AM.SelreVel.Core.Msg.FlexNetNotice;
 using AM.SelreVel.Core.Util;
@@ -404,7 +404,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
         }
 
 
-        private static AM.SelreVel.Core.API.Util.ByteArraySet byteArraySet
+        private static ByteArraySet byteArraySet
             = new API.Util.ByteArraySet(MtabSetSize, MTAB_BLK_SZ);
         /// <summary>
         /// The pool is created with 4 arrays of 512 bytes each.
@@ -1839,7 +1839,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
             BytePacker.pack2ByteNum(myRawData, VLTY_OFFSET, value);
         }
 
-        public override AM.SelreVel.Core.API.Util.InstEnums.TradeRules TradeRules {
+        public override InstEnums.TradeRules TradeRules {
             get { return (API.Util.InstEnums.TradeRules)BytePacker.unpack2ByteNum(myRawData, TRULE_OFFSET); }
         }
 

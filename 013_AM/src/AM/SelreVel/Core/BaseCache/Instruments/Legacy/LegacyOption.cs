@@ -96,7 +96,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
 		{
 			get { return strike_scale & SCALE_MASK;}
 		}
-		internal override void SetStrikeScale(API.Util.InstEnums.ScaleFactors value)
+		internal override void SetStrikeScale(InstEnums.ScaleFactors value)
 		{
 			// Only bits 0-4 are replaced and the flag bits 5-7 are kept. The cache and the raw
 			// bytes are updated together so they stay equal.
@@ -301,7 +301,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
 			set { BytePacker.pack2ByteNum(myRawData, DIV_TYPE_OFFSET, value<<14); }
 		}
 
-		protected override AM.SelreVel.Core.API.Instruments.Dividend getDividend(int indx)
+		protected override Dividend getDividend(int indx)
 		{
 			// The same four bytes at DIV_OFFSET are read twice, once as two 2-byte numbers and
 			// once as a single float.
@@ -311,7 +311,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
 				BitConverter.ToSingle(myRawData, DIV_OFFSET));
 		}
 
-		protected override AM.SelreVel.Core.API.Instruments.BidAsk getStockBid(int indx)
+		protected override BidAsk getStockBid(int indx)
 		{
 			// indx must be 0-5 to stay inside the bid block. For example, indx 2 gives 239+12=251.
 			int offset = BID2_OFFSET+indx*BID_ASK_LEN;
@@ -328,7 +328,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
 		}
 
 	
-		protected override AM.SelreVel.Core.API.Instruments.BidAsk getStockAsk(int indx)
+		protected override BidAsk getStockAsk(int indx)
 		{
 			int offset = ASK2_OFFSET+indx*BID_ASK_LEN;
 			int delta = BytePacker.unpack2ByteSigned(myRawData, offset);

@@ -1,4 +1,4 @@
-using AM.SelreVel.Core.API.Price;
+using SelreVel.Core.API.Price;
 using AM.SelreVel.Core.API.TSC;
 using System;
 using System.Collections.Generic;
