@@ -8,7 +8,6 @@ using AM.SelreVel.Core.API;
 using AM.SelreVel.Core.BaseCache.BarCacheHandler;
 using AM.SelreVel.Core.BaseCache.Instruments;
 using SelreVel.Core.API.BarCaches;
-using AM.SelreVel.Core.API.Price;
 using AM.SelreVel.Core.BaseCache;
 using AM.SelreVel.Core.API.TimeServices;
 using AM.SelreVel.Core.API.Instruments;

@@ -12,7 +12,6 @@ using AM.SelreVel.Core.Msg.asapServerResp;
 using AM.SelreVel.Core.Msg;
 using AM.SelreVel.Core.API.Util;
 using AM.SelreVel.Core.API.Instruments;
-using AM.SelreVel.Core.API.Price;
 using AM.SelreVel.Core.BaseCache.Instruments.Legacy;
 using BrareLor;
 using AM.SelreVel.Core.BaseCache;

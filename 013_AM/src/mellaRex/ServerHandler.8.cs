@@ -5,7 +5,6 @@ using System.Linq;
 using AM.SelreVel.Core.BaseCache;
 using AM.SelreVel.Core.BaseCache.Instruments;
 using AM.SelreVel.Core.API.Instruments;
-using AM.SelreVel.Core.API.Price;
 using AM.SelreVel.Core.API.Util;
 using AM.SelreVel.Core.Msg;
 using AM.SelreVel.Core.Msg.asapClientRqst;
