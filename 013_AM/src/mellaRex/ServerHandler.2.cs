@@ -194,7 +194,7 @@ namespace mellaRex
 					    {"AppVersion", Assembly.GetExecutingAssembly().GetName().Version.ToString()} ,
 					    {"AppPath", Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)} ,
 					    {"AGChartVersion", AGChartInfo.GetVersion() } ,
-					    {"ScreenResolution", string.Format("{0}x{1}", System.Windows.SystemParameters.PrimaryScreenWidth, System.Windows.SystemParameters.PrimaryScreenHeight)},
+					    {"ScreenResolution", string.Format("{0}x{1}", System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width, System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height)},
 					    {"IPAddress", cs.DeviceEndPoint()},
 					    {"DeviceType", "PC"}
 					};

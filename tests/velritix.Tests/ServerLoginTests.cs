@@ -1,0 +1,117 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Windows.Forms;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace velritix.Tests
+{
+    /// <summary>
+    /// Login through ServerHandler and its CClientSocket to the stand-in server (stubs/Server, started
+    /// here on a free port of 127.0.0.1): the page's LoginRequest is validated (service 75), the page
+    /// gets a LoginResponse with the server's feature bits and profile, and then the server info.
+    /// A wrong password gives the code the program maps a rejected login to. Runs under Xvfb.
+    /// </summary>
+    public class ServerLoginTests : IDisposable
+    {
+        private readonly Process _server;
+        private readonly int _port;
+
+        public ServerLoginTests()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            _port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            string dir = Path.GetDirectoryName(typeof(ServerLoginTests).Assembly.Location);
+            string root = dir;
+            while (!Directory.Exists(Path.Combine(root, "stubs", "Server", "data")))
+                root = Path.GetDirectoryName(root);
+            _server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"",
+                Path.Combine(root, "stubs", "Server", "bin", "Release", "Server.exe"), _port, Path.Combine(root, "stubs", "Server", "data")))
+            { UseShellExecute = false, RedirectStandardOutput = true });
+            Stopwatch sw = Stopwatch.StartNew();
+            while (sw.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                try { new TcpClient("127.0.0.1", _port).Close(); return; }
+                catch (SocketException) { System.Threading.Thread.Sleep(200); }
+            }
+        }
+
+        public void Dispose()
+        {
+            _server.Kill();
+        }
+
+        private static JsHandler StartWindow(out Form1 form)
+        {
+            form = new Form1();
+            form.Show();
+            return (JsHandler)typeof(Form1).GetField("_jsHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        /// <summary>The password as the page sends it (the program's own XOR coding, applied twice is none).</summary>
+        private static string PagePassword(Form1 form, string password)
+        {
+            string key = (string)typeof(Form1).GetField("ENCODE_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            return (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { key, password });
+        }
+
+        private static string PollFor(JsHandler page, string type)
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            while (sw.Elapsed < TimeSpan.FromSeconds(40))
+            {
+                string msg = page.webGetMessageFromClient();
+                if (msg != null && msg.Contains(type))
+                    return msg;
+                Application.DoEvents();
+            }
+            return null;
+        }
+
+        private string Login(JsHandler page, Form1 form, string login, string password)
+        {
+            page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.LoginRequest, BrareLor\",\"ClientSessionID\":\"t-login\",\"LoginName\":"
+                + JsonConvert.ToString(login) + ",\"Password\":" + JsonConvert.ToString(PagePassword(form, password))
+                + ",\"WSA_Url\":\"127.0.0.1:" + _port + "\",\"MetaData\":{}}");
+            return PollFor(page, "BrareLor.LoginResponse, BrareLor");
+        }
+
+        [Fact]
+        public void LoginHandsThePageTheServersFeatureBitsProfileAndInfo()
+        {
+            Form1 form;
+            JsHandler page = StartWindow(out form);
+            string reply = Login(page, form, "DEMO", "demo123");
+            Assert.NotNull(reply);
+            Assert.Contains("\\\"ErrorCode\\\":0,", reply);
+            Assert.Contains("\\\"FeatureBits\\\":8319", reply);
+            Assert.Contains("\\\"Profile\\\":\\\"STANDARD\\\"", reply);
+
+            page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.GetServerInfoRequest, BrareLor\",\"ClientSessionID\":\"t-login\"}");
+            string info = PollFor(page, "BrareLor.GetServerInfoResponse, BrareLor");
+            Assert.NotNull(info);
+            Assert.Contains("STANDIN", info);
+        }
+
+        [Fact]
+        public void RejectedPasswordAndUnknownUserGiveTheLoginErrorCode()
+        {
+            Form1 form;
+            JsHandler page = StartWindow(out form);
+            string reply = Login(page, form, "DEMO", "wrong");
+            Assert.NotNull(reply);
+            Assert.Contains("\\\"ErrorCode\\\":-2,", reply);
+            Assert.Contains("Username or Password Invalid", reply);
+
+            reply = Login(page, form, "NOBODY", "demo123");
+            Assert.NotNull(reply);
+            Assert.Contains("\\\"ErrorCode\\\":-2,", reply);
+        }
+    }
+}
