@@ -38,6 +38,12 @@ namespace SelreVel.Studies.Tests
             // Wilder, 3 bars: y = (price + 2 * last) / 3 from a seed of 2
             double w1 = (4 + 2 * 2) / 3.0, w2 = (6 + 2 * w1) / 3, w3 = (8 + 2 * w2) / 3, w4 = (10 + 2 * w3) / 3;
             Near(new[] { 2, w1, w2, w3, w4 }, MovingAverage.CalculateMovingAverage(x, MovingAverageType.WildersSmoothing, 3, 0, false));
+            // a period below 1 is a smoothing factor: 0.5 is the 3-bar exponential, and 3 bars for the others
+            Near(new[] { 2, 3, 4.5, 6.25, 8.125 }, MovingAverage.CalculateMovingAverage(x, MovingAverageType.Exponential, 0.5, 0, false));
+            Near(new[] { N, N, 4, 6, 8 }, MovingAverage.CalculateMovingAverage(x, MovingAverageType.Simple, 0.5, 0, false));
+            // an unknown type gives all NaN, a null input null
+            Near(new[] { N, N, N, N, N }, MovingAverage.CalculateMovingAverage(x, (MovingAverageType)99, 3, 0, false));
+            Assert.Null(MovingAverage.CalculateMovingAverage(null, MovingAverageType.Simple, 3, false));
             // without a delay given, a simple average hides its first `period` bars
             Near(new[] { N, N, N, 6, 8 }, MovingAverage.CalculateMovingAverage(x, MovingAverageType.Simple, 3, false));
 
@@ -140,6 +146,7 @@ namespace SelreVel.Studies.Tests
             Near(new[] { 3, N, 3, 2 }, Function.RMax(new double[] { 3, N, 2, 1 }, 2));
             Assert.Equal(2, MathEx.FindMin(a, 3, 2));
             Assert.Equal(2.0, MathEx.Avg(1, N, 3));
+            Assert.Throws<System.ArgumentOutOfRangeException>(() => MathEx.FindMax(a, 4, 2));
             // A crosses above B at index 2 and below at 3; the first bar has no previous one
             Near(new[] { N, 0, 1, -1 }, Function.Cross(new double[] { 1, 1, 3, 1 }, new double[] { 2, 2, 2, 2 }));
         }
