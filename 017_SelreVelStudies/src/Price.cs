@@ -8,8 +8,8 @@ namespace SelreVel.Studies
     /// </summary>
     internal static class Price
     {
-        public const int UP_COLOR = (int)ThemeColor.Green;
-        public const int DOWN_COLOR = (int)ThemeColor.Red;
+        public const int UP_COLOR = (int)ThemeColor.Up;
+        public const int DOWN_COLOR = (int)ThemeColor.Down;
         public const int FLAT_COLOR = (int)ThemeColor.Yellow;
     }
 }
