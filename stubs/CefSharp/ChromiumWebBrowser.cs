@@ -24,7 +24,7 @@ namespace CefSharp.WinForms
         private readonly PageBrowser _pageBrowser = new PageBrowser();
         private readonly ObjectRepository _repository = new ObjectRepository();
         private Thread _player;
-        private volatile bool _stopped;
+        private volatile int _generation;
 
         public ChromiumWebBrowser(string address)
         {
@@ -60,7 +60,7 @@ namespace CefSharp.WinForms
 
         public void Stop()
         {
-            _stopped = true;
+            _generation++;
         }
 
         public void ShowDevTools() { Write("devtools", "show"); }
@@ -90,7 +90,7 @@ namespace CefSharp.WinForms
 
         protected override void Dispose(bool disposing)
         {
-            _stopped = true;
+            _generation++;
             if (disposing && LifeSpanHandler != null)
                 LifeSpanHandler.OnBeforeClose(this, _pageBrowser);
             base.Dispose(disposing);
@@ -98,10 +98,9 @@ namespace CefSharp.WinForms
 
         private void Navigate()
         {
-            _stopped = true;
+            int generation = ++_generation;
             if (_player != null)
                 _player.Join(2000);
-            _stopped = false;
             string url = Address;
             Write("load", url);
             if (RequestHandler != null && RequestHandler.OnBeforeBrowse(this, _pageBrowser, _frame, new PageRequest { Url = url }, false, false))
@@ -109,7 +108,7 @@ namespace CefSharp.WinForms
             _frame.Url = url;
             if (_repository.Settings.LegacyBindingEnabled)
                 _repository.Resolve("Legacy");
-            _player = new Thread(() => Play(url)) { IsBackground = true, Name = "page" };
+            _player = new Thread(() => Play(url, generation)) { IsBackground = true, Name = "page" };
             _player.Start();
         }
 
@@ -125,7 +124,7 @@ namespace CefSharp.WinForms
         }
 
         // The page: frame loaded, then each scripted call, while a poller drains the program's queue.
-        private void Play(string url)
+        private void Play(string url, int generation)
         {
             FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs(_pageBrowser, _frame, 200));
             string path = ScriptPath(url);
@@ -141,9 +140,9 @@ namespace CefSharp.WinForms
             MethodInfo poll = callBackObj.GetType().GetMethod("webGetMessageFromClient");
             Thread poller = new Thread(() =>
             {
-                while (!_stopped)
+                while (generation == _generation)
                 {
-                    string msg = poll.Invoke(callBackObj, null) as string;
+                    string msg = Call(poll, callBackObj, null) as string;
                     if (msg != null)
                         Write("to page", msg);
                     else
@@ -155,7 +154,7 @@ namespace CefSharp.WinForms
             JavaScriptSerializer json = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
             foreach (string line in File.ReadAllLines(path))
             {
-                if (_stopped)
+                if (generation != _generation)
                     break;
                 if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#"))
                     continue;
@@ -165,11 +164,25 @@ namespace CefSharp.WinForms
                 string strParam = param as string ?? (param == null ? null : json.Serialize(param));
                 string fn = (string)call["fn"];
                 Write("page call", fn + " " + strParam);
-                send.Invoke(callBackObj, new object[] { fn, strParam });
+                Call(send, callBackObj, new object[] { fn, strParam });
                 object wait;
                 Thread.Sleep(call.TryGetValue("waitMs", out wait) ? Convert.ToInt32(wait) : 500);
             }
             Write("page", "end of script");
+        }
+
+        // A call that throws fails in the page, as in a browser, and the page goes on.
+        private static object Call(MethodInfo method, object target, object[] args)
+        {
+            try
+            {
+                return method.Invoke(target, args);
+            }
+            catch (TargetInvocationException ex)
+            {
+                Write("page error", method.Name + ": " + ex.InnerException);
+                return null;
+            }
         }
 
         private static void Write(string what, string text)
