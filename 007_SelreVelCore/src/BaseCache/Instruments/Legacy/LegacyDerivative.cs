@@ -1,7 +1,10 @@
 using SelreVel.Core.API.TimeServices;
 using SelreVel.Core.API.Util;
 using SelreVel.Core.Util;
+using static SelreVel.Core.API.Util.InstEnums;
 using System;
+using SelreVel.Framework.DataModel;
+using Price = SelreVel.Core.API.Price;
 
 namespace SelreVel.Core.BaseCache.Instruments.Legacy
 {
