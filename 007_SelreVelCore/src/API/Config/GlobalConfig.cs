@@ -9,7 +9,6 @@ using SelreVel.Core.API;
 using SelreVel.Core.API.Util;
 using SelreVel.Core.API.Main;
 using SelreVel.Core.API.GlobalEvent;
-using SelreVel.Framework.Util;
 
 namespace SelreVel.Core.API.Config
 {
@@ -764,7 +763,7 @@ namespace SelreVel.Core.API.Config
                         // to 20 KB. For example, 350 bytes written gives a 350-byte array.
                         byte[] newBfr = new byte[memory.Position];
                         Array.Copy(bfr, newBfr, newBfr.Length);
-                        if (!aspenFile.WriteBytes(newBfr, ref response))
+                        if (!aspenFile.WriteBytes(newBfr, out response))
                         {
                             log.Error("Failed to write <" + cfgFile + "> : " + response);
                             return;

@@ -4,8 +4,6 @@ using System.Reflection;
 using SelreVel.Logging;
 using SelreVel.Core.API.BarCaches;
 using SelreVel.Core.API.Price;
-using SelreVel.Core.API.Relationships;
-using SelreVel.Core.API.Studies;
 using SelreVel.Core.API.TSC;
 using SelreVel.Core.BaseCache.BarCacheHandler;
 using SelreVel.Core.API.Util;
@@ -23,6 +21,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers
         internal enum ChangedVals
         {
             NO_CHANGE = 0,
+            NONE = NO_CHANGE,
             NEW_BAR_ADDED = 1,
             HIGH_CHANGED = 2,
             LOW_CHANGED = 4,
