@@ -2,7 +2,6 @@ using SelreVel.ApplicationModel;
 using SelreVel.Core.API.Main;
 using SelreVel.Core.API.ServerConnection;
 using SelreVel.Core.API.Util;
-using AM.SelreVel.Core.API.Util;
 using SelreVel.Logging;
 using System;
 using System.IO;
