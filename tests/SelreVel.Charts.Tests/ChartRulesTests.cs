@@ -1,14 +1,15 @@
 using System.Collections.Generic;
 using SelreVel.Charts;
 using SelreVel.Charts.Converters;
+using SelreVel.Charts.Models;
 using SelreVel.Studies;
 using DataSeriesConverter = SelreVel.Charts.Converters.DataSeriesConverter;
 using SelreVel.Windows.Media;
 using Xunit;
 
 // WPF-free rules the chart jobs rest on: the price-series and moving-average names a study request
-// carries (StudyConverter reads them through these converters), and the colours the chart gives
-// its expressions and candle layers.
+// carries (StudyConverter reads them through these converters), the colours the chart gives its
+// expressions and candle layers, and the chart-table template the table update reads.
 public class ChartRulesTests
 {
     [Fact]
@@ -59,5 +60,23 @@ public class ChartRulesTests
         var candles = new CandleStudyColors();
         Assert.Equal(ThemeColor.Yellow, candles.GetNextColor(new List<ThemeColor> { ThemeColor.Red }, ThemeColor.Blue));
         Assert.Equal(ThemeColor.Blue, candles.GetNextColor(new List<ThemeColor> { ThemeColor.Red, ThemeColor.Yellow, ThemeColor.Lime, ThemeColor.Green }, ThemeColor.Blue));
+    }
+
+    [Fact]
+    public void TableTemplateKeepsFieldsPerPanelAndStudyWithThePageTypeNumbers()
+    {
+        var t = new ChartTableTemplate();
+        t.AddField("MA", 1, 0, 0, "MA 10");
+        t.AddField("Ref", 1, 0, 3, null);
+        t.AddField("Scale", 2, 4, 6, null);
+
+        var fields = t.GetFieldList(1, 0);
+        Assert.Equal(new[] { "MA", "Ref" }, fields.ConvertAll(f => f.FieldName));
+        Assert.Equal(ChartTableFieldTemplate.FieldType.STUDY_DATA, fields[0].Type);
+        Assert.Equal("MA 10", fields[0].LineLabel);
+        Assert.Equal(ChartTableFieldTemplate.FieldType.BAR_WINDOW_REF_TIME, fields[1].Type);
+        Assert.Equal(ChartTableFieldTemplate.FieldType.GROUP_SCALE, Assert.Single(t.GetFieldList(2, 4)).Type);
+        Assert.Null(t.GetFieldList(1, 4));
+        Assert.Null(t.GetFieldList(3, 0));
     }
 }
