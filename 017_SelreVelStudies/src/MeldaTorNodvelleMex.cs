@@ -9,7 +9,6 @@ using System.ComponentModel;
 
 using SelreVel.Core.API.Price;
 using SelreVel.Utilities;
-using SelreVel.Windows.Serialization;
 using SelreVel.Windows.Media;
 using SelreVel.Studies.Properties;
 using SelreVel.Core.API.TSC;
