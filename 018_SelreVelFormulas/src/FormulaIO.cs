@@ -160,7 +160,9 @@ namespace SelreVel.Formulas
             {
                 if(node is IAspenFile)
                 {
-                    var file = (IAspenFile)node;
+                    // Listings name a file by its bare name, so it is opened at its path in the
+                    // study folder, as LoadFormula does for formulas.
+                    var file = fileSystem.CreateFile(StudyDirectory + "/" + node.Name, out msg);
                     try
                     {
                         // A file that fails to deserialize is logged and skipped, so one bad study

@@ -10,31 +10,30 @@ using Xunit;
 namespace SelreVel.Formulas.Tests
 {
     /// <summary>
-    /// Formulas and formula studies stored, listed and read back through FormulaIO over a local
-    /// folder (the local file system takes paths relative to the current directory).
+    /// Formulas and formula studies stored, listed and read back through FormulaIO over the
+    /// client-data file system the core gives it, here kept in a local folder.
     /// </summary>
     public class FormulaIOTests : IDisposable
     {
-        readonly string oldDir = Environment.CurrentDirectory;
         readonly string dir = Path.Combine(Path.GetTempPath(), "formulas-" + Guid.NewGuid().ToString("N"));
         readonly CoreMain core = CoreManager.Instance.AddCore(new object());
+        readonly FolderClientDataHandler folder;
+        readonly IAspenFileSystem fs;
 
         public FormulaIOTests()
         {
-            Directory.CreateDirectory(dir);
-            Environment.CurrentDirectory = dir;
+            folder = new FolderClientDataHandler(dir);
+            fs = FileSystemManager.CreateServerFileSystem(folder);
         }
 
         public void Dispose()
         {
-            Environment.CurrentDirectory = oldDir;
-            Directory.Delete(dir, true);
+            if (Directory.Exists(dir)) Directory.Delete(dir, true);
         }
 
         [Fact]
         public void FormulasAndStudiesAreStoredListedAndReadBack()
         {
-            IAspenFileSystem fs = FileSystemManager.Instance.AspenFileSystem;
             var io = new FormulaIO(new FormulaManager(core), fs);
             Assert.True(fs.DirectoryExists(FormulaIO.FormulaDirectory));
             Assert.True(fs.DirectoryExists(FormulaIO.StudyDirectory));
@@ -63,10 +62,9 @@ namespace SelreVel.Formulas.Tests
         [Fact]
         public void AStudyFileThatDoesNotReadIsSkipped()
         {
-            IAspenFileSystem fs = FileSystemManager.Instance.AspenFileSystem;
             var io = new FormulaIO(new FormulaManager(core), fs);
             io.SaveStudy(new FormulaData { Name = "good", Code = "1" });
-            File.WriteAllText(Path.Combine(dir, FormulaIO.StudyDirectory, "bad"), "not a study");
+            folder.ClientDataWriteFile(0, FormulaIO.StudyDirectory + "/bad", new byte[] { 1, 2, 3 });
 
             var mgr = new FormulaManager(core);
             new FormulaIO(mgr, fs);

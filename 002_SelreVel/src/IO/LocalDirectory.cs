@@ -97,9 +97,9 @@ namespace SelreVel.IO
 				foreach (var info in dirInfo.GetFileSystemInfos())
 				{
 					if ((info.Attributes & FileAttributes.Directory) != 0)
-						list.Add( new LocalDirectory( info.FullName));
+						list.Add( new LocalDirectory( info.Name));
 					else
-						list.Add( new LocalFile( info.FullName));
+						list.Add( new LocalFile( info.Name));
 				}
 			}
 			catch (Exception ex)
