@@ -30,11 +30,14 @@ namespace SelreVel.Formulas.Tests
 
     public class FormulaEngineTests
     {
+        // One manager (one V8 runtime) for all tests: the engines' shared core script is compiled
+        // by the first runtime that runs it.
+        static readonly Lazy<FormulaManager> Manager = new Lazy<FormulaManager>(() => new FormulaManager(CoreManager.Instance.AddCore(new object())));
+
         [V8Fact]
         public void FormulaIsComputedOnBarsByV8()
         {
-            var mgr = new FormulaManager(CoreManager.Instance.AddCore(new object()));
-            var engine = new FormulaEngine(mgr, e => e.AddHostObject("fn", new Functions()));
+            var engine = new FormulaEngine(Manager.Value, e => e.AddHostObject("fn", new Functions()));
 
             var cache = new StudyCacheDynamic();
             cache.Calculate(new List<double> { 12, 14, 13 }, new List<double> { 10, 10, 11 }, new List<double> { 11, 12, 12 },
@@ -53,8 +56,7 @@ namespace SelreVel.Formulas.Tests
         [V8Fact]
         public void CompileAndRunErrorsStayOnTheFormula()
         {
-            var mgr = new FormulaManager(CoreManager.Instance.AddCore(new object()));
-            var engine = new FormulaEngine(mgr, null);
+            var engine = new FormulaEngine(Manager.Value, null);
 
             var bad = new FormulaScript { Name = "bad", Code = "function (" };
             engine.Evaluate(bad);
