@@ -26,15 +26,15 @@ namespace AM.SelreVel.Core.BaseCache {
         public bool unauthorizeSymbol = false;
 
         internal static int NoNum {
-	        get { return AM.SelreVel.Core.API.Util.InstEnums.NoNum;}
+	        get { return InstEnums.NoNum;}
         }
  
          internal static int SkipNum {
-            get { return AM.SelreVel.Core.API.Util.InstEnums.SkipNum;}
+            get { return InstEnums.SkipNum;}
         }
  
 	    internal static int MinNum {
-	        get { return AM.SelreVel.Core.API.Util.InstEnums.MinNum;}
+	        get { return InstEnums.MinNum;}
         }
  
 

@@ -15,6 +15,17 @@ namespace AM.SelreVel.Core.Msg
         internal const int SERVICE_CODE_LEN = 2;
 
         internal const int SSL_HDR_LEN = 6;
+        // The pseudo-SSL frame types (the core's VSPConstants) and subtypes.
+        internal const int CLIENT_SSL_MSG_TYPE = VSPConstants.ASAPC_OPEN_SSL_SESSION;
+        internal const int SERVER_SSL_MSG_TYPE = VSPConstants.ASAPC_CONFIRM_SSL_SESSION;
+        internal const int MSG_TYPE_ASYNC_REQ = CLIENT_SSL_MSG_TYPE;
+        internal const int MSG_TYPE_ASYNC_RESP = SERVER_SSL_MSG_TYPE;
+        internal const int SSL_OPEN_SESSION = 1;
+        internal const int SSL_SESSION_OPENED = 2;
+        internal const int SSL_SESSION_REJECTED = 3;
+        internal const int SSL_NO_PACKAGE = 4;
+        internal const int SSL_NO_RESOURCE = 5;
+        internal const int SSL_CLOSE_SESSION = 6;
 
         internal override string MsgName
         {

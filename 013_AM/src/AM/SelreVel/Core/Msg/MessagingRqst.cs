@@ -213,7 +213,7 @@ namespace AM.SelreVel.Core.Msg
             internal ThaiNewsRqst(byte[] data, int mySeqNum, ThaiNewsHandler tnHandler)
                 : base(17 + data.Length, (byte)97, (byte)0, mySeqNum)
             {
-                msg = TQNewsMessageBase.factory(data, false);
+                msg = TQNewsMessageBase.factory(data);
                 for (int i = 0; i < data.Length; i++)
                 {
                     this.Bytes[DATA_OFFSET + i] = data[i];

@@ -14,11 +14,11 @@ namespace AM.SelreVel.Core.Msg
         {
             get
             {
-                return Util.BytePacker.unpack4ByteNum(Bytes, ID_OFFSET);
+                return BytePacker.unpack4ByteNum(Bytes, ID_OFFSET);
             }
             set
             {
-                Util.BytePacker.pack4ByteNum(Bytes, ID_OFFSET, (uint)value);
+                BytePacker.pack4ByteNum(Bytes, ID_OFFSET, (uint)value);
             }
         }
 

@@ -22,6 +22,12 @@ namespace AM.SelreVel.Core.Msg
         }
 
         internal const int DATA_OFFSET = 17;
+        /// <summary>
+        /// Frame type of a web-admin text message; given nowhere, it takes 0x585, after the asap
+        /// client request 0x584.
+        /// </summary>
+        internal const int MSG_TYPE = 0x585;
+        internal const int MSG_TYPE_WEBADMIN_TEXT_DATA = MSG_TYPE;
 
         internal String Data
         {

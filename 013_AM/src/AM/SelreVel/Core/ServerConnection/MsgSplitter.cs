@@ -279,7 +279,7 @@ namespace AM.SelreVel.Core.ServerConnection
 
         int getTAMsgLen()
         {
-            int lengthOfTAMsg = Util.BytePacker.unpack4ByteNum(buffer, start);
+            int lengthOfTAMsg = BytePacker.unpack4ByteNum(buffer, start);
             if (lengthOfTAMsg == 0xFFFE)
                 return 2;
             else

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using AM.SelreVel.Core.API.Util;
+using SelreVel.Core.API.Util;
 using AM.SelreVel.Core.Msg.asapServerResp;
 
 

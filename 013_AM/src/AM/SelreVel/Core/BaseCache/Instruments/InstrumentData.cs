@@ -1099,7 +1099,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
         {
             get
             {
-                return LastTickByNum(0).Size;
+                return (int)LastTickByNum(0).Size;
             }
         }
 
@@ -1107,7 +1107,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
         {
             get
             {
-                return LastTickByNum(1).Size;
+                return (int)LastTickByNum(1).Size;
             }
         }
 
@@ -1115,7 +1115,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
         {
             get
             {
-                return LastTickByNum(2).Size;
+                return (int)LastTickByNum(2).Size;
             }
         }
 
@@ -1123,7 +1123,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
         {
             get
             {
-                return LastTickByNum(3).Size;
+                return (int)LastTickByNum(3).Size;
             }
         }
 
@@ -1131,7 +1131,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
         {
             get
             {
-                return LastTickByNum(4).Size;
+                return (int)LastTickByNum(4).Size;
             }
         }
 
@@ -1139,7 +1139,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
         {
             get
             {
-                return LastTickByNum(5).Size;
+                return (int)LastTickByNum(5).Size;
             }
         }
 
@@ -1147,7 +1147,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
         {
             get
             {
-                return LastTickByNum(6).Size;
+                return (int)LastTickByNum(6).Size;
             }
         }
 
@@ -1155,7 +1155,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
         {
             get
             {
-                return LastTickByNum(7).Size;
+                return (int)LastTickByNum(7).Size;
             }
         }
 
@@ -1681,7 +1681,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
         {
             var _bids = getStockBid(bidNumber);
             if (_bids.Size <= 0) return NoNum;
-            return _bids.Size;
+            return (int)_bids.Size;
         }
 
         public int BidSize2
@@ -1736,7 +1736,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
         {
             var _ask = getStockAsk(bidNumber);
             if (_ask.Size <= 0) return NoNum;
-            return _ask.Size;
+            return (int)_ask.Size;
         }
 
         public int AskSize2

@@ -25,6 +25,27 @@ namespace AM.SelreVel.Core.Msg.asapClientRqst
         internal const int SYNCH_MSG_OFFSET = 17;
         /// <summary>The system return code the client fakes for a request that timed out.</summary>
         internal const byte RTE_REQUEST_TIMEOUT = 3;
+        // Frame layout: the 2-byte length, then the header of HEADER_LEN bytes (type, service,
+        // QData, sequence number, expansion) up to the body at SYNCH_MSG_OFFSET.
+        internal const int LEN_LEN = 2;
+        internal const int HEADER_LEN = SYNCH_MSG_OFFSET - LEN_LEN;
+        internal const byte NO_DATA_BYTE = 0;
+        // QData bits of a contract request: real-time updates of the legacy record, of flex fields.
+        internal const byte QDATA_ORIG_RT_MASK = 0x01;
+        internal const byte QDATA_FLEX_RT_MASK = 0x02;
+        // QData bits of a multi-packet upload; given nowhere, bit 0 marks the last packet as in a
+        // blackbox request, bit 1 the first (as in the core's QDATA_LAST_PACKET/QDATA_INIT_PACKET).
+        internal const byte LAST_RQST_OF_GROUP_BYTE = 0x01;
+        internal const byte FIRST_RQST_OF_GROUP_BYTE = 0x02;
+        // Requests that carry no body are the bare header.
+        internal const int GET_SERVER_VERSION_RQST_LEN = SYNCH_MSG_OFFSET;
+        internal const int GET_SERVER_INFO_RQST_LEN = SYNCH_MSG_OFFSET;
+        internal const int GET_SERVER_TIME_RQST_LEN = SYNCH_MSG_OFFSET;
+        internal const int GET_SERVER_TIME_ZONE_TEXT_RQST_LEN = SYNCH_MSG_OFFSET;
+        internal const int GET_DTN_NEWS_CATEGORIES_RQST_LEN = SYNCH_MSG_OFFSET;
+        internal const int INVALIDATE_RQST_LEN = SYNCH_MSG_OFFSET;
+        /// <summary>The byte subclasses keep their own flags in (the QData byte).</summary>
+        internal const int SubclassByte1Offset = QDATA_OFFSET;
 
         internal const byte ZPAD = 0;
         #endregion

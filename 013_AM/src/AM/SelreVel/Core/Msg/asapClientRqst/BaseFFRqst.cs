@@ -5,6 +5,8 @@ namespace AM.SelreVel.Core.Msg.asapClientRqst
     /// </summary>
     internal abstract class BaseFFRqst : BaseClientSynchRqst
     {
+        /// <summary>Page type 0, the implied (base) page; type 1 is the other kind.</summary>
+        internal const int IMPLIED_BASE_TYPE = 0;
         int handlerID;
         public string RequestID;
 

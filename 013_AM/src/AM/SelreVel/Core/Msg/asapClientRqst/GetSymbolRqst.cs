@@ -34,7 +34,7 @@ namespace AM.SelreVel.Core.Msg.asapClientRqst {
 		}
 
 		internal String Symbol {
-			get { return AM.SelreVel.Core.Util.BytePacker.unpackString(this.Bytes, SYMBOL_OFFSET); }
+			get { return BytePacker.unpackString(this.Bytes, SYMBOL_OFFSET); }
 			set {
 				// ASCII encoding turns non-ASCII characters into single replacement bytes, which
 				// keeps the byte count equal to the string length.

@@ -15,6 +15,12 @@ namespace AM.SelreVel.Core.Msg.asapServerResp
         /// <summary>A reply's body starts after the 17-byte header (the return codes are in it).</summary>
         internal const int ASAP_ASSIGNED_LEN = 17;
         internal const int RTN_LEN = ASAP_ASSIGNED_LEN;
+        internal const int SMSG_LEN_OFFSET = 0;
+        internal const int SMSG_LEN_LEN = 2;
+        internal const int MSG_TYPE_SYNCH_RESP = ServerSynchResp.MSG_TYPE;
+        /// <summary>System and service return codes of a good reply.</summary>
+        internal const int ACSS_GOOD = 0;
+        internal const int ACMD_VALID = 0;
 
         internal const int SERVICE_RET_CODE_MASK = 0xFE;
         internal const int SERVICE_RET_CODE_SHIFT = 1;

@@ -29,7 +29,7 @@ namespace AM.SelreVel.Core.Msg.asapServerResp
         {
             get
             {
-                int nst = Util.BytePacker.unpack4ByteNum(Bytes, NEXT_START_TIME_OFFSET);
+                int nst = BytePacker.unpack4ByteNum(Bytes, NEXT_START_TIME_OFFSET);
                 if (nst == 0)
                 {
                     return DateTime.MinValue;

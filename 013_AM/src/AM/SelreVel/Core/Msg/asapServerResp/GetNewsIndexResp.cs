@@ -36,11 +36,11 @@ namespace AM.SelreVel.Core.Msg.asapServerResp
 
         internal bool BothListsSent => SignalBit;
 
-        internal int Count => AM.SelreVel.Core.Util.BytePacker.unpack2ByteNum(Bytes, COUNT_OFFSET);
+        internal int Count => BytePacker.unpack2ByteNum(Bytes, COUNT_OFFSET);
 
-        internal int CompressedSize => AM.SelreVel.Core.Util.BytePacker.unpack2ByteNum(Bytes, COMP_SIZE_OFFSET);
+        internal int CompressedSize => BytePacker.unpack2ByteNum(Bytes, COMP_SIZE_OFFSET);
 
-        internal int CompressedSize2 => AM.SelreVel.Core.Util.BytePacker.unpack2ByteNum(Bytes, COMP_SIZE_TWO_OFFSET);
+        internal int CompressedSize2 => BytePacker.unpack2ByteNum(Bytes, COMP_SIZE_TWO_OFFSET);
 
         internal char Attribute => (char) Bytes[ATTRIBUTE_OFFSET];
 

@@ -23,7 +23,7 @@ namespace AM.SelreVel.Core.Msg.asapServerResp
         /// <summary>
         /// Any nonzero value counts as true, not only 1.
         /// </summary>
-        internal bool AutoUpdate => AM.SelreVel.Core.Util.BytePacker.unpack2ByteNum(Bytes, AUTO_UPDATE_OFFSET) != 0;
+        internal bool AutoUpdate => BytePacker.unpack2ByteNum(Bytes, AUTO_UPDATE_OFFSET) != 0;
 
         /// <summary>
         /// Decompresses on the first read only and keeps the result, so later reads and ToString

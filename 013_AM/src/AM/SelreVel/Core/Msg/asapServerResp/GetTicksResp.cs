@@ -11,6 +11,7 @@ using
 using
     AM.SelreVel.Core.Util;
 
+using     AM.SelreVel.Core.BaseCache;
 namespace AM.SelreVel.Core.Msg.asapServerResp
 {
     /// <summary>

@@ -405,7 +405,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
 
 
         private static ByteArraySet byteArraySet
-            = new API.Util.ByteArraySet(MtabSetSize, MTAB_BLK_SZ);
+            = new ByteArraySet(MtabSetSize, MTAB_BLK_SZ);
         /// <summary>
         /// The pool is created with 4 arrays of 512 bytes each.
         /// </summary>
@@ -1840,7 +1840,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
         }
 
         public override InstEnums.TradeRules TradeRules {
-            get { return (API.Util.InstEnums.TradeRules)BytePacker.unpack2ByteNum(myRawData, TRULE_OFFSET); }
+            get { return (InstEnums.TradeRules)BytePacker.unpack2ByteNum(myRawData, TRULE_OFFSET); }
         }
 
 
@@ -2115,7 +2115,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
                 BytePacker.pack4ByteNum(myRawData, CBAR_OFFSET + 4, value.Open);
                 BytePacker.pack4ByteNum(myRawData, CBAR_OFFSET + 8, value.High);
                 BytePacker.pack4ByteNum(myRawData, CBAR_OFFSET + 12, value.Close);
-                BytePacker.pack4ByteNum(myRawData, CBAR_OFFSET + 16, value.Ticks);
+                BytePacker.pack4ByteNum(myRawData, CBAR_OFFSET + 16, (int)value.Ticks);
                 BytePacker.pack4ByteNum(myRawData, CBAR_OFFSET + 20, value.Time);
                 cached_CBar = null;
             }

@@ -305,7 +305,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
 		{
 			// The same four bytes at DIV_OFFSET are read twice, once as two 2-byte numbers and
 			// once as a single float.
-			return new AM.SelreVel.Core.API.Instruments.Dividend(
+			return new Dividend(
 				BytePacker.unpack2ByteNum(myRawData, DIV_OFFSET),
 				BytePacker.unpack2ByteNum(myRawData, DIV_OFFSET+2), 
 				BitConverter.ToSingle(myRawData, DIV_OFFSET));
@@ -323,7 +323,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
 			int TOD = tod_time_frame & TOD_MASK;
 			bool best = (tod_time_frame & BEST_MASK)!=0;
 
-			return new AM.SelreVel.Core.API.Instruments.BidAsk(
+			return new BidAsk(
 				delta, size, TOD, best);
 		}
 
@@ -337,7 +337,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
 			int TOD = tod_time_frame & TOD_MASK;
 			bool best = (tod_time_frame & BEST_MASK)!=0;
 
-			return new AM.SelreVel.Core.API.Instruments.BidAsk(
+			return new BidAsk(
 				delta, size, TOD, best);
 		}
 
