@@ -5,7 +5,7 @@ using System.Text;
 using AM.SelreVel.Core.API;
 using AM.SelreVel.Core.API.Util;
 using AM.SelreVel.Core.API.Instruments;
-using AM.SelreVel.Core.API.BarCaches;
+using SelreVel.Core.API.BarCaches;
 using AM.SelreVel.Core.API.TimeServices;
 using AM.SelreVel.Core.Msg.FlexNetNotice;
 using AM.SelreVel.Core.Util;
@@ -404,8 +404,8 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
         }
 
 
-        private static AM.SelreVel.Core.API.Util.ByteArraySet byteArraySet
-            = new API.Util.ByteArraySet(MtabSetSize, MTAB_BLK_SZ);
+        private static ByteArraySet byteArraySet
+            = new ByteArraySet(MtabSetSize, MTAB_BLK_SZ);
         /// <summary>
         /// The pool is created with 4 arrays of 512 bytes each.
         /// </summary>
@@ -1839,8 +1839,8 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
             BytePacker.pack2ByteNum(myRawData, VLTY_OFFSET, value);
         }
 
-        public override AM.SelreVel.Core.API.Util.InstEnums.TradeRules TradeRules {
-            get { return (API.Util.InstEnums.TradeRules)BytePacker.unpack2ByteNum(myRawData, TRULE_OFFSET); }
+        public override InstEnums.TradeRules TradeRules {
+            get { return (InstEnums.TradeRules)BytePacker.unpack2ByteNum(myRawData, TRULE_OFFSET); }
         }
 
 
@@ -2115,7 +2115,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
                 BytePacker.pack4ByteNum(myRawData, CBAR_OFFSET + 4, value.Open);
                 BytePacker.pack4ByteNum(myRawData, CBAR_OFFSET + 8, value.High);
                 BytePacker.pack4ByteNum(myRawData, CBAR_OFFSET + 12, value.Close);
-                BytePacker.pack4ByteNum(myRawData, CBAR_OFFSET + 16, value.Ticks);
+                BytePacker.pack4ByteNum(myRawData, CBAR_OFFSET + 16, (int)value.Ticks);
                 BytePacker.pack4ByteNum(myRawData, CBAR_OFFSET + 20, value.Time);
                 cached_CBar = null;
             }
