@@ -6,8 +6,6 @@ using System.Windows.Media;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using Lorlavio.Ats.Asapi.Common;
-using Lorlavio.Ats.Asapi.Common.Thrift;
 using SelreVel.Core.API.BarCaches;
 using SelreVel.Core.API.Exchange;
 using SelreVel.Core.API.Currencies;
@@ -18,11 +16,10 @@ using SelreVel.Core.API.TimeServices;
 using SelreVel.Core.API.Util;
 using SelreVel.Core.API.TSC;
 using SelreVel.Core.BaseCache.BarCacheHandler;
-using SelreVel.Core.Msg.asapClientRqst.ApplyBarsDataRqst;
+using static SelreVel.Core.Msg.asapClientRqst.ApplyBarsDataRqst;
 using SelreVel.Core.Util;
 using SelreVel.Logging;
 using SelreVel.Core.API.Holiday;
-using Lorlavio.Ats.Asapi.Common.Types;
 
 namespace SelreVel.Core.BaseCache.Instruments
 {
@@ -112,7 +109,7 @@ namespace SelreVel.Core.BaseCache.Instruments
 
         protected BarConflation _barConflation;
 
-        internal enum PrimitiveBarWidth { TIME_AND_SALES = 0, ZERO_MINUTE, ONE_MINUTE, INTRADAY, DAILY, MAX_PBW };
+        internal enum PrimitiveBarWidth { TIME_AND_SALES = 0, ZERO_MINUTE, ONE_MINUTE, INTRADAY, DAILY, MAX_PBW, MIN_WIDTH_1M = ONE_MINUTE, MAX_BAR_WIDTH = MAX_PBW };
 
         static private readonly DateTime dtAnyDay = DateTime.Now.Date;
 

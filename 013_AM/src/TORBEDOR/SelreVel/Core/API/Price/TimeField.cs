@@ -1,9 +1,11 @@
-using TORBEDOR.SelreVel.Core.API.Util;
+using SelreVel.Core.API.Util;
 using System;
 using System.Globalization;
-using TORBEDOR.SelreVel.Core.API.TimeServices;
+using SelreVel.Core.API.TimeServices;
+using SelreVel.Core.API.Holiday;
+using SelreVel.Core.BaseCache.Instruments;
 
-namespace TORBEDOR.SelreVel.Core.API.Price
+namespace SelreVel.Core.API.Price
 {
     public sealed class TimeField : BaseFieldUpdate {
         private DateTime time;
@@ -15,11 +17,11 @@ namespace TORBEDOR.SelreVel.Core.API.Price
         /// </summary>
         private int tod = Int32.MinValue; //Starts with bad tod!
 
-        public TimeField(DateTime time, bool isDateField):base(FieldType.TIME) {
+        public TimeField(DateTime time, bool isDate):base(FieldType.TIME) {
             this.time = time;
-            this.isDateField = isDateField;
+            this.isDateField = isDate;
             // Date-only fields are never time-zone adjusted by default.
-            this.isTZAdjustField = !isDateField;
+            this.isTZAdjustField = !isDate;
         }
 
         /// <summary>
@@ -39,6 +41,14 @@ namespace TORBEDOR.SelreVel.Core.API.Price
         /// is converted to UTC.
         /// </summary>
         public static TimeField TimeFieldFactory(int tod, AspenTimeZoneInfo tz, bool isTZAdjust, DateTime curDate) {
+            return TimeFieldFactory(tod, d => AspenTimeZoneInfo.ConvertToUTC(tz, d), isTZAdjust, curDate);
+        }
+
+        /// <summary>
+        /// As above, with the trading zone given by its conversion to UTC (the program's core copy
+        /// holds its own time zone class).
+        /// </summary>
+        public static TimeField TimeFieldFactory(int tod, Func<DateTime, DateTime> toUTC, bool isTZAdjust, DateTime curDate) {
             // Zero, negative and 1440-or-more are treated as unknown, so midnight itself also
             // yields Gap.
             if (tod >= 1440 || tod <= 0) {  //Time for this field isn't known/bad
@@ -52,13 +62,28 @@ namespace TORBEDOR.SelreVel.Core.API.Price
                     DateTime curDateStart = (curDate.Date).AddMinutes(tod);
 
                     // Convert from "trading" timezone into standard UTC time before saving in instrument...
-                    curDateStart = AspenTimeZoneInfo.ConvertToUTC(tz, curDateStart);
+                    curDateStart = toUTC(curDateStart);
 
                     // Stores the original tod next to the UTC instant, so TOD still reports
                     // trading-zone minutes.
                     return new TimeField(tod, isTZAdjust, curDateStart);
                 }
             }
+        }
+
+        /// <summary>
+        /// As above, on the last trading day at or before curDate: days outside the instrument's
+        /// trading days of week (a DayOfWeekMap mask; 0 means every day) and its holidays are passed over.
+        /// </summary>
+        public static TimeField TimeFieldFactory(int tod, AspenTimeZoneInfo tz, bool isTZAdjust, DateTime curDate, int holidayID, int tradingDOWs) {
+            DateTime day = curDate.Date;
+            for (int i = 0; i < 14 && day > DateTime.MinValue.Date && day < DateTime.MaxValue.Date; i++) {
+                bool tradingDow = tradingDOWs == 0 || day.IsTradingDOW((DayOfWeekMap)tradingDOWs);
+                if (tradingDow && !HolidayCollection.Instance.isHoliday(holidayID, day))
+                    break;
+                day = day.AddDays(-1);
+            }
+            return TimeFieldFactory(tod, tz, isTZAdjust, day);
         }
 
         public bool IsDateField {
