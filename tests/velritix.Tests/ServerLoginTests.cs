@@ -89,14 +89,16 @@ namespace velritix.Tests
             JsHandler page = StartWindow(out form);
             string reply = Login(page, form, "DEMO", "demo123");
             Assert.NotNull(reply);
-            Assert.Contains("\\\"ErrorCode\\\":0,", reply);
-            Assert.Contains("\\\"FeatureBits\\\":8319", reply);
-            Assert.Contains("\\\"Profile\\\":\\\"STANDARD\\\"", reply);
+            Assert.Contains("\"ErrorCode\":0,", reply);
+            Assert.Contains("\"FeatureBits\":8319,", reply);
+            Assert.Contains("\"Profile\":\"STANDARD\"", reply);
 
             page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.GetServerInfoRequest, BrareLor\",\"ClientSessionID\":\"t-login\"}");
             string info = PollFor(page, "BrareLor.GetServerInfoResponse, BrareLor");
             Assert.NotNull(info);
             Assert.Contains("STANDIN", info);
+            // The session ends before the server does (a dropped link is not this test's job).
+            ((mellaRex.ClientSession)typeof(Form1).GetField("_cs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Stop();
         }
 
         [Fact]
@@ -106,12 +108,12 @@ namespace velritix.Tests
             JsHandler page = StartWindow(out form);
             string reply = Login(page, form, "DEMO", "wrong");
             Assert.NotNull(reply);
-            Assert.Contains("\\\"ErrorCode\\\":-2,", reply);
+            Assert.Contains("\"ErrorCode\":-2,", reply);
             Assert.Contains("Username or Password Invalid", reply);
 
             reply = Login(page, form, "NOBODY", "demo123");
             Assert.NotNull(reply);
-            Assert.Contains("\\\"ErrorCode\\\":-2,", reply);
+            Assert.Contains("\"ErrorCode\":-2,", reply);
         }
     }
 }
