@@ -8,6 +8,9 @@ using System.Windows.Forms;
 using Newtonsoft.Json;
 using Xunit;
 
+// The program window (Windows Forms on one X display) is made by one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace velritix.Tests
 {
     /// <summary>
