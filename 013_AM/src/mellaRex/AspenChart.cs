@@ -19,7 +19,7 @@ namespace mellaRex
         /// <summary>
         /// Gets (or takes over) the session's chart client, registers the callbacks to the socket,
         /// the page and the time-series service, and hands it the login reply so that its core
-        /// starts on this connection.
+        /// starts on this connection (its server info, version, time zone, holidays, exchanges).
         /// </summary>
         internal static void InitAspenChartInstance(ServerHandler sh, ValidateResponse sresp)
         {
@@ -31,6 +31,8 @@ namespace mellaRex
             client.RegisterTimeSeriesDataRequest(new ChartRequestTimeSeriesData(SendTimeSeriesRequestToServer));
             client.QuoteHub.RegisterQuoteResponse(new ELNODOR.QuoteAdapter.QuoteResponseDelegate(AspenQuote.SendQuoteResponseToClient));
             cs.AspenChartClient = client;
+            // The session's core (and the shared one) finish starting before they take over the login.
+            client.WaitForInitComplete();
             client.ValidateLoginCompleted(sresp.Bytes);
         }
 
