@@ -231,13 +231,20 @@ namespace SelreVel.Core.API.Main
                 uiCultureInfo = (CultureInfo.CreateSpecificCulture(cultureName).Clone() as CultureInfo);
                 // Every formatting call on this thread uses the price number format, whatever the
                 // culture's own number format is.
-                uiCultureInfo.NumberFormat = AspenPrice.AspenPriceNumberFormat;
+                uiCultureInfo.NumberFormat = PriceNumberFormat();
                 SetThreadCultureToCoreCulture();
             }
             catch (Exception e)
             {
                 log.Warn("Error setting culture: " + e.Message);
             }
+        }
+
+        // A method of its own, so that where AspenPrice's type cannot load (no WPF under Mono) the
+        // failure is caught above instead of stopping the UberMgr constructor.
+        static NumberFormatInfo PriceNumberFormat()
+        {
+            return AspenPrice.AspenPriceNumberFormat;
         }
 
         /// <summary>

@@ -1,0 +1,34 @@
+using System;
+using SelreVel.Core.API.Main;
+using SelreVel.Core.API.TimeServices;
+using SelreVel.Core.TimeServices;
+using Xunit;
+
+namespace SelreVel.Core.Tests
+{
+    /// <summary>The server's time zone text (ATZ lines and summer time blocks).</summary>
+    public class TimeZoneTextTests
+    {
+        [Fact]
+        public void AtzLines_AndSummerBlocks_BuildTheZones()
+        {
+            CoreMain core = UberMgr.Instance.CoreMain;
+            for (int i = 0; i < 100 && !core.Initialized; i++) System.Threading.Thread.Sleep(50);
+            TimeZoneInfoCollection c = TimeZoneInfoCollection.Instance;
+            c.AppendTimeZoneTextInfo(1, "* zones\r\n11 600 UTC\r\n31 100 EST 7 EDT * New York\r\n");
+            c.AppendTimeZoneTextInfo(1, "SUMMER 7\r\n03/09/14 02:00 11/02/14 02:00\r\n");
+            c.AppendTimeZoneTextInfo(0, "31 600 XXX\r\n");   // an older piece is dropped
+            c.CompleteTimeZoneTextInfo();
+
+            AspenTimeZoneInfo est = c.GetAspenTimeZone(31);
+            Assert.Equal("EST", est.StdName);
+            Assert.Equal("EDT", est.DstName);
+            Assert.Equal(7, est.SummerRule);
+            Assert.Equal(-500, est.BaseUtcOffset);
+            Assert.True(est.IsDaylightSavingTime(new DateTime(2014, 7, 1)));
+            Assert.False(est.IsDaylightSavingTime(new DateTime(2014, 12, 1)));
+            Assert.Equal("UTC", c.GetAspenTimeZone(11).StdName);
+            Assert.Same(est, c.FindTimeZoneByName("edt"));
+        }
+    }
+}
