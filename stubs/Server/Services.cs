@@ -555,7 +555,7 @@ namespace StubServer
         // ---- fixed-format pages ----
         void GetFF(byte[] r, int seq)
         {
-            int page = Wire.U2(r, 17), mode = Wire.U2(r, 19), type = r[8] & 1;
+            int page = Wire.U2(r, 17), mode = Wire.U2(r, 19), type = (r[8] | r[5]) & 1;   // the page-type bit: byte 8 (core) or QData (program)
             var pages = data.FFPages(type);
             int? hit = null;
             switch (mode)
