@@ -9,7 +9,6 @@ using SelreVel.Core.API.TSC;
 using SelreVel.Studies.Properties;
 using SelreVel.Utilities;
 using SelreVel.Windows.Media;
-using SelreVel.Windows.Serialization;
 
 
 namespace SelreVel.Studies
