@@ -100,8 +100,6 @@ namespace velritix.Tests
             string info = PollFor(page, "BrareLor.GetServerInfoResponse, BrareLor");
             Assert.NotNull(info);
             Assert.Contains("STANDIN", info);
-            // The session ends before the server does (a dropped link is not this test's job).
-            ((mellaRex.ClientSession)typeof(Form1).GetField("_cs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Stop();
         }
 
         [Fact]
