@@ -24,6 +24,7 @@ namespace SelreVel.Core.Tests
             internal readonly DateTime ServerUtc = DateTime.UtcNow.AddHours(3);
             internal int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
             internal string Login;
+            internal byte[] LoginFrame;
 
             internal Fixture()
             {
@@ -85,6 +86,7 @@ namespace SelreVel.Core.Tests
                         {
                             case Services.VALIDATE_LU:
                                 Login = BytePacker.unpackString(m, 17);
+                                LoginFrame = m;
                                 r = Reply(m, 37);
                                 BytePacker.pack4ByteNum(r, 17, 0x207F);
                                 break;
@@ -142,14 +144,16 @@ namespace SelreVel.Core.Tests
             Assert.True(WaitFor(() => core.Initialized));
             using (Fixture server = new Fixture())
             {
-            core.OpenConnection("127.0.0.1:" + server.Port, "trader", "secret", "", false);
+                core.OpenConnection("127.0.0.1:" + server.Port, "trader", "secret", "", false);
 
-            Assert.True(WaitFor(() => core.ConInfo.Validated));
-            Assert.Equal("TRADER", server.Login.ToUpperInvariant());
-            Assert.True(WaitFor(() => core.ConInfo.ConnectedServerInfo.ServerName == "fixture"));
-            Assert.Equal(6, core.ConInfo.ConnectedServerInfo.Feed.Number);
-            // The time reply moves the core's clock to the server's (three hours ahead here).
-            Assert.True(WaitFor(() => Math.Abs((core.TimeKeeper.UtcNow - server.ServerUtc).TotalMinutes) < 2));
+                Assert.True(WaitFor(() => core.ConInfo.Validated));
+                Assert.Equal("TRADER", server.Login.ToUpperInvariant());
+                // The password travels scrambled, never as its text.
+                Assert.DoesNotContain("secret", Encoding.ASCII.GetString(server.LoginFrame));
+                Assert.True(WaitFor(() => core.ConInfo.ConnectedServerInfo.ServerName == "fixture"));
+                Assert.Equal(6, core.ConInfo.ConnectedServerInfo.Feed.Number);
+                // The time reply moves the core's clock to the server's (three hours ahead here).
+                Assert.True(WaitFor(() => Math.Abs((core.TimeKeeper.UtcNow - server.ServerUtc).TotalMinutes) < 2));
             }
         }
     }
