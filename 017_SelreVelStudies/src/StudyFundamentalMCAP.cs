@@ -1,7 +1,6 @@
 using SelreVel.Core.API.Price;
 using SelreVel.Core.API.TSC;
 using SelreVel.Core.API.Util;
-using SelreVel.Framework;
 using SelreVel.Windows.Media;
 using SelreVel.Studies.Properties;
 
