@@ -53,11 +53,13 @@ namespace SelreVel.Logging.AspenLog
 		{
 			LogImp tempLog;
 
-			// The dictionary is not locked, so concurrent first requests for new names may race.
-			if (!logCache.TryGetValue(name, out tempLog))
+			lock (logCache)
 			{
-				tempLog = new LogImp(name, logger, logLevel);
-				logCache.Add(name, tempLog);
+				if (!logCache.TryGetValue(name, out tempLog))
+				{
+					tempLog = new LogImp(name, logger, logLevel);
+					logCache.Add(name, tempLog);
+				}
 			}
 			return tempLog;
 		}
