@@ -26,5 +26,12 @@ namespace SelreVel.Core.Util
                 data[i] = Convert.ToByte(hex.Substring(i * 2, 2), 16);
             return data;
         }
+
+        /// <summary>The bytes of a hex text; null where the text is not pairs of hex digits.</summary>
+        internal static byte[] HexToByteArray(string hex)
+        {
+            try { return hex == null || hex.Length % 2 != 0 ? null : convert(hex); }
+            catch (FormatException) { return null; }
+        }
     }
 }

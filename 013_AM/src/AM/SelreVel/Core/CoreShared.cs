@@ -5,7 +5,6 @@ global using TimeAndSalesTick = global::SelreVel.Core.API.BarCaches.TimeAndSales
 global using BaseBar = global::SelreVel.Core.API.BarCaches.BaseBar;
 global using IBarCache = global::SelreVel.Core.API.BarCaches.IBarCache;
 global using IBarCacheWatcher = global::SelreVel.Core.API.BarCaches.IBarCacheWatcher;
-global using TQNewsMessageBase = global::SelreVel.Core.API.ThaiNews.TQNewsMessageBase;
 global using TQHilite = global::SelreVel.Core.API.ThaiNews.TQHilite;
 global using ThaiNewsNoticeEventHandler = global::SelreVel.Core.API.ThaiNews.ThaiNewsNoticeEventHandler;
 global using ThaiNewsResponseEventHandler = global::SelreVel.Core.API.ThaiNews.ThaiNewsResponseEventHandler;
