@@ -68,6 +68,10 @@ namespace StubServer
             if (code != 0) { Send(Wire.Resp(seq, 0, code)); return; }
             login = name.ToUpperInvariant();
             if (change) data.SetPassword(name, newPw);
+            else // the same user logged in elsewhere: the older sessions get a closure notice (type 10)
+                lock (Program.Sessions)
+                    foreach (var s in Program.Sessions)
+                        if (s != this && s.login == login) { var n = Wire.Notice(10, 32); Wire.S(n, 17, "Logged in elsewhere", 32); s.Send(n); }
             var b = Wire.Resp(seq, 21);
             Wire.P4(b, 17, (long)(user["FeatureBits"] ?? 0x207F));
             Wire.S(b, 22, (string)user["Profile"] ?? "", 16);   // the client reads the label from 22

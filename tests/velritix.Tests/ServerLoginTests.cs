@@ -21,8 +21,9 @@ namespace velritix.Tests
     /// </summary>
     public class ServerLoginTests : IDisposable
     {
-        private readonly Process _server;
-        private readonly int _port;
+        private Process _server;
+        internal readonly int _port;
+        private readonly string _root, _data;
 
         public ServerLoginTests()
         {
@@ -31,11 +32,25 @@ namespace velritix.Tests
             _port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
             string dir = Path.GetDirectoryName(typeof(ServerLoginTests).Assembly.Location);
-            string root = dir;
-            while (!Directory.Exists(Path.Combine(root, "stubs", "Server", "data")))
-                root = Path.GetDirectoryName(root);
+            _root = dir;
+            while (!Directory.Exists(Path.Combine(_root, "stubs", "Server", "data")))
+                _root = Path.GetDirectoryName(_root);
+            // A copy of the server's data, so a changed password or file stays out of the tree.
+            _data = Path.Combine(Path.GetTempPath(), "velritix-data-" + _port);
+            foreach (string f in Directory.GetFiles(Path.Combine(_root, "stubs", "Server", "data"), "*", SearchOption.AllDirectories))
+            {
+                string to = _data + f.Substring(Path.Combine(_root, "stubs", "Server", "data").Length);
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(f, to, true);
+            }
+            StartServer();
+        }
+
+        /// <summary>Starts the stand-in server on the fixture's port (again after StopServer).</summary>
+        internal void StartServer()
+        {
             _server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"",
-                Path.Combine(root, "stubs", "Server", "bin", "Release", "Server.exe"), _port, Path.Combine(root, "stubs", "Server", "data")))
+                Path.Combine(_root, "stubs", "Server", "bin", "Release", "Server.exe"), _port, _data))
             { UseShellExecute = false, RedirectStandardOutput = true });
             Stopwatch sw = Stopwatch.StartNew();
             while (sw.Elapsed < TimeSpan.FromSeconds(20))
@@ -45,12 +60,25 @@ namespace velritix.Tests
             }
         }
 
+        internal void StopServer()
+        {
+            _server.Kill();
+            _server.WaitForExit();
+        }
+
+        /// <summary>The stand-in's users file, as it is now.</summary>
+        internal string Users()
+        {
+            return File.ReadAllText(Path.Combine(_data, "users.json"));
+        }
+
         public void Dispose()
         {
             _server.Kill();
+            try { Directory.Delete(_data, true); } catch (IOException) { }
         }
 
-        private static JsHandler StartWindow(out Form1 form)
+        internal static JsHandler StartWindow(out Form1 form)
         {
             form = new Form1();
             form.Show();
@@ -58,13 +86,13 @@ namespace velritix.Tests
         }
 
         /// <summary>The password as the page sends it (the program's own XOR coding, applied twice is none).</summary>
-        private static string PagePassword(Form1 form, string password)
+        internal static string PagePassword(Form1 form, string password)
         {
             string key = (string)typeof(Form1).GetField("ENCODE_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             return (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { key, password });
         }
 
-        private static string PollFor(JsHandler page, string type)
+        internal static string PollFor(JsHandler page, string type)
         {
             Stopwatch sw = Stopwatch.StartNew();
             while (sw.Elapsed < TimeSpan.FromSeconds(40))
@@ -77,7 +105,7 @@ namespace velritix.Tests
             return null;
         }
 
-        private string Login(JsHandler page, Form1 form, string login, string password)
+        internal string Login(JsHandler page, Form1 form, string login, string password)
         {
             page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.LoginRequest, BrareLor\",\"ClientSessionID\":\"t-login\",\"LoginName\":"
                 + JsonConvert.ToString(login) + ",\"Password\":" + JsonConvert.ToString(PagePassword(form, password))
