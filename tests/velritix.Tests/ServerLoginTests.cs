@@ -92,10 +92,10 @@ namespace velritix.Tests
             return (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { key, password });
         }
 
-        internal static string PollFor(JsHandler page, string type)
+        internal static string PollFor(JsHandler page, string type, int seconds = 40)
         {
             Stopwatch sw = Stopwatch.StartNew();
-            while (sw.Elapsed < TimeSpan.FromSeconds(40))
+            while (sw.Elapsed < TimeSpan.FromSeconds(seconds))
             {
                 string msg = page.webGetMessageFromClient();
                 if (msg != null && msg.Contains(type))

@@ -66,6 +66,21 @@ namespace velritix.Tests
         }
 
         [Fact]
+        public void RetryEndsAtOnceOnARejectedPassword()
+        {
+            Form1 form;
+            JsHandler page = LoggedIn(out form);
+            _server.StopServer();
+            Assert.NotNull(ServerLoginTests.PollFor(page, "BrareLor.ConnectionResponse, BrareLor"));
+            _server.StartServer();
+            System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
+            Assert.Contains("\"ErrorCode\":-2,", _server.Login(page, form, "DEMO", "wrong"));
+            // No second attempt: the retries (3 to 5 s apart) stop on -2.
+            Assert.Null(ServerLoginTests.PollFor(page, "BrareLor.LoginResponse, BrareLor", 8));
+            Assert.InRange(sw.Elapsed.TotalSeconds, 0, 20);
+        }
+
+        [Fact]
         public void LogoutClosesTheSessionAndCleansTheChartSession()
         {
             Form1 form;
@@ -83,6 +98,10 @@ namespace velritix.Tests
         {
             Form1 form;
             JsHandler page = LoggedIn(out form);
+            // A wrong old password is refused and changes nothing.
+            Send(page, "ChangePasswordRequest", ",\"LoginName\":\"DEMO\",\"Password\":\"nope\",\"NewPassword\":\"fresh42\"");
+            Assert.Contains("\"ErrorCode\":-1,", ServerLoginTests.PollFor(page, "BrareLor.ChangePasswordResponse, BrareLor"));
+            Assert.Contains("demo123", _server.Users());
             Send(page, "ChangePasswordRequest", ",\"LoginName\":\"DEMO\",\"Password\":\"demo123\",\"NewPassword\":\"fresh42\"");
             string reply = ServerLoginTests.PollFor(page, "BrareLor.ChangePasswordResponse, BrareLor");
             Assert.Contains("\"ErrorCode\":0,", reply);
@@ -144,6 +163,19 @@ namespace velritix.Tests
             string reply = ServerLoginTests.PollFor(page, "BrareLor.ConnectionResponse, BrareLor");
             Assert.Contains("\"ErrorCode\":-2,", reply);
             Assert.Contains("Session Time out", reply);
+            _server.StartServer();
+        }
+
+        [Fact]
+        public void WithoutExpiryALostLineStaysAConnectionDown()
+        {
+            Form1 form;
+            JsHandler page = LoggedIn(out form);
+            Send(page, "AutoSessionTimeout", ",\"IsAuto\":true,\"Timeout\":1,\"isExpire\":false");
+            System.Threading.Thread.Sleep(2500);
+            typeof(Form1).GetField("_timeSinceBackground", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, DateTime.Now.ToUniversalTime().AddMinutes(-2));
+            _server.StopServer();
+            Assert.Contains("\"ErrorCode\":-1,", ServerLoginTests.PollFor(page, "BrareLor.ConnectionResponse, BrareLor"));
             _server.StartServer();
         }
     }
