@@ -119,7 +119,8 @@ namespace velritix.Tests
             JsHandler page = LoggedIn(out form);
             while (page.webGetMessageFromClient() != null) { }
             Send(page, "Heartbeat", "");
-            Assert.NotNull(ServerLoginTests.PollFor(page, "BrareLor.KeepAliveResponse, BrareLor"));
+            // Within 3 s: the server's own keep-alives come only every 20 s from its start.
+            Assert.NotNull(ServerLoginTests.PollFor(page, "BrareLor.KeepAliveResponse, BrareLor", 3));
         }
 
         [Fact]
