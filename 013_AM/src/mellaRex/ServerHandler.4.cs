@@ -3,15 +3,11 @@ using System.IO;
 using System.Collections.Generic;
 using System.Threading;
 using AM.SelreVel.Core.API.Util;
-using AM.SelreVel.Core.API.PortData;
 using AM.SelreVel.Core.BaseCache;
-using AM.SelreVel.IO;
-using AM.SelreVel.Core.Math;
+using SelreVel.IO;
 using AM.SelreVel.Core.Msg.asapClientRqst;
 using AM.SelreVel.Core.Msg.asapServerResp;
 using AM.SelreVel.Core.Msg.asapNotice;
-using AM.SelreVel.Conn.ProxyTcp;
-using AM.SelreVel.SQLiteEntity.Interface;
 using Newtonsoft.Json;
 using System.Text;
 using CefSharp;
@@ -19,13 +15,10 @@ using CefSharp.WinForms;
 using CefSharp.Internals;
 using BrareLor;
 using AM.SelreVel.Core.Util;
-using AM.SelreVel.Core.Util.CSV;
-using AM.SelreVel.Core.Msg.asapClientReport;
-using AM.SelreVel.Core.Msg.asapClientRqst.FlowBoard;
-using AM.SelreVel.Core.Msg.asapClientRqst.Indice.AlertIndice;
-using AM.SelreVel.Core.Msg.asapClientRqst.BigLot.WebChart;
 using AM.SelreVel.Core.API.ThaiNews;
 using AM.SelreVel.Core.API;
+using BarCacheHandler = AM.SelreVel.Core.BaseCache.BarCacheHandler;
+using TSC = AM.SelreVel.Core.API.TSC;
 
 namespace mellaRex
 {
@@ -101,7 +94,7 @@ namespace mellaRex
             // A news ID that does not parse as hex is answered locally with error -1 through the
             // message event and is never sent to the server. The method returns 0 whether the
             // request was rejected or sent.
-            if (AM.SelreVel.Core.Util.HexUtils.HexToByteArray(strNEWSID) == null)
+            if (HexUtils.HexToByteArray(strNEWSID) == null)
             {
                 StoryResponse resp = new StoryResponse();
                 resp.ErrorCode = -1;
@@ -120,7 +113,7 @@ namespace mellaRex
 
             // The hex ID is parsed a second time here. The value checked above is not reused.
             var stoyreq = new TQStoryRqst(NewsClientID, nSessionID, nSEQ,
-                AM.SelreVel.Core.Util.HexUtils.HexToByteArray(strNEWSID),
+                HexUtils.HexToByteArray(strNEWSID),
                 bSupportHTML,
                 bSupportHighlight,
                 bSupportCompanies,

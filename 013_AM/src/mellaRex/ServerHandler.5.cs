@@ -5,16 +5,15 @@ using AM.SelreVel.Core.Msg.asapServerResp;
 using AM.SelreVel.Core.Msg.asapClientRqst;
 using AM.SelreVel.Core.Msg;
 using AM.SelreVel.Core.API;
-using AM.SelreVel.Core.Msg.asapServerResp.asapSrvrPriceMsgs;
 using AM.SelreVel.Core.BaseCache.BarCacheHandler;
 using AM.SelreVel.Core.BaseCache.Instruments;
-using AM.SelreVel.Core.API.BarCaches;
-using AM.SelreVel.Core.API.Price;
+using SelreVel.Core.API.BarCaches;
 using AM.SelreVel.Core.BaseCache;
 using AM.SelreVel.Core.API.TimeServices;
 using AM.SelreVel.Core.API.Instruments;
 using AM.SelreVel.Core.API.TSC;
 using BrareLor;
+using BarCacheHandler = AM.SelreVel.Core.BaseCache.BarCacheHandler;
 
 namespace mellaRex
 {
@@ -25,7 +24,7 @@ namespace mellaRex
             // The reply carries its originating request, and that request object is the key into
             // both per-request dictionaries used below.
             var _getRqst = (GetBarsNativeRqst)resp.Rqst;
-            AM.SelreVel.Core.BaseCache.Instruments.Instrument inst = instCollection.Find(_getRqst.InstID);
+            AM.SelreVel.Core.BaseCache.Instrument inst = instCollection.Find(_getRqst.InstID);
             // A system-level failure ends the request. It is removed from the pending list and the
             // instrument is told the request ID is fulfilled, so nothing waits on it. Return code
             // 107 gets its own extra handling on both error paths.

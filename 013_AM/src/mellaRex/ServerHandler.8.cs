@@ -5,18 +5,16 @@ using System.Linq;
 using AM.SelreVel.Core.BaseCache;
 using AM.SelreVel.Core.BaseCache.Instruments;
 using AM.SelreVel.Core.API.Instruments;
-using AM.SelreVel.Core.API.Price;
 using AM.SelreVel.Core.API.Util;
 using AM.SelreVel.Core.Msg;
 using AM.SelreVel.Core.Msg.asapClientRqst;
 using AM.SelreVel.Core.Msg.asapServerResp;
 using AM.SelreVel.Core.Msg.asapNotice;
-using AM.SelreVel.IO;
+using SelreVel.IO;
 using System.Net.Sockets;
 using System.Collections;
 using System.Windows.Forms;
 using Newtonsoft.Json;
-using WebSocketSharp;
 using Newtonsoft.Json.Linq;
 using BrareLor;
 using Legacy = AM.SelreVel.Core.BaseCache.Instruments.Legacy;
@@ -349,7 +347,7 @@ namespace mellaRex
                 //2. check if we need to get entire update from server
                 if (newbid == null)
                 {
-                    GetContractRqst getcon = new GetContractRqst(baseInst.LookupInum, false, true, baseInst.Id, false);
+                    GetContractRqst getcon = new GetContractRqst(baseInst.LookupInum, false, true, baseInst.Id, false, null);
                     SendDataToServer(getcon);
                     return false;
                 }
@@ -361,7 +359,7 @@ namespace mellaRex
                 }
 
                 //3. update field
-                bool bModified = baseInst.ApplyInstUpdate(newbid, false);
+                bool bModified = baseInst.ApplyInstUpdate(newbid, false, false);
                 if (!bModified)
                 {
                     // When an update changes nothing, the instrument is marked stale and refreshed
@@ -370,7 +368,7 @@ namespace mellaRex
                     if (baseInst.State != InstState.STALE_DATA)
                     {
                         baseInst.SetStaleData("Stale");
-                        GetContractRqst getcon = new GetContractRqst(baseInst.LookupInum, false, true, baseInst.Id, false);
+                        GetContractRqst getcon = new GetContractRqst(baseInst.LookupInum, false, true, baseInst.Id, false, null);
                         SendDataToServer(getcon);
                     }
                     return false;
@@ -440,13 +438,13 @@ namespace mellaRex
                 }
 
                 //2. update field
-                bool bModified = baseInst.ApplyInstUpdate(newbid, false);
+                bool bModified = baseInst.ApplyInstUpdate(newbid, false, false);
                 if (!bModified)
                 {
                     if (baseInst.State != InstState.STALE_DATA)
                     {
                         baseInst.SetStaleData("Stale");
-                        GetContractRqst getcon = new GetContractRqst(baseInst.LookupInum, false, true, baseInst.Id, false);
+                        GetContractRqst getcon = new GetContractRqst(baseInst.LookupInum, false, true, baseInst.Id, false, null);
                         SendDataToServer(getcon);
                     }
                     return false;
