@@ -107,6 +107,7 @@ namespace StubServer
                     if (!ReadFull(frame, 2, len)) break;
                     int type = Wire.U2(frame, 2);
                     if (type == Wire.REQUEST) Dispatch(frame);
+                    else if (type == 0x585 && frame.Length >= 17) Program.Log("webadmin " + login + ": " + System.Text.Encoding.UTF8.GetString(frame, 17, frame.Length - 17));
                     else if (frame.Length >= 6 && frame[4] == 1) // pseudo-SSL open: confirm with subtype 2, same id
                     {
                         var r = new byte[10];

@@ -17,6 +17,7 @@ namespace StubServer
         readonly List<int[]> newsQueries = new List<int[]>();                              // clientId, session, query
         readonly Dictionary<int, string> newsQueryText = new Dictionary<int, string>();
         readonly Dictionary<int, List<byte>> blackboxParts = new Dictionary<int, List<byte>>();
+        readonly HashSet<string> noticesSent = new HashSet<string>();
         string writePath;
         int writeFirstFlag = -1;
         int newsClientId;
@@ -503,9 +504,14 @@ namespace StubServer
                         int o = 16;
                         string text = Wire.ReadVarStr(m, ref o);
                         int total = o + 1 < m.Length ? Wire.U2(m, o) : 50;
-                        int start = Wire.U4(m, 8), end = Wire.U4(m, 12);
-                        var hits = Match(text).Where(n => (start == 0 || Wire.TimeT(n.Time) >= start) && (end == 0 || Wire.TimeT(n.Time) <= end))
-                            .OrderByDescending(n => n.Time).Take(total <= 0 ? 50 : total).ToList();
+                        // direction (byte 7): 0 newest first, from the first time back to the second; 1 oldest first, forward.
+                        // A page after an anchor (news id + display time after the count) starts past the anchor's time.
+                        int start = Math.Min(Wire.U4(m, 8), Wire.U4(m, 12)), end = Math.Max(Wire.U4(m, 8), Wire.U4(m, 12));
+                        bool back = m[7] == 0, anchored = o + 2 + 36 <= m.Length;
+                        int anchor = anchored ? Wire.U4(m, o + 2 + 32) : 0;
+                        var found = Match(text).Where(n => (start == 0 || Wire.TimeT(n.Time) >= start) && (end == 0 || Wire.TimeT(n.Time) <= end)
+                            && (!anchored || (back ? Wire.TimeT(n.Time) < anchor : Wire.TimeT(n.Time) > anchor)));
+                        var hits = (back ? found.OrderByDescending(n => n.Time) : found.OrderBy(n => n.Time)).Take(total <= 0 ? 50 : total).ToList();
                         if (m[6] != 0) lock (newsQueries) { newsQueries.Add(new[] { Wire.U2(m, 1), m[3], m[4] }); newsQueryText[m[3]] = text; }
                         d.AddRange(new byte[] { 7, m[1], m[2], m[3], m[4], 0, (byte)hits.Count, (byte)(hits.Count >> 8), 0 });
                         Wire.VarLen(d, hits.Count);
@@ -547,7 +553,7 @@ namespace StubServer
         {
             List<NewsItem> all;
             lock (data.News) all = data.News.ToList();
-            var words = (text ?? "").Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+            var words = (text ?? "").Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Where(w => w != "%all").ToArray();   // "%all": every item
             return all.Where(n => words.All(w => (n.Headline + " " + n.Story + " " + n.Symbol + " " + n.Categories + " " + n.Keywords + " " + n.Source)
                 .IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0));
         }
@@ -583,7 +589,8 @@ namespace StubServer
         {
             int type = r[17];
             if (!blackboxParts.TryGetValue(seq, out var parts)) blackboxParts[seq] = parts = new List<byte>();
-            parts.AddRange(r.Skip(18));
+            bool lzw = (r[5] & 0x02) != 0;    // compressed request: each part on its own, and so the answer
+            parts.AddRange(lzw ? Wire.Unlzw(r.Skip(18).ToArray()) : r.Skip(18).ToArray());
             if ((r[5] & 0x01) == 0) return;   // more parts follow
             blackboxParts.Remove(seq);
             string request = Encoding.UTF8.GetString(parts.ToArray()).Trim();
@@ -599,9 +606,11 @@ namespace StubServer
             for (int i = 0; i == 0 || i < bytes.Length; i += 30000)
             {
                 int n = Math.Min(30000, bytes.Length - i);
-                var b = Wire.Resp(seq, 1 + n, 0, i + 30000 >= bytes.Length);
+                var part = bytes.Skip(i).Take(n).ToArray();
+                if (lzw) part = Wire.Lzw(part);
+                var b = Wire.Resp(seq, 1 + part.Length, lzw ? 1 : 0, i + 30000 >= bytes.Length);   // byte 5: bit 0 last, bit 1 compressed
                 b[17] = (byte)type;
-                Array.Copy(bytes, i, b, 18, n);
+                part.CopyTo(b, 18);
                 Send(b);
             }
         }
@@ -620,6 +629,7 @@ namespace StubServer
         // ---- notices ----
         public void Push(List<Quote> quotes, List<NewsItem> news, List<Tuple<int, int>> pages)
         {
+            Notices();
             foreach (var q in quotes)
             {
                 if (Watches(q.Inum))
@@ -656,6 +666,45 @@ namespace StubServer
                     d.CopyTo(b, 17);
                     Send(b);
                 }
+        }
+
+        /// <summary>
+        /// notices/&lt;LOGIN&gt;/*.json, each sent once to that user's sessions after login (files present then
+        /// or added later): {"Notice":146,"Type":n,"Data":text or JSON,"Compress":bool} a blackbox notice,
+        /// {"Notice":9,"Handle":n,"Timeout":2|3,"Text":"..."} an alert (red banner).
+        /// </summary>
+        void Notices()
+        {
+            var dir = data.P("notices", login);
+            if (login == "" || !Directory.Exists(dir)) return;
+            foreach (var f in Directory.GetFiles(dir, "*.json").OrderBy(x => x))
+            {
+                if (!noticesSent.Add(f)) continue;
+                var n = (JObject)DataStore.Json(File.ReadAllText(f));
+                byte[] b;
+                if ((int)n["Notice"] == 9)
+                {
+                    var text = Encoding.ASCII.GetBytes((string)n["Text"] ?? "");
+                    b = Wire.Notice(9, 4 + 1 + text.Length + 1);
+                    b[5] = 1;                                   // QData 1: display (0 erases)
+                    Wire.P4(b, 17, (int?)n["Handle"] ?? 1);
+                    b[21] = (byte)((int?)n["Timeout"] ?? 2);
+                    text.CopyTo(b, 22);
+                }
+                else
+                {
+                    var d = n["Data"];
+                    var bytes = Encoding.UTF8.GetBytes(d.Type == JTokenType.String ? (string)d : d.ToString(Newtonsoft.Json.Formatting.None));
+                    bool lzw = (bool?)n["Compress"] ?? false;
+                    if (lzw) bytes = Wire.Lzw(bytes);
+                    b = Wire.Notice(146, 1 + bytes.Length);
+                    b[5] = (byte)(lzw ? 2 : 0);                 // bit 1: compressed
+                    b[17] = (byte)(int)n["Type"];
+                    bytes.CopyTo(b, 18);
+                }
+                Program.Log("notice " + Path.GetFileName(f) + " to " + login);
+                Send(b);
+            }
         }
 
         /// <summary>One packet: (id | fields&lt;&lt;12), inum, then symbol (string), trade (float), volume (long).</summary>

@@ -3,6 +3,7 @@
 // parsers read. It is not the real server and shares no code with the project.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 namespace StubServer
@@ -108,6 +109,45 @@ namespace StubServer
             return buf;
         }
         public static string Hex(byte[] b) => BitConverter.ToString(b).Replace("-", "");
+
+        // LZW of the blackbox payloads: the text's UTF-8 bytes read as code page 1252 chars, codes of
+        // two bytes (low first), the 256 single bytes as the first codes, the table capped at 65536;
+        // the code bytes travel as a 1252 string sent in UTF-8.
+        static readonly Encoding Ansi = Encoding.GetEncoding(1252);
+        public static byte[] Unlzw(byte[] wire)
+        {
+            var codes = Ansi.GetBytes(Encoding.UTF8.GetString(wire));
+            var dict = new List<byte[]>();
+            for (int i = 0; i < 256; i++) dict.Add(new[] { (byte)i });
+            var outb = new List<byte>();
+            byte[] w = null;
+            for (int i = 0; i + 1 < codes.Length; i += 2)
+            {
+                int k = codes[i] | (codes[i + 1] << 8);
+                var entry = k < dict.Count ? dict[k] : w.Concat(new[] { w[0] }).ToArray();
+                outb.AddRange(entry);
+                if (w != null && dict.Count < 65536) dict.Add(w.Concat(new[] { entry[0] }).ToArray());
+                w = entry;
+            }
+            return outb.ToArray();
+        }
+        public static byte[] Lzw(byte[] raw)
+        {
+            var dict = new Dictionary<string, int>();
+            for (int i = 0; i < 256; i++) dict[((char)i).ToString()] = i;
+            var codes = new List<byte>();
+            string w = "";
+            foreach (byte c in raw)
+            {
+                string wc = w + (char)c;
+                if (dict.ContainsKey(wc)) { w = wc; continue; }
+                codes.Add((byte)dict[w]); codes.Add((byte)(dict[w] >> 8));
+                if (dict.Count < 65536) dict[wc] = dict.Count;
+                w = ((char)c).ToString();
+            }
+            if (w != "") { codes.Add((byte)dict[w]); codes.Add((byte)(dict[w] >> 8)); }
+            return Encoding.UTF8.GetBytes(Ansi.GetString(codes.ToArray()));
+        }
 
         // Variable-length items of the news (TQ) messages.
         public static void VarLen(List<byte> d, int v)

@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace velritix.Tests
+{
+    /// <summary>
+    /// Issue 18's page jobs through Form1 and ServerHandler against the stand-in server (stubs/Server, started
+    /// here on a free port with a copy of its data folder): news, fixed-format pages, client data, blackbox
+    /// requests and the server's notices. Runs under Xvfb.
+    /// </summary>
+    public class NewsDataBlackboxJobTests : IDisposable
+    {
+        private readonly Process _server;
+        private readonly int _port;
+        private readonly string _data;
+        private readonly StringBuilder _serverLog = new StringBuilder();
+        private readonly List<string> _seen = new List<string>();
+        private JsHandler _page;
+        private Form1 _form;
+
+        public NewsDataBlackboxJobTests()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            _port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            string root = Path.GetDirectoryName(typeof(NewsDataBlackboxJobTests).Assembly.Location);
+            while (!Directory.Exists(Path.Combine(root, "stubs", "Server", "data")))
+                root = Path.GetDirectoryName(root);
+            _data = Path.Combine(Path.GetTempPath(), "j18-data-" + Guid.NewGuid().ToString("N"));
+            Copy(Path.Combine(root, "stubs", "Server", "data"), _data);
+            _server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"",
+                Path.Combine(root, "stubs", "Server", "bin", "Release", "Server.exe"), _port, _data))
+            { UseShellExecute = false, RedirectStandardOutput = true });
+            _server.OutputDataReceived += (s, e) => { lock (_serverLog) _serverLog.AppendLine(e.Data); };
+            _server.BeginOutputReadLine();
+            Stopwatch sw = Stopwatch.StartNew();
+            while (sw.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                try { new TcpClient("127.0.0.1", _port).Close(); return; }
+                catch (SocketException) { System.Threading.Thread.Sleep(200); }
+            }
+        }
+
+        public void Dispose()
+        {
+            _server.Kill();
+            try { Directory.Delete(_data, true); } catch (IOException) { }
+        }
+
+        private static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string f in Directory.GetFiles(from)) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+            foreach (string d in Directory.GetDirectories(from)) Copy(d, Path.Combine(to, Path.GetFileName(d)));
+        }
+
+        private void Send(string type, string fields)
+        {
+            _page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor." + type + ", BrareLor\",\"ClientSessionID\":\"t-18\"" + fields + "}");
+        }
+
+        /// <summary>The first message to the page (since the last call) that holds every text; null after the wait.</summary>
+        private string WaitFor(params string[] texts)
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            while (sw.Elapsed < TimeSpan.FromSeconds(30))
+            {
+                string hit = _seen.FirstOrDefault(m => texts.All(m.Contains));
+                if (hit != null) { _seen.Remove(hit); return hit; }
+                string msg = _page.webGetMessageFromClient();
+                if (msg != null) _seen.Add(msg);
+                else Application.DoEvents();
+            }
+            return null;
+        }
+
+        private void Login(string user, string password)
+        {
+            _form = new Form1();
+            _form.Show();
+            _page = (JsHandler)typeof(Form1).GetField("_jsHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
+            string key = (string)typeof(Form1).GetField("ENCODE_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            string coded = (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_form, new object[] { key, password });
+            Send("LoginRequest", ",\"LoginName\":\"" + user + "\",\"Password\":" + JsonConvert.ToString(coded) + ",\"WSA_Url\":\"127.0.0.1:" + _port + "\",\"MetaData\":{}");
+            Assert.NotNull(WaitFor("BrareLor.LoginResponse, BrareLor", "\"ErrorCode\":0,"));
+        }
+
+        private static int Count(string text, string part)
+        {
+            return (text.Length - text.Replace(part, "").Length) / part.Length;
+        }
+
+        private static string NewsId(string id)
+        {
+            return BitConverter.ToString(Encoding.ASCII.GetBytes(id.PadRight(32, '\0'))).Replace("-", "");
+        }
+
+        private const string Search = ",\"SearchParameter\":{\"ReturnCount\":1,\"DateFrom\":\"2024-01-01T00:00:00\",\"DateTo\":\"2024-12-31T00:00:00\",\"OldestFirst\":false}";
+
+        [Fact]
+        public void NewsOpensPagesHeadlinesReadsAStoryAndAlertsUntilTheSessionCloses()
+        {
+            Login("DEMO", "demo123");
+            Send("OpenNewsServiceRequest", "");
+            Assert.NotNull(WaitFor("BrareLor.OpenNewsServiceResponse, BrareLor", "http://127.0.0.1/news/"));
+
+            // Newest first, one a page: the index item, then (next) the older Acme item, then (previous) back.
+            Send("HeadlineRequest", Search + ",\"SessionID\":1,\"TurnAround\":1");
+            Assert.NotNull(WaitFor("BrareLor.HeadlineResponse, BrareLor", "\"TurnAround\":1,", "Main board index opens higher"));
+            Send("HeadlineRequest", Search + ",\"IsNext\":true,\"SessionID\":1,\"TurnAround\":2,\"NewsID\":\"" + NewsId("N20240604-0002") + "\",\"DisplayTime\":\"2024-06-04T10:05:00\"");
+            string next = WaitFor("BrareLor.HeadlineResponse, BrareLor", "\"TurnAround\":2,");
+            Assert.Contains("Acme Industries reports higher quarterly profit", next);
+            Assert.DoesNotContain("Main board index", next);
+            Send("HeadlineRequest", Search + ",\"IsPrev\":true,\"SessionID\":1,\"TurnAround\":3,\"NewsID\":\"" + NewsId("N20240604-0001") + "\",\"DisplayTime\":\"2024-06-04T09:15:00\"");
+            Assert.NotNull(WaitFor("BrareLor.HeadlineResponse, BrareLor", "\"TurnAround\":3,", "Main board index opens higher"));
+
+            Send("StoryRequest", ",\"NEWSID\":\"" + NewsId("N20240604-0001") + "\",\"SessionID\":1,\"TurnAround\":4,\"DisplayTime\":\"2024-06-04T09:15:00\"");
+            Assert.NotNull(WaitFor("BrareLor.StoryResponse, BrareLor", "quarterly net profit rose 12 percent"));
+
+            // A headline that arrives while the query is open comes as an alert.
+            File.WriteAllText(Path.Combine(_data, "news", "0100.json"), "{\"Id\":\"N20240605-0001\",\"Time\":\"2024-06-05T09:00:00\",\"Source\":\"MKT\",\"Headline\":\"Index closes at a record\",\"Story\":\"-\",\"Symbol\":\"MAINIDX\"}");
+            Assert.NotNull(WaitFor("BrareLor.HeadlineResponse, BrareLor", "Index closes at a record"));
+
+            // Once the session is closed, new headlines no longer come; the service closes and opens again.
+            Send("CloseNewsSessionRequest", ",\"SessionID\":1");
+            System.Threading.Thread.Sleep(1500);
+            File.WriteAllText(Path.Combine(_data, "news", "0101.json"), "{\"Id\":\"N20240605-0002\",\"Time\":\"2024-06-05T10:00:00\",\"Source\":\"MKT\",\"Headline\":\"Late headline\",\"Story\":\"-\",\"Symbol\":\"MAINIDX\"}");
+            Send("CloseNewsServiceRequest", "");
+            Send("HeadlineRequest", Search + ",\"SessionID\":2,\"TurnAround\":5");
+            Assert.NotNull(WaitFor("BrareLor.OpenNewsServiceResponse, BrareLor"));
+            string after = WaitFor("BrareLor.HeadlineResponse, BrareLor", "\"TurnAround\":5,");
+            Assert.Contains("Late headline", after);
+            Assert.DoesNotContain(_seen, m => m.Contains("Late headline"));
+        }
+
+        [Fact]
+        public void FixedFormatPageAndItsNotice()
+        {
+            Login("DEMO", "demo123");
+            Send("GetFFRequest", ",\"RequestID\":\"ff-1\",\"Page\":100,\"PageType\":0,\"BtMode\":0");
+            string page = WaitFor("BrareLor.GetFFResponse, BrareLor", "ff-1");
+            Assert.Contains("MARKET SUMMARY", page);
+            Send("GetFFRequest", ",\"RequestID\":\"ff-2\",\"Page\":100,\"PageType\":0,\"BtMode\":4");
+            Assert.NotNull(WaitFor("BrareLor.GetFFResponse, BrareLor", "ff-2", "\"PageNo\":101"));
+
+            File.AppendAllText(Path.Combine(_data, "ff", "K101.txt"), "UPDATED\n");
+            File.SetLastWriteTimeUtc(Path.Combine(_data, "ff", "K101.txt"), DateTime.UtcNow.AddMinutes(1));
+            Assert.NotNull(WaitFor("BrareLor.FFNotice, BrareLor", "101"));
+        }
+
+        [Fact]
+        public void ClientDataRequestsWorkOnTheServersFolder()
+        {
+            Login("DEMO", "demo123");
+            string home = Path.Combine(_data, "clientdata", "user", "DEMO");
+            Send("ClientDataCreateDirRequest", ",\"ID\":\"cd-1\",\"Branch\":0,\"Path\":\"notes\"");
+            Assert.Contains("\"Success\":true", WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-1"));
+            Assert.True(Directory.Exists(Path.Combine(home, "notes")));
+
+            Send("ClientDataWriteFileRequest", ",\"ID\":\"cd-2\",\"Branch\":0,\"Filename\":\"notes/today.txt\",\"Data\":\"buy ACME at 25\"");
+            Assert.Contains("\"Success\":true", WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-2"));
+            Assert.Equal("buy ACME at 25", File.ReadAllText(Path.Combine(home, "notes", "today.txt")));
+
+            Send("ClientDataGetFileRequest", ",\"ID\":\"cd-3\",\"Branch\":0,\"Filename\":\"prefs.txt\"");
+            Assert.NotNull(WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-3", "Layout=default"));
+
+            Send("ClientDataGetFileInfoRequest", ",\"ID\":\"cd-4\",\"Branch\":0,\"Path\":\"notes/today.txt\"");
+            string info = WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-4");
+            Assert.Contains("\"Exists\":true", info);
+            Assert.Contains("\"IsDirectory\":false", info);
+            Assert.Contains("\"FileSize\":14", info);
+
+            Send("ClientDataDirRequest", ",\"ID\":\"cd-5\",\"Branch\":0,\"Path\":\"\",\"Recursive\":true");
+            Assert.NotNull(WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-5", "today.txt", "prefs.txt"));
+
+            File.WriteAllText(Path.Combine(home, "notes", "skip.csv"), "x");
+            Send("ClientDataDirExRequest", ",\"ID\":\"cd-6\",\"Branch\":0,\"Path\":\"notes/*.txt\",\"Recursive\":false");
+            string dirEx = WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-6");
+            Assert.Contains("today.txt", dirEx);
+            Assert.DoesNotContain("skip.csv", dirEx);
+
+            Send("ClientDataRenameRequest", ",\"ID\":\"cd-7\",\"Branch\":0,\"SourcePath\":\"notes/today.txt\",\"DestPath\":\"notes/old.txt\"");
+            Assert.Contains("\"Success\":true", WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-7"));
+            Assert.True(File.Exists(Path.Combine(home, "notes", "old.txt")));
+
+            Send("ClientDataDeleteRequest", ",\"ID\":\"cd-8\",\"Branch\":0,\"Path\":\"notes\"");
+            Assert.Contains("\"Success\":true", WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-8"));
+            Assert.False(Directory.Exists(Path.Combine(home, "notes")));
+            Send("ClientDataDeleteRequest", ",\"ID\":\"cd-9\",\"Branch\":0,\"Path\":\"notes\"");
+            Assert.Contains("\"Success\":false", WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-9"));
+        }
+
+        [Fact]
+        public void BlackboxRequestsAreJoinedPerRequestIdAndCompressedWhenAsked()
+        {
+            File.WriteAllText(Path.Combine(_data, "blackbox", "7.json"), "{\"{\\\"Q\\\":\\\"caf\u00e9 caf\u00e9 caf\u00e9\\\"}\":{\"Answer\":\"keyed \u00e9t\u00e9\"},\"*\":{\"Answer\":\"any\"}}");
+            Login("DEMO", "demo123");
+            Send("BlackboxRequest", ",\"RequestID\":\"bb-1\",\"TypeOfService\":7,\"Data\":\"{\\\"Q\\\":\\\"caf\u00e9 \",\"IsLast\":false");
+            Send("BlackboxRequest", ",\"RequestID\":\"bb-1\",\"TypeOfService\":7,\"Data\":\"caf\u00e9 caf\u00e9\\\"}\",\"IsLast\":true");
+            Assert.NotNull(WaitFor("BrareLor.BlackboxResponse, BrareLor", "bb-1", "keyed \u00e9t\u00e9"));
+
+            Send("BlackboxRequest", ",\"RequestID\":\"bb-2\",\"TypeOfService\":7,\"Data\":\"{\\\"Q\\\":\\\"caf\u00e9 caf\u00e9 caf\u00e9\\\"}\",\"IsLast\":true,\"IsCompress\":true");
+            string packed = WaitFor("BrareLor.BlackboxResponse, BrareLor", "bb-2");
+            Assert.Contains("\"IsCompress\":true", packed);
+            Assert.Contains("keyed \u00e9t\u00e9", packed);
+        }
+
+        [Fact]
+        public void ServerNoticesReachThePageTheLogWindowAndTheServer()
+        {
+            Login("ALERTS", "alerts1");
+            Assert.NotNull(WaitFor("BrareLor.RedAlertMessage, BrareLor", "Trading halted on the main board", "\"BrushForeGround\":14"));
+            string reply = WaitFor("BrareLor.BlackboxResponse, BrareLor", "bb-8");
+            Assert.Contains("Done", reply);
+            Assert.Contains("\"IsLast\":true", reply);
+            Assert.NotNull(WaitFor("BrareLor.BlackboxResponse, BrareLor", "TriggerType", "Notification"));
+            _page.sendMessageToClient("ControlApplicationAPI", "{\"GetNotification\":\"\"}");
+            Assert.NotNull(WaitFor("BrareLor.BlackboxResponse, BrareLor", "ACME crossed 105.00", "aps"));
+
+            Form log = (Form)typeof(Form1).GetField("_logFrm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
+            Stopwatch sw = Stopwatch.StartNew();
+            while (sw.Elapsed < TimeSpan.FromSeconds(10) && !(log.Visible && Count(_serverLog.ToString(), "webadmin ALERTS: ") == 2))
+                Application.DoEvents();
+            Assert.True(log.Visible);
+            Assert.Equal(2, Count(_serverLog.ToString(), "webadmin ALERTS: "));   // the log text and the device information
+        }
+    }
+}
