@@ -429,11 +429,12 @@ namespace StubServer
                             if (r[5] != 0) writePath = null;   // the last request of the group
                         }
                         break;
-                    case 3: case 4:   // directory listing: zero-separated names, folders end with '/'
+                    case 3: case 4:   // directory listing: zero-separated names from the branch root (the asked path first), folders end with '/'
                         var dir = CDPath(branch, path);
                         var opt = sub == 4 ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly;
-                        var names = Directory.GetDirectories(dir, "*", opt).Select(d => Rel(dir, d) + "/")
-                            .Concat(Directory.GetFiles(dir, "*", opt).Select(f => Rel(dir, f))).ToList();
+                        string pre = path == "" || path.EndsWith("/") ? path : path + "/";
+                        var names = Directory.GetDirectories(dir, "*", opt).Select(d => pre + Rel(dir, d) + "/")
+                            .Concat(Directory.GetFiles(dir, "*", opt).Select(f => pre + Rel(dir, f))).ToList();
                         var list = new List<byte>();
                         if (branch == 2) { list.Add(3); list.Add((byte)names.Count); list.Add((byte)(names.Count >> 8)); }
                         foreach (var s in names) { list.AddRange(Encoding.ASCII.GetBytes(s)); list.Add(0); }
@@ -576,7 +577,14 @@ namespace StubServer
             }
             if (hit == null) { Send(Wire.Resp(seq, 0, 1)); return; }
             lock (ffWatch) ffWatch[hit.Value] = type;
-            var c = Wire.Compress(File.ReadAllBytes(data.P("ff", DataStore.FFName(type, hit.Value))), 1);
+            // the page as the client's page holder reads it: a 154-byte header (page @2, time in minutes @6,
+            // flags @14: 1 = a text page) and then the text
+            var file = data.P("ff", DataStore.FFName(type, hit.Value));
+            var text = File.ReadAllBytes(file);
+            var holder = new byte[154 + text.Length];
+            Wire.P2(holder, 2, hit.Value); Wire.P4(holder, 6, Wire.Mins(File.GetLastWriteTime(file))); Wire.P2(holder, 14, 1);
+            text.CopyTo(holder, 154);
+            var c = Wire.Compress(holder, 1);
             var b = Wire.Resp(seq, 4 + c.Length);
             b[8] = (byte)type;
             Wire.P2(b, 17, hit.Value); Wire.P2(b, 19, c.Length);
@@ -601,7 +609,7 @@ namespace StubServer
                 var table = DataStore.Json(File.ReadAllText(file));
                 answer = table is JObject o ? (o[request] ?? o["*"]) : table;
             }
-            if (answer == null) { Send(Wire.Resp(seq, 1, 1, true)); return; }
+            if (answer == null) { var none = Wire.Resp(seq, 1, 0, true); none[17] = (byte)type; Send(none); return; }   // byte 5 of a blackbox reply: bit 0 last, bit 1 compressed
             var bytes = Encoding.UTF8.GetBytes(answer.Type == JTokenType.String ? (string)answer : answer.ToString(Newtonsoft.Json.Formatting.None));
             for (int i = 0; i == 0 || i < bytes.Length; i += 30000)
             {

@@ -152,11 +152,11 @@ namespace velritix.Tests
             string page = WaitFor("BrareLor.GetFFResponse, BrareLor", "ff-1");
             Assert.Contains("MARKET SUMMARY", page);
             Send("GetFFRequest", ",\"RequestID\":\"ff-2\",\"Page\":100,\"PageType\":0,\"BtMode\":4");
-            Assert.NotNull(WaitFor("BrareLor.GetFFResponse, BrareLor", "ff-2", "\"PageNo\":101"));
+            Assert.NotNull(WaitFor("BrareLor.GetFFResponse, BrareLor", "ff-2", "\"PageNo\":\"101\""));
 
             File.AppendAllText(Path.Combine(_data, "ff", "K101.txt"), "UPDATED\n");
             File.SetLastWriteTimeUtc(Path.Combine(_data, "ff", "K101.txt"), DateTime.UtcNow.AddMinutes(1));
-            Assert.NotNull(WaitFor("BrareLor.FFNotice, BrareLor", "101"));
+            Assert.NotNull(WaitFor("BrareLor.FFNotice, BrareLor", "\"PageID\":101,"));
         }
 
         [Fact]
