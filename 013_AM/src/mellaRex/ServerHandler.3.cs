@@ -330,7 +330,7 @@ namespace mellaRex
             {
                 var respThaiNewsResp = (ThaiNewsResp)resp;
 
-                var msg = TQNewsMessageBase.factory(respThaiNewsResp.getResponseData(), IsSupportSymbolInHeadline);
+                var msg = TQNewsFactory.factory(respThaiNewsResp.getResponseData(), IsSupportSymbolInHeadline);
 
                 if (msg.getMessageType() == 2/*TQNewsMessageBase.MESSAGEID_OPEN_SERVVICE_RESP_v2*/)
                 {
@@ -751,7 +751,7 @@ namespace mellaRex
 
         internal void HandleThaiNewsNotice(ThaiNewsNotice notice)
         {
-            var thaiMessage = TQNewsMessageBase.factory(notice.getNoticeData(), IsSupportSymbolInHeadline);
+            var thaiMessage = TQNewsFactory.factory(notice.getNoticeData(), IsSupportSymbolInHeadline);
             var thaiHeadlineNotice = thaiMessage as TQHeadlineNotice;
 
             HeadlineResponse response = null;
