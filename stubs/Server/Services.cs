@@ -545,9 +545,9 @@ namespace StubServer
             d.CopyTo(b, 17);
             Send(b);
         }
-        static void Headline(List<byte> d, NewsItem n)
+        static void Headline(List<byte> d, NewsItem n, bool notice = false)
         {
-            Wire.VarStr(d, n.Source); Wire.VarStr(d, n.Headline);
+            Wire.VarStr(d, n.Source); Wire.VarStr(d, notice ? n.Source + ">" + n.Headline : n.Headline);   // a notice's headline: "source>text"
             Wire.VarStr(d, n.Symbol); Wire.VarStr(d, n.Categories); Wire.VarStr(d, n.Keywords);
         }
         IEnumerable<NewsItem> Match(string text)
@@ -669,7 +669,7 @@ namespace StubServer
                     var d = new List<byte> { 8, (byte)qy[0], (byte)(qy[0] >> 8), (byte)qy[1], (byte)qy[2] };
                     d.AddRange(n.NewsId); d.Add(1);
                     var t = new byte[8]; Wire.P4(t, 0, Wire.TimeT(n.Time)); Wire.P4(t, 4, Wire.TimeT(n.Time)); d.AddRange(t);
-                    Headline(d, n);
+                    Headline(d, n, true);
                     var b = Wire.Notice(28, d.Count);
                     d.CopyTo(b, 17);
                     Send(b);

@@ -134,8 +134,9 @@ namespace velritix.Tests
 
             // Once the session is closed, new headlines no longer come; the service closes and opens again.
             Send("CloseNewsSessionRequest", ",\"SessionID\":1");
-            System.Threading.Thread.Sleep(1500);
+            System.Threading.Thread.Sleep(1000);
             File.WriteAllText(Path.Combine(_data, "news", "0101.json"), "{\"Id\":\"N20240605-0002\",\"Time\":\"2024-06-05T10:00:00\",\"Source\":\"MKT\",\"Headline\":\"Late headline\",\"Story\":\"-\",\"Symbol\":\"MAINIDX\"}");
+            System.Threading.Thread.Sleep(2500);
             Send("CloseNewsServiceRequest", "");
             Send("HeadlineRequest", Search + ",\"SessionID\":2,\"TurnAround\":5");
             Assert.NotNull(WaitFor("BrareLor.OpenNewsServiceResponse, BrareLor"));
