@@ -602,6 +602,7 @@ namespace StubServer
             if ((r[5] & 0x01) == 0) return;   // more parts follow
             blackboxParts.Remove(seq);
             string request = Encoding.UTF8.GetString(parts.ToArray()).Trim();
+            Program.Log("blackbox " + type + (lzw ? " (LZW)" : "") + ": " + (request.Length > 200 ? request.Substring(0, 200) + "..." : request));
             var file = data.P("blackbox", type + ".json");
             JToken answer = null;
             if (File.Exists(file))
