@@ -17,6 +17,7 @@ namespace StubServer
         readonly List<int[]> newsQueries = new List<int[]>();                              // clientId, session, query
         readonly Dictionary<int, string> newsQueryText = new Dictionary<int, string>();
         readonly Dictionary<int, List<byte>> blackboxParts = new Dictionary<int, List<byte>>();
+        readonly HashSet<string> noticesSent = new HashSet<string>();
         string writePath;
         int writeFirstFlag = -1;
         int newsClientId;
@@ -432,11 +433,12 @@ namespace StubServer
                             if (r[5] != 0) writePath = null;   // the last request of the group
                         }
                         break;
-                    case 3: case 4:   // directory listing: zero-separated names, folders end with '/'
+                    case 3: case 4:   // directory listing: zero-separated names from the branch root (the asked path first), folders end with '/'
                         var dir = CDPath(branch, path);
                         var opt = sub == 4 ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly;
-                        var names = Directory.GetDirectories(dir, "*", opt).Select(d => Rel(dir, d) + "/")
-                            .Concat(Directory.GetFiles(dir, "*", opt).Select(f => Rel(dir, f))).ToList();
+                        string pre = path == "" || path.EndsWith("/") ? path : path + "/";
+                        var names = Directory.GetDirectories(dir, "*", opt).Select(d => pre + Rel(dir, d) + "/")
+                            .Concat(Directory.GetFiles(dir, "*", opt).Select(f => pre + Rel(dir, f))).ToList();
                         var list = new List<byte>();
                         if (branch == 2) { list.Add(3); list.Add((byte)names.Count); list.Add((byte)(names.Count >> 8)); }
                         foreach (var s in names) { list.AddRange(Encoding.ASCII.GetBytes(s)); list.Add(0); }
@@ -507,9 +509,14 @@ namespace StubServer
                         int o = 16;
                         string text = Wire.ReadVarStr(m, ref o);
                         int total = o + 1 < m.Length ? Wire.U2(m, o) : 50;
-                        int start = Wire.U4(m, 8), end = Wire.U4(m, 12);
-                        var hits = Match(text).Where(n => (start == 0 || Wire.TimeT(n.Time) >= start) && (end == 0 || Wire.TimeT(n.Time) <= end))
-                            .OrderByDescending(n => n.Time).Take(total <= 0 ? 50 : total).ToList();
+                        // direction (byte 7): 0 newest first, from the first time back to the second; 1 oldest first, forward.
+                        // A page after an anchor (news id + display time after the count) starts past the anchor's time.
+                        int start = Math.Min(Wire.U4(m, 8), Wire.U4(m, 12)), end = Math.Max(Wire.U4(m, 8), Wire.U4(m, 12));
+                        bool back = m[7] == 0, anchored = o + 2 + 36 <= m.Length;
+                        int anchor = anchored ? Wire.U4(m, o + 2 + 32) : 0;
+                        var found = Match(text).Where(n => (start == 0 || Wire.TimeT(n.Time) >= start) && (end == 0 || Wire.TimeT(n.Time) <= end)
+                            && (!anchored || (back ? Wire.TimeT(n.Time) < anchor : Wire.TimeT(n.Time) > anchor)));
+                        var hits = (back ? found.OrderByDescending(n => n.Time) : found.OrderBy(n => n.Time)).Take(total <= 0 ? 50 : total).ToList();
                         if (m[6] != 0) lock (newsQueries) { newsQueries.Add(new[] { Wire.U2(m, 1), m[3], m[4] }); newsQueryText[m[3]] = text; }
                         d.AddRange(new byte[] { 7, m[1], m[2], m[3], m[4], 0, (byte)hits.Count, (byte)(hits.Count >> 8), 0 });
                         Wire.VarLen(d, hits.Count);
@@ -542,16 +549,16 @@ namespace StubServer
             d.CopyTo(b, 17);
             Send(b);
         }
-        static void Headline(List<byte> d, NewsItem n)
+        static void Headline(List<byte> d, NewsItem n, bool notice = false)
         {
-            Wire.VarStr(d, n.Source); Wire.VarStr(d, n.Headline);
+            Wire.VarStr(d, n.Source); Wire.VarStr(d, notice ? n.Source + ">" + n.Headline : n.Headline);   // a notice's headline: "source>text"
             Wire.VarStr(d, n.Symbol); Wire.VarStr(d, n.Categories); Wire.VarStr(d, n.Keywords);
         }
         IEnumerable<NewsItem> Match(string text)
         {
             List<NewsItem> all;
             lock (data.News) all = data.News.ToList();
-            var words = (text ?? "").Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+            var words = (text ?? "").Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Where(w => w != "%all").ToArray();   // "%all": every item
             return all.Where(n => words.All(w => (n.Headline + " " + n.Story + " " + n.Symbol + " " + n.Categories + " " + n.Keywords + " " + n.Source)
                 .IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0));
         }
@@ -574,7 +581,14 @@ namespace StubServer
             }
             if (hit == null) { Send(Wire.Resp(seq, 0, 1)); return; }
             lock (ffWatch) ffWatch[hit.Value] = type;
-            var c = Wire.Compress(File.ReadAllBytes(data.P("ff", DataStore.FFName(type, hit.Value))), 1);
+            // the page as the client's page holder reads it: a 154-byte header (page @2, time in minutes @6,
+            // flags @14: 1 = a text page) and then the text
+            var file = data.P("ff", DataStore.FFName(type, hit.Value));
+            var text = File.ReadAllBytes(file);
+            var holder = new byte[154 + text.Length];
+            Wire.P2(holder, 2, hit.Value); Wire.P4(holder, 6, Wire.Mins(File.GetLastWriteTime(file))); Wire.P2(holder, 14, 1);
+            text.CopyTo(holder, 154);
+            var c = Wire.Compress(holder, 1);
             var b = Wire.Resp(seq, 4 + c.Length);
             b[8] = (byte)type;
             Wire.P2(b, 17, hit.Value); Wire.P2(b, 19, c.Length);
@@ -587,10 +601,12 @@ namespace StubServer
         {
             int type = r[17];
             if (!blackboxParts.TryGetValue(seq, out var parts)) blackboxParts[seq] = parts = new List<byte>();
-            parts.AddRange(r.Skip(18));
+            bool lzw = (r[5] & 0x02) != 0;    // compressed request: each part on its own, and so the answer
+            parts.AddRange(lzw ? Wire.Unlzw(r.Skip(18).ToArray()) : r.Skip(18).ToArray());
             if ((r[5] & 0x01) == 0) return;   // more parts follow
             blackboxParts.Remove(seq);
             string request = Encoding.UTF8.GetString(parts.ToArray()).Trim();
+            Program.Log("blackbox " + type + (lzw ? " (LZW)" : "") + ": " + (request.Length > 200 ? request.Substring(0, 200) + "..." : request));
             var file = data.P("blackbox", type + ".json");
             JToken answer = null;
             if (File.Exists(file))
@@ -598,14 +614,16 @@ namespace StubServer
                 var table = DataStore.Json(File.ReadAllText(file));
                 answer = table is JObject o ? (o[request] ?? o["*"]) : table;
             }
-            if (answer == null) { Send(Wire.Resp(seq, 1, 1, true)); return; }
+            if (answer == null) { var none = Wire.Resp(seq, 1, 0, true); none[17] = (byte)type; Send(none); return; }   // byte 5 of a blackbox reply: bit 0 last, bit 1 compressed
             var bytes = Encoding.UTF8.GetBytes(answer.Type == JTokenType.String ? (string)answer : answer.ToString(Newtonsoft.Json.Formatting.None));
             for (int i = 0; i == 0 || i < bytes.Length; i += 30000)
             {
                 int n = Math.Min(30000, bytes.Length - i);
-                var b = Wire.Resp(seq, 1 + n, 0, i + 30000 >= bytes.Length);
+                var part = bytes.Skip(i).Take(n).ToArray();
+                if (lzw) part = Wire.Lzw(part);
+                var b = Wire.Resp(seq, 1 + part.Length, lzw ? 1 : 0, i + 30000 >= bytes.Length);   // byte 5: bit 0 last, bit 1 compressed
                 b[17] = (byte)type;
-                Array.Copy(bytes, i, b, 18, n);
+                part.CopyTo(b, 18);
                 Send(b);
             }
         }
@@ -624,6 +642,7 @@ namespace StubServer
         // ---- notices ----
         public void Push(List<Quote> quotes, List<NewsItem> news, List<Tuple<int, int>> pages)
         {
+            Notices();
             foreach (var q in quotes)
             {
                 if (Watches(q.Inum))
@@ -655,11 +674,50 @@ namespace StubServer
                     var d = new List<byte> { 8, (byte)qy[0], (byte)(qy[0] >> 8), (byte)qy[1], (byte)qy[2] };
                     d.AddRange(n.NewsId); d.Add(1);
                     var t = new byte[8]; Wire.P4(t, 0, Wire.TimeT(n.Time)); Wire.P4(t, 4, Wire.TimeT(n.Time)); d.AddRange(t);
-                    Headline(d, n);
+                    Headline(d, n, true);
                     var b = Wire.Notice(28, d.Count);
                     d.CopyTo(b, 17);
                     Send(b);
                 }
+        }
+
+        /// <summary>
+        /// notices/&lt;LOGIN&gt;/*.json, each sent once to that user's sessions after login (files present then
+        /// or added later): {"Notice":146,"Type":n,"Data":text or JSON,"Compress":bool} a blackbox notice,
+        /// {"Notice":9,"Handle":n,"Timeout":2|3,"Text":"..."} an alert (red banner).
+        /// </summary>
+        void Notices()
+        {
+            var dir = data.P("notices", login);
+            if (login == "" || !Directory.Exists(dir)) return;
+            foreach (var f in Directory.GetFiles(dir, "*.json").OrderBy(x => x))
+            {
+                if (!noticesSent.Add(f)) continue;
+                var n = (JObject)DataStore.Json(File.ReadAllText(f));
+                byte[] b;
+                if ((int)n["Notice"] == 9)
+                {
+                    var text = Encoding.ASCII.GetBytes((string)n["Text"] ?? "");
+                    b = Wire.Notice(9, 4 + 1 + text.Length + 1);
+                    b[5] = 1;                                   // QData 1: display (0 erases)
+                    Wire.P4(b, 17, (int?)n["Handle"] ?? 1);
+                    b[21] = (byte)((int?)n["Timeout"] ?? 2);
+                    text.CopyTo(b, 22);
+                }
+                else
+                {
+                    var d = n["Data"];
+                    var bytes = Encoding.UTF8.GetBytes(d.Type == JTokenType.String ? (string)d : d.ToString(Newtonsoft.Json.Formatting.None));
+                    bool lzw = (bool?)n["Compress"] ?? false;
+                    if (lzw) bytes = Wire.Lzw(bytes);
+                    b = Wire.Notice(146, 1 + bytes.Length);
+                    b[5] = (byte)(lzw ? 2 : 0);                 // bit 1: compressed
+                    b[17] = (byte)(int)n["Type"];
+                    bytes.CopyTo(b, 18);
+                }
+                Program.Log("notice " + Path.GetFileName(f) + " to " + login);
+                Send(b);
+            }
         }
 
         /// <summary>One packet: (id | fields&lt;&lt;12), inum, then symbol (string), trade (float), volume (long).</summary>
