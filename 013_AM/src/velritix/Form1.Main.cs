@@ -280,6 +280,7 @@ namespace velritix
         private void setThreadSessionTimeout(AutoSessionTimeout asapNotice)
         {
             _AutoSessionTimeout = asapNotice.isExpire;
+            _timeSinceBackground = DateTime.Now.ToUniversalTime();
             if (asapNotice.Timeout > 0)
                 SESSION_TIME_OUT_LIMIT = asapNotice.Timeout;
         }
