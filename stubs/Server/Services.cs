@@ -186,7 +186,7 @@ namespace StubServer
         void GetSymbol(byte[] r, int seq)
         {
             var q = data.BySymbol(Wire.Z(r, 17));
-            if (q == null) { Send(Wire.Resp(seq, 0, 1)); return; }
+            if (q == null) { Send(Wire.Resp(seq, 0, 107)); return; }   // 107: instrument not defined
             var b = Wire.Resp(seq, 4);
             Wire.P4(b, 17, q.Inum);
             Send(b);

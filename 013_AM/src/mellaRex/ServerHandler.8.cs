@@ -219,6 +219,21 @@ namespace mellaRex
                 }
 
 
+                PushWatchedFields(inst);
+            } catch (Exception ex)
+            {
+                LogError("Failed to proceed contract response for client [{0}]", m_strLoginName);
+                LogDebug("HandleGetContractResponse [{0}]", resp);
+            }
+        }
+
+        /// <summary>
+        /// Current values of the watched instrument-data fields go to the client. A method of its
+        /// own, so where the price field types can't load (they hold a WPF Color, which Mono lacks)
+        /// the caller catches it after the lookup has been answered.
+        /// </summary>
+        private void PushWatchedFields(Instrument inst)
+        {
                 InstField[] currentlyWatch = inst.GetCurrentlyWatch();
 
                 if (currentlyWatch != null)
@@ -245,12 +260,6 @@ namespace mellaRex
                         baseInst__eOnNotifyFieldChange(updates);
                     }
                 }
-
-            } catch (Exception ex)
-            {
-                LogError("Failed to proceed contract response for client [{0}]", m_strLoginName);
-                LogDebug("HandleGetContractResponse [{0}]", resp);
-            }
         }
 
         internal void HandleFundNotice(FundNotice notice)
