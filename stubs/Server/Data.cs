@@ -16,7 +16,7 @@ namespace StubServer
         public string Symbol, Description, Type = "stock";
         public int Inum, Exchange, Decimals = 2, HolidayId, TradeRules, Currency;
         public double Last, Bid, Ask, High, Low, Open, Prev, High52, Low52;
-        public long Volume; public int LastSize, BidSize, AskSize;
+        public long Volume; public int LastSize, BidSize, AskSize, LastSide;
         public DateTime LastTime;
         public JObject Fund;
         [JsonIgnore] public int TickCursor;
@@ -118,6 +118,7 @@ namespace StubServer
             if (ticks.Count == 0) return false;
             var t = ticks[q.TickCursor++ % ticks.Count];
             if (q.TickCursor % ticks.Count == 1) { q.Volume = 0; q.High = q.Low = q.Open = t.P; }
+            q.LastSide = t.Bate != 0 ? t.Bate : t.P >= q.Last ? 553 : 552;   // X-ticker trade side: buy (bid) 553, sell (offer) 552
             q.Last = t.P; q.LastSize = (int)t.S; q.Volume += t.S; q.LastTime = DateTime.Now;
             q.High = Math.Max(q.High, t.P); q.Low = q.Low == 0 ? t.P : Math.Min(q.Low, t.P);
             double step = Math.Pow(10, -q.Decimals);

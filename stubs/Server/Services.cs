@@ -662,9 +662,10 @@ namespace StubServer
         static byte[] TickerNotice(int id, Quote q)
         {
             var d = new List<byte>();
-            var h = new byte[4]; Wire.P2(h, 0, (id & 0xFFF) | (3 << 12)); Wire.P2(h, 2, q.Inum & 0x1FFF); d.AddRange(h);
+            var h = new byte[4]; Wire.P2(h, 0, (id & 0xFFF) | (4 << 12)); Wire.P2(h, 2, q.Inum & 0x1FFF); d.AddRange(h);
             d.Add((byte)(0 | (6 << 5))); d.AddRange(Encoding.ASCII.GetBytes(q.Exchange + "\0" + q.Symbol + "\0"));
-            d.Add((byte)(1 | (3 << 5))); d.AddRange(BitConverter.GetBytes((float)q.Last));
+            d.Add((byte)(1 | (2 << 5))); var p = new byte[4]; Wire.P4(p, 0, q.Scaled(q.Last)); d.AddRange(p);   // trade, scaled long
+            d.Add((byte)(4 | (1 << 5))); var side = new byte[2]; Wire.P2(side, 0, q.LastSide); d.AddRange(side);  // bate (side)
             d.Add((byte)(13 | (2 << 5))); var v = new byte[4]; Wire.P4(v, 0, q.Volume); d.AddRange(v);
             var b = Wire.Notice(30, d.Count);
             d.CopyTo(b, 17);
