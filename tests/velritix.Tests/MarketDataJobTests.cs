@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Windows.Forms;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace velritix.Tests
+{
+    /// <summary>
+    /// Market-data jobs from the page (issue 17) through Form1, ServerHandler and CClientSocket to the
+    /// stand-in server (stubs/Server, started here on a free port with a copy of its data): symbol
+    /// lookup, X-ticker and native time-and-sales bars. Runs under Xvfb.
+    /// Quotes (NotifyQuoteSymbol) and OHLC bar rows are built through the core's price fields, which hold
+    /// a WPF Color that Mono can't load: those jobs are followed in the code, their rules are tested in
+    /// BarBuildRuleTests.
+    /// </summary>
+    public class MarketDataJobTests : IDisposable
+    {
+        private readonly Process _server;
+        private readonly int _port;
+        private readonly string _data;
+        private readonly List<string> _seen = new List<string>();
+        private static int _session;
+
+        public MarketDataJobTests()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            _port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            string root = Path.GetDirectoryName(typeof(MarketDataJobTests).Assembly.Location);
+            while (!Directory.Exists(Path.Combine(root, "stubs", "Server", "data")))
+                root = Path.GetDirectoryName(root);
+            _data = Path.Combine(Path.GetTempPath(), "j17-" + Guid.NewGuid().ToString("N"));
+            foreach (string file in Directory.GetFiles(Path.Combine(root, "stubs", "Server", "data"), "*", SearchOption.AllDirectories))
+            {
+                string copy = _data + file.Substring(Path.Combine(root, "stubs", "Server", "data").Length);
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            _server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"",
+                Path.Combine(root, "stubs", "Server", "bin", "Release", "Server.exe"), _port, _data))
+            { UseShellExecute = false, RedirectStandardOutput = true });
+            Stopwatch sw = Stopwatch.StartNew();
+            while (sw.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                try { new TcpClient("127.0.0.1", _port).Close(); return; }
+                catch (SocketException) { System.Threading.Thread.Sleep(200); }
+            }
+        }
+
+        public void Dispose()
+        {
+            _server.Kill();
+            try { Directory.Delete(_data, true); } catch (IOException) { }
+        }
+
+        /// <summary>Opens the window and logs in as DEMO, as the page does.</summary>
+        private JsHandler LoggedIn()
+        {
+            Form1 form = new Form1();
+            form.Show();
+            JsHandler page = (JsHandler)typeof(Form1).GetField("_jsHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            string key = (string)typeof(Form1).GetField("ENCODE_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            string pwd = (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { key, "demo123" });
+            Send(page, "LoginRequest", "\"LoginName\":\"DEMO\",\"Password\":" + JsonConvert.ToString(pwd) + ",\"WSA_Url\":\"127.0.0.1:" + _port + "\",\"MetaData\":{}");
+            Assert.Contains("\"ErrorCode\":0,", PollFor(page, "BrareLor.LoginResponse, BrareLor", null));
+            PollFor(page, "(none)", null, 4);   // the chart core's own start-up requests go first, as the page's script waits
+            return page;
+        }
+
+        private static void Send(JsHandler page, string type, string fields)
+        {
+            if (type == "LoginRequest")
+                _session++;   // a session of its own for each test's window
+            page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor." + type + ", BrareLor\",\"ClientSessionID\":\"t-md" + _session + "\"," + fields + "}");
+        }
+
+        /// <summary>The first message to the page of the type (and holding the text, if given); all are kept in _seen.</summary>
+        private string PollFor(JsHandler page, string type, string text, int seconds = 30)
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            while (sw.Elapsed < TimeSpan.FromSeconds(seconds))
+            {
+                string msg = page.webGetMessageFromClient();
+                if (msg != null)
+                {
+                    _seen.Add(msg);
+                    if (msg.Contains(type) && (text == null || msg.Contains(text)))
+                        return msg;
+                }
+                Application.DoEvents();
+            }
+            return null;
+        }
+
+        [Fact]
+        public void SymbolLookupAnswersKnownSymbolsQMacrosAndTheUnknownSymbolsErrorCode()
+        {
+            JsHandler page = LoggedIn();
+            Send(page, "GetSymbolRequest", "\"Symbol\":\"ACME\",\"RequestID\":\"sym-1\"");
+            string reply = PollFor(page, "BrareLor.GetSymbolResponse, BrareLor", "\"sym-1\"");
+            Assert.NotNull(reply);
+            Assert.Contains("\"LookupSymbol\":\"ACME\"", reply);
+            Assert.Contains("\"$values\":[\"ACME\"]", reply);
+            Assert.Contains("\"ErrorCode\":0,", reply);
+
+            // Asked again, the program answers from its own cache.
+            Send(page, "GetSymbolRequest", "\"Symbol\":\"ACME\",\"RequestID\":\"sym-2\"");
+            Assert.Contains("\"ErrorMessage\":\"Instrument is valid.\"", PollFor(page, "BrareLor.GetSymbolResponse, BrareLor", "\"sym-2\""));
+
+            Send(page, "GetSymbolRequest", "\"Symbol\":\"@STOCKS.MAIN\",\"RequestID\":\"sym-3\"");
+            reply = PollFor(page, "BrareLor.GetSymbolResponse, BrareLor", "\"LookupSymbol\":\"@STOCKS.MAIN\"");
+            Assert.NotNull(reply);
+            Assert.Contains("\"$values\":[\"ACME\",\"GLOBX\"]", reply);
+            Assert.Contains("\"ErrorCode\":0,", reply);
+
+            Send(page, "GetSymbolRequest", "\"Symbol\":\"NOSUCH\",\"RequestID\":\"sym-4\"");
+            reply = PollFor(page, "BrareLor.GetSymbolResponse, BrareLor", "\"sym-4\"");
+            Assert.NotNull(reply);
+            Assert.Contains("\"ErrorCode\":107,", reply);
+            Assert.Contains("Instrument is not defined.", reply);
+        }
+
+        [Fact]
+        public void XTickerSendsTradesWithTheirSideUntilUnregistered()
+        {
+            JsHandler page = LoggedIn();
+            const string ticker = "\"XTickerID\":7,\"RefreshTimer\":0,\"InstConflactionTimer\":0,\"CoalesceTimer\":0,\"Type\":0,\"InstList\":\"ACME,GLOBX\"";
+            Send(page, "RegisterXTicker", ticker + ",\"Flags\":3,\"RequestID\":\"xt-1\"");
+            string reply = PollFor(page, "BrareLor.XTickerResponse, BrareLor", "\"xt-1\"");
+            Assert.NotNull(reply);
+            Assert.Contains("\"ErrorCode\":0,\"Flags\":3,\"XTickerID\":7", reply);
+
+            // The server replays a tick every 5 s; the trade is the scaled price (ACME 2 decimals, GLOBX 2).
+            string notice = PollFor(page, "BrareLor.NotifyXTicker, BrareLor", null);
+            Assert.NotNull(notice);
+            Assert.Contains("\"XTickerID\":7", notice);
+            Assert.Matches("\"Trade\":\"(2[45]\\d\\d|10[01]\\d\\d)\"", notice);
+            Assert.Matches("\"TradeSide\":\"[BS]\"", notice);
+            Assert.Matches("\"Volume\":\"\\d+\"", notice);
+
+            Send(page, "UnRegisterXTicker", ticker + ",\"Flags\":3,\"RequestID\":\"xt-2\"");
+            reply = PollFor(page, "BrareLor.XTickerResponse, BrareLor", "\"xt-2\"");
+            Assert.NotNull(reply);
+            Assert.Contains("\"Flags\":16384,", reply);
+            Assert.Null(PollFor(page, "BrareLor.NotifyXTicker, BrareLor", null, 12));
+        }
+
+        [Fact]
+        public void NativeTimeAndSalesBarsComeAsRowsUpToBarBack()
+        {
+            JsHandler page = LoggedIn();
+            Send(page, "GetSymbolRequest", "\"Symbol\":\"ACME\",\"RequestID\":\"sym-1\"");
+            Assert.NotNull(PollFor(page, "BrareLor.GetSymbolResponse, BrareLor", "\"sym-1\""));
+
+            Send(page, "GetBarsRequest", "\"RequestID\":\"bars-ts\",\"Symbol\":\"ACME\",\"RequestTime\":\"2024-06-04T16:00:00\",\"BarBack\":4,\"BarForward\":0,\"IsTimeAndSale\":true,\"BarWidth\":0");
+            string reply = PollFor(page, "BrareLor.GetBarsResponse, BrareLor", "\"bars-ts\"");
+            Assert.NotNull(reply);
+            Assert.Contains("\"Flag\":4,\"ErrorCode\":0,", reply);
+            // The newest four ticks of ACME's file, oldest first, as "time,price,size".
+            Assert.Contains("\"$values\":[\"2024-06-04 09:58:02,24.7,100\",\"2024-06-04 09:58:07,24.69,400\",\"2024-06-04 09:58:19,24.69,1900\",\"2024-06-04 09:58:32,24.7,1200\"]", reply);
+
+            // A symbol the program has not looked up gets no bars request at all.
+            Send(page, "GetBarsRequest", "\"RequestID\":\"bars-x\",\"Symbol\":\"GLOBX\",\"RequestTime\":\"2024-06-04T16:00:00\",\"BarBack\":4,\"BarForward\":0,\"IsTimeAndSale\":true,\"BarWidth\":0");
+            Assert.Null(PollFor(page, "BrareLor.GetBarsResponse, BrareLor", "\"bars-x\"", 6));
+        }
+    }
+}
