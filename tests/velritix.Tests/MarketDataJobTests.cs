@@ -71,7 +71,9 @@ namespace velritix.Tests
             string pwd = (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { key, "demo123" });
             Send(page, "LoginRequest", "\"LoginName\":\"DEMO\",\"Password\":" + JsonConvert.ToString(pwd) + ",\"WSA_Url\":\"127.0.0.1:" + _port + "\",\"MetaData\":{}");
             Assert.Contains("\"ErrorCode\":0,", PollFor(page, "BrareLor.LoginResponse, BrareLor", null));
-            PollFor(page, "(none)", null, 4);   // the chart core's own start-up requests go first, as the page's script waits
+            // The stand-in browser starts loading its page after the login here; a page load clears the
+            // session's symbols (HandleLoadStartedPage), so the test lets it pass first, as a real page would.
+            PollFor(page, "(none)", null, 4);
             return page;
         }
 
