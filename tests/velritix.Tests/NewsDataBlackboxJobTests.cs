@@ -171,7 +171,10 @@ namespace velritix.Tests
 
             Send("ClientDataWriteFileRequest", ",\"ID\":\"cd-2\",\"Branch\":0,\"Filename\":\"notes/today.txt\",\"Data\":\"buy ACME at 25\"");
             Assert.Contains("\"Success\":true", WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-2"));
-            Assert.Equal("buy ACME at 25", File.ReadAllText(Path.Combine(home, "notes", "today.txt")));
+            // The reply comes with the request that names the file; its bytes follow in the next one.
+            string written = Path.Combine(home, "notes", "today.txt");
+            for (int i = 0; i < 50 && new FileInfo(written).Length == 0; i++) System.Threading.Thread.Sleep(100);
+            Assert.Equal("buy ACME at 25", File.ReadAllText(written));
 
             Send("ClientDataGetFileRequest", ",\"ID\":\"cd-3\",\"Branch\":0,\"Filename\":\"prefs.txt\"");
             Assert.NotNull(WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-3", "Layout=default"));
