@@ -8,7 +8,6 @@ using AM.SelreVel.Core.Msg;
 using AM.SelreVel.Core.Msg.asapClientRqst;
 using AM.SelreVel.Core.BaseCache;
 using AM.SelreVel.Core.Msg.asapServerResp;
-using AM.SelreVel.Core.Util.Security;
 using AM.SelreVel.Core.Util;
 using System.IO;
 using AM.SelreVel.Core.API.FFPage;
@@ -16,7 +15,7 @@ using AM.SelreVel.Core.API.ThaiNews;
 using System.Globalization;
 
 using AM.SelreVel.Core.Msg.asapNotice;
-using AM.SelreVel.IO;
+using SelreVel.IO;
 using ELNODOR.ChartAdapter;
 using ELNODOR.ChartAdapter.Message;
 using System.Net.Sockets;
@@ -24,6 +23,9 @@ using BrareLor;
 
 using CefSharp;
 using CefSharp.WinForms;
+using BarCacheHandler = AM.SelreVel.Core.BaseCache.BarCacheHandler;
+using FFPageHolder = SelreVel.Core.API.FFPage.FFPageHolder;
+using FFResponseEventArgs = SelreVel.Core.API.FFPage.FFResponseEventArgs;
 
 namespace mellaRex
 {
@@ -558,7 +560,7 @@ namespace mellaRex
         {
             // Page and page type are passed twice to the constructor. BtMode is cast straight to
             // the scan type without checking its range.
-            GetFFRqst ffRqst = new GetFFRqst(ffReq.Page, ffReq.PageType, new AM.SelreVel.Core.API.Util.BTSearchType((AM.SelreVel.Core.API.Util.BTSearchType.ScanType)ffReq.BtMode), ffReq.Page, ffReq.PageType);
+            GetFFRqst ffRqst = new GetFFRqst(ffReq.Page, ffReq.PageType, new BTSearchType((BTSearchType.ScanType)ffReq.BtMode), ffReq.Page, ffReq.PageType);
             ffRqst.RequestID = ffReq.RequestID;
             SendDataToServer(ffRqst);
         }
