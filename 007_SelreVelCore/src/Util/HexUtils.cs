@@ -19,6 +19,11 @@ namespace SelreVel.Core.Util
             return sb.ToString();
         }
 
+        internal static byte[] HexToByteArray(string hex)
+        {
+            try { return convert(hex); } catch (Exception) { return null; }
+        }
+
         internal static byte[] convert(string hex)
         {
             byte[] data = new byte[hex.Length / 2];

@@ -83,7 +83,7 @@ namespace velritix
 
         private string _currentURL = "", _prevURL = "", _strLogPath, _strLogForWebAdmin, _OrientationMode = "all";
         private string _wrMessage, _wsMessage, _jrMessage, _jsMessage;
-        private int _JRPacketCounter, _JRLengthCounter, _JSPacketCounter, _JSLengthCounter, _WRPacketCounter, _WRLengthCounter, _WSPacketCounter, _WSLengthCounter;
+        internal static int _JRPacketCounter, _JRLengthCounter, _JSPacketCounter, _JSLengthCounter, _WRPacketCounter, _WRLengthCounter, _WSPacketCounter, _WSLengthCounter;
         private int _nCountTimeFailedToGetWebReqQueue, _nMaxCountTimeFailedToGetWebReqQueue = 16, _CounterClickForInitlogConsole;
         private DateTime _DTFirstClick = DateTime.MinValue, _timeSinceBackground = DateTime.MinValue;
         private bool _isFirstLogin = true, _isConnected, _IsAppLogging = true, _AutoSessionTimeout, _checkInterNetFirstTimeForRetry = true;

@@ -135,6 +135,7 @@ namespace SelreVel.Core.API.ThaiNews
             get { return data; }
         }
 
+        public static TQNewsMessageBase factory(byte[] data, bool x) { return factory(data); }
         public static TQNewsMessageBase factory(byte[] data) {
             int type = (int)data[MSG_TYPE_OFFSET];
             switch (type) {
