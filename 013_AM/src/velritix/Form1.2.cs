@@ -380,6 +380,8 @@ namespace velritix
 
                     fileNameToPlaySound = Path.Combine(_strAppDataPath, string.Format("bin\\Sounds\\{0}", fileNameToPlaySound));
                     System.Media.SoundPlayer player = new System.Media.SoundPlayer(fileNameToPlaySound);
+                    // Loaded here so a missing file fails in this try (Mono's Play loads on a pool thread, where it ends the process).
+                    player.Load();
                     player.Play();
                 }
                 catch (Exception ex)

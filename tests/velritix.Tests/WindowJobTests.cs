@@ -1,0 +1,215 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Xunit;
+
+namespace velritix.Tests
+{
+    /// <summary>
+    /// Jobs of the window itself (issue 19): the page's control-API calls and the window menus, run through
+    /// Form1 under Xvfb. The browser stand-in writes every script the program runs in the page to standard
+    /// output; the tests read it there. The program's data folder is a temp dir for each test.
+    /// </summary>
+    public class WindowJobTests : IDisposable
+    {
+        private readonly StringBuilder _out = new StringBuilder();
+        private readonly TextWriter _stdout = Console.Out;
+        private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "j19-" + Guid.NewGuid().ToString("N"));
+        private readonly string _oldDataPath = Form1._strAppDataPath;
+
+        public WindowJobTests()
+        {
+            Console.SetOut(TextWriter.Synchronized(new StringWriter(_out)));
+            Form1._strAppDataPath = _dataPath;
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(_stdout);
+            Form1._strAppDataPath = _oldDataPath;
+        }
+
+        private static Form1 StartWindow()
+        {
+            Form1 form = new Form1();
+            form.Show();
+            Pump();
+            return form;
+        }
+
+        private static void Pump()
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        private static void Api(Form1 form, string fn, string param)
+        {
+            JsHandler page = (JsHandler)Field(form, "_jsHandler");
+            page.sendMessageToClient("ControlApplicationAPI", Newtonsoft.Json.JsonConvert.SerializeObject(new System.Collections.Generic.Dictionary<string, string> { { fn, param } }));
+            Pump();
+        }
+
+        private static object Field(object obj, string name)
+        {
+            return obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
+        }
+
+        private static void Click(Form1 form, string handler)
+        {
+            typeof(Form1).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+            Pump();
+        }
+
+        /// <summary>Answers the next modal window of type T (a dialog or a message box) while the program waits on it.</summary>
+        private static void Answer<T>(Action<T> fill, DialogResult result, string typeName = null) where T : Form
+        {
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                T dlg = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (typeName == null || f.GetType().Name == typeName));
+                if (dlg == null)
+                    return;
+                timer.Stop();
+                if (fill != null)
+                    fill(dlg);
+                dlg.DialogResult = result;
+            };
+            timer.Start();
+        }
+
+        private string Scripts()
+        {
+            return _out.ToString();
+        }
+
+        private static IList Screens(Form1 form)
+        {
+            return (IList)Field(form, "_lstOfForm");
+        }
+
+        [Fact]
+        public void ScreensOpenTakeATitleComeToFrontShowInTheWorkspaceAndClose()
+        {
+            Form1 form = StartWindow();
+            Api(form, "OpenNewScreen", "{\"FormID\":\"S1\",\"Title\":\"Screen 1\",\"URL\":\"about:blank\",\"WindowPosition\":\"10,20,300,200\",\"WindowState\":\"0\"}");
+            Api(form, "OpenNewScreen", "{\"FormID\":\"S2\",\"Title\":\"Screen 2\",\"URL\":\"about:blank\",\"AlwaysOnTop\":\"true\"}");
+            Assert.Equal(2, Screens(form).Count);
+            // The same ID opens no second window.
+            Api(form, "OpenNewScreen", "{\"FormID\":\"S1\",\"Title\":\"Again\",\"URL\":\"about:blank\"}");
+            Assert.Equal(2, Screens(form).Count);
+
+            Api(form, "SetTitle", "{\"FormID\":\"S1\",\"Title\":\"Renamed\"}");
+            Api(form, "SendSymbolToScreen", "{\"FormID\":\"S1\",\"Symbol\":\"PTT\"}");
+            Api(form, "BringToFront", "{\"FormID\":\"S2\"}");
+            ScreenForm s1 = Screens(form).Cast<ScreenForm>().First(f => f.WindowsState.FormID == "S1");
+            Assert.Equal("Renamed", s1.Text);
+
+            Api(form, "GetWorkspace", "{\"CallbackFn\":\"ws({0})\"}");
+            string ws = Scripts().Split('\n').Last(l => l.StartsWith("[script] ws("));
+            Assert.Contains("\\\"FormID\\\":\\\"S1\\\"", ws);
+            Assert.Contains("\\\"FormID\\\":\\\"S2\\\"", ws);
+            Assert.Contains("about:blank", ws);
+
+            Api(form, "CloseFormByID", "{\"FormID\":\"S1\"}");
+            Assert.Equal(1, Screens(form).Count);
+            Assert.Contains("NotifyCommonEvent(\"onCloseForm\",'{\"formId\": \"S1\"}')", Scripts());
+            Api(form, "CloseAllForm", "");
+            Assert.Equal(0, Screens(form).Count);
+        }
+
+        [Fact]
+        public void StateVariablesAndPageDataGoThroughTheStateFileAndTheCipher()
+        {
+            Form1 form = StartWindow();
+            string state = Path.Combine(_dataPath, "state", "appstate.xml");
+            Api(form, "PutVar", "{\"Key\":\"k1\",\"Value\":\"v1\"}");
+            Api(form, "PutVar", "{\"Key\":\"k2\",\"Value\":\"v2\"}");
+            Api(form, "PutVar", "{\"Key\":\"k1\",\"Value\":\"v3\"}");
+            string xml = File.ReadAllText(state);
+            Assert.Equal(1, xml.Split(new[] { "key=\"k1\"" }, StringSplitOptions.None).Length - 1);
+            Assert.Contains("key=\"k2\"", xml);
+            // The value is kept only through the cipher, whose key is a placeholder: the page gets "".
+            Assert.DoesNotContain("v1", xml);
+            Api(form, "GetVar", "{\"Key\":\"k1\",\"CallbackFn\":\"got({0})\"}");
+            Api(form, "EncryptData", "{\"Text\":\"secret\",\"CallbackFn\":\"enc({0})\"}");
+            Api(form, "DecryptData", "{\"Text\":\"abc\",\"CallbackFn\":\"dec({0})\"}");
+            Assert.Contains("[script] got(\"\")", Scripts());
+            Assert.Contains("[script] enc(\"\")", Scripts());
+            Assert.Contains("[script] dec(\"\")", Scripts());
+
+            Api(form, "RemoveVar", "{\"Key\":\"k1\"}");
+            xml = File.ReadAllText(state);
+            Assert.DoesNotContain("key=\"k1\"", xml);
+            Assert.Contains("key=\"k2\"", xml);
+            Api(form, "RemoveAllVar", "");
+            Assert.DoesNotContain("key=\"k2\"", File.ReadAllText(state));
+        }
+
+        [Fact]
+        public void DeviceClipboardLogBalloonAndParametersCalls()
+        {
+            Form1 form = StartWindow();
+            Api(form, "CopyToClipboard", "{\"Text\":\"copied text\"}");
+            Assert.Equal("copied text", Clipboard.GetText());
+
+            Api(form, "GetDeviceInfo", "{\"CallbackFn\":\"dev({0},{1})\"}");
+            Assert.Contains("\"" + Environment.MachineName + "\")", Scripts().Split('\n').Last(l => l.StartsWith("[script] dev(")));
+
+            Api(form, "WriteLog", "{\"message\":\"a line from the page\"}");
+            Assert.Contains("a line from the page", File.ReadAllText(Path.Combine(_dataPath, "bin", "log", "log.txt")));
+
+            // Without a session the connection state is unknown.
+            Api(form, "GetAspenConnectionState", "{\"CallbackFn\":\"con({0})\"}");
+            Assert.Contains("[script] con(\"Unknown\")", Scripts());
+
+            Api(form, "InjectAppParameters", "{\"dk_actualshare\":\"true\"}");
+            Assert.True(mellaRex.AspenQuote.UseActualShare);
+            mellaRex.AspenQuote.UseActualShare = false;
+
+            Api(form, "PlaySound", "none.wav");
+        }
+
+        [Fact]
+        public void WindowMenusChangeTheWindowAndKeepTheSettingInTheUserConfig()
+        {
+            Form1 form = StartWindow();
+            string config = Path.Combine(_dataPath, "bin", Path.GetFileName(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile));
+
+            Click(form, "showCaptionToolStripMenuItem_Click");
+            Assert.Equal(FormBorderStyle.None, form.FormBorderStyle);
+            Click(form, "alwaysOnTopToolStripMenuItem_Click");
+            Assert.True(form.TopMost);
+            Click(form, "fullScreenToolStripMenuItem_Click");
+            Assert.Equal(Screen.FromControl(form).Bounds, form.Bounds);
+            Click(form, "fullScreenToolStripMenuItem_Click");
+            Assert.Equal(FormBorderStyle.Sizable, form.FormBorderStyle);
+            string xml = File.ReadAllText(config);
+            Assert.Contains("key=\"ShowCaption\" value=\"false\"", xml);
+            Assert.Contains("key=\"AlwaysOnTop\" value=\"true\"", xml);
+            Assert.Contains("key=\"FullScreen\" value=\"false\"", xml);
+
+            // Settings that need a restart ask first; "No" keeps the program running.
+            Answer<Form>(null, DialogResult.No, "MessageBoxForm");
+            Click(form, "tseLiteToolStripMenuItem_Click");
+            Answer<Form>(null, DialogResult.No, "MessageBoxForm");
+            Click(form, "phoneModeToolStripMenuItem_Click");
+            xml = File.ReadAllText(config);
+            Assert.Contains("key=\"TSESetting\" value=\"lite\"", xml);
+            Assert.Contains("key=\"PhoneMode\" value=\"true\"", xml);
+
+            Click(form, "reloadToolStripMenuItem_Click");
+            Assert.True(Scripts().Split('\n').Count(l => l.StartsWith("[load]")) >= 2);
+
+            Answer<AboutBox>(null, DialogResult.OK);
+            Click(form, "aboutToolStripMenuItem_Click");
+        }
+    }
+}
