@@ -194,6 +194,8 @@ namespace velritix
             // myImageList
             // 
             this.myImageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("myImageList.ImageStream")));
+            // The list's art is not in the tree (and Mono cannot write an image stream to the .resx): two blank images stand for it.
+            if (this.myImageList.Images.Count == 0) this.myImageList.Images.AddRange(new System.Drawing.Image[] { new System.Drawing.Bitmap(16, 16), new System.Drawing.Bitmap(16, 16) });
             this.myImageList.TransparentColor = System.Drawing.Color.Transparent;
             this.myImageList.Images.SetKeyName(0, "file.png");
             this.myImageList.Images.SetKeyName(1, "folder.png");

@@ -1,0 +1,152 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace velritix.Tests
+{
+    /// <summary>
+    /// Window jobs that need a session (issue 19), on the stand-in server (stubs/Server, a copy of its data in
+    /// a temp dir): the File Manager lists the user's client data and shows a file; the session's state calls.
+    /// </summary>
+    public class WindowServerJobTests : IDisposable
+    {
+        private readonly Process _server;
+        private readonly int _port;
+        private readonly StringBuilder _out = new StringBuilder();
+        private readonly TextWriter _stdout = Console.Out;
+
+        public WindowServerJobTests()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            _port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            string root = Path.GetDirectoryName(typeof(WindowServerJobTests).Assembly.Location);
+            while (!Directory.Exists(Path.Combine(root, "stubs", "Server", "data")))
+                root = Path.GetDirectoryName(root);
+            string data = Path.Combine(Path.GetTempPath(), "j19-data-" + Guid.NewGuid().ToString("N"));
+            foreach (string f in Directory.GetFiles(Path.Combine(root, "stubs", "Server", "data"), "*", SearchOption.AllDirectories))
+            {
+                string to = data + f.Substring(Path.Combine(root, "stubs", "Server", "data").Length);
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(f, to);
+            }
+            _server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"",
+                Path.Combine(root, "stubs", "Server", "bin", "Release", "Server.exe"), _port, data)) { UseShellExecute = false, RedirectStandardOutput = true });
+            Stopwatch sw = Stopwatch.StartNew();
+            while (sw.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                try { new TcpClient("127.0.0.1", _port).Close(); break; }
+                catch (SocketException) { System.Threading.Thread.Sleep(200); }
+            }
+            Console.SetOut(TextWriter.Synchronized(new StringWriter(_out)));
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(_stdout);
+            _server.Kill();
+        }
+
+        private static T Get<T>(object obj, string name)
+        {
+            return (T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
+        }
+
+        private static bool Wait(Func<bool> done, int seconds)
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            while (!done() && sw.Elapsed < TimeSpan.FromSeconds(seconds))
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return done();
+        }
+
+        private Form1 LoggedIn()
+        {
+            Form1 form = new Form1();
+            form.Show();
+            JsHandler page = Get<JsHandler>(form, "_jsHandler");
+            string key = (string)typeof(Form1).GetField("ENCODE_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            string pwd = (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { key, "demo123" });
+            page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.LoginRequest, BrareLor\",\"ClientSessionID\":\"t-j19\",\"LoginName\":\"DEMO\",\"Password\":"
+                + JsonConvert.ToString(pwd) + ",\"WSA_Url\":\"127.0.0.1:" + _port + "\",\"MetaData\":{}}");
+            string reply = null;
+            Assert.True(Wait(() => { string m = page.webGetMessageFromClient(); if (m != null && m.Contains("LoginResponse")) reply = m; return reply != null; }, 40));
+            Assert.Contains("\"ErrorCode\":0,", reply);
+            return form;
+        }
+
+        private static TreeNode Find(TreeNodeCollection nodes, string text)
+        {
+            foreach (TreeNode n in nodes)
+            {
+                if (n.Text == text)
+                    return n;
+                TreeNode hit = Find(n.Nodes, text);
+                if (hit != null)
+                    return hit;
+            }
+            return null;
+        }
+
+        [Fact]
+        public void FileManagerListsTheUsersDataAndViewsAFile()
+        {
+            Form1 form = LoggedIn();
+            string viewed = null, listed = null;
+            Timer timer = new Timer { Interval = 200 };
+            Stopwatch sw = Stopwatch.StartNew();
+            int step = 0;
+            timer.Tick += (s, e) =>
+            {
+                FileManagerForm fm = Application.OpenForms.OfType<FileManagerForm>().FirstOrDefault();
+                if (fm == null)
+                    return;
+                TreeView tree = Get<TreeView>(fm, "tvClientData");
+                if (step == 0)
+                {
+                    Get<ToolStripButton>(fm, "btnRefreshFile").PerformClick();
+                    step = 1;
+                }
+                else if (step == 1 && Find(tree.Nodes, "prefs.txt") != null)
+                {
+                    listed = string.Join(",", tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                    tree.SelectedNode = Find(tree.Nodes, "prefs.txt");
+                    Get<ToolStripButton>(fm, "btnViewFile").PerformClick();
+                    step = 2;
+                }
+                else if (step == 2)
+                {
+                    FileManagerViewDataForm view = Application.OpenForms.OfType<FileManagerViewDataForm>().FirstOrDefault();
+                    if (view != null)
+                    {
+                        viewed = view.txtData.Text;
+                        view.Close();
+                        step = 3;
+                    }
+                }
+                if (step == 3 || sw.Elapsed > TimeSpan.FromSeconds(40))
+                {
+                    timer.Stop();
+                    fm.Close();
+                }
+            };
+            timer.Start();
+            typeof(Form1).GetMethod("fileManagerToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+            Assert.NotNull(listed);
+            Assert.NotNull(viewed);
+            Assert.Contains("Layout=default", viewed);
+        }
+    }
+}
