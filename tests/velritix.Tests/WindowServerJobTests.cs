@@ -22,6 +22,7 @@ namespace velritix.Tests
         private readonly int _port;
         private readonly StringBuilder _out = new StringBuilder();
         private readonly TextWriter _stdout = Console.Out;
+        private readonly string _user;
 
         public WindowServerJobTests()
         {
@@ -39,8 +40,12 @@ namespace velritix.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(to));
                 File.Copy(f, to);
             }
+            _user = Path.Combine(data, "clientdata", "user", "DEMO");
+            File.WriteAllText(Path.Combine(_user, "layout.xml"), "<layout/>");
             _server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"",
                 Path.Combine(root, "stubs", "Server", "bin", "Release", "Server.exe"), _port, data)) { UseShellExecute = false, RedirectStandardOutput = true });
+            _server.OutputDataReceived += (s, e) => { };   // read, so the server never blocks on a full pipe
+            _server.BeginOutputReadLine();
             Stopwatch sw = Stopwatch.StartNew();
             while (sw.Elapsed < TimeSpan.FromSeconds(20))
             {
@@ -101,10 +106,10 @@ namespace velritix.Tests
         }
 
         [Fact]
-        public void FileManagerListsTheUsersDataAndViewsAFile()
+        public void FileManagerListsViewsAndListsByWildcard()
         {
             Form1 form = LoggedIn();
-            string viewed = null, listed = null;
+            string viewed = null, wildcard = null;
             Timer timer = new Timer { Interval = 200 };
             Stopwatch sw = Stopwatch.StartNew();
             int step = 0;
@@ -113,30 +118,36 @@ namespace velritix.Tests
                 FileManagerForm fm = Application.OpenForms.OfType<FileManagerForm>().FirstOrDefault();
                 if (fm == null)
                     return;
-                TreeView tree = Get<TreeView>(fm, "tvClientData");
-                if (step == 0)
+                // Result messages are answered.
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
+                if (box != null)
                 {
-                    Get<ToolStripButton>(fm, "btnRefreshFile").PerformClick();
+                    box.DialogResult = DialogResult.Yes;
+                    return;
+                }
+                TreeView tree = Get<TreeView>(fm, "tvClientData");
+                Func<string, ToolStripButton> button = b => Get<ToolStripButton>(fm, b);
+                if (step == 0 && Find(tree.Nodes, "prefs.txt") != null)
+                {
+                    tree.SelectedNode = Find(tree.Nodes, "prefs.txt");
+                    button("btnViewFile").PerformClick();
                     step = 1;
                 }
-                else if (step == 1 && Find(tree.Nodes, "prefs.txt") != null)
+                else if (step == 1 && Application.OpenForms.OfType<FileManagerViewDataForm>().Any())
                 {
-                    listed = string.Join(",", tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
-                    tree.SelectedNode = Find(tree.Nodes, "prefs.txt");
-                    Get<ToolStripButton>(fm, "btnViewFile").PerformClick();
-                    step = 2;
+                    FileManagerViewDataForm view = Application.OpenForms.OfType<FileManagerViewDataForm>().First();
+                    viewed = view.txtData.Text;
+                    view.Close();
+                    // The wildcard list's button (Find) is hidden in the designer: its handler is called.
+                    typeof(FileManagerForm).GetMethod("btnWildCard_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(fm, new object[] { null, EventArgs.Empty });
+                    step = 5;
                 }
-                else if (step == 2)
+                else if (step == 5 && Find(tree.Nodes, "layout.xml") != null && Find(tree.Nodes, "prefs.txt") == null)
                 {
-                    FileManagerViewDataForm view = Application.OpenForms.OfType<FileManagerViewDataForm>().FirstOrDefault();
-                    if (view != null)
-                    {
-                        viewed = view.txtData.Text;
-                        view.Close();
-                        step = 3;
-                    }
+                    wildcard = string.Join(",", tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                    step = 6;
                 }
-                if (step == 3 || sw.Elapsed > TimeSpan.FromSeconds(40))
+                if (step == 6 || sw.Elapsed > TimeSpan.FromSeconds(60))
                 {
                     timer.Stop();
                     fm.Close();
@@ -144,9 +155,9 @@ namespace velritix.Tests
             };
             timer.Start();
             typeof(Form1).GetMethod("fileManagerToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
-            Assert.NotNull(listed);
-            Assert.NotNull(viewed);
+            Assert.True(step == 6, "stopped at step " + step);
             Assert.Contains("Layout=default", viewed);
+            Assert.Equal("layout.xml", wildcard);
         }
     }
 }
