@@ -211,5 +211,21 @@ namespace velritix.Tests
             Answer<AboutBox>(null, DialogResult.OK);
             Click(form, "aboutToolStripMenuItem_Click");
         }
+
+        [Fact]
+        public void TwentyPingsOpenTheLogConsoleWhichShowsThePagesLog()
+        {
+            Form1 form = StartWindow();
+            LogFrm log = (LogFrm)Field(form, "_logFrm");
+            for (int i = 0; i < 19; i++)
+                Api(form, "PingToCon", "");
+            Assert.False(log.Visible);
+            Api(form, "PingToCon", "");
+            Assert.True(log.Visible);
+            ((JsHandler)Field(form, "_jsHandler")).sendMessageToClient("printLog", "a page log line");
+            Pump();
+            ListView lvw = (ListView)Field(log, "lvwLog");
+            Assert.Contains(lvw.Items.Cast<ListViewItem>(), item => item.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(si => si.Text.Contains("Web: a page log line")));
+        }
     }
 }
