@@ -33,6 +33,7 @@ namespace SelreVel.Core.Tests
             Process server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"",
                 Path.Combine(root, "stubs", "Server", "bin", "Release", "Server.exe"), port, Path.Combine(root, "stubs", "Server", "data")))
             { UseShellExecute = false, RedirectStandardOutput = true });
+            server.BeginOutputReadLine();   // read, so the server never blocks on a full pipe
             int p = port;
             WaitFor(() => { try { new TcpClient("127.0.0.1", p).Close(); return true; } catch (SocketException) { return false; } });
             return server;

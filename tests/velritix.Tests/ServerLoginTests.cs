@@ -52,6 +52,7 @@ namespace velritix.Tests
             _server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"",
                 Path.Combine(_root, "stubs", "Server", "bin", "Release", "Server.exe"), _port, _data))
             { UseShellExecute = false, RedirectStandardOutput = true });
+            _server.BeginOutputReadLine();   // read, so the server never blocks on a full pipe
             Stopwatch sw = Stopwatch.StartNew();
             while (sw.Elapsed < TimeSpan.FromSeconds(20))
             {
