@@ -14,13 +14,14 @@ if [ -z "${DISPLAY:-}" ]; then
   trap 'kill $xvfb 2>/dev/null' EXIT
   export DISPLAY=:$n; sleep 1
 fi
-# One runner process per test assembly, in the default AppDomain (Windows Forms under Mono does not
-# run in a second one). The program's own threads keep its process alive after its tests, as the
-# program ends itself by killing its process: once the runner has written its results, it is ended.
+# One runner process per test assembly (Windows Forms under Mono does not survive the runner's
+# AppDomains of several assemblies in one process). The program's own threads keep its process alive
+# after its tests, as the program ends itself by killing its process: once the runner has written its
+# results, it is ended.
 rc=0
 for dll in tests/*/bin/Release/*.Tests.dll; do
   xml="TestResults/$(basename "$dll" .dll).xml"
-  mono "$runner" "$dll" -noshadow -noappdomain -xml "$xml" & pid=$!
+  mono "$runner" "$dll" -noshadow -xml "$xml" & pid=$!
   while kill -0 $pid 2>/dev/null && ! grep -qs '</assemblies>' "$xml"; do sleep 1; done
   sleep 2; kill -9 $pid 2>/dev/null || true; wait $pid 2>/dev/null || true
   head=$(grep -o '<assembly [^>]*>' "$xml" 2>/dev/null || true)

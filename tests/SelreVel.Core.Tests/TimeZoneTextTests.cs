@@ -6,7 +6,7 @@ using Xunit;
 
 namespace SelreVel.Core.Tests
 {
-    /// <summary>The server's time zone text (ATZ lines and summer time blocks).</summary>
+    /// <summary>The server's time zone text (ATZ lines and summer time blocks). The zone list is the process's one, which the connection test fills from the stand-in server too: the names here are its own.</summary>
     public class TimeZoneTextTests
     {
         [Fact]
@@ -15,20 +15,21 @@ namespace SelreVel.Core.Tests
             CoreMain core = UberMgr.Instance.CoreMain;
             for (int i = 0; i < 100 && !core.Initialized; i++) System.Threading.Thread.Sleep(50);
             TimeZoneInfoCollection c = TimeZoneInfoCollection.Instance;
-            c.AppendTimeZoneTextInfo(1, "* zones\r\n11 600 UTC\r\n31 100 EST 7 EDT * New York\r\n");
-            c.AppendTimeZoneTextInfo(1, "SUMMER 7\r\n03/09/14 02:00 11/02/14 02:00\r\n");
-            c.AppendTimeZoneTextInfo(0, "31 600 XXX\r\n");   // an older piece is dropped
+            const int seq = int.MaxValue - 1;   // above any piece the stand-in server has sent
+            c.AppendTimeZoneTextInfo(seq, "* zones\r\n11 600 UTC\r\n31 100 QST 7 QDT * Test zone\r\n");
+            c.AppendTimeZoneTextInfo(seq, "SUMMER 7\r\n03/09/14 02:00 11/02/14 02:00\r\n");
+            c.AppendTimeZoneTextInfo(seq - 1, "31 600 XXX\r\n");   // an older piece is dropped
             c.CompleteTimeZoneTextInfo();
 
             AspenTimeZoneInfo est = c.GetAspenTimeZone(31);
-            Assert.Equal("EST", est.StdName);
-            Assert.Equal("EDT", est.DstName);
+            Assert.Equal("QST", est.StdName);
+            Assert.Equal("QDT", est.DstName);
             Assert.Equal(7, est.SummerRule);
             Assert.Equal(-500, est.BaseUtcOffset);
             Assert.True(est.IsDaylightSavingTime(new DateTime(2014, 7, 1)));
             Assert.False(est.IsDaylightSavingTime(new DateTime(2014, 12, 1)));
             Assert.Equal("UTC", c.GetAspenTimeZone(11).StdName);
-            Assert.Same(est, c.FindTimeZoneByName("edt"));
+            Assert.Same(est, c.FindTimeZoneByName("qdt"));
         }
     }
 }
