@@ -1,10 +1,25 @@
+#if AM_COPY
+using AM.SelreVel.Core.API.Instruments;
+#else
 using SelreVel.Core.API.Instruments;
+#endif
 using SelreVel.Core.API.Price;
 using static SelreVel.Core.API.Util.InstEnums;
+#if AM_COPY
+using AM.SelreVel.Core.Util;
+#else
 using SelreVel.Core.Util;
+#endif
 using Bid = SelreVel.Core.API.Instruments.BidAsk;
 
+#if AM_COPY
+// Built a second time in the program's core copy (velritix, AM_COPY), whose instrument factory
+// creates it: there the copy's own classes are reached, and the flex extensions of this record have
+// no place in the copy's base.
+namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy {
+#else
 namespace SelreVel.Core.BaseCache.Instruments.Legacy {
+#endif
     /// <summary>
     /// Reads a futures record in place over the raw buffer; session and bid/ask fields overlap the
     /// same bytes from offset 269 on, so which view applies depends on the record kind.
@@ -238,6 +253,7 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy {
                 BytePacker.pack2ByteNum(myRawData, ASK2_OFFSET + BID_ASK_LEN * indx + 4, value);
         }
 
+#if !AM_COPY
         /// <summary>
         /// Ignores an out-of-range index or a value outside short.MinValue to MAX_BID_ASK_DELTA;
         /// bid extensions start at 255 and ask extensions at 309, 2 bytes each.
@@ -255,6 +271,7 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy {
         protected override bool hasMTABExtensionSupport() {
             return false;
         }
+#endif
 
     }
 

@@ -1,9 +1,20 @@
 using System;
 using SelreVel.Core.API.Price;
 using static SelreVel.Core.API.Util.InstEnums;
+#if AM_COPY
+using AM.SelreVel.Core.Util;
+#else
 using SelreVel.Core.Util;
+#endif
 
+#if AM_COPY
+// Built a second time in the program's core copy (velritix, AM_COPY), whose instrument factory
+// creates it: there the copy's own classes are reached, and the flex extensions of this record have
+// no place in the copy's base.
+namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
+#else
 namespace SelreVel.Core.BaseCache.Instruments.Legacy
+#endif
 {
     /// <summary>
     /// Index record read in place over the raw buffer; fields from 235 to 294 follow the fixed
@@ -45,6 +56,7 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy
                 Array.Copy(b, 0, myRawData, DIV_YIELD_OFFSET, DIV_YIELD_LEN);
             }
         }
+#if !AM_COPY
         public override int Status
         {
             get { return (BytePacker.unpack2ByteNum(myRawData, STATUS_OFFSET)); }
@@ -88,5 +100,6 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy
                     BytePacker.pack8ByteNum(myRawData, ACTUAL_VOLUME_OFFSET, value);
             }
         }
+#endif
     }
 }
