@@ -159,5 +159,49 @@ namespace velritix.Tests
             Assert.Contains("Layout=default", viewed);
             Assert.Equal("layout.xml", wildcard);
         }
+
+        [Fact]
+        public void FFLibraryShowsTreePagesPageListSearchAndStatistics()
+        {
+            Form1 form = LoggedIn();
+            string tree = null, pages = null, ids = null, found = null, stat = null;
+            Timer timer = new Timer { Interval = 200 };
+            Stopwatch sw = Stopwatch.StartNew();
+            timer.Tick += (s, e) =>
+            {
+                FFLibraryForm ff = Application.OpenForms.OfType<FFLibraryForm>().FirstOrDefault();
+                if (ff == null)
+                    return;
+                TreeView tv = Get<TreeView>(ff, "tvFF");
+                if (tree == null && tv.Nodes.Count > 0 && Get<ListView>(ff, "lsvFFPage").Items.Count > 0 && Get<ListView>(ff, "lsvPageID").Items.Count > 0)
+                {
+                    tree = string.Join("|", tv.Nodes.Cast<TreeNode>().Select(n => n.Text + "[" + n.Nodes.Count + "]")) + " " + Get<ToolStripStatusLabel>(ff, "lblTreeStatus").Text;
+                    pages = Get<ToolStripStatusLabel>(ff, "lblFFAllResult").Text;
+                    ids = Get<ToolStripStatusLabel>(ff, "lblTotalPageID").Text;
+                    Get<ToolStripTextBox>(ff, "txtInputText").Text = "bond";
+                    typeof(FFLibraryForm).GetMethod("btnSearch_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ff, new object[] { null, EventArgs.Empty });
+                    Get<NumericUpDown>(ff, "numPageID").Value = 101;
+                    typeof(FFLibraryForm).GetMethod("btnWriteFFStat_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ff, new object[] { null, EventArgs.Empty });
+                }
+                if (tree != null && Get<ListView>(ff, "lsvResult").Items.Count > 0 && Get<ToolStripStatusLabel>(ff, "lblWriteStatStatus").Text.Contains("Write FF stat"))
+                {
+                    found = string.Join(",", Get<ListView>(ff, "lsvResult").Items.Cast<ListViewItem>().Select(i => i.Text)) + " " + Get<ToolStripStatusLabel>(ff, "lblResulCount").Text;
+                    stat = Get<ToolStripStatusLabel>(ff, "lblWriteStatStatus").Text;
+                }
+                if (stat != null || sw.Elapsed > TimeSpan.FromSeconds(60))
+                {
+                    timer.Stop();
+                    ff.Close();
+                }
+            };
+            timer.Start();
+            // The Lite item of the FF Library menu: its text is the permission sent.
+            typeof(Form1).GetMethod("ffLibraryToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { Get<ToolStripMenuItem>(form, "liteFFPermisionToolStripMenuItem"), EventArgs.Empty });
+            Assert.Equal("(100 - 102): Bond yields[2]|(200): FX rates[0] 2 Nodes,Page Not found: 1 Pages", tree);
+            Assert.Equal("3 Pages,A=2 pages,B=1 pages", pages);
+            Assert.Equal("3 pages", ids);
+            Assert.Equal("100,101 2 Pages(s)", found);
+            Assert.EndsWith(": Write FF stat success", stat);
+        }
     }
 }
