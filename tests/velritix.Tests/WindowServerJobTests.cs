@@ -23,6 +23,7 @@ namespace velritix.Tests
         private readonly StringBuilder _out = new StringBuilder();
         private readonly TextWriter _stdout = Console.Out;
         private readonly string _user;
+        private readonly StringBuilder _serverLog = new StringBuilder();
 
         public WindowServerJobTests()
         {
@@ -44,7 +45,7 @@ namespace velritix.Tests
             File.WriteAllText(Path.Combine(_user, "layout.xml"), "<layout/>");
             _server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"",
                 Path.Combine(root, "stubs", "Server", "bin", "Release", "Server.exe"), _port, data)) { UseShellExecute = false, RedirectStandardOutput = true });
-            _server.OutputDataReceived += (s, e) => { };   // read, so the server never blocks on a full pipe
+            _server.OutputDataReceived += (s, e) => { lock (_serverLog) _serverLog.AppendLine(e.Data); };   // read, so the server never blocks on a full pipe
             _server.BeginOutputReadLine();
             Stopwatch sw = Stopwatch.StartNew();
             while (sw.Elapsed < TimeSpan.FromSeconds(20))
@@ -202,6 +203,50 @@ namespace velritix.Tests
             Assert.Equal("3 pages", ids);
             Assert.Equal("100,101 2 Pages(s)", found);
             Assert.EndsWith(": Write FF stat success", stat);
+        }
+
+        [Fact]
+        public void SendNotificationPushesAndBroadcastsOnlyWhereIsAdminAllows()
+        {
+            Form1 form = LoggedIn();
+            string refused = null;
+            bool broadcast = false;
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
+                if (box != null)
+                {
+                    refused = string.Join("|", box.Controls.Cast<Control>().Select(c => c.Text).Where(t => !string.IsNullOrEmpty(t)));
+                    box.DialogResult = DialogResult.OK;
+                    return;
+                }
+                MsgForm msg = Application.OpenForms.OfType<MsgForm>().FirstOrDefault(f => f.Visible);
+                if (msg == null)
+                    return;
+                msg.txtMessage.Text = broadcast ? "To all" : "Hello from the test";
+                msg.chkboxIncludeTime.Checked = false;
+                msg.cboxSpecifiedMessageType.Text = broadcast ? "BROADCAST" : "ALERT";
+                msg.DialogResult = DialogResult.OK;
+            };
+            timer.Start();
+            MethodInfo menu = typeof(Form1).GetMethod("notificationToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance);
+            menu.Invoke(form, new object[] { null, EventArgs.Empty });
+            Assert.True(Wait(() => { lock (_serverLog) return _serverLog.ToString().Contains("Hello from the test"); }, 20), _serverLog.ToString());
+            // A broadcast goes out only where IsAdmin allows it (Mono maps the administrator role to root):
+            // otherwise it is refused and not sent.
+            broadcast = true;
+            menu.Invoke(form, new object[] { null, EventArgs.Empty });
+            Wait(() => { lock (_serverLog) return _serverLog.ToString().Contains("To all"); }, 3);
+            timer.Stop();
+            lock (_serverLog)
+            {
+                if (Form1.IsAdmin())
+                    Assert.Null(refused);
+                else
+                    Assert.Contains("Don't have permission send broadcast message", refused);
+                Assert.Equal(Form1.IsAdmin(), _serverLog.ToString().Contains("To all"));
+            }
         }
     }
 }
