@@ -248,5 +248,48 @@ namespace velritix.Tests
                 Assert.Equal(Form1.IsAdmin(), _serverLog.ToString().Contains("To all"));
             }
         }
+
+        [Fact]
+        public void NotificationLogShowsTokensLogAndSettings()
+        {
+            Form1 form = LoggedIn();
+            string tokens = null, log = null, settings = null;
+            Timer timer = new Timer { Interval = 200 };
+            Stopwatch sw = Stopwatch.StartNew();
+            timer.Tick += (s, e) =>
+            {
+                NotificationLogForm nl = Application.OpenForms.OfType<NotificationLogForm>().FirstOrDefault();
+                if (nl == null)
+                    return;
+                ListView tok = Get<ListView>(nl, "lsvToken"), set = Get<ListView>(nl, "lsvNotiSetting");
+                if (tok.Items.Count > 0 && set.Items.Count > 0 && Get<TextBox>(nl, "txtViewLog").Text.Length > 0)
+                {
+                    tokens = string.Join(",", tok.Items.Cast<ListViewItem>().Select(i => i.Text + "/" + i.SubItems[1].Text)) + " " + Get<ToolStripStatusLabel>(nl, "lblTotalToken").Text;
+                    settings = string.Join(",", set.Items.Cast<ListViewItem>().Select(i => i.Text + "/" + i.SubItems[2].Text)) + " " + Get<ToolStripStatusLabel>(nl, "lblNotificationSetting").Text;
+                    log = Get<TextBox>(nl, "txtViewLog").Text + Get<ToolStripStatusLabel>(nl, "lblNotificationLog").Text;
+                }
+                if (log != null || sw.Elapsed > TimeSpan.FromSeconds(60))
+                {
+                    timer.Stop();
+                    nl.Close();
+                }
+            };
+            timer.Start();
+            typeof(Form1).GetMethod("notifcationLogToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+            // An administrator asks for every user's tokens and settings, anyone else for their own.
+            if (Form1.IsAdmin())
+            {
+                Assert.Equal("tok-demo-1/DEMO,tok-admin-1/ADMIN Total = 2 token(s)", tokens);
+                Assert.Equal("DEMO/False,ADMIN/False Total = 2 username(s)", settings);
+            }
+            else
+            {
+                Assert.Equal("tok-demo-1/DEMO Total = 1 token(s)", tokens);
+                Assert.Equal("DEMO/False Total = 1 username(s)", settings);
+            }
+            Assert.Contains("Message : ACME crossed 105.00", log);
+            Assert.Contains("SentTime : 20260105 17:00:00", log);
+            Assert.EndsWith("Username[DEMO],Total = 2 message(s)", log);
+        }
     }
 }
