@@ -14,7 +14,9 @@ namespace velritix.Tests
 {
     /// <summary>
     /// Window jobs that need a session (issue 19), on the stand-in server (stubs/Server, a copy of its data in
-    /// a temp dir): the File Manager lists the user's client data and shows a file; the session's state calls.
+    /// a temp dir): the File Manager lists the user's client data and shows a file; the session's state calls;
+    /// the FF Library, Notification log, Send Notification and Volume at price windows, opened as their menus
+    /// open them, over the blackbox (answers in stubs/Server/data/blackbox; the server's log shows the requests).
     /// </summary>
     public class WindowServerJobTests : IDisposable
     {
@@ -290,6 +292,45 @@ namespace velritix.Tests
             Assert.Contains("Message : ACME crossed 105.00", log);
             Assert.Contains("SentTime : 20260105 17:00:00", log);
             Assert.EndsWith("Username[DEMO],Total = 2 message(s)", log);
+        }
+
+        [Fact]
+        public void VolumeAtPriceAsksForASymbolAndListsItsPriceLevels()
+        {
+            Form1 form = LoggedIn();
+            string levels = null, totals = null;
+            bool sent = false;
+            Timer timer = new Timer { Interval = 200 };
+            Stopwatch sw = Stopwatch.StartNew();
+            timer.Tick += (s, e) =>
+            {
+                FormVAPClient vap = Application.OpenForms.OfType<FormVAPClient>().FirstOrDefault();
+                if (vap == null)
+                    return;
+                ListView lv = Get<ListView>(vap, "lvVAP");
+                if (!sent)
+                {
+                    sent = true;
+                    Get<TextBox>(vap, "txtSymbol").Text = "acme";
+                    typeof(FormVAPClient).GetMethod("btnSendReq_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vap, new object[] { null, EventArgs.Empty });
+                }
+                else if (lv.Items.Count > 0)
+                {
+                    levels = string.Join("|", lv.Items.Cast<ListViewItem>().Select(i => string.Join(" ", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text))));
+                    totals = Get<TextBox>(vap, "txtTotalVolume").Text + " " + Get<TextBox>(vap, "txtTotalPriceBar").Text + " " + Get<Label>(vap, "lblTotalDays").Text + " " + Get<TextBox>(vap, "txtSpread").Text;
+                }
+                if (levels != null || sw.Elapsed > TimeSpan.FromSeconds(60))
+                {
+                    timer.Stop();
+                    vap.Close();
+                }
+            };
+            timer.Start();
+            typeof(Form1).GetMethod("volumeAtPriceToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+            lock (_serverLog)
+                Assert.Contains("\"MsgType\":\"VAPRequest\",\"UpdRealtime\":\"Subscribe\",\"Data\":{\"Symbol\":\"ACME\"", _serverLog.ToString());
+            Assert.Equal("104.50 12,000 8,000 500 20,500|104.55 3,000 4,500 0 7,500|105.00 1,000 9,000 1,500 11,500", levels);
+            Assert.Equal("39,500 3 (5 days) 0.05", totals);
         }
     }
 }
