@@ -14,7 +14,9 @@ namespace velritix.Tests
 {
     /// <summary>
     /// Window jobs that need a session (issue 19), on the stand-in server (stubs/Server, a copy of its data in
-    /// a temp dir): the File Manager lists the user's client data and shows a file; the session's state calls.
+    /// a temp dir): the File Manager lists the user's client data and shows a file; the session's state calls;
+    /// the FF Library, Notification log, Send Notification and Volume at price windows, opened as their menus
+    /// open them, over the blackbox (answers in stubs/Server/data/blackbox; the server's log shows the requests).
     /// </summary>
     public class WindowServerJobTests : IDisposable
     {
@@ -23,6 +25,7 @@ namespace velritix.Tests
         private readonly StringBuilder _out = new StringBuilder();
         private readonly TextWriter _stdout = Console.Out;
         private readonly string _user;
+        private readonly StringBuilder _serverLog = new StringBuilder();
 
         public WindowServerJobTests()
         {
@@ -44,7 +47,7 @@ namespace velritix.Tests
             File.WriteAllText(Path.Combine(_user, "layout.xml"), "<layout/>");
             _server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"",
                 Path.Combine(root, "stubs", "Server", "bin", "Release", "Server.exe"), _port, data)) { UseShellExecute = false, RedirectStandardOutput = true });
-            _server.OutputDataReceived += (s, e) => { };   // read, so the server never blocks on a full pipe
+            _server.OutputDataReceived += (s, e) => { lock (_serverLog) _serverLog.AppendLine(e.Data); };   // read, so the server never blocks on a full pipe
             _server.BeginOutputReadLine();
             Stopwatch sw = Stopwatch.StartNew();
             while (sw.Elapsed < TimeSpan.FromSeconds(20))
@@ -158,6 +161,176 @@ namespace velritix.Tests
             Assert.True(step == 6, "stopped at step " + step);
             Assert.Contains("Layout=default", viewed);
             Assert.Equal("layout.xml", wildcard);
+        }
+
+        [Fact]
+        public void FFLibraryShowsTreePagesPageListSearchAndStatistics()
+        {
+            Form1 form = LoggedIn();
+            string tree = null, pages = null, ids = null, found = null, stat = null;
+            Timer timer = new Timer { Interval = 200 };
+            Stopwatch sw = Stopwatch.StartNew();
+            timer.Tick += (s, e) =>
+            {
+                FFLibraryForm ff = Application.OpenForms.OfType<FFLibraryForm>().FirstOrDefault();
+                if (ff == null)
+                    return;
+                TreeView tv = Get<TreeView>(ff, "tvFF");
+                if (tree == null && tv.Nodes.Count > 0 && Get<ListView>(ff, "lsvFFPage").Items.Count > 0 && Get<ListView>(ff, "lsvPageID").Items.Count > 0)
+                {
+                    tree = string.Join("|", tv.Nodes.Cast<TreeNode>().Select(n => n.Text + "[" + n.Nodes.Count + "]")) + " " + Get<ToolStripStatusLabel>(ff, "lblTreeStatus").Text;
+                    pages = Get<ToolStripStatusLabel>(ff, "lblFFAllResult").Text;
+                    ids = Get<ToolStripStatusLabel>(ff, "lblTotalPageID").Text;
+                    Get<ToolStripTextBox>(ff, "txtInputText").Text = "bond";
+                    typeof(FFLibraryForm).GetMethod("btnSearch_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ff, new object[] { null, EventArgs.Empty });
+                    Get<NumericUpDown>(ff, "numPageID").Value = 101;
+                    typeof(FFLibraryForm).GetMethod("btnWriteFFStat_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ff, new object[] { null, EventArgs.Empty });
+                }
+                if (tree != null && Get<ListView>(ff, "lsvResult").Items.Count > 0 && Get<ToolStripStatusLabel>(ff, "lblWriteStatStatus").Text.Contains("Write FF stat"))
+                {
+                    found = string.Join(",", Get<ListView>(ff, "lsvResult").Items.Cast<ListViewItem>().Select(i => i.Text)) + " " + Get<ToolStripStatusLabel>(ff, "lblResulCount").Text;
+                    stat = Get<ToolStripStatusLabel>(ff, "lblWriteStatStatus").Text;
+                }
+                if (stat != null || sw.Elapsed > TimeSpan.FromSeconds(60))
+                {
+                    timer.Stop();
+                    ff.Close();
+                }
+            };
+            timer.Start();
+            // The Lite item of the FF Library menu: its text is the permission sent.
+            typeof(Form1).GetMethod("ffLibraryToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { Get<ToolStripMenuItem>(form, "liteFFPermisionToolStripMenuItem"), EventArgs.Empty });
+            Assert.Equal("(100 - 102): Bond yields[2]|(200): FX rates[0] 2 Nodes,Page Not found: 1 Pages", tree);
+            Assert.Equal("3 Pages,A=2 pages,B=1 pages", pages);
+            Assert.Equal("3 pages", ids);
+            Assert.Equal("100,101 2 Pages(s)", found);
+            Assert.EndsWith(": Write FF stat success", stat);
+        }
+
+        [Fact]
+        public void SendNotificationPushesAndBroadcastsOnlyWhereIsAdminAllows()
+        {
+            Form1 form = LoggedIn();
+            string refused = null;
+            bool broadcast = false;
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
+                if (box != null)
+                {
+                    refused = string.Join("|", box.Controls.Cast<Control>().Select(c => c.Text).Where(t => !string.IsNullOrEmpty(t)));
+                    box.DialogResult = DialogResult.OK;
+                    return;
+                }
+                MsgForm msg = Application.OpenForms.OfType<MsgForm>().FirstOrDefault(f => f.Visible);
+                if (msg == null)
+                    return;
+                msg.txtMessage.Text = broadcast ? "To all" : "Hello from the test";
+                msg.chkboxIncludeTime.Checked = false;
+                msg.cboxSpecifiedMessageType.Text = broadcast ? "BROADCAST" : "ALERT";
+                msg.DialogResult = DialogResult.OK;
+            };
+            timer.Start();
+            MethodInfo menu = typeof(Form1).GetMethod("notificationToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance);
+            menu.Invoke(form, new object[] { null, EventArgs.Empty });
+            Assert.True(Wait(() => { lock (_serverLog) return _serverLog.ToString().Contains("Hello from the test"); }, 20), _serverLog.ToString());
+            // A broadcast goes out only where IsAdmin allows it (Mono maps the administrator role to root):
+            // otherwise it is refused and not sent.
+            broadcast = true;
+            menu.Invoke(form, new object[] { null, EventArgs.Empty });
+            Wait(() => { lock (_serverLog) return _serverLog.ToString().Contains("To all"); }, 3);
+            timer.Stop();
+            lock (_serverLog)
+            {
+                if (Form1.IsAdmin())
+                    Assert.Null(refused);
+                else
+                    Assert.Contains("Don't have permission send broadcast message", refused);
+                Assert.Equal(Form1.IsAdmin(), _serverLog.ToString().Contains("To all"));
+            }
+        }
+
+        [Fact]
+        public void NotificationLogShowsTokensLogAndSettings()
+        {
+            Form1 form = LoggedIn();
+            string tokens = null, log = null, settings = null;
+            Timer timer = new Timer { Interval = 200 };
+            Stopwatch sw = Stopwatch.StartNew();
+            timer.Tick += (s, e) =>
+            {
+                NotificationLogForm nl = Application.OpenForms.OfType<NotificationLogForm>().FirstOrDefault();
+                if (nl == null)
+                    return;
+                ListView tok = Get<ListView>(nl, "lsvToken"), set = Get<ListView>(nl, "lsvNotiSetting");
+                if (tok.Items.Count > 0 && set.Items.Count > 0 && Get<TextBox>(nl, "txtViewLog").Text.Length > 0)
+                {
+                    tokens = string.Join(",", tok.Items.Cast<ListViewItem>().Select(i => i.Text + "/" + i.SubItems[1].Text)) + " " + Get<ToolStripStatusLabel>(nl, "lblTotalToken").Text;
+                    settings = string.Join(",", set.Items.Cast<ListViewItem>().Select(i => i.Text + "/" + i.SubItems[2].Text)) + " " + Get<ToolStripStatusLabel>(nl, "lblNotificationSetting").Text;
+                    log = Get<TextBox>(nl, "txtViewLog").Text + Get<ToolStripStatusLabel>(nl, "lblNotificationLog").Text;
+                }
+                if (log != null || sw.Elapsed > TimeSpan.FromSeconds(60))
+                {
+                    timer.Stop();
+                    nl.Close();
+                }
+            };
+            timer.Start();
+            typeof(Form1).GetMethod("notifcationLogToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+            // An administrator asks for every user's tokens and settings, anyone else for their own.
+            if (Form1.IsAdmin())
+            {
+                Assert.Equal("tok-demo-1/DEMO,tok-admin-1/ADMIN Total = 2 token(s)", tokens);
+                Assert.Equal("DEMO/False,ADMIN/False Total = 2 username(s)", settings);
+            }
+            else
+            {
+                Assert.Equal("tok-demo-1/DEMO Total = 1 token(s)", tokens);
+                Assert.Equal("DEMO/False Total = 1 username(s)", settings);
+            }
+            Assert.Contains("Message : ACME crossed 105.00", log);
+            Assert.Contains("SentTime : 20260105 17:00:00", log);
+            Assert.EndsWith("Username[DEMO],Total = 2 message(s)", log);
+        }
+
+        [Fact]
+        public void VolumeAtPriceAsksForASymbolAndListsItsPriceLevels()
+        {
+            Form1 form = LoggedIn();
+            string levels = null, totals = null;
+            bool sent = false;
+            Timer timer = new Timer { Interval = 200 };
+            Stopwatch sw = Stopwatch.StartNew();
+            timer.Tick += (s, e) =>
+            {
+                FormVAPClient vap = Application.OpenForms.OfType<FormVAPClient>().FirstOrDefault();
+                if (vap == null)
+                    return;
+                ListView lv = Get<ListView>(vap, "lvVAP");
+                if (!sent)
+                {
+                    sent = true;
+                    Get<TextBox>(vap, "txtSymbol").Text = "acme";
+                    typeof(FormVAPClient).GetMethod("btnSendReq_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vap, new object[] { null, EventArgs.Empty });
+                }
+                else if (lv.Items.Count > 0)
+                {
+                    levels = string.Join("|", lv.Items.Cast<ListViewItem>().Select(i => string.Join(" ", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text))));
+                    totals = Get<TextBox>(vap, "txtTotalVolume").Text + " " + Get<TextBox>(vap, "txtTotalPriceBar").Text + " " + Get<Label>(vap, "lblTotalDays").Text + " " + Get<TextBox>(vap, "txtSpread").Text;
+                }
+                if (levels != null || sw.Elapsed > TimeSpan.FromSeconds(60))
+                {
+                    timer.Stop();
+                    vap.Close();
+                }
+            };
+            timer.Start();
+            typeof(Form1).GetMethod("volumeAtPriceToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+            lock (_serverLog)
+                Assert.Contains("\"MsgType\":\"VAPRequest\",\"UpdRealtime\":\"Subscribe\",\"Data\":{\"Symbol\":\"ACME\"", _serverLog.ToString());
+            Assert.Equal("104.50 12,000 8,000 500 20,500|104.55 3,000 4,500 0 7,500|105.00 1,000 9,000 1,500 11,500", levels);
+            Assert.Equal("39,500 3 (5 days) 0.05", totals);
         }
     }
 }
