@@ -22,44 +22,17 @@ namespace velritix.Tests
     /// </summary>
     public class MarketDataJobTests : IDisposable
     {
-        private readonly Process _server;
-        private readonly int _port;
-        private readonly string _data;
+        private readonly StandInServer _server = new StandInServer();
         private readonly List<string> _seen = new List<string>();
         private static int _session;
 
         public MarketDataJobTests()
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            _port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            string root = Path.GetDirectoryName(typeof(MarketDataJobTests).Assembly.Location);
-            while (!Directory.Exists(Path.Combine(root, "stubs", "Server", "data")))
-                root = Path.GetDirectoryName(root);
-            _data = Path.Combine(Path.GetTempPath(), "j17-" + Guid.NewGuid().ToString("N"));
-            foreach (string file in Directory.GetFiles(Path.Combine(root, "stubs", "Server", "data"), "*", SearchOption.AllDirectories))
-            {
-                string copy = _data + file.Substring(Path.Combine(root, "stubs", "Server", "data").Length);
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            _server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"",
-                Path.Combine(root, "stubs", "Server", "bin", "Release", "Server.exe"), _port, _data))
-            { UseShellExecute = false, RedirectStandardOutput = true });
-            _server.BeginOutputReadLine();   // read, so the server never blocks on a full pipe
-            Stopwatch sw = Stopwatch.StartNew();
-            while (sw.Elapsed < TimeSpan.FromSeconds(20))
-            {
-                try { new TcpClient("127.0.0.1", _port).Close(); return; }
-                catch (SocketException) { System.Threading.Thread.Sleep(200); }
-            }
         }
 
         public void Dispose()
         {
-            _server.Kill();
-            try { Directory.Delete(_data, true); } catch (IOException) { }
+            _server.Dispose();
         }
 
         /// <summary>Opens the window and logs in as DEMO, as the page does.</summary>
@@ -70,7 +43,7 @@ namespace velritix.Tests
             JsHandler page = (JsHandler)typeof(Form1).GetField("_jsHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
             string key = (string)typeof(Form1).GetField("ENCODE_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             string pwd = (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { key, "demo123" });
-            Send(page, "LoginRequest", "\"LoginName\":\"DEMO\",\"Password\":" + JsonConvert.ToString(pwd) + ",\"WSA_Url\":\"127.0.0.1:" + _port + "\",\"MetaData\":{}");
+            Send(page, "LoginRequest", "\"LoginName\":\"DEMO\",\"Password\":" + JsonConvert.ToString(pwd) + ",\"WSA_Url\":\"127.0.0.1:" + _server.Port + "\",\"MetaData\":{}");
             Assert.Contains("\"ErrorCode\":0,", PollFor(page, "BrareLor.LoginResponse, BrareLor", null));
             // The stand-in browser starts loading its page after the login here; a page load clears the
             // session's symbols (HandleLoadStartedPage), so the test lets it pass first, as a real page would.

@@ -20,49 +20,18 @@ namespace velritix.Tests
     /// </summary>
     public class NewsDataBlackboxJobTests : IDisposable
     {
-        private readonly Process _server;
-        private readonly int _port;
-        private readonly string _data;
-        private readonly StringBuilder _serverLog = new StringBuilder();
+        private readonly StandInServer _server = new StandInServer();
         private readonly List<string> _seen = new List<string>();
         private JsHandler _page;
         private Form1 _form;
 
         public NewsDataBlackboxJobTests()
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            _port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            string root = Path.GetDirectoryName(typeof(NewsDataBlackboxJobTests).Assembly.Location);
-            while (!Directory.Exists(Path.Combine(root, "stubs", "Server", "data")))
-                root = Path.GetDirectoryName(root);
-            _data = Path.Combine(Path.GetTempPath(), "j18-data-" + Guid.NewGuid().ToString("N"));
-            Copy(Path.Combine(root, "stubs", "Server", "data"), _data);
-            _server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"",
-                Path.Combine(root, "stubs", "Server", "bin", "Release", "Server.exe"), _port, _data))
-            { UseShellExecute = false, RedirectStandardOutput = true });
-            _server.OutputDataReceived += (s, e) => { lock (_serverLog) _serverLog.AppendLine(e.Data); };
-            _server.BeginOutputReadLine();
-            Stopwatch sw = Stopwatch.StartNew();
-            while (sw.Elapsed < TimeSpan.FromSeconds(20))
-            {
-                try { new TcpClient("127.0.0.1", _port).Close(); return; }
-                catch (SocketException) { System.Threading.Thread.Sleep(200); }
-            }
         }
 
         public void Dispose()
         {
-            _server.Kill();
-            try { Directory.Delete(_data, true); } catch (IOException) { }
-        }
-
-        private static void Copy(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string f in Directory.GetFiles(from)) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
-            foreach (string d in Directory.GetDirectories(from)) Copy(d, Path.Combine(to, Path.GetFileName(d)));
+            _server.Dispose();
         }
 
         private void Send(string type, string fields)
@@ -92,7 +61,7 @@ namespace velritix.Tests
             _page = (JsHandler)typeof(Form1).GetField("_jsHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
             string key = (string)typeof(Form1).GetField("ENCODE_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             string coded = (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_form, new object[] { key, password });
-            Send("LoginRequest", ",\"LoginName\":\"" + user + "\",\"Password\":" + JsonConvert.ToString(coded) + ",\"WSA_Url\":\"127.0.0.1:" + _port + "\",\"MetaData\":{}");
+            Send("LoginRequest", ",\"LoginName\":\"" + user + "\",\"Password\":" + JsonConvert.ToString(coded) + ",\"WSA_Url\":\"127.0.0.1:" + _server.Port + "\",\"MetaData\":{}");
             Assert.NotNull(WaitFor("BrareLor.LoginResponse, BrareLor", "\"ErrorCode\":0,"));
         }
 
@@ -129,13 +98,13 @@ namespace velritix.Tests
             Assert.NotNull(WaitFor("BrareLor.StoryResponse, BrareLor", "quarterly net profit rose 12 percent"));
 
             // A headline that arrives while the query is open comes as an alert.
-            File.WriteAllText(Path.Combine(_data, "news", "0100.json"), "{\"Id\":\"N20240605-0001\",\"Time\":\"2024-06-05T09:00:00\",\"Source\":\"MKT\",\"Headline\":\"Index closes at a record\",\"Story\":\"-\",\"Symbol\":\"MAINIDX\"}");
+            File.WriteAllText(Path.Combine(_server.Data, "news", "0100.json"), "{\"Id\":\"N20240605-0001\",\"Time\":\"2024-06-05T09:00:00\",\"Source\":\"MKT\",\"Headline\":\"Index closes at a record\",\"Story\":\"-\",\"Symbol\":\"MAINIDX\"}");
             Assert.NotNull(WaitFor("BrareLor.HeadlineResponse, BrareLor", "Index closes at a record"));
 
             // Once the session is closed, new headlines no longer come; the service closes and opens again.
             Send("CloseNewsSessionRequest", ",\"SessionID\":1");
             System.Threading.Thread.Sleep(1000);
-            File.WriteAllText(Path.Combine(_data, "news", "0101.json"), "{\"Id\":\"N20240605-0002\",\"Time\":\"2024-06-05T10:00:00\",\"Source\":\"MKT\",\"Headline\":\"Late headline\",\"Story\":\"-\",\"Symbol\":\"MAINIDX\"}");
+            File.WriteAllText(Path.Combine(_server.Data, "news", "0101.json"), "{\"Id\":\"N20240605-0002\",\"Time\":\"2024-06-05T10:00:00\",\"Source\":\"MKT\",\"Headline\":\"Late headline\",\"Story\":\"-\",\"Symbol\":\"MAINIDX\"}");
             System.Threading.Thread.Sleep(2500);
             Send("CloseNewsServiceRequest", "");
             Send("HeadlineRequest", Search + ",\"SessionID\":2,\"TurnAround\":5");
@@ -155,8 +124,8 @@ namespace velritix.Tests
             Send("GetFFRequest", ",\"RequestID\":\"ff-2\",\"Page\":100,\"PageType\":0,\"BtMode\":4");
             Assert.NotNull(WaitFor("BrareLor.GetFFResponse, BrareLor", "ff-2", "\"PageNo\":\"101\""));
 
-            File.AppendAllText(Path.Combine(_data, "ff", "K101.txt"), "UPDATED\n");
-            File.SetLastWriteTimeUtc(Path.Combine(_data, "ff", "K101.txt"), DateTime.UtcNow.AddMinutes(1));
+            File.AppendAllText(Path.Combine(_server.Data, "ff", "K101.txt"), "UPDATED\n");
+            File.SetLastWriteTimeUtc(Path.Combine(_server.Data, "ff", "K101.txt"), DateTime.UtcNow.AddMinutes(1));
             Assert.NotNull(WaitFor("BrareLor.FFNotice, BrareLor", "\"PageID\":101,"));
         }
 
@@ -164,7 +133,7 @@ namespace velritix.Tests
         public void ClientDataRequestsWorkOnTheServersFolder()
         {
             Login("DEMO", "demo123");
-            string home = Path.Combine(_data, "clientdata", "user", "DEMO");
+            string home = Path.Combine(_server.Data, "clientdata", "user", "DEMO");
             Send("ClientDataCreateDirRequest", ",\"ID\":\"cd-1\",\"Branch\":0,\"Path\":\"notes\"");
             Assert.Contains("\"Success\":true", WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-1"));
             Assert.True(Directory.Exists(Path.Combine(home, "notes")));
@@ -208,7 +177,7 @@ namespace velritix.Tests
         [Fact]
         public void BlackboxRequestsAreJoinedPerRequestIdAndCompressedWhenAsked()
         {
-            File.WriteAllText(Path.Combine(_data, "blackbox", "7.json"), "{\"{\\\"Q\\\":\\\"caf\u00e9 caf\u00e9 caf\u00e9\\\"}\":{\"Answer\":\"keyed \u00e9t\u00e9\"},\"*\":{\"Answer\":\"any\"}}");
+            File.WriteAllText(Path.Combine(_server.Data, "blackbox", "7.json"), "{\"{\\\"Q\\\":\\\"caf\u00e9 caf\u00e9 caf\u00e9\\\"}\":{\"Answer\":\"keyed \u00e9t\u00e9\"},\"*\":{\"Answer\":\"any\"}}");
             Login("DEMO", "demo123");
             Send("BlackboxRequest", ",\"RequestID\":\"bb-1\",\"TypeOfService\":7,\"Data\":\"{\\\"Q\\\":\\\"caf\u00e9 \",\"IsLast\":false");
             Send("BlackboxRequest", ",\"RequestID\":\"bb-1\",\"TypeOfService\":7,\"Data\":\"caf\u00e9 caf\u00e9\\\"}\",\"IsLast\":true");
@@ -234,10 +203,10 @@ namespace velritix.Tests
 
             Form log = (Form)typeof(Form1).GetField("_logFrm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
             Stopwatch sw = Stopwatch.StartNew();
-            while (sw.Elapsed < TimeSpan.FromSeconds(10) && !(log.Visible && Count(_serverLog.ToString(), "webadmin ALERTS: ") == 2))
+            while (sw.Elapsed < TimeSpan.FromSeconds(10) && !(log.Visible && Count(_server.Log.ToString(), "webadmin ALERTS: ") == 2))
                 Application.DoEvents();
             Assert.True(log.Visible);
-            Assert.Equal(2, Count(_serverLog.ToString(), "webadmin ALERTS: "));   // the log text and the device information
+            Assert.Equal(2, Count(_server.Log.ToString(), "webadmin ALERTS: "));   // the log text and the device information
         }
         /// <summary>
         /// A chart request from the page reaches the chart client (009) through mellaRex.AspenChart; under Mono it stops

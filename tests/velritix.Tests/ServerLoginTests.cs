@@ -21,62 +21,34 @@ namespace velritix.Tests
     /// </summary>
     public class ServerLoginTests : IDisposable
     {
-        private Process _server;
+        private readonly StandInServer _server = new StandInServer();
         internal readonly int _port;
-        private readonly string _root, _data;
 
         public ServerLoginTests()
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            _port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            string dir = Path.GetDirectoryName(typeof(ServerLoginTests).Assembly.Location);
-            _root = dir;
-            while (!Directory.Exists(Path.Combine(_root, "stubs", "Server", "data")))
-                _root = Path.GetDirectoryName(_root);
-            // A copy of the server's data, so a changed password or file stays out of the tree.
-            _data = Path.Combine(Path.GetTempPath(), "velritix-data-" + _port);
-            foreach (string f in Directory.GetFiles(Path.Combine(_root, "stubs", "Server", "data"), "*", SearchOption.AllDirectories))
-            {
-                string to = _data + f.Substring(Path.Combine(_root, "stubs", "Server", "data").Length);
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(f, to, true);
-            }
-            StartServer();
+            _port = _server.Port;
         }
 
         /// <summary>Starts the stand-in server on the fixture's port (again after StopServer).</summary>
         internal void StartServer()
         {
-            _server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"",
-                Path.Combine(_root, "stubs", "Server", "bin", "Release", "Server.exe"), _port, _data))
-            { UseShellExecute = false, RedirectStandardOutput = true });
-            _server.BeginOutputReadLine();   // read, so the server never blocks on a full pipe
-            Stopwatch sw = Stopwatch.StartNew();
-            while (sw.Elapsed < TimeSpan.FromSeconds(20))
-            {
-                try { new TcpClient("127.0.0.1", _port).Close(); return; }
-                catch (SocketException) { System.Threading.Thread.Sleep(200); }
-            }
+            _server.Start();
         }
 
         internal void StopServer()
         {
-            _server.Kill();
-            _server.WaitForExit();
+            _server.Stop();
         }
 
         /// <summary>The stand-in's users file, as it is now.</summary>
         internal string Users()
         {
-            return File.ReadAllText(Path.Combine(_data, "users.json"));
+            return File.ReadAllText(Path.Combine(_server.Data, "users.json"));
         }
 
         public void Dispose()
         {
-            _server.Kill();
-            try { Directory.Delete(_data, true); } catch (IOException) { }
+            _server.Dispose();
         }
 
         internal static JsHandler StartWindow(out Form1 form)

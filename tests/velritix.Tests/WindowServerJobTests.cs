@@ -20,48 +20,22 @@ namespace velritix.Tests
     /// </summary>
     public class WindowServerJobTests : IDisposable
     {
-        private readonly Process _server;
-        private readonly int _port;
+        private readonly StandInServer _server = new StandInServer();
         private readonly StringBuilder _out = new StringBuilder();
         private readonly TextWriter _stdout = Console.Out;
         private readonly string _user;
-        private readonly StringBuilder _serverLog = new StringBuilder();
 
         public WindowServerJobTests()
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            _port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            string root = Path.GetDirectoryName(typeof(WindowServerJobTests).Assembly.Location);
-            while (!Directory.Exists(Path.Combine(root, "stubs", "Server", "data")))
-                root = Path.GetDirectoryName(root);
-            string data = Path.Combine(Path.GetTempPath(), "j19-data-" + Guid.NewGuid().ToString("N"));
-            foreach (string f in Directory.GetFiles(Path.Combine(root, "stubs", "Server", "data"), "*", SearchOption.AllDirectories))
-            {
-                string to = data + f.Substring(Path.Combine(root, "stubs", "Server", "data").Length);
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(f, to);
-            }
-            _user = Path.Combine(data, "clientdata", "user", "DEMO");
+            _user = Path.Combine(_server.Data, "clientdata", "user", "DEMO");
             File.WriteAllText(Path.Combine(_user, "layout.xml"), "<layout/>");
-            _server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"",
-                Path.Combine(root, "stubs", "Server", "bin", "Release", "Server.exe"), _port, data)) { UseShellExecute = false, RedirectStandardOutput = true });
-            _server.OutputDataReceived += (s, e) => { lock (_serverLog) _serverLog.AppendLine(e.Data); };   // read, so the server never blocks on a full pipe
-            _server.BeginOutputReadLine();
-            Stopwatch sw = Stopwatch.StartNew();
-            while (sw.Elapsed < TimeSpan.FromSeconds(20))
-            {
-                try { new TcpClient("127.0.0.1", _port).Close(); break; }
-                catch (SocketException) { System.Threading.Thread.Sleep(200); }
-            }
             Console.SetOut(TextWriter.Synchronized(new StringWriter(_out)));
         }
 
         public void Dispose()
         {
             Console.SetOut(_stdout);
-            _server.Kill();
+            _server.Dispose();
         }
 
         private static T Get<T>(object obj, string name)
@@ -88,7 +62,7 @@ namespace velritix.Tests
             string key = (string)typeof(Form1).GetField("ENCODE_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             string pwd = (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { key, "demo123" });
             page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.LoginRequest, BrareLor\",\"ClientSessionID\":\"t-j19\",\"LoginName\":\"DEMO\",\"Password\":"
-                + JsonConvert.ToString(pwd) + ",\"WSA_Url\":\"127.0.0.1:" + _port + "\",\"MetaData\":{}}");
+                + JsonConvert.ToString(pwd) + ",\"WSA_Url\":\"127.0.0.1:" + _server.Port + "\",\"MetaData\":{}}");
             string reply = null;
             Assert.True(Wait(() => { string m = page.webGetMessageFromClient(); if (m != null && m.Contains("LoginResponse")) reply = m; return reply != null; }, 40));
             Assert.Contains("\"ErrorCode\":0,", reply);
@@ -234,20 +208,20 @@ namespace velritix.Tests
             timer.Start();
             MethodInfo menu = typeof(Form1).GetMethod("notificationToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance);
             menu.Invoke(form, new object[] { null, EventArgs.Empty });
-            Assert.True(Wait(() => { lock (_serverLog) return _serverLog.ToString().Contains("Hello from the test"); }, 20), _serverLog.ToString());
+            Assert.True(Wait(() => { lock (_server.Log) return _server.Log.ToString().Contains("Hello from the test"); }, 20), _server.Log.ToString());
             // A broadcast goes out only where IsAdmin allows it (Mono maps the administrator role to root):
             // otherwise it is refused and not sent.
             broadcast = true;
             menu.Invoke(form, new object[] { null, EventArgs.Empty });
-            Wait(() => { lock (_serverLog) return _serverLog.ToString().Contains("To all"); }, 3);
+            Wait(() => { lock (_server.Log) return _server.Log.ToString().Contains("To all"); }, 3);
             timer.Stop();
-            lock (_serverLog)
+            lock (_server.Log)
             {
                 if (Form1.IsAdmin())
                     Assert.Null(refused);
                 else
                     Assert.Contains("Don't have permission send broadcast message", refused);
-                Assert.Equal(Form1.IsAdmin(), _serverLog.ToString().Contains("To all"));
+                Assert.Equal(Form1.IsAdmin(), _server.Log.ToString().Contains("To all"));
             }
         }
 
@@ -327,8 +301,8 @@ namespace velritix.Tests
             };
             timer.Start();
             typeof(Form1).GetMethod("volumeAtPriceToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
-            lock (_serverLog)
-                Assert.Contains("\"MsgType\":\"VAPRequest\",\"UpdRealtime\":\"Subscribe\",\"Data\":{\"Symbol\":\"ACME\"", _serverLog.ToString());
+            lock (_server.Log)
+                Assert.Contains("\"MsgType\":\"VAPRequest\",\"UpdRealtime\":\"Subscribe\",\"Data\":{\"Symbol\":\"ACME\"", _server.Log.ToString());
             Assert.Equal("104.50 12,000 8,000 500 20,500|104.55 3,000 4,500 0 7,500|105.00 1,000 9,000 1,500 11,500", levels);
             Assert.Equal("39,500 3 (5 days) 0.05", totals);
         }
