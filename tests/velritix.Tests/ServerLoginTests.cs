@@ -97,8 +97,13 @@ namespace velritix.Tests
             Assert.Contains("\"FeatureBits\":8319,", reply);
             Assert.Contains("\"Profile\":\"STANDARD\"", reply);
 
-            page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.GetServerInfoRequest, BrareLor\",\"ClientSessionID\":\"t-login\"}");
-            string info = PollFor(page, "BrareLor.GetServerInfoResponse, BrareLor");
+            // The server's info comes after the login reply: ask until its name is there.
+            string info = null;
+            for (int i = 0; i < 20 && (info == null || !info.Contains("STANDIN")); i++)
+            {
+                page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.GetServerInfoRequest, BrareLor\",\"ClientSessionID\":\"t-login\"}");
+                info = PollFor(page, "BrareLor.GetServerInfoResponse, BrareLor", 5);
+            }
             Assert.NotNull(info);
             Assert.Contains("STANDIN", info);
         }
