@@ -13,7 +13,7 @@ namespace velritix
     using System.Text;
     using System.Windows.Forms;
     using SelreVel.Core.API.Exchange;
-    using AM.SelreVel.Core.API.Holiday;
+    using SelreVel.Core.API.Holiday;
     using velritix.DebugKey;
     using System.Globalization;
 
