@@ -905,7 +905,9 @@ namespace velritix
 
          _silFrm = new SILForm();
          var jsResp = await _browser.EvaluateScriptAsync("angular.element(document.body).injector().get('symbolInfoLookupDataService').getCacheDataCSVFormat();");
-         if (jsResp.Success)
+         // The CSV is read through Jet, which only Windows has (Mono's OleDb throws, and again when
+         // finalized): elsewhere the grid stays empty.
+         if (jsResp.Success && Environment.OSVersion.Platform == PlatformID.Win32NT)
          {
             String result = (string)jsResp.Result;
             string strTempFile = Path.Combine(new string[] {Path.GetTempFileName()});
