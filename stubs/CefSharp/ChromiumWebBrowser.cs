@@ -4,6 +4,7 @@
 // optional "waitMs" to pause after the call; lines starting with # are comments), it plays the page: it makes each call through the bound
 // callBackObj (sendMessageToClient(fn, param)), polls webGetMessageFromClient() as the page does, and
 // writes every message the program hands to the page and every script the program runs to standard output.
+// A line {"script":"<script>","result":<value>} gives the page's answer when the program evaluates that script.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -23,6 +24,7 @@ namespace CefSharp.WinForms
         private readonly PageFrame _frame;
         private readonly PageBrowser _pageBrowser = new PageBrowser();
         private readonly ObjectRepository _repository = new ObjectRepository();
+        private readonly Dictionary<string, object> _answers = new Dictionary<string, object>();
         private Thread _player;
         private volatile int _generation;
 
@@ -69,6 +71,10 @@ namespace CefSharp.WinForms
         public Task<JavascriptResponse> EvaluateScriptAsync(string script, TimeSpan? timeout = null)
         {
             Write("script", script);
+            object result;
+            lock (_answers)
+                if (_answers.TryGetValue(script, out result))
+                    return Task.FromResult(new JavascriptResponse { Success = true, Result = result });
             return Task.FromResult(new JavascriptResponse { Success = false, Message = "no page engine in the stand-in" });
         }
 
@@ -159,6 +165,12 @@ namespace CefSharp.WinForms
                 if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#"))
                     continue;
                 Dictionary<string, object> call = json.Deserialize<Dictionary<string, object>>(line);
+                if (call.ContainsKey("script"))
+                {
+                    lock (_answers)
+                        _answers[(string)call["script"]] = call["result"];
+                    continue;
+                }
                 object param;
                 call.TryGetValue("param", out param);
                 string strParam = param as string ?? (param == null ? null : json.Serialize(param));
