@@ -1,0 +1,300 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace velritix.Tests
+{
+    /// <summary>
+    /// Window forms opened from the window's menus (issue 19): Symbol info (SIL), System info, the log console's
+    /// tables, AAA permission, Market screen and PSIMS, on the stand-in server (stubs/Server, a copy of its data in
+    /// a temp dir) where they need one. The browser stand-in writes every script the program runs in the page to
+    /// standard output; the tests read it there.
+    /// </summary>
+    public class WindowFormsJobTests : IDisposable
+    {
+        private readonly StandInServer _server = new StandInServer();
+        private readonly StringBuilder _out = new StringBuilder();
+        private readonly TextWriter _stdout = Console.Out;
+
+        public WindowFormsJobTests()
+        {
+            Console.SetOut(TextWriter.Synchronized(new StringWriter(_out)));
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(_stdout);
+            Form1._strDebugKeySetting = "";   // the debug key the log console test sets is process-wide
+            _server.Dispose();
+        }
+
+        private static T Get<T>(object obj, string name)
+        {
+            return (T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
+        }
+
+        private static void Click(object obj, string handler, object sender = null)
+        {
+            obj.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(obj, new object[] { sender, EventArgs.Empty });
+        }
+
+        private static bool Wait(Func<bool> done, int seconds)
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            while (!done() && sw.Elapsed < TimeSpan.FromSeconds(seconds))
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return done();
+        }
+
+        /// <summary>The button of a dialog laid out by DialogLayout, by its text.</summary>
+        private static Button ButtonOf(Form form, string text)
+        {
+            return form.Controls.OfType<FlowLayoutPanel>().SelectMany(p => p.Controls.OfType<Button>()).First(b => b.Text == text);
+        }
+
+        private Form1 LoggedIn()
+        {
+            Form1 form = new Form1();
+            form.Show();
+            JsHandler page = Get<JsHandler>(form, "_jsHandler");
+            string key = (string)typeof(Form1).GetField("ENCODE_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            string pwd = (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { key, "demo123" });
+            page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.LoginRequest, BrareLor\",\"ClientSessionID\":\"t-j19\",\"LoginName\":\"DEMO\",\"Password\":"
+                + JsonConvert.ToString(pwd) + ",\"WSA_Url\":\"127.0.0.1:" + _server.Port + "\",\"MetaData\":{}}");
+            string reply = null;
+            Assert.True(Wait(() => { string m = page.webGetMessageFromClient(); if (m != null && m.Contains("LoginResponse")) reply = m; return reply != null; }, 40));
+            Assert.Contains("\"ErrorCode\":0,", reply);
+            return form;
+        }
+
+        /// <summary>
+        /// The page answers the two scripts the window runs (the symbol cache as CSV, its date and catalog from local
+        /// storage); the CSV is read through Jet, which only Windows has: elsewhere the grid stays empty.
+        /// </summary>
+        [Fact]
+        public void SymbolInfoShowsThePagesSymbolCache()
+        {
+            Form1 form = new Form1();
+            form.Show();
+            string page = Path.Combine(Path.GetTempPath(), "sil-" + Guid.NewGuid().ToString("N") + ".page");
+            File.WriteAllLines(page, new[]
+            {
+                JsonConvert.SerializeObject(new { script = "angular.element(document.body).injector().get('symbolInfoLookupDataService').getCacheDataCSVFormat();",
+                    result = "SymbolName,ExchangeID\r\nACME,1\r\nGLOBX,1\r\n" }),
+                JsonConvert.SerializeObject(new { script = "localStorage.cacheSymbolsInfo;", result = "{\"updateDate\":\"2026-01-05T17:00:00\",\"catalogId\":42}" }),
+            });
+            Get<CefSharp.WinForms.ChromiumWebBrowser>(form, "_browser").Load(page);
+            Assert.True(Wait(() => _out.ToString().Contains("[page] end of script"), 20));
+            Click(form, "silToolStripMenuItem_Click");
+            SILForm sil = null;
+            Assert.True(Wait(() => (sil = Application.OpenForms.OfType<SILForm>().FirstOrDefault(f => f.Visible)) != null, 10));
+            Assert.Equal("Last update: 05 Jan 2026 17:00:00", sil.lblLastUpdate.Text);
+            Assert.Equal("Catalog ID: 42", sil.lblCatalogId.Text);
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                Assert.Equal("2 Symbol(s)", sil.lblTotalSymbol.Text);
+            else
+                Assert.Null(sil.dataGridSIL.DataSource);
+            sil.Close();
+            File.Delete(page);
+        }
+
+        /// <summary>
+        /// The form's work (SystemInformation, then WMI) runs in one call after it loads; SystemInformation reads WPF
+        /// SystemParameters, so under Mono that call fails as a whole and the three tabs keep their "Loading ...".
+        /// </summary>
+        [Fact]
+        public void SystemInfoOpensAndStopsWhereItReadsWpf()
+        {
+            Form1 form = new Form1();
+            form.Show();
+            string[] tabs = null;
+            Timer timer = new Timer { Interval = 200 };
+            Stopwatch sw = Stopwatch.StartNew();
+            timer.Tick += (s, e) =>
+            {
+                SystemInfo_Form si = Application.OpenForms.OfType<SystemInfo_Form>().FirstOrDefault();
+                if (si == null || sw.Elapsed < TimeSpan.FromSeconds(3))
+                    return;
+                tabs = new[] { "txtSystemInfo", "txtCPU", "txtMemory" }.Select(t => Get<TextBox>(si, t).Text).ToArray();
+                timer.Stop();
+                si.Close();
+            };
+            timer.Start();
+            Click(form, "SysInfoToolStripMenuItem_Click");
+            if (Type.GetType("System.Windows.SystemParameters, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35") != null)
+                Assert.StartsWith("Application Name: Aspen Desktop 5.0", tabs[0]);
+            else
+                Assert.Equal(new[] { "Loading ...", "Loading ...", "Loading ..." }, tabs);
+        }
+
+        /// <summary>
+        /// After login the log console, opened from its menu, lists the server's exchanges and holidays (stubs/Server/
+        /// data/server.json); a holiday list shows its dates; with a debug key set the blackbox tab lists each request
+        /// with its reply, and the log shows the App, WSA and BlackBox lines.
+        /// </summary>
+        [Fact]
+        public void LogConsoleShowsExchangesHolidaysBlackboxAndLogs()
+        {
+            Form1 form = LoggedIn();
+            Timer timer = new Timer { Interval = 100 };
+            string dates = null;
+            timer.Tick += (s, e) =>
+            {
+                Form dlg = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && (f is DebugKey.DebugKeyForm || f is ResultTextViewForm));
+                if (dlg is DebugKey.DebugKeyForm)
+                {
+                    dlg.Controls.OfType<TableLayoutPanel>().First().Controls.OfType<TextBox>().First().Text = "debug";
+                    dlg.DialogResult = DialogResult.OK;
+                }
+                else if (dlg != null)
+                {
+                    dates = dlg.Text + ": " + ((ResultTextViewForm)dlg).txtResult.Text.Replace("\r\n", ",").Replace("\n", ",");
+                    dlg.Close();
+                }
+            };
+            timer.Start();
+            Click(form, "debugKeyToolStripMenuItem_Click");
+            Get<JsHandler>(form, "_jsHandler").sendMessageToClient("promptUser",
+                "{\"$type\":\"BrareLor.BlackboxRequest, BrareLor\",\"ClientSessionID\":\"t-j19\",\"RequestID\":\"bb-log\",\"TypeOfService\":1,\"Data\":\"{}\",\"IsLast\":true,\"IsCompress\":false}");
+            Click(form, "logToolStripMenuItem1_Click");
+            LogFrm log = Get<LogFrm>(form, "_logFrm");
+            ListView lines = Get<ListView>(log, "lvwLog");
+            Func<string> text = () => string.Join("\n", lines.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
+            Assert.True(Wait(() => log.Visible && text().Contains("BlackBox: Blackbox Response To Web Type : 1 ,"), 20), text());
+
+            Assert.Equal("0 1 MAIN Main board 1 1 0|1 2 IDX Indices 2 1 0", string.Join("|", log.lsvExchangeInfo.Items.Cast<ListViewItem>()
+                .Select(i => string.Join(" ", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Take(7).Select(c => c.Text)))));
+            Assert.Equal("1 Main market", string.Join("|", log.lsvHoliday.Items.Cast<ListViewItem>().Select(i => i.Text + " " + i.SubItems[1].Text)));
+            Get<TabControl>(log, "tabControl1").SelectedTab = Get<TabPage>(log, "tabHoliday");
+            log.lsvHoliday.Items[0].Selected = true;
+            Click(log, "lsvHoliday_DoubleClick");
+            timer.Stop();
+            Assert.Equal("Main market: 25/Dec/2024,01/May/2024,15/Apr/2024,01/Jan/2024,", dates);
+
+            Click(log, "btnBlackboxRefresh_Click");
+            TreeNode bb = Get<TreeView>(log, "trvBlackbox").Nodes[0];
+            Assert.Contains("Req Type:SymbolInfoServiceLookupSymbolResponse(1) - Resp Type:SymbolInfoServiceLookupSymbolResponse(1)", bb.Text);
+            Assert.Equal("bb-log", bb.Tag);
+            Assert.StartsWith("{\"Result\":\"OK\",\"Symbols\":[{\"Symbol\":\"ACME\"", bb.Nodes[1].Text);
+            Assert.Contains("App: Login success", text());
+            Assert.Contains("WSA: LogDebug , BrareLor.BlackboxRequest", text());
+        }
+
+        /// <summary>
+        /// The AAA permission window asks the page for its stored permission data (executeByApp), shows the page's
+        /// answer, and saves valid JSON back into the page's session storage; invalid JSON is refused.
+        /// </summary>
+        [Fact]
+        public void AAAPermissionShowsThePagesPermissionsAndSavesOnlyValidJson()
+        {
+            Form1 form = LoggedIn();
+            JsHandler page = Get<JsHandler>(form, "_jsHandler");
+            string shown = null, refused = null;
+            int step = 0;
+            Timer timer = new Timer { Interval = 100 };
+            Stopwatch sw = Stopwatch.StartNew();
+            timer.Tick += (s, e) =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
+                if (box != null)
+                {
+                    refused = box.Text;
+                    box.DialogResult = DialogResult.OK;
+                    return;
+                }
+                AAAPermissionForm aaa = Application.OpenForms.OfType<AAAPermissionForm>().FirstOrDefault(f => f.Visible);
+                if (aaa == null)
+                    return;
+                if (step == 0 && _out.ToString().Contains("[script] executeByApp(\"sessionStorage.getItem(\\\"ss_PermissionData\\\")\",\"AAAPermission\")"))
+                {
+                    // The page's answer: the stored item as a JSON string.
+                    page.sendMessageToClient("ControlApplicationAPI", JsonConvert.SerializeObject(new { AAAPermission = JsonConvert.SerializeObject("{\"Chart\":true}") }));
+                    step = 1;
+                }
+                else if (step == 1 && aaa.txtAAAPermission.Text.Contains("Chart"))
+                {
+                    shown = aaa.txtAAAPermission.Text;
+                    aaa.txtAAAPermission.Text = "{\"Chart\":";
+                    // Clicked from the message loop, not this tick, so the timer answers the message box it opens.
+                    aaa.BeginInvoke((MethodInvoker)(() => ButtonOf(aaa, "Save").PerformClick()));
+                    step = 2;
+                }
+                else if (step == 2 && refused != null)
+                {
+                    aaa.txtAAAPermission.Text = "{\"Chart\":false}";
+                    aaa.BeginInvoke((MethodInvoker)(() => ButtonOf(aaa, "Save").PerformClick()));
+                    step = 3;
+                }
+                if ((step == 3 && _out.ToString().Contains("[script] sessionStorage[")) || sw.Elapsed > TimeSpan.FromSeconds(30))
+                {
+                    timer.Stop();
+                    aaa.Close();
+                }
+            };
+            timer.Start();
+            Click(form, "aAAPermissionToolStripMenuItem_Click");
+            Assert.True(step == 3, "stopped at step " + step);
+            Assert.Equal("{\"Chart\":true}", shown.Replace(" ", "").Replace("\r", "").Replace("\n", ""));
+            Assert.Equal("Invalid JSON", refused);
+            string[] saves = _out.ToString().Split('\n').Where(l => l.StartsWith("[script] sessionStorage[")).ToArray();
+            Assert.Equal(new[] { "[script] sessionStorage[\"ss_PermissionData\"]=\"{\\\"Chart\\\":false}\";" }, saves.Select(l => l.TrimEnd('\r')));
+        }
+
+        /// <summary>
+        /// Market screen and PSIMS send the request typed in as a blackbox request of their service (9 and 28) and show
+        /// the server's reply (stubs/Server/data/blackbox/9.json and 28.json).
+        /// </summary>
+        [Fact]
+        public void MarketScreenAndPSIMSSendToTheirServicesAndShowTheReply()
+        {
+            Form1 form = LoggedIn();
+            Func<string, string, string> send = (handler, request) =>
+            {
+                string reply = null;
+                Timer timer = new Timer { Interval = 200 };
+                Stopwatch sw = Stopwatch.StartNew();
+                timer.Tick += (s, e) =>
+                {
+                    BlackboxServiceForm dlg = Application.OpenForms.OfType<BlackboxServiceForm>().FirstOrDefault(f => f.Visible);
+                    if (dlg == null)
+                        return;
+                    if (dlg.txtRequest.Text.Length == 0)
+                    {
+                        dlg.txtRequest.Text = request;
+                        ButtonOf(dlg, "Send").PerformClick();
+                    }
+                    else if (dlg.txtResponse.Text.Length > 0)
+                        reply = dlg.Text + ": " + dlg.txtResponse.Text;
+                    if (reply != null || sw.Elapsed > TimeSpan.FromSeconds(30))
+                    {
+                        timer.Stop();
+                        dlg.Close();
+                    }
+                };
+                timer.Start();
+                Click(form, handler);
+                return reply;
+            };
+            string screen = send("MarketScreenToolStripMenuItem_Click", "{\"$type\":\"BrareLor.MarketScreenRequest, BrareLor\",\"Type\":\"TopGainers\",\"IsGetCommand\":true}");
+            string psims = send("pSIMSToolStripMenuItem_Click", "{\"$type\":\"BrareLor.PSIMSRequest, BrareLor\",\"PageName\":\"Holdings\",\"Params\":[\"DEMO\"]}");
+            lock (_server.Log)
+            {
+                Assert.Contains("blackbox 9: {\"$type\":\"BrareLor.MarketScreenRequest, BrareLor\",\"Type\":\"TopGainers\"", _server.Log.ToString());
+                Assert.Contains("blackbox 28: {\"$type\":\"BrareLor.PSIMSRequest, BrareLor\",\"PageName\":\"Holdings\"", _server.Log.ToString());
+            }
+            Assert.StartsWith("Market Screen Service: {\"$type\":\"BrareLor.MarketScreenResponse, BrareLor\",\"Type\":\"TopGainers\"", screen);
+            Assert.Contains("\"Rows\":[[\"ACME\",\"105.00\",\"2.44\"],[\"GLOBX\",\"48.20\",\"1.05\"]]", screen);
+            Assert.StartsWith("PSIMS: {\"$type\":\"BrareLor.PSIMSResponse, BrareLor\",\"ErrorCode\":0,", psims);
+            Assert.Contains("Holdings", psims);
+        }
+    }
+}
