@@ -29,6 +29,7 @@ namespace StubServer
         void Dispatch(byte[] r)
         {
             int svc = r[4], seq = Wire.U2(r, 6);
+            Program.Log("request " + svc);
             switch (svc)
             {
                 case 0: Version(seq); break;
@@ -201,7 +202,7 @@ namespace StubServer
         {
             var q = data.ByInum(Wire.U4(r, 17));
             if (q == null) { Send(Wire.Resp(seq, 0, 1)); return; }
-            bool rt = (r[5] & 0x01) != 0;
+            bool rt = (r[5] & 0x03) != 0;   // original or flex real-time
             Watch(q.Inum, rt);
             var b = Wire.Resp(seq, 2 + 512);
             Wire.P2(b, 17, rt ? 1 : 0);
@@ -214,6 +215,7 @@ namespace StubServer
             if (r[4] != 14) return;
             int n = Wire.U2(r, 17);
             for (int i = 0; i < n; i++) Watch(Wire.U4(r, 19 + 4 * i), false);
+            Program.Log("stop updates " + string.Join(",", Enumerable.Range(0, n).Select(i => data.ByInum(Wire.U4(r, 19 + 4 * i))?.Symbol ?? "-")));
         }
 
         void GetFund(byte[] r, int seq)
