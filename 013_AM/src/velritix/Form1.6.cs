@@ -756,7 +756,7 @@ namespace velritix
             }
             catch (Exception ex)
             {
-                LogForWsa("ProcessClearAllRegisterSymbol: {0}", ex.ToString());
+                LogForWsa("ProcessUnRegisterSymbol: {0}", ex.ToString());
             }
         }
 
