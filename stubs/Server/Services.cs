@@ -607,6 +607,7 @@ namespace StubServer
             blackboxParts.Remove(seq);
             string request = Encoding.UTF8.GetString(parts.ToArray()).Trim();
             Program.Log("blackbox " + type + (lzw ? " (LZW)" : "") + ": " + (request.Length > 200 ? request.Substring(0, 200) + "..." : request));
+            if (type == 43) type = 44;   // the time-series service (TSS) answers its requests (43) as type 44
             var file = data.P("blackbox", type + ".json");
             JToken answer = null;
             if (File.Exists(file))
