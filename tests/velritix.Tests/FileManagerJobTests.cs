@@ -1,0 +1,232 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace velritix.Tests
+{
+    /// <summary>
+    /// Window jobs (issue 19) on the stand-in server (a copy of stubs/Server/data in a temp dir): the File
+    /// Manager's save, upload, rename, delete and make-folder buttons on the user's client-data folder, and the
+    /// Volume at price window's batch run over its data files, each window opened by its menu. The name dialog,
+    /// the file dialogs and the message boxes are answered in code while the program waits on them; Mono raises
+    /// a form's close events inside its DialogResult setter, so the buttons are clicked queued (BeginInvoke) and
+    /// the timer that answers their dialogs keeps running.
+    /// </summary>
+    public class FileManagerJobTests : IDisposable
+    {
+        private readonly StandInServer _server = new StandInServer();
+        private readonly StringBuilder _out = new StringBuilder();
+        private readonly TextWriter _stdout = Console.Out;
+        private readonly string _user;
+        private readonly string _local = Path.Combine(Path.GetTempPath(), "velritix-fm-" + Guid.NewGuid().ToString("N"));
+
+        public FileManagerJobTests()
+        {
+            _user = Path.Combine(_server.Data, "clientdata", "user", "DEMO");
+            Directory.CreateDirectory(Path.Combine(_user, "docs"));
+            Directory.CreateDirectory(_local);
+            Console.SetOut(TextWriter.Synchronized(new StringWriter(_out)));
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(_stdout);
+            _server.Dispose();
+            Directory.Delete(_local, true);
+        }
+
+        private static T Get<T>(object obj, string name)
+        {
+            return (T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
+        }
+
+        private static bool Wait(Func<bool> done, int seconds)
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            while (!done() && sw.Elapsed < TimeSpan.FromSeconds(seconds))
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return done();
+        }
+
+        private Form1 LoggedIn()
+        {
+            Form1 form = new Form1();
+            form.Show();
+            JsHandler page = Get<JsHandler>(form, "_jsHandler");
+            string key = (string)typeof(Form1).GetField("ENCODE_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            string pwd = (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { key, "demo123" });
+            page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.LoginRequest, BrareLor\",\"ClientSessionID\":\"t-fm\",\"LoginName\":\"DEMO\",\"Password\":"
+                + JsonConvert.ToString(pwd) + ",\"WSA_Url\":\"127.0.0.1:" + _server.Port + "\",\"MetaData\":{}}");
+            string reply = null;
+            Assert.True(Wait(() => { string m = page.webGetMessageFromClient(); if (m != null && m.Contains("LoginResponse")) reply = m; return reply != null; }, 40));
+            Assert.Contains("\"ErrorCode\":0,", reply);
+            return form;
+        }
+
+        private static TreeNode Find(TreeNodeCollection nodes, string text)
+        {
+            foreach (TreeNode n in nodes)
+            {
+                if (n.Text == text)
+                    return n;
+                TreeNode hit = Find(n.Nodes, text);
+                if (hit != null)
+                    return hit;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Opens the File Manager from its menu, selects the entry named node once listed and clicks the button.
+        /// The topmost dialog is answered: a message box Yes, any other by answer. Returns once finished holds.
+        /// </summary>
+        private void Run(string node, string button, Action<FileManagerForm, Form> answer, Func<TreeView, bool> finished)
+        {
+            Form1 form = LoggedIn();
+            bool clicked = false, done = false;
+            Timer timer = new Timer { Interval = 200 };
+            Stopwatch sw = Stopwatch.StartNew();
+            timer.Tick += (s, e) =>
+            {
+                FileManagerForm fm = Application.OpenForms.OfType<FileManagerForm>().FirstOrDefault();
+                if (fm == null)
+                    return;
+                Form dlg = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && !(f is Form1) && f != fm);
+                if (dlg != null)
+                {
+                    if (dlg.GetType().Name == "MessageBoxForm")
+                        dlg.DialogResult = DialogResult.Yes;
+                    else
+                        answer(fm, dlg);
+                    return;
+                }
+                TreeView tree = Get<TreeView>(fm, "tvClientData");
+                if (!clicked && Find(tree.Nodes, node) != null)
+                {
+                    clicked = true;
+                    tree.SelectedNode = Find(tree.Nodes, node);
+                    fm.BeginInvoke((MethodInvoker)(() => Get<ToolStripButton>(fm, button).PerformClick()));
+                }
+                else if (clicked && finished(tree))
+                    done = true;
+                if (done || sw.Elapsed > TimeSpan.FromSeconds(60))
+                {
+                    timer.Stop();
+                    fm.Close();
+                }
+            };
+            timer.Start();
+            typeof(Form1).GetMethod("fileManagerToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+            Assert.True(done, "not finished; server: " + _server.Log);
+        }
+
+        /// <summary>Types name into a file dialog's name box and presses its Open/Save button, as the user does.</summary>
+        private static void Pick(Form dlg, string name)
+        {
+            dlg.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = name;
+            dlg.AcceptButton.PerformClick();
+        }
+
+        [Fact]
+        public void RenameRenamesTheFile()
+        {
+            Run("prefs.txt", "btnRenameFile", (fm, dlg) => { ((FileForm)dlg).txtFilename.Text = "renamed.txt"; dlg.DialogResult = DialogResult.OK; }, t => Find(t.Nodes, "renamed.txt") != null);
+            Assert.Equal("Layout=default", File.ReadAllText(Path.Combine(_user, "renamed.txt")).Trim());
+            Assert.False(File.Exists(Path.Combine(_user, "prefs.txt")));
+        }
+
+        [Fact]
+        public void MakeFolderMakesTheFolderInTheSelectedOne()
+        {
+            Run("docs", "btnCreateDir", (fm, dlg) => { ((FileForm)dlg).txtFilename.Text = "reports"; dlg.DialogResult = DialogResult.OK; }, t => Find(t.Nodes, "reports") != null);
+            Assert.True(Directory.Exists(Path.Combine(_user, "docs", "reports")));
+        }
+
+        [Fact]
+        public void SaveWritesTheFileWhereTheDialogSays()
+        {
+            string saved = Path.Combine(_local, "saved.txt");
+            Run("prefs.txt", "btnDownloadFile", (fm, dlg) => Pick(dlg, saved), t => File.Exists(saved));
+            Assert.Equal("Layout=default", File.ReadAllText(saved).Trim());
+        }
+
+        [Fact]
+        public void UploadWritesThePickedFileIntoTheSelectedFolder()
+        {
+            string picked = Path.Combine(_local, "notes.txt");
+            File.WriteAllText(picked, "uploaded text");
+            Run("docs", "btnUploadFile", (fm, dlg) => Pick(dlg, picked), t => Find(t.Nodes, "notes.txt") != null);
+            Assert.Equal("uploaded text", File.ReadAllText(Path.Combine(_user, "docs", "notes.txt")));
+        }
+
+        [Fact]
+        public void DeleteDeletesTheFileOnceConfirmed()
+        {
+            File.WriteAllText(Path.Combine(_user, "docs", "old.txt"), "x");
+            Run("old.txt", "btnDeleteFile", null, t => Find(t.Nodes, "docs") != null && Find(t.Nodes, "old.txt") == null);
+            Assert.False(File.Exists(Path.Combine(_user, "docs", "old.txt")));
+        }
+
+        [Fact]
+        public void VolumeAtPriceBatchDumpsEachSymbolOfItsDataFileAndItsVolumeDiff()
+        {
+            Form1 form = LoggedIn();
+            Directory.CreateDirectory(Path.Combine(_local, "Data"));
+            File.WriteAllText(Path.Combine(_local, "Data", "all.txt"), "acme\n");
+            File.WriteAllText(Path.Combine(_local, "Data", "Volume.csv"), "ACME,40000\n");
+            string cwd = Environment.CurrentDirectory;
+            bool sent = false, done = false;
+            Timer timer = new Timer { Interval = 200 };
+            Stopwatch sw = Stopwatch.StartNew();
+            timer.Tick += (s, e) =>
+            {
+                FormVAPClient vap = Application.OpenForms.OfType<FormVAPClient>().FirstOrDefault();
+                if (vap == null)
+                    return;
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
+                // The batch ends with a message box of its total time.
+                if (box != null)
+                {
+                    done = true;
+                    box.DialogResult = DialogResult.OK;
+                }
+                else if (!sent)
+                {
+                    sent = true;
+                    // The stress-test tab is removed on load (FormVAPClient_Load): its handler is called.
+                    vap.BeginInvoke((MethodInvoker)(() => typeof(FormVAPClient).GetMethod("btnStressTest_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vap, new object[] { null, EventArgs.Empty })));
+                }
+                else if (done || sw.Elapsed > TimeSpan.FromSeconds(60))
+                {
+                    timer.Stop();
+                    vap.Close();
+                }
+            };
+            timer.Start();
+            // The batch reads its data files from, and writes its dumps to, the current folder.
+            Environment.CurrentDirectory = _local;
+            try
+            {
+                typeof(Form1).GetMethod("volumeAtPriceToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+            Assert.True(done, "the batch did not end; server: " + _server.Log);
+            lock (_server.Log)
+                Assert.Contains("\"MsgType\":\"VAPRequest\",\"UpdRealtime\":\"Subscribe\",\"Data\":{\"Symbol\":\"ACME\"", _server.Log.ToString());
+            Assert.Equal(new[] { "104.5,12000,8000,500,20500", "104.55,3000,4500,0,7500", "105,1000,9000,1500,11500" }, File.ReadAllLines(Path.Combine(_local, "VAPS", "_ACME.csv")));
+            Assert.StartsWith("ACME: MTAB[40,000] - VAPS[39,500] Diff: 500", File.ReadAllText(Path.Combine(_local, "Result.txt")));
+        }
+    }
+}
