@@ -87,7 +87,7 @@ namespace velritix.Tests
 
         /// <summary>
         /// Opens the File Manager from its menu, selects the entry named node once listed and clicks the button.
-        /// The topmost dialog is answered: a message box Yes, any other by answer. Returns once finished holds.
+        /// The topmost modal dialog is answered: a message box Yes, any other by answer. Returns once finished holds.
         /// </summary>
         private void Run(string node, string button, Action<FileManagerForm, Form> answer, Func<TreeView, bool> finished)
         {
@@ -100,7 +100,7 @@ namespace velritix.Tests
                 FileManagerForm fm = Application.OpenForms.OfType<FileManagerForm>().FirstOrDefault();
                 if (fm == null)
                     return;
-                Form dlg = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && !(f is Form1) && f != fm);
+                Form dlg = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal && f != fm);
                 if (dlg != null)
                 {
                     if (dlg.GetType().Name == "MessageBoxForm")
