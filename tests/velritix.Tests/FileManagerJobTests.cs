@@ -5,8 +5,8 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
-using Newtonsoft.Json;
 using Xunit;
+using static velritix.Tests.TestWindow;
 
 namespace velritix.Tests
 {
@@ -41,37 +41,6 @@ namespace velritix.Tests
             Directory.Delete(_local, true);
         }
 
-        private static T Get<T>(object obj, string name)
-        {
-            return (T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
-        }
-
-        private static bool Wait(Func<bool> done, int seconds)
-        {
-            Stopwatch sw = Stopwatch.StartNew();
-            while (!done() && sw.Elapsed < TimeSpan.FromSeconds(seconds))
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-            return done();
-        }
-
-        private Form1 LoggedIn()
-        {
-            Form1 form = new Form1();
-            form.Show();
-            JsHandler page = Get<JsHandler>(form, "_jsHandler");
-            string key = (string)typeof(Form1).GetField("ENCODE_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            string pwd = (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { key, "demo123" });
-            page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.LoginRequest, BrareLor\",\"ClientSessionID\":\"t-fm\",\"LoginName\":\"DEMO\",\"Password\":"
-                + JsonConvert.ToString(pwd) + ",\"WSA_Url\":\"127.0.0.1:" + _server.Port + "\",\"MetaData\":{}}");
-            string reply = null;
-            Assert.True(Wait(() => { string m = page.webGetMessageFromClient(); if (m != null && m.Contains("LoginResponse")) reply = m; return reply != null; }, 40));
-            Assert.Contains("\"ErrorCode\":0,", reply);
-            return form;
-        }
-
         private static TreeNode Find(TreeNodeCollection nodes, string text)
         {
             foreach (TreeNode n in nodes)
@@ -91,7 +60,7 @@ namespace velritix.Tests
         /// </summary>
         private void Run(string node, string button, Action<FileManagerForm, Form> answer, Func<TreeView, bool> finished)
         {
-            Form1 form = LoggedIn();
+            LoggedIn(_server.Port, out Form1 form);
             bool clicked = false, done = false;
             Timer timer = new Timer { Interval = 200 };
             Stopwatch sw = Stopwatch.StartNew();
@@ -179,7 +148,7 @@ namespace velritix.Tests
         [Fact]
         public void VolumeAtPriceBatchDumpsEachSymbolOfItsDataFileAndItsVolumeDiff()
         {
-            Form1 form = LoggedIn();
+            LoggedIn(_server.Port, out Form1 form);
             Directory.CreateDirectory(Path.Combine(_local, "Data"));
             File.WriteAllText(Path.Combine(_local, "Data", "all.txt"), "acme\n");
             File.WriteAllText(Path.Combine(_local, "Data", "Volume.csv"), "ACME,40000\n");

@@ -1,14 +1,10 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
-using System.Windows.Forms;
-using Newtonsoft.Json;
 using Xunit;
+using static velritix.Tests.TestWindow;
 
 namespace velritix.Tests
 {
@@ -23,8 +19,6 @@ namespace velritix.Tests
     public class MarketDataJobTests : IDisposable
     {
         private readonly StandInServer _server = new StandInServer();
-        private readonly List<string> _seen = new List<string>();
-        private static int _session;
 
         public MarketDataJobTests()
         {
@@ -35,52 +29,11 @@ namespace velritix.Tests
             _server.Dispose();
         }
 
-        /// <summary>Opens the window and logs in as DEMO, as the page does.</summary>
-        private JsHandler LoggedIn()
-        {
-            Form1 form = new Form1();
-            form.Show();
-            JsHandler page = (JsHandler)typeof(Form1).GetField("_jsHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-            string key = (string)typeof(Form1).GetField("ENCODE_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            string pwd = (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { key, "demo123" });
-            Send(page, "LoginRequest", "\"LoginName\":\"DEMO\",\"Password\":" + JsonConvert.ToString(pwd) + ",\"WSA_Url\":\"127.0.0.1:" + _server.Port + "\",\"MetaData\":{}");
-            Assert.Contains("\"ErrorCode\":0,", PollFor(page, "BrareLor.LoginResponse, BrareLor", null));
-            // The stand-in browser starts loading its page after the login here; a page load clears the
-            // session's symbols (HandleLoadStartedPage), so the test lets it pass first, as a real page would.
-            PollFor(page, "(none)", null, 4);
-            return page;
-        }
-
-        private static void Send(JsHandler page, string type, string fields)
-        {
-            if (type == "LoginRequest")
-                _session++;   // a session of its own for each test's window
-            page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor." + type + ", BrareLor\",\"ClientSessionID\":\"t-md" + _session + "\"," + fields + "}");
-        }
-
-        /// <summary>The first message to the page of the type (and holding the text, if given); all are kept in _seen.</summary>
-        private string PollFor(JsHandler page, string type, string text, int seconds = 30)
-        {
-            Stopwatch sw = Stopwatch.StartNew();
-            while (sw.Elapsed < TimeSpan.FromSeconds(seconds))
-            {
-                string msg = page.webGetMessageFromClient();
-                if (msg != null)
-                {
-                    _seen.Add(msg);
-                    if (msg.Contains(type) && (text == null || msg.Contains(text)))
-                        return msg;
-                }
-                Application.DoEvents();
-            }
-            return null;
-        }
-
         [Fact]
         public void SymbolLookupAnswersKnownSymbolsQMacrosAndTheUnknownSymbolsErrorCode()
         {
-            JsHandler page = LoggedIn();
-            Send(page, "GetSymbolRequest", "\"Symbol\":\"ACME\",\"RequestID\":\"sym-1\"");
+            JsHandler page = LoggedIn(_server.Port, out _, settle: true);
+            Send(page, "GetSymbolRequest", ",\"Symbol\":\"ACME\",\"RequestID\":\"sym-1\"");
             string reply = PollFor(page, "BrareLor.GetSymbolResponse, BrareLor", "\"sym-1\"");
             Assert.NotNull(reply);
             Assert.Contains("\"LookupSymbol\":\"ACME\"", reply);
@@ -88,16 +41,16 @@ namespace velritix.Tests
             Assert.Contains("\"ErrorCode\":0,", reply);
 
             // Asked again, the program answers from its own cache.
-            Send(page, "GetSymbolRequest", "\"Symbol\":\"ACME\",\"RequestID\":\"sym-2\"");
+            Send(page, "GetSymbolRequest", ",\"Symbol\":\"ACME\",\"RequestID\":\"sym-2\"");
             Assert.Contains("\"ErrorMessage\":\"Instrument is valid.\"", PollFor(page, "BrareLor.GetSymbolResponse, BrareLor", "\"sym-2\""));
 
-            Send(page, "GetSymbolRequest", "\"Symbol\":\"@STOCKS.MAIN\",\"RequestID\":\"sym-3\"");
+            Send(page, "GetSymbolRequest", ",\"Symbol\":\"@STOCKS.MAIN\",\"RequestID\":\"sym-3\"");
             reply = PollFor(page, "BrareLor.GetSymbolResponse, BrareLor", "\"LookupSymbol\":\"@STOCKS.MAIN\"");
             Assert.NotNull(reply);
             Assert.Contains("\"$values\":[\"ACME\",\"GLOBX\"]", reply);
             Assert.Contains("\"ErrorCode\":0,", reply);
 
-            Send(page, "GetSymbolRequest", "\"Symbol\":\"NOSUCH\",\"RequestID\":\"sym-4\"");
+            Send(page, "GetSymbolRequest", ",\"Symbol\":\"NOSUCH\",\"RequestID\":\"sym-4\"");
             reply = PollFor(page, "BrareLor.GetSymbolResponse, BrareLor", "\"sym-4\"");
             Assert.NotNull(reply);
             Assert.Contains("\"ErrorCode\":107,", reply);
@@ -107,15 +60,15 @@ namespace velritix.Tests
         [Fact]
         public void XTickerSendsTradesWithTheirSideUntilUnregistered()
         {
-            JsHandler page = LoggedIn();
-            const string ticker = "\"XTickerID\":7,\"RefreshTimer\":0,\"InstConflactionTimer\":0,\"CoalesceTimer\":0,\"Type\":0,\"InstList\":\"ACME,GLOBX\"";
+            JsHandler page = LoggedIn(_server.Port, out _, settle: true);
+            const string ticker = ",\"XTickerID\":7,\"RefreshTimer\":0,\"InstConflactionTimer\":0,\"CoalesceTimer\":0,\"Type\":0,\"InstList\":\"ACME,GLOBX\"";
             Send(page, "RegisterXTicker", ticker + ",\"Flags\":3,\"RequestID\":\"xt-1\"");
             string reply = PollFor(page, "BrareLor.XTickerResponse, BrareLor", "\"xt-1\"");
             Assert.NotNull(reply);
             Assert.Contains("\"ErrorCode\":0,\"Flags\":3,\"XTickerID\":7", reply);
 
             // The server replays a tick every 5 s; the trade is the scaled price (ACME 2 decimals, GLOBX 2).
-            string notice = PollFor(page, "BrareLor.NotifyXTicker, BrareLor", null);
+            string notice = PollFor(page, "BrareLor.NotifyXTicker, BrareLor");
             Assert.NotNull(notice);
             Assert.Contains("\"XTickerID\":7", notice);
             Assert.Matches("\"Trade\":\"(2[45]\\d\\d|10[01]\\d\\d)\"", notice);
@@ -126,17 +79,17 @@ namespace velritix.Tests
             reply = PollFor(page, "BrareLor.XTickerResponse, BrareLor", "\"xt-2\"");
             Assert.NotNull(reply);
             Assert.Contains("\"Flags\":16384,", reply);
-            Assert.Null(PollFor(page, "BrareLor.NotifyXTicker, BrareLor", null, 12));
+            Assert.Null(PollFor(page, 12, "BrareLor.NotifyXTicker, BrareLor"));
         }
 
         [Fact]
         public void NativeTimeAndSalesBarsComeAsRowsUpToBarBack()
         {
-            JsHandler page = LoggedIn();
-            Send(page, "GetSymbolRequest", "\"Symbol\":\"ACME\",\"RequestID\":\"sym-1\"");
+            JsHandler page = LoggedIn(_server.Port, out _, settle: true);
+            Send(page, "GetSymbolRequest", ",\"Symbol\":\"ACME\",\"RequestID\":\"sym-1\"");
             Assert.NotNull(PollFor(page, "BrareLor.GetSymbolResponse, BrareLor", "\"sym-1\""));
 
-            Send(page, "GetBarsRequest", "\"RequestID\":\"bars-ts\",\"Symbol\":\"ACME\",\"RequestTime\":\"2024-06-04T16:00:00\",\"BarBack\":4,\"BarForward\":0,\"IsTimeAndSale\":true,\"BarWidth\":0");
+            Send(page, "GetBarsRequest", ",\"RequestID\":\"bars-ts\",\"Symbol\":\"ACME\",\"RequestTime\":\"2024-06-04T16:00:00\",\"BarBack\":4,\"BarForward\":0,\"IsTimeAndSale\":true,\"BarWidth\":0");
             string reply = PollFor(page, "BrareLor.GetBarsResponse, BrareLor", "\"bars-ts\"");
             Assert.NotNull(reply);
             Assert.Contains("\"Flag\":4,\"ErrorCode\":0,", reply);
@@ -144,8 +97,8 @@ namespace velritix.Tests
             Assert.Contains("\"$values\":[\"2024-06-04 09:58:02,24.7,100\",\"2024-06-04 09:58:07,24.69,400\",\"2024-06-04 09:58:19,24.69,1900\",\"2024-06-04 09:58:32,24.7,1200\"]", reply);
 
             // A symbol the program has not looked up gets no bars request at all.
-            Send(page, "GetBarsRequest", "\"RequestID\":\"bars-x\",\"Symbol\":\"GLOBX\",\"RequestTime\":\"2024-06-04T16:00:00\",\"BarBack\":4,\"BarForward\":0,\"IsTimeAndSale\":true,\"BarWidth\":0");
-            Assert.Null(PollFor(page, "BrareLor.GetBarsResponse, BrareLor", "\"bars-x\"", 6));
+            Send(page, "GetBarsRequest", ",\"RequestID\":\"bars-x\",\"Symbol\":\"GLOBX\",\"RequestTime\":\"2024-06-04T16:00:00\",\"BarBack\":4,\"BarForward\":0,\"IsTimeAndSale\":true,\"BarWidth\":0");
+            Assert.Null(PollFor(page, 6, "BrareLor.GetBarsResponse, BrareLor", "\"bars-x\""));
         }
     }
 }

@@ -8,8 +8,8 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
-using Newtonsoft.Json;
 using Xunit;
+using static velritix.Tests.TestWindow;
 
 namespace velritix.Tests
 {
@@ -34,37 +34,6 @@ namespace velritix.Tests
             _server.Dispose();
         }
 
-        private void Send(string type, string fields)
-        {
-            _page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor." + type + ", BrareLor\",\"ClientSessionID\":\"t-18\"" + fields + "}");
-        }
-
-        /// <summary>The first message to the page (since the last call) that holds every text; null after the wait.</summary>
-        private string WaitFor(params string[] texts)
-        {
-            Stopwatch sw = Stopwatch.StartNew();
-            while (sw.Elapsed < TimeSpan.FromSeconds(30))
-            {
-                string hit = _seen.FirstOrDefault(m => texts.All(m.Contains));
-                if (hit != null) { _seen.Remove(hit); return hit; }
-                string msg = _page.webGetMessageFromClient();
-                if (msg != null) _seen.Add(msg);
-                else Application.DoEvents();
-            }
-            return null;
-        }
-
-        private void Login(string user, string password)
-        {
-            _form = new Form1();
-            _form.Show();
-            _page = (JsHandler)typeof(Form1).GetField("_jsHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
-            string key = (string)typeof(Form1).GetField("ENCODE_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            string coded = (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_form, new object[] { key, password });
-            Send("LoginRequest", ",\"LoginName\":\"" + user + "\",\"Password\":" + JsonConvert.ToString(coded) + ",\"WSA_Url\":\"127.0.0.1:" + _server.Port + "\",\"MetaData\":{}");
-            Assert.NotNull(WaitFor("BrareLor.LoginResponse, BrareLor", "\"ErrorCode\":0,"));
-        }
-
         private static int Count(string text, string part)
         {
             return (text.Length - text.Replace(part, "").Length) / part.Length;
@@ -80,36 +49,36 @@ namespace velritix.Tests
         [Fact]
         public void NewsOpensPagesHeadlinesReadsAStoryAndAlertsUntilTheSessionCloses()
         {
-            Login("DEMO", "demo123");
-            Send("OpenNewsServiceRequest", "");
-            Assert.NotNull(WaitFor("BrareLor.OpenNewsServiceResponse, BrareLor", "http://127.0.0.1/news/"));
+            _page = LoggedIn(_server.Port, out _form, "DEMO", "demo123", _seen);
+            Send(_page, "OpenNewsServiceRequest", "");
+            Assert.NotNull(PollFor(_page, _seen, "BrareLor.OpenNewsServiceResponse, BrareLor", "http://127.0.0.1/news/"));
 
             // Newest first, one a page: the index item, then (next) the older Acme item, then (previous) back.
-            Send("HeadlineRequest", Search + ",\"SessionID\":1,\"TurnAround\":1");
-            Assert.NotNull(WaitFor("BrareLor.HeadlineResponse, BrareLor", "\"TurnAround\":1,", "Main board index opens higher"));
-            Send("HeadlineRequest", Search + ",\"IsNext\":true,\"SessionID\":1,\"TurnAround\":2,\"NewsID\":\"" + NewsId("N20240604-0002") + "\",\"DisplayTime\":\"2024-06-04T10:05:00\"");
-            string next = WaitFor("BrareLor.HeadlineResponse, BrareLor", "\"TurnAround\":2,");
+            Send(_page, "HeadlineRequest", Search + ",\"SessionID\":1,\"TurnAround\":1");
+            Assert.NotNull(PollFor(_page, _seen, "BrareLor.HeadlineResponse, BrareLor", "\"TurnAround\":1,", "Main board index opens higher"));
+            Send(_page, "HeadlineRequest", Search + ",\"IsNext\":true,\"SessionID\":1,\"TurnAround\":2,\"NewsID\":\"" + NewsId("N20240604-0002") + "\",\"DisplayTime\":\"2024-06-04T10:05:00\"");
+            string next = PollFor(_page, _seen, "BrareLor.HeadlineResponse, BrareLor", "\"TurnAround\":2,");
             Assert.Contains("Acme Industries reports higher quarterly profit", next);
             Assert.DoesNotContain("Main board index", next);
-            Send("HeadlineRequest", Search + ",\"IsPrev\":true,\"SessionID\":1,\"TurnAround\":3,\"NewsID\":\"" + NewsId("N20240604-0001") + "\",\"DisplayTime\":\"2024-06-04T09:15:00\"");
-            Assert.NotNull(WaitFor("BrareLor.HeadlineResponse, BrareLor", "\"TurnAround\":3,", "Main board index opens higher"));
+            Send(_page, "HeadlineRequest", Search + ",\"IsPrev\":true,\"SessionID\":1,\"TurnAround\":3,\"NewsID\":\"" + NewsId("N20240604-0001") + "\",\"DisplayTime\":\"2024-06-04T09:15:00\"");
+            Assert.NotNull(PollFor(_page, _seen, "BrareLor.HeadlineResponse, BrareLor", "\"TurnAround\":3,", "Main board index opens higher"));
 
-            Send("StoryRequest", ",\"NEWSID\":\"" + NewsId("N20240604-0001") + "\",\"SessionID\":1,\"TurnAround\":4,\"DisplayTime\":\"2024-06-04T09:15:00\"");
-            Assert.NotNull(WaitFor("BrareLor.StoryResponse, BrareLor", "quarterly net profit rose 12 percent"));
+            Send(_page, "StoryRequest", ",\"NEWSID\":\"" + NewsId("N20240604-0001") + "\",\"SessionID\":1,\"TurnAround\":4,\"DisplayTime\":\"2024-06-04T09:15:00\"");
+            Assert.NotNull(PollFor(_page, _seen, "BrareLor.StoryResponse, BrareLor", "quarterly net profit rose 12 percent"));
 
             // A headline that arrives while the query is open comes as an alert.
             File.WriteAllText(Path.Combine(_server.Data, "news", "0100.json"), "{\"Id\":\"N20240605-0001\",\"Time\":\"2024-06-05T09:00:00\",\"Source\":\"MKT\",\"Headline\":\"Index closes at a record\",\"Story\":\"-\",\"Symbol\":\"MAINIDX\"}");
-            Assert.NotNull(WaitFor("BrareLor.HeadlineResponse, BrareLor", "Index closes at a record"));
+            Assert.NotNull(PollFor(_page, _seen, "BrareLor.HeadlineResponse, BrareLor", "Index closes at a record"));
 
             // Once the session is closed, new headlines no longer come; the service closes and opens again.
-            Send("CloseNewsSessionRequest", ",\"SessionID\":1");
+            Send(_page, "CloseNewsSessionRequest", ",\"SessionID\":1");
             System.Threading.Thread.Sleep(1000);
             File.WriteAllText(Path.Combine(_server.Data, "news", "0101.json"), "{\"Id\":\"N20240605-0002\",\"Time\":\"2024-06-05T10:00:00\",\"Source\":\"MKT\",\"Headline\":\"Late headline\",\"Story\":\"-\",\"Symbol\":\"MAINIDX\"}");
             System.Threading.Thread.Sleep(2500);
-            Send("CloseNewsServiceRequest", "");
-            Send("HeadlineRequest", Search + ",\"SessionID\":2,\"TurnAround\":5");
-            Assert.NotNull(WaitFor("BrareLor.OpenNewsServiceResponse, BrareLor"));
-            string after = WaitFor("BrareLor.HeadlineResponse, BrareLor", "\"TurnAround\":5,");
+            Send(_page, "CloseNewsServiceRequest", "");
+            Send(_page, "HeadlineRequest", Search + ",\"SessionID\":2,\"TurnAround\":5");
+            Assert.NotNull(PollFor(_page, _seen, "BrareLor.OpenNewsServiceResponse, BrareLor"));
+            string after = PollFor(_page, _seen, "BrareLor.HeadlineResponse, BrareLor", "\"TurnAround\":5,");
             Assert.Contains("Late headline", after);
             Assert.DoesNotContain(_seen, m => m.Contains("Late headline"));
         }
@@ -117,74 +86,74 @@ namespace velritix.Tests
         [Fact]
         public void FixedFormatPageAndItsNotice()
         {
-            Login("DEMO", "demo123");
-            Send("GetFFRequest", ",\"RequestID\":\"ff-1\",\"Page\":100,\"PageType\":0,\"BtMode\":0");
-            string page = WaitFor("BrareLor.GetFFResponse, BrareLor", "ff-1");
+            _page = LoggedIn(_server.Port, out _form, "DEMO", "demo123", _seen);
+            Send(_page, "GetFFRequest", ",\"RequestID\":\"ff-1\",\"Page\":100,\"PageType\":0,\"BtMode\":0");
+            string page = PollFor(_page, _seen, "BrareLor.GetFFResponse, BrareLor", "ff-1");
             Assert.Contains("MARKET SUMMARY", page);
-            Send("GetFFRequest", ",\"RequestID\":\"ff-2\",\"Page\":100,\"PageType\":0,\"BtMode\":4");
-            Assert.NotNull(WaitFor("BrareLor.GetFFResponse, BrareLor", "ff-2", "\"PageNo\":\"101\""));
+            Send(_page, "GetFFRequest", ",\"RequestID\":\"ff-2\",\"Page\":100,\"PageType\":0,\"BtMode\":4");
+            Assert.NotNull(PollFor(_page, _seen, "BrareLor.GetFFResponse, BrareLor", "ff-2", "\"PageNo\":\"101\""));
 
             File.AppendAllText(Path.Combine(_server.Data, "ff", "K101.txt"), "UPDATED\n");
             File.SetLastWriteTimeUtc(Path.Combine(_server.Data, "ff", "K101.txt"), DateTime.UtcNow.AddMinutes(1));
-            Assert.NotNull(WaitFor("BrareLor.FFNotice, BrareLor", "\"PageID\":101,"));
+            Assert.NotNull(PollFor(_page, _seen, "BrareLor.FFNotice, BrareLor", "\"PageID\":101,"));
         }
 
         [Fact]
         public void ClientDataRequestsWorkOnTheServersFolder()
         {
-            Login("DEMO", "demo123");
+            _page = LoggedIn(_server.Port, out _form, "DEMO", "demo123", _seen);
             string home = Path.Combine(_server.Data, "clientdata", "user", "DEMO");
-            Send("ClientDataCreateDirRequest", ",\"ID\":\"cd-1\",\"Branch\":0,\"Path\":\"notes\"");
-            Assert.Contains("\"Success\":true", WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-1"));
+            Send(_page, "ClientDataCreateDirRequest", ",\"ID\":\"cd-1\",\"Branch\":0,\"Path\":\"notes\"");
+            Assert.Contains("\"Success\":true", PollFor(_page, _seen, "BrareLor.FileServiceResponse, BrareLor", "cd-1"));
             Assert.True(Directory.Exists(Path.Combine(home, "notes")));
 
-            Send("ClientDataWriteFileRequest", ",\"ID\":\"cd-2\",\"Branch\":0,\"Filename\":\"notes/today.txt\",\"Data\":\"buy ACME at 25\"");
-            Assert.Contains("\"Success\":true", WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-2"));
+            Send(_page, "ClientDataWriteFileRequest", ",\"ID\":\"cd-2\",\"Branch\":0,\"Filename\":\"notes/today.txt\",\"Data\":\"buy ACME at 25\"");
+            Assert.Contains("\"Success\":true", PollFor(_page, _seen, "BrareLor.FileServiceResponse, BrareLor", "cd-2"));
             // The reply comes with the request that names the file; its bytes follow in the next one.
             string written = Path.Combine(home, "notes", "today.txt");
             for (int i = 0; i < 50 && new FileInfo(written).Length == 0; i++) System.Threading.Thread.Sleep(100);
             Assert.Equal("buy ACME at 25", File.ReadAllText(written));
 
-            Send("ClientDataGetFileRequest", ",\"ID\":\"cd-3\",\"Branch\":0,\"Filename\":\"prefs.txt\"");
-            Assert.NotNull(WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-3", "Layout=default"));
+            Send(_page, "ClientDataGetFileRequest", ",\"ID\":\"cd-3\",\"Branch\":0,\"Filename\":\"prefs.txt\"");
+            Assert.NotNull(PollFor(_page, _seen, "BrareLor.FileServiceResponse, BrareLor", "cd-3", "Layout=default"));
 
-            Send("ClientDataGetFileInfoRequest", ",\"ID\":\"cd-4\",\"Branch\":0,\"Path\":\"notes/today.txt\"");
-            string info = WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-4");
+            Send(_page, "ClientDataGetFileInfoRequest", ",\"ID\":\"cd-4\",\"Branch\":0,\"Path\":\"notes/today.txt\"");
+            string info = PollFor(_page, _seen, "BrareLor.FileServiceResponse, BrareLor", "cd-4");
             Assert.Contains("\"Exists\":true", info);
             Assert.Contains("\"IsDirectory\":false", info);
             Assert.Contains("\"FileSize\":14", info);
 
-            Send("ClientDataDirRequest", ",\"ID\":\"cd-5\",\"Branch\":0,\"Path\":\"\",\"Recursive\":true");
-            Assert.NotNull(WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-5", "today.txt", "prefs.txt"));
+            Send(_page, "ClientDataDirRequest", ",\"ID\":\"cd-5\",\"Branch\":0,\"Path\":\"\",\"Recursive\":true");
+            Assert.NotNull(PollFor(_page, _seen, "BrareLor.FileServiceResponse, BrareLor", "cd-5", "today.txt", "prefs.txt"));
 
             File.WriteAllText(Path.Combine(home, "notes", "skip.csv"), "x");
-            Send("ClientDataDirExRequest", ",\"ID\":\"cd-6\",\"Branch\":0,\"Path\":\"notes/*.txt\",\"Recursive\":false");
-            string dirEx = WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-6");
+            Send(_page, "ClientDataDirExRequest", ",\"ID\":\"cd-6\",\"Branch\":0,\"Path\":\"notes/*.txt\",\"Recursive\":false");
+            string dirEx = PollFor(_page, _seen, "BrareLor.FileServiceResponse, BrareLor", "cd-6");
             Assert.Contains("today.txt", dirEx);
             Assert.DoesNotContain("skip.csv", dirEx);
 
-            Send("ClientDataRenameRequest", ",\"ID\":\"cd-7\",\"Branch\":0,\"SourcePath\":\"notes/today.txt\",\"DestPath\":\"notes/old.txt\"");
-            Assert.Contains("\"Success\":true", WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-7"));
+            Send(_page, "ClientDataRenameRequest", ",\"ID\":\"cd-7\",\"Branch\":0,\"SourcePath\":\"notes/today.txt\",\"DestPath\":\"notes/old.txt\"");
+            Assert.Contains("\"Success\":true", PollFor(_page, _seen, "BrareLor.FileServiceResponse, BrareLor", "cd-7"));
             Assert.True(File.Exists(Path.Combine(home, "notes", "old.txt")));
 
-            Send("ClientDataDeleteRequest", ",\"ID\":\"cd-8\",\"Branch\":0,\"Path\":\"notes\"");
-            Assert.Contains("\"Success\":true", WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-8"));
+            Send(_page, "ClientDataDeleteRequest", ",\"ID\":\"cd-8\",\"Branch\":0,\"Path\":\"notes\"");
+            Assert.Contains("\"Success\":true", PollFor(_page, _seen, "BrareLor.FileServiceResponse, BrareLor", "cd-8"));
             Assert.False(Directory.Exists(Path.Combine(home, "notes")));
-            Send("ClientDataDeleteRequest", ",\"ID\":\"cd-9\",\"Branch\":0,\"Path\":\"notes\"");
-            Assert.Contains("\"Success\":false", WaitFor("BrareLor.FileServiceResponse, BrareLor", "cd-9"));
+            Send(_page, "ClientDataDeleteRequest", ",\"ID\":\"cd-9\",\"Branch\":0,\"Path\":\"notes\"");
+            Assert.Contains("\"Success\":false", PollFor(_page, _seen, "BrareLor.FileServiceResponse, BrareLor", "cd-9"));
         }
 
         [Fact]
         public void BlackboxRequestsAreJoinedPerRequestIdAndCompressedWhenAsked()
         {
             File.WriteAllText(Path.Combine(_server.Data, "blackbox", "7.json"), "{\"{\\\"Q\\\":\\\"caf\u00e9 caf\u00e9 caf\u00e9\\\"}\":{\"Answer\":\"keyed \u00e9t\u00e9\"},\"*\":{\"Answer\":\"any\"}}");
-            Login("DEMO", "demo123");
-            Send("BlackboxRequest", ",\"RequestID\":\"bb-1\",\"TypeOfService\":7,\"Data\":\"{\\\"Q\\\":\\\"caf\u00e9 \",\"IsLast\":false");
-            Send("BlackboxRequest", ",\"RequestID\":\"bb-1\",\"TypeOfService\":7,\"Data\":\"caf\u00e9 caf\u00e9\\\"}\",\"IsLast\":true");
-            Assert.NotNull(WaitFor("BrareLor.BlackboxResponse, BrareLor", "bb-1", "keyed \u00e9t\u00e9"));
+            _page = LoggedIn(_server.Port, out _form, "DEMO", "demo123", _seen);
+            Send(_page, "BlackboxRequest", ",\"RequestID\":\"bb-1\",\"TypeOfService\":7,\"Data\":\"{\\\"Q\\\":\\\"caf\u00e9 \",\"IsLast\":false");
+            Send(_page, "BlackboxRequest", ",\"RequestID\":\"bb-1\",\"TypeOfService\":7,\"Data\":\"caf\u00e9 caf\u00e9\\\"}\",\"IsLast\":true");
+            Assert.NotNull(PollFor(_page, _seen, "BrareLor.BlackboxResponse, BrareLor", "bb-1", "keyed \u00e9t\u00e9"));
 
-            Send("BlackboxRequest", ",\"RequestID\":\"bb-2\",\"TypeOfService\":7,\"Data\":\"{\\\"Q\\\":\\\"caf\u00e9 caf\u00e9 caf\u00e9\\\"}\",\"IsLast\":true,\"IsCompress\":true");
-            string packed = WaitFor("BrareLor.BlackboxResponse, BrareLor", "bb-2");
+            Send(_page, "BlackboxRequest", ",\"RequestID\":\"bb-2\",\"TypeOfService\":7,\"Data\":\"{\\\"Q\\\":\\\"caf\u00e9 caf\u00e9 caf\u00e9\\\"}\",\"IsLast\":true,\"IsCompress\":true");
+            string packed = PollFor(_page, _seen, "BrareLor.BlackboxResponse, BrareLor", "bb-2");
             Assert.Contains("\"IsCompress\":true", packed);
             Assert.Contains("keyed \u00e9t\u00e9", packed);
         }
@@ -192,14 +161,14 @@ namespace velritix.Tests
         [Fact]
         public void ServerNoticesReachThePageTheLogWindowAndTheServer()
         {
-            Login("ALERTS", "alerts1");
-            Assert.NotNull(WaitFor("BrareLor.RedAlertMessage, BrareLor", "Trading halted on the main board", "\"BrushForeGround\":14"));
-            string reply = WaitFor("BrareLor.BlackboxResponse, BrareLor", "bb-8");
+            _page = LoggedIn(_server.Port, out _form, "ALERTS", "alerts1", _seen);
+            Assert.NotNull(PollFor(_page, _seen, "BrareLor.RedAlertMessage, BrareLor", "Trading halted on the main board", "\"BrushForeGround\":14"));
+            string reply = PollFor(_page, _seen, "BrareLor.BlackboxResponse, BrareLor", "bb-8");
             Assert.Contains("Done", reply);
             Assert.Contains("\"IsLast\":true", reply);
-            Assert.NotNull(WaitFor("BrareLor.BlackboxResponse, BrareLor", "TriggerType", "Notification"));
+            Assert.NotNull(PollFor(_page, _seen, "BrareLor.BlackboxResponse, BrareLor", "TriggerType", "Notification"));
             _page.sendMessageToClient("ControlApplicationAPI", "{\"GetNotification\":\"\"}");
-            Assert.NotNull(WaitFor("BrareLor.BlackboxResponse, BrareLor", "ACME crossed 105.00", "aps"));
+            Assert.NotNull(PollFor(_page, _seen, "BrareLor.BlackboxResponse, BrareLor", "ACME crossed 105.00", "aps"));
 
             Form log = (Form)typeof(Form1).GetField("_logFrm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
             Stopwatch sw = Stopwatch.StartNew();
@@ -216,8 +185,8 @@ namespace velritix.Tests
         [Fact]
         public void ChartRequestReachesTheChartClientAndItsRepliesReachThePage()
         {
-            Login("DEMO", "demo123");
-            Send("AspenChartMessage", ",\"AspenChartMsg\":{\"$type\":\"ELNODOR.ChartAdapter.Message.SetChartSymbolRequest, ELNODOR\",\"RequestID\":\"ch-1\",\"ChartID\":\"CHART1\",\"SeqID\":1,\"RequireCmdAck\":true,\"LayerIndex\":0,\"Symbol\":\"ACME\"}");
+            _page = LoggedIn(_server.Port, out _form, "DEMO", "demo123", _seen);
+            Send(_page, "AspenChartMessage", ",\"AspenChartMsg\":{\"$type\":\"ELNODOR.ChartAdapter.Message.SetChartSymbolRequest, ELNODOR\",\"RequestID\":\"ch-1\",\"ChartID\":\"CHART1\",\"SeqID\":1,\"RequireCmdAck\":true,\"LayerIndex\":0,\"Symbol\":\"ACME\"}");
             Form log = (Form)typeof(Form1).GetField("_logFrm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
             ListView lines = (ListView)log.GetType().GetField("lvwLog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(log);
             Func<string> stop = () => lines.Items.Cast<ListViewItem>().Select(i => string.Join(" ", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text)))
@@ -232,7 +201,7 @@ namespace velritix.Tests
             ack.ChartID = "CHART1";
             ack.AckReqCmd = "SetChartSymbolRequest";
             cs.AspenChartClient.SendMsgToClient(ack);
-            Assert.NotNull(WaitFor("\"AspenChartMsg\":{\"AckReqCmd\":\"SetChartSymbolRequest\"", "\"RespCallback\":\"ackCommand\"", "\"$type\":\"AspenChart\""));
+            Assert.NotNull(PollFor(_page, _seen, "\"AspenChartMsg\":{\"AckReqCmd\":\"SetChartSymbolRequest\"", "\"RespCallback\":\"ackCommand\"", "\"$type\":\"AspenChart\""));
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
-using System.Reflection;
-using System.Windows.Forms;
 using Xunit;
+using static velritix.Tests.TestWindow;
 
 namespace velritix.Tests
 {
@@ -13,32 +11,12 @@ namespace velritix.Tests
     /// </summary>
     public class PageBridgeTests
     {
-        private static JsHandler StartWindow()
-        {
-            Form1 form = new Form1();
-            form.Show();
-            return (JsHandler)typeof(Form1).GetField("_jsHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
-        private static string Poll(JsHandler page)
-        {
-            Stopwatch sw = Stopwatch.StartNew();
-            while (sw.Elapsed < TimeSpan.FromSeconds(15))
-            {
-                string msg = page.webGetMessageFromClient();
-                if (msg != null)
-                    return msg;
-                Application.DoEvents();
-            }
-            return null;
-        }
-
         [Fact]
         public void FirstPageCallGetsItsReply()
         {
-            JsHandler page = StartWindow();
+            JsHandler page = Page(StartWindow());
             page.sendMessageToClient("ControlApplicationAPI", "{\"GetDeviceInformation\":\"\"}");
-            string reply = Poll(page);
+            string reply = PollFor(page);
             Assert.NotNull(reply);
             Assert.Contains("\"key\": \"handleNativeEvent\"", reply);
             Assert.Contains("BrareLor.InformationDevice, BrareLor", reply);
@@ -48,9 +26,9 @@ namespace velritix.Tests
         [Fact]
         public void ConnectionToAClosedPortIsReportedToThePage()
         {
-            JsHandler page = StartWindow();
+            JsHandler page = Page(StartWindow());
             page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.ConnectionServiceRequest, BrareLor\",\"ClientSessionID\":\"t1\",\"ServiceIP\":\"127.0.0.1:1\"}");
-            string reply = Poll(page);
+            string reply = PollFor(page);
             Assert.NotNull(reply);
             Assert.Contains("BrareLor.ConnectionServiceResponse, BrareLor", reply);
             Assert.Contains("Connect Failed", reply);

@@ -1,12 +1,7 @@
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Windows.Forms;
-using Newtonsoft.Json;
 using Xunit;
+using static velritix.Tests.TestWindow;
 
 // The program window (Windows Forms on one X display) is made by one test at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -51,47 +46,12 @@ namespace velritix.Tests
             _server.Dispose();
         }
 
-        internal static JsHandler StartWindow(out Form1 form)
-        {
-            form = new Form1();
-            form.Show();
-            return (JsHandler)typeof(Form1).GetField("_jsHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
-        /// <summary>The password as the page sends it (the program's own XOR coding, applied twice is none).</summary>
-        internal static string PagePassword(Form1 form, string password)
-        {
-            string key = (string)typeof(Form1).GetField("ENCODE_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            return (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { key, password });
-        }
-
-        internal static string PollFor(JsHandler page, string type, int seconds = 40)
-        {
-            Stopwatch sw = Stopwatch.StartNew();
-            while (sw.Elapsed < TimeSpan.FromSeconds(seconds))
-            {
-                string msg = page.webGetMessageFromClient();
-                if (msg != null && msg.Contains(type))
-                    return msg;
-                Application.DoEvents();
-            }
-            return null;
-        }
-
-        internal string Login(JsHandler page, Form1 form, string login, string password)
-        {
-            page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.LoginRequest, BrareLor\",\"ClientSessionID\":\"t-login\",\"LoginName\":"
-                + JsonConvert.ToString(login) + ",\"Password\":" + JsonConvert.ToString(PagePassword(form, password))
-                + ",\"WSA_Url\":\"127.0.0.1:" + _port + "\",\"MetaData\":{}}");
-            return PollFor(page, "BrareLor.LoginResponse, BrareLor");
-        }
-
         [Fact]
         public void LoginHandsThePageTheServersFeatureBitsProfileAndInfo()
         {
             Form1 form;
             JsHandler page = StartWindow(out form);
-            string reply = Login(page, form, "DEMO", "demo123");
+            string reply = Login(page, form, _port, "DEMO", "demo123");
             Assert.NotNull(reply);
             Assert.Contains("\"ErrorCode\":0,", reply);
             Assert.Contains("\"FeatureBits\":8319,", reply);
@@ -102,7 +62,7 @@ namespace velritix.Tests
             for (int i = 0; i < 20 && (info == null || !info.Contains("STANDIN")); i++)
             {
                 page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.GetServerInfoRequest, BrareLor\",\"ClientSessionID\":\"t-login\"}");
-                info = PollFor(page, "BrareLor.GetServerInfoResponse, BrareLor", 5);
+                info = PollFor(page, 5, "BrareLor.GetServerInfoResponse, BrareLor");
             }
             Assert.NotNull(info);
             Assert.Contains("STANDIN", info);
@@ -113,12 +73,12 @@ namespace velritix.Tests
         {
             Form1 form;
             JsHandler page = StartWindow(out form);
-            string reply = Login(page, form, "DEMO", "wrong");
+            string reply = Login(page, form, _port, "DEMO", "wrong");
             Assert.NotNull(reply);
             Assert.Contains("\"ErrorCode\":-2,", reply);
             Assert.Contains("Username or Password Invalid", reply);
 
-            reply = Login(page, form, "NOBODY", "demo123");
+            reply = Login(page, form, _port, "NOBODY", "demo123");
             Assert.NotNull(reply);
             Assert.Contains("\"ErrorCode\":-2,", reply);
         }

@@ -4,12 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
+using static velritix.Tests.TestWindow;
 
 namespace velritix.Tests
 {
@@ -49,51 +49,6 @@ namespace velritix.Tests
                         key.DeleteValue(ProxyKeys[i], false);
                     else
                         key.SetValue(ProxyKeys[i], _oldProxy[i]);
-        }
-
-        private static Form1 StartWindow()
-        {
-            Form1 form = new Form1();
-            form.Show();
-            Pump();
-            return form;
-        }
-
-        private static void Pump()
-        {
-            for (int i = 0; i < 20; i++)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-        }
-
-        private static object Field(object obj, string name)
-        {
-            return obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
-        }
-
-        private static void Click(Form1 form, string handler)
-        {
-            typeof(Form1).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
-            Pump();
-        }
-
-        /// <summary>Answers the next modal window of type T (a dialog or a message box) while the program waits on it.</summary>
-        private static void Answer<T>(Action<T> fill, DialogResult result, string typeName = null) where T : Form
-        {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                T dlg = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (typeName == null || f.GetType().Name == typeName));
-                if (dlg == null)
-                    return;
-                timer.Stop();
-                if (fill != null)
-                    fill(dlg);
-                dlg.DialogResult = result;
-            };
-            timer.Start();
         }
 
         /// <summary>
@@ -194,11 +149,11 @@ namespace velritix.Tests
         public void TheDebugKeyMenuSetsTheKeyThatOverridesThePagesDebugKey()
         {
             Form1 form = StartWindow();
-            Answer<DebugKey.DebugKeyForm>(dlg => ((TextBox)Field(dlg, "txtDebugKey")).Text = " dk1 ", DialogResult.OK);
+            Answer<DebugKey.DebugKeyForm>(dlg => Get<TextBox>(dlg, "txtDebugKey").Text = " dk1 ", DialogResult.OK);
             Click(form, "debugKeyToolStripMenuItem_Click");
             Assert.Equal("dk1", Form1._strDebugKeySetting);
 
-            JsHandler page = (JsHandler)Field(form, "_jsHandler");
+            JsHandler page = Page(form);
             page.sendMessageToClient("ControlApplicationAPI", "{\"OverrideDebugKey\":\"dk1\"}");
             Pump();
             Assert.DoesNotContain("ss_debugkey", _out.ToString());

@@ -2,11 +2,11 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using Xunit;
+using static velritix.Tests.TestWindow;
 
 namespace velritix.Tests
 {
@@ -34,46 +34,10 @@ namespace velritix.Tests
             _server.Dispose();
         }
 
-        private static T Get<T>(object obj, string name)
-        {
-            return (T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
-        }
-
-        private static void Click(object obj, string handler, object sender = null)
-        {
-            obj.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(obj, new object[] { sender, EventArgs.Empty });
-        }
-
-        private static bool Wait(Func<bool> done, int seconds)
-        {
-            Stopwatch sw = Stopwatch.StartNew();
-            while (!done() && sw.Elapsed < TimeSpan.FromSeconds(seconds))
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-            return done();
-        }
-
         /// <summary>The button of a dialog laid out by DialogLayout, by its text.</summary>
         private static Button ButtonOf(Form form, string text)
         {
             return form.Controls.OfType<FlowLayoutPanel>().SelectMany(p => p.Controls.OfType<Button>()).First(b => b.Text == text);
-        }
-
-        private Form1 LoggedIn()
-        {
-            Form1 form = new Form1();
-            form.Show();
-            JsHandler page = Get<JsHandler>(form, "_jsHandler");
-            string key = (string)typeof(Form1).GetField("ENCODE_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            string pwd = (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { key, "demo123" });
-            page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.LoginRequest, BrareLor\",\"ClientSessionID\":\"t-j19\",\"LoginName\":\"DEMO\",\"Password\":"
-                + JsonConvert.ToString(pwd) + ",\"WSA_Url\":\"127.0.0.1:" + _server.Port + "\",\"MetaData\":{}}");
-            string reply = null;
-            Assert.True(Wait(() => { string m = page.webGetMessageFromClient(); if (m != null && m.Contains("LoginResponse")) reply = m; return reply != null; }, 40));
-            Assert.Contains("\"ErrorCode\":0,", reply);
-            return form;
         }
 
         /// <summary>
@@ -144,7 +108,7 @@ namespace velritix.Tests
         [Fact]
         public void LogConsoleShowsExchangesHolidaysBlackboxAndLogs()
         {
-            Form1 form = LoggedIn();
+            LoggedIn(_server.Port, out Form1 form);
             Timer timer = new Timer { Interval = 100 };
             string dates = null;
             timer.Tick += (s, e) =>
@@ -196,7 +160,7 @@ namespace velritix.Tests
         [Fact]
         public void AAAPermissionShowsThePagesPermissionsAndSavesOnlyValidJson()
         {
-            Form1 form = LoggedIn();
+            LoggedIn(_server.Port, out Form1 form);
             JsHandler page = Get<JsHandler>(form, "_jsHandler");
             string shown = null, refused = null;
             int step = 0;
@@ -256,7 +220,7 @@ namespace velritix.Tests
         [Fact]
         public void MarketScreenAndPSIMSSendToTheirServicesAndShowTheReply()
         {
-            Form1 form = LoggedIn();
+            LoggedIn(_server.Port, out Form1 form);
             Func<string, string, string> send = (handler, request) =>
             {
                 string reply = null;

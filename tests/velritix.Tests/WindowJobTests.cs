@@ -2,10 +2,10 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Xunit;
+using static velritix.Tests.TestWindow;
 
 namespace velritix.Tests
 {
@@ -33,56 +33,11 @@ namespace velritix.Tests
             Form1._strAppDataPath = _oldDataPath;
         }
 
-        private static Form1 StartWindow()
-        {
-            Form1 form = new Form1();
-            form.Show();
-            Pump();
-            return form;
-        }
-
-        private static void Pump()
-        {
-            for (int i = 0; i < 20; i++)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
-            }
-        }
-
         private static void Api(Form1 form, string fn, string param)
         {
-            JsHandler page = (JsHandler)Field(form, "_jsHandler");
+            JsHandler page = Page(form);
             page.sendMessageToClient("ControlApplicationAPI", Newtonsoft.Json.JsonConvert.SerializeObject(new System.Collections.Generic.Dictionary<string, string> { { fn, param } }));
             Pump();
-        }
-
-        private static object Field(object obj, string name)
-        {
-            return obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
-        }
-
-        private static void Click(Form1 form, string handler)
-        {
-            typeof(Form1).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
-            Pump();
-        }
-
-        /// <summary>Answers the next modal window of type T (a dialog or a message box) while the program waits on it.</summary>
-        private static void Answer<T>(Action<T> fill, DialogResult result, string typeName = null) where T : Form
-        {
-            Timer timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                T dlg = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (typeName == null || f.GetType().Name == typeName));
-                if (dlg == null)
-                    return;
-                timer.Stop();
-                if (fill != null)
-                    fill(dlg);
-                dlg.DialogResult = result;
-            };
-            timer.Start();
         }
 
         private string Scripts()
@@ -92,7 +47,7 @@ namespace velritix.Tests
 
         private static IList Screens(Form1 form)
         {
-            return (IList)Field(form, "_lstOfForm");
+            return Get<IList>(form, "_lstOfForm");
         }
 
         [Fact]
@@ -216,15 +171,15 @@ namespace velritix.Tests
         public void TwentyPingsOpenTheLogConsoleWhichShowsThePagesLog()
         {
             Form1 form = StartWindow();
-            LogFrm log = (LogFrm)Field(form, "_logFrm");
+            LogFrm log = Get<LogFrm>(form, "_logFrm");
             for (int i = 0; i < 19; i++)
                 Api(form, "PingToCon", "");
             Assert.False(log.Visible);
             Api(form, "PingToCon", "");
             Assert.True(log.Visible);
-            ((JsHandler)Field(form, "_jsHandler")).sendMessageToClient("printLog", "a page log line");
+            Page(form).sendMessageToClient("printLog", "a page log line");
             Pump();
-            ListView lvw = (ListView)Field(log, "lvwLog");
+            ListView lvw = Get<ListView>(log, "lvwLog");
             Assert.Contains(lvw.Items.Cast<ListViewItem>(), item => item.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(si => si.Text.Contains("Web: a page log line")));
         }
     }

@@ -7,8 +7,8 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
-using Newtonsoft.Json;
 using Xunit;
+using static velritix.Tests.TestWindow;
 
 namespace velritix.Tests
 {
@@ -38,37 +38,6 @@ namespace velritix.Tests
             _server.Dispose();
         }
 
-        private static T Get<T>(object obj, string name)
-        {
-            return (T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
-        }
-
-        private static bool Wait(Func<bool> done, int seconds)
-        {
-            Stopwatch sw = Stopwatch.StartNew();
-            while (!done() && sw.Elapsed < TimeSpan.FromSeconds(seconds))
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-            return done();
-        }
-
-        private Form1 LoggedIn()
-        {
-            Form1 form = new Form1();
-            form.Show();
-            JsHandler page = Get<JsHandler>(form, "_jsHandler");
-            string key = (string)typeof(Form1).GetField("ENCODE_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            string pwd = (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { key, "demo123" });
-            page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.LoginRequest, BrareLor\",\"ClientSessionID\":\"t-j19\",\"LoginName\":\"DEMO\",\"Password\":"
-                + JsonConvert.ToString(pwd) + ",\"WSA_Url\":\"127.0.0.1:" + _server.Port + "\",\"MetaData\":{}}");
-            string reply = null;
-            Assert.True(Wait(() => { string m = page.webGetMessageFromClient(); if (m != null && m.Contains("LoginResponse")) reply = m; return reply != null; }, 40));
-            Assert.Contains("\"ErrorCode\":0,", reply);
-            return form;
-        }
-
         private static TreeNode Find(TreeNodeCollection nodes, string text)
         {
             foreach (TreeNode n in nodes)
@@ -85,7 +54,7 @@ namespace velritix.Tests
         [Fact]
         public void FileManagerListsViewsAndListsByWildcard()
         {
-            Form1 form = LoggedIn();
+            LoggedIn(_server.Port, out Form1 form);
             string viewed = null, wildcard = null;
             Timer timer = new Timer { Interval = 200 };
             Stopwatch sw = Stopwatch.StartNew();
@@ -140,7 +109,7 @@ namespace velritix.Tests
         [Fact]
         public void FFLibraryShowsTreePagesPageListSearchAndStatistics()
         {
-            Form1 form = LoggedIn();
+            LoggedIn(_server.Port, out Form1 form);
             string tree = null, pages = null, ids = null, found = null, stat = null;
             Timer timer = new Timer { Interval = 200 };
             Stopwatch sw = Stopwatch.StartNew();
@@ -184,7 +153,7 @@ namespace velritix.Tests
         [Fact]
         public void SendNotificationPushesAndBroadcastsOnlyWhereIsAdminAllows()
         {
-            Form1 form = LoggedIn();
+            LoggedIn(_server.Port, out Form1 form);
             string refused = null;
             bool broadcast = false;
             Timer timer = new Timer { Interval = 100 };
@@ -228,7 +197,7 @@ namespace velritix.Tests
         [Fact]
         public void NotificationLogShowsTokensLogAndSettings()
         {
-            Form1 form = LoggedIn();
+            LoggedIn(_server.Port, out Form1 form);
             string tokens = null, log = null, settings = null;
             Timer timer = new Timer { Interval = 200 };
             Stopwatch sw = Stopwatch.StartNew();
@@ -271,7 +240,7 @@ namespace velritix.Tests
         [Fact]
         public void VolumeAtPriceAsksForASymbolAndListsItsPriceLevels()
         {
-            Form1 form = LoggedIn();
+            LoggedIn(_server.Port, out Form1 form);
             string levels = null, totals = null;
             bool sent = false;
             Timer timer = new Timer { Interval = 200 };
