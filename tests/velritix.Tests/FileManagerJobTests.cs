@@ -223,8 +223,7 @@ namespace velritix.Tests
                 Environment.CurrentDirectory = cwd;
             }
             Assert.True(done, "the batch did not end; server: " + _server.Log);
-            lock (_server.Log)
-                Assert.Contains("\"MsgType\":\"VAPRequest\",\"UpdRealtime\":\"Subscribe\",\"Data\":{\"Symbol\":\"ACME\"", _server.Log.ToString());
+            Assert.Contains("\"MsgType\":\"VAPRequest\",\"UpdRealtime\":\"Subscribe\",\"Data\":{\"Symbol\":\"ACME\"", _server.Log);
             Assert.Equal(new[] { "104.5,12000,8000,500,20500", "104.55,3000,4500,0,7500", "105,1000,9000,1500,11500" }, File.ReadAllLines(Path.Combine(_local, "VAPS", "_ACME.csv")));
             Assert.StartsWith("ACME: MTAB[40,000] - VAPS[39,500] Diff: 500", File.ReadAllText(Path.Combine(_local, "Result.txt")));
         }

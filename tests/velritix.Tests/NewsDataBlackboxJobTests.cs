@@ -203,10 +203,10 @@ namespace velritix.Tests
 
             Form log = (Form)typeof(Form1).GetField("_logFrm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
             Stopwatch sw = Stopwatch.StartNew();
-            while (sw.Elapsed < TimeSpan.FromSeconds(30) && !(log.Visible && Count(_server.Log.ToString(), "webadmin ALERTS: ") == 2))
+            while (sw.Elapsed < TimeSpan.FromSeconds(30) && !(log.Visible && Count(_server.Log, "webadmin ALERTS: ") == 2))
                 Application.DoEvents();
             Assert.True(log.Visible);
-            Assert.Equal(2, Count(_server.Log.ToString(), "webadmin ALERTS: "));   // the log text and the device information
+            Assert.Equal(2, Count(_server.Log, "webadmin ALERTS: "));   // the log text and the device information
         }
         /// <summary>
         /// A chart request from the page reaches the chart client (009) through mellaRex.AspenChart; under Mono it stops

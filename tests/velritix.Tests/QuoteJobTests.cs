@@ -71,8 +71,7 @@ namespace velritix.Tests
 
         private int Requests(int service)
         {
-            lock (_server.Log)
-                return Regex.Matches(_server.Log.ToString(), " request " + service + "\\r?\\n").Count;
+            return Regex.Matches(_server.Log, " request " + service + "\\r?\\n").Count;
         }
 
         private static string State(mellaRex.ServerHandler handler, string symbol)
@@ -86,7 +85,7 @@ namespace velritix.Tests
         {
             mellaRex.ServerHandler handler;
             JsHandler page = LoggedIn(out handler);
-            lock (_server.Log) _server.Log.Clear();
+            _server.ClearLog();
 
             // Field pairs (group char, bit mask char): group 1 bit 6 is LAST (id 6), group 32 (' ') bit 7
             // is the fundamental UpdateTime (id 255), so each symbol is asked for its fundamentals too.
@@ -103,7 +102,7 @@ namespace velritix.Tests
             Assert.Equal(0, Requests(14));
 
             Send(page, "ClearAllRegisterQuoteSymbol", "\"RequestID\":\"clear-1\"");
-            Assert.True(Until(() => { lock (_server.Log) return Regex.IsMatch(_server.Log.ToString(), "stop updates (ACME,GLOBX|GLOBX,ACME)\\r?\\n"); }, 10));
+            Assert.True(Until(() => Regex.IsMatch(_server.Log, "stop updates (ACME,GLOBX|GLOBX,ACME)\\r?\\n"), 10));
             Assert.Equal(1, Requests(14));   // StopUpdates
             Assert.Empty(handler.GetSymbolCollection());
         }

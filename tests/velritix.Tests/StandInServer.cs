@@ -17,7 +17,18 @@ namespace velritix.Tests
         private readonly string _root;
         internal readonly int Port;
         internal readonly string Data;
-        internal readonly StringBuilder Log = new StringBuilder();
+        private readonly StringBuilder _log = new StringBuilder();
+
+        /// <summary>The server's output so far (written by the output reader's thread).</summary>
+        internal string Log
+        {
+            get { lock (_log) return _log.ToString(); }
+        }
+
+        internal void ClearLog()
+        {
+            lock (_log) _log.Clear();
+        }
 
         internal StandInServer()
         {
@@ -45,7 +56,7 @@ namespace velritix.Tests
             _process = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"",
                 Path.Combine(_root, "stubs", "Server", "bin", "Release", "Server.exe"), Port, Data))
             { UseShellExecute = false, RedirectStandardOutput = true });
-            _process.OutputDataReceived += (s, e) => { lock (Log) Log.AppendLine(e.Data); };   // read, so the server never blocks on a full pipe
+            _process.OutputDataReceived += (s, e) => { lock (_log) _log.AppendLine(e.Data); };   // read, so the server never blocks on a full pipe
             _process.BeginOutputReadLine();
             Stopwatch sw = Stopwatch.StartNew();
             while (sw.Elapsed < TimeSpan.FromSeconds(20))

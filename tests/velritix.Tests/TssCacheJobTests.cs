@@ -73,7 +73,7 @@ namespace velritix.Tests
             page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.LoginRequest, BrareLor\",\"ClientSessionID\":\"t-tss\",\"LoginName\":\"DEMO\",\"Password\":" + JsonConvert.ToString(coded)
                 + ",\"WSA_Url\":\"127.0.0.1:" + _server.Port + "\",\"MetaData\":{\"EnableTSE\":\"true\"}}");
             Stopwatch sw = Stopwatch.StartNew();
-            while (sw.Elapsed < TimeSpan.FromSeconds(30) && !_server.Log.ToString().Contains("blackbox 43: "))
+            while (sw.Elapsed < TimeSpan.FromSeconds(30) && !_server.Log.Contains("blackbox 43: "))
             {
                 page.webGetMessageFromClient();
                 Application.DoEvents();

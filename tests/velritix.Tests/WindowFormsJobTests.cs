@@ -286,11 +286,8 @@ namespace velritix.Tests
             };
             string screen = send("MarketScreenToolStripMenuItem_Click", "{\"$type\":\"BrareLor.MarketScreenRequest, BrareLor\",\"Type\":\"TopGainers\",\"IsGetCommand\":true}");
             string psims = send("pSIMSToolStripMenuItem_Click", "{\"$type\":\"BrareLor.PSIMSRequest, BrareLor\",\"PageName\":\"Holdings\",\"Params\":[\"DEMO\"]}");
-            lock (_server.Log)
-            {
-                Assert.Contains("blackbox 9: {\"$type\":\"BrareLor.MarketScreenRequest, BrareLor\",\"Type\":\"TopGainers\"", _server.Log.ToString());
-                Assert.Contains("blackbox 28: {\"$type\":\"BrareLor.PSIMSRequest, BrareLor\",\"PageName\":\"Holdings\"", _server.Log.ToString());
-            }
+            Assert.Contains("blackbox 9: {\"$type\":\"BrareLor.MarketScreenRequest, BrareLor\",\"Type\":\"TopGainers\"", _server.Log);
+            Assert.Contains("blackbox 28: {\"$type\":\"BrareLor.PSIMSRequest, BrareLor\",\"PageName\":\"Holdings\"", _server.Log);
             Assert.StartsWith("Market Screen Service: {\"$type\":\"BrareLor.MarketScreenResponse, BrareLor\",\"Type\":\"TopGainers\"", screen);
             Assert.Contains("\"Rows\":[[\"ACME\",\"105.00\",\"2.44\"],[\"GLOBX\",\"48.20\",\"1.05\"]]", screen);
             Assert.StartsWith("PSIMS: {\"$type\":\"BrareLor.PSIMSResponse, BrareLor\",\"ErrorCode\":0,", psims);
