@@ -28,9 +28,8 @@ namespace velritix.Tests
         {
             JsHandler page = Page(StartWindow());
             page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.ConnectionServiceRequest, BrareLor\",\"ClientSessionID\":\"t1\",\"ServiceIP\":\"127.0.0.1:1\"}");
-            string reply = PollFor(page);
+            string reply = PollFor(page, "BrareLor.ConnectionServiceResponse, BrareLor");
             Assert.NotNull(reply);
-            Assert.Contains("BrareLor.ConnectionServiceResponse, BrareLor", reply);
             Assert.Contains("Connect Failed", reply);
         }
     }

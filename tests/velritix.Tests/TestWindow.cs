@@ -19,6 +19,8 @@ namespace velritix.Tests
         private static int _session;
 
         /// <summary>Opens the program window and lets it settle.</summary>
+        private static readonly List<Form1> _loggedIn = new List<Form1>();
+
         internal static Form1 StartWindow()
         {
             Form1 form = new Form1();
@@ -164,7 +166,13 @@ namespace velritix.Tests
         /// </summary>
         internal static JsHandler LoggedIn(int port, out Form1 form, string login = "DEMO", string password = "demo123", List<string> seen = null, bool settle = false)
         {
+            // The program runs one session at a time (its notification queue and the time of its last
+            // notification signal are static): the sessions earlier tests left running are stopped first.
+            foreach (Form1 earlier in _loggedIn)
+                Get<mellaRex.ClientSession>(earlier, "_cs")?.Stop();
+            _loggedIn.Clear();
             JsHandler page = StartWindow(out form);
+            _loggedIn.Add(form);
             Assert.Contains("\"ErrorCode\":0,", Login(page, form, port, login, password, seen));
             if (settle)
                 PollFor(page, 4, "(none)");
