@@ -74,7 +74,8 @@ namespace velritix.Tests
             Send(page, "LogoutRequest", "");
             // The server ends the connection on the client's SSL close, and the page hears the line go down.
             Assert.Contains("Connection Down", PollFor(page, "BrareLor.ConnectionResponse, BrareLor"));
-            Assert.Null(cs.AspenChartClient);
+            // The chart client is cleaned up after the logout is passed on, on the program's message thread.
+            Assert.True(Wait(() => cs.AspenChartClient == null, 10));
         }
 
         [Fact]
