@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Windows.Forms;
 using Xunit;
 using static velritix.Tests.TestWindow;
@@ -21,8 +20,7 @@ namespace velritix.Tests
     public class FileManagerJobTests : IDisposable
     {
         private readonly StandInServer _server = new StandInServer();
-        private readonly StringBuilder _out = new StringBuilder();
-        private readonly TextWriter _stdout = Console.Out;
+        private readonly ConsoleCapture _out = new ConsoleCapture();
         private readonly string _user;
         private readonly string _local = Path.Combine(Path.GetTempPath(), "velritix-fm-" + Guid.NewGuid().ToString("N"));
 
@@ -31,27 +29,13 @@ namespace velritix.Tests
             _user = Path.Combine(_server.Data, "clientdata", "user", "DEMO");
             Directory.CreateDirectory(Path.Combine(_user, "docs"));
             Directory.CreateDirectory(_local);
-            Console.SetOut(TextWriter.Synchronized(new StringWriter(_out)));
         }
 
         public void Dispose()
         {
-            Console.SetOut(_stdout);
+            _out.Dispose();
             _server.Dispose();
             Directory.Delete(_local, true);
-        }
-
-        private static TreeNode Find(TreeNodeCollection nodes, string text)
-        {
-            foreach (TreeNode n in nodes)
-            {
-                if (n.Text == text)
-                    return n;
-                TreeNode hit = Find(n.Nodes, text);
-                if (hit != null)
-                    return hit;
-            }
-            return null;
         }
 
         /// <summary>

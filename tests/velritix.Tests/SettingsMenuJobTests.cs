@@ -22,8 +22,7 @@ namespace velritix.Tests
     public class SettingsMenuJobTests : IDisposable
     {
         private static readonly string[] ProxyKeys = { "NoProxyServer", "AutoDetectProxy", "ProxyServer", "ProxyPort", "ProxyUsername", "ProxyPassword" };
-        private readonly StringBuilder _out = new StringBuilder();
-        private readonly TextWriter _stdout = Console.Out;
+        private readonly ConsoleCapture _out = new ConsoleCapture();
         private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "menus-" + Guid.NewGuid().ToString("N"));
         private readonly string _oldDataPath = Form1._strAppDataPath;
         private readonly string[] _oldStatics = { Form1._DefaultURL, Form1._WSAServer, Form1._JACCServer, Form1._strDebugKeySetting };
@@ -31,13 +30,12 @@ namespace velritix.Tests
 
         public SettingsMenuJobTests()
         {
-            Console.SetOut(TextWriter.Synchronized(new StringWriter(_out)));
             Form1._strAppDataPath = _dataPath;
         }
 
         public void Dispose()
         {
-            Console.SetOut(_stdout);
+            _out.Dispose();
             Form1._strAppDataPath = _oldDataPath;
             Form1._DefaultURL = _oldStatics[0];
             Form1._WSAServer = _oldStatics[1];
@@ -141,7 +139,7 @@ namespace velritix.Tests
             // The next start loads the chosen page and takes the first WSA server as its data server.
             Form1._DefaultURL = Form1._WSAServer = "";
             StartWindow();
-            Assert.Contains("[load] " + page, _out.ToString());
+            Assert.Contains("[load] " + page, _out.Text);
             Assert.Equal("wsa.test:4530", mellaRex.Config.BeltaLia);
         }
 
@@ -156,10 +154,10 @@ namespace velritix.Tests
             JsHandler page = Page(form);
             page.sendMessageToClient("ControlApplicationAPI", "{\"OverrideDebugKey\":\"dk1\"}");
             Pump();
-            Assert.DoesNotContain("ss_debugkey", _out.ToString());
+            Assert.DoesNotContain("ss_debugkey", _out.Text);
             page.sendMessageToClient("ControlApplicationAPI", "{\"OverrideDebugKey\":\"other\"}");
             Pump();
-            Assert.Contains("[script] sessionStorage[\"ss_debugkey\"]=\"dk1\";", _out.ToString());
+            Assert.Contains("[script] sessionStorage[\"ss_debugkey\"]=\"dk1\";", _out.Text);
         }
 
         /// <summary>

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using Xunit;
@@ -48,6 +50,20 @@ namespace velritix.Tests
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(10);
             }
+        }
+
+        /// <summary>The first tree node, at any depth, with the text; null if none.</summary>
+        internal static TreeNode Find(TreeNodeCollection nodes, string text)
+        {
+            foreach (TreeNode n in nodes)
+            {
+                if (n.Text == text)
+                    return n;
+                TreeNode hit = Find(n.Nodes, text);
+                if (hit != null)
+                    return hit;
+            }
+            return null;
         }
 
         /// <summary>Pumps the window until the condition holds or the time is up; gives the condition.</summary>
@@ -177,6 +193,32 @@ namespace velritix.Tests
             if (settle)
                 PollFor(page, 4, "(none)");
             return page;
+        }
+    }
+    /// <summary>
+    /// Standard output while a test runs (what the program and the browser stand-in print), put back on Dispose.
+    /// The stand-in's thread writes it, under the synchronized writer's lock: Text is read under the same lock.
+    /// </summary>
+    internal sealed class ConsoleCapture : IDisposable
+    {
+        private readonly TextWriter _stdout = Console.Out;
+        private readonly StringBuilder _text = new StringBuilder();
+        private readonly TextWriter _writer;
+
+        internal ConsoleCapture()
+        {
+            _writer = TextWriter.Synchronized(new StringWriter(_text));
+            Console.SetOut(_writer);
+        }
+
+        internal string Text
+        {
+            get { lock (_writer) return _text.ToString(); }
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(_stdout);
         }
     }
 }

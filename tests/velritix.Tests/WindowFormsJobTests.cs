@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using Xunit;
@@ -19,17 +18,11 @@ namespace velritix.Tests
     public class WindowFormsJobTests : IDisposable
     {
         private readonly StandInServer _server = new StandInServer();
-        private readonly StringBuilder _out = new StringBuilder();
-        private readonly TextWriter _stdout = Console.Out;
-
-        public WindowFormsJobTests()
-        {
-            Console.SetOut(TextWriter.Synchronized(new StringWriter(_out)));
-        }
+        private readonly ConsoleCapture _out = new ConsoleCapture();
 
         public void Dispose()
         {
-            Console.SetOut(_stdout);
+            _out.Dispose();
             Form1._strDebugKeySetting = "";   // the debug key the log console test sets is process-wide
             _server.Dispose();
         }
@@ -57,7 +50,7 @@ namespace velritix.Tests
                 JsonConvert.SerializeObject(new { script = "localStorage.cacheSymbolsInfo;", result = "{\"updateDate\":\"2026-01-05T17:00:00\",\"catalogId\":42}" }),
             });
             Get<CefSharp.WinForms.ChromiumWebBrowser>(form, "_browser").Load(page);
-            Assert.True(Wait(() => _out.ToString().Contains("[page] end of script"), 20));
+            Assert.True(Wait(() => _out.Text.Contains("[page] end of script"), 20));
             Click(form, "silToolStripMenuItem_Click");
             SILForm sil = null;
             Assert.True(Wait(() => (sil = Application.OpenForms.OfType<SILForm>().FirstOrDefault(f => f.Visible)) != null, 10));
@@ -178,7 +171,7 @@ namespace velritix.Tests
                 AAAPermissionForm aaa = Application.OpenForms.OfType<AAAPermissionForm>().FirstOrDefault(f => f.Visible);
                 if (aaa == null)
                     return;
-                if (step == 0 && _out.ToString().Contains("[script] executeByApp(\"sessionStorage.getItem(\\\"ss_PermissionData\\\")\",\"AAAPermission\")"))
+                if (step == 0 && _out.Text.Contains("[script] executeByApp(\"sessionStorage.getItem(\\\"ss_PermissionData\\\")\",\"AAAPermission\")"))
                 {
                     // The page's answer: the stored item as a JSON string.
                     page.sendMessageToClient("ControlApplicationAPI", JsonConvert.SerializeObject(new { AAAPermission = JsonConvert.SerializeObject("{\"Chart\":true}") }));
@@ -198,7 +191,7 @@ namespace velritix.Tests
                     aaa.BeginInvoke((MethodInvoker)(() => ButtonOf(aaa, "Save").PerformClick()));
                     step = 3;
                 }
-                if ((step == 3 && _out.ToString().Contains("[script] sessionStorage[")) || sw.Elapsed > TimeSpan.FromSeconds(30))
+                if ((step == 3 && _out.Text.Contains("[script] sessionStorage[")) || sw.Elapsed > TimeSpan.FromSeconds(30))
                 {
                     timer.Stop();
                     aaa.Close();
@@ -209,7 +202,7 @@ namespace velritix.Tests
             Assert.True(step == 3, "stopped at step " + step);
             Assert.Equal("{\"Chart\":true}", shown.Replace(" ", "").Replace("\r", "").Replace("\n", ""));
             Assert.Equal("Invalid JSON", refused);
-            string[] saves = _out.ToString().Split('\n').Where(l => l.StartsWith("[script] sessionStorage[")).ToArray();
+            string[] saves = _out.Text.Split('\n').Where(l => l.StartsWith("[script] sessionStorage[")).ToArray();
             Assert.Equal(new[] { "[script] sessionStorage[\"ss_PermissionData\"]=\"{\\\"Chart\\\":false}\";" }, saves.Select(l => l.TrimEnd('\r')));
         }
 

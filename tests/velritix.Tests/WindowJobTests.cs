@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Windows.Forms;
 using Xunit;
 using static velritix.Tests.TestWindow;
@@ -16,20 +15,18 @@ namespace velritix.Tests
     /// </summary>
     public class WindowJobTests : IDisposable
     {
-        private readonly StringBuilder _out = new StringBuilder();
-        private readonly TextWriter _stdout = Console.Out;
+        private readonly ConsoleCapture _out = new ConsoleCapture();
         private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "j19-" + Guid.NewGuid().ToString("N"));
         private readonly string _oldDataPath = Form1._strAppDataPath;
 
         public WindowJobTests()
         {
-            Console.SetOut(TextWriter.Synchronized(new StringWriter(_out)));
             Form1._strAppDataPath = _dataPath;
         }
 
         public void Dispose()
         {
-            Console.SetOut(_stdout);
+            _out.Dispose();
             Form1._strAppDataPath = _oldDataPath;
         }
 
@@ -42,7 +39,7 @@ namespace velritix.Tests
 
         private string Scripts()
         {
-            return _out.ToString();
+            return _out.Text;
         }
 
         private static IList Screens(Form1 form)

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
 using System.Windows.Forms;
 using Xunit;
 using static velritix.Tests.TestWindow;
@@ -21,34 +20,19 @@ namespace velritix.Tests
     public class WindowServerJobTests : IDisposable
     {
         private readonly StandInServer _server = new StandInServer();
-        private readonly StringBuilder _out = new StringBuilder();
-        private readonly TextWriter _stdout = Console.Out;
+        private readonly ConsoleCapture _out = new ConsoleCapture();
         private readonly string _user;
 
         public WindowServerJobTests()
         {
             _user = Path.Combine(_server.Data, "clientdata", "user", "DEMO");
             File.WriteAllText(Path.Combine(_user, "layout.xml"), "<layout/>");
-            Console.SetOut(TextWriter.Synchronized(new StringWriter(_out)));
         }
 
         public void Dispose()
         {
-            Console.SetOut(_stdout);
+            _out.Dispose();
             _server.Dispose();
-        }
-
-        private static TreeNode Find(TreeNodeCollection nodes, string text)
-        {
-            foreach (TreeNode n in nodes)
-            {
-                if (n.Text == text)
-                    return n;
-                TreeNode hit = Find(n.Nodes, text);
-                if (hit != null)
-                    return hit;
-            }
-            return null;
         }
 
         [Fact]
