@@ -481,6 +481,10 @@ namespace SelreVel.Charts.ViewModels
             this.themeChangedHandler = new EventHandler(OnThemeChanged);
             ThemeManager.CurrentThemeChanged += themeChangedHandler;
 
+            // 012 does not reference 018, so the formula manager's event is joined by reflection.
+            this.formulasChangedHandler = new EventHandler(HandleFormulasChanged);
+            UberMgr.Instance.FormulaMgr.GetType().GetEvent("FormulasChanged").AddEventHandler(UberMgr.Instance.FormulaMgr, formulasChangedHandler);
+
             try
             {
                 this.tsc = new TimeSeriesCache(coreMain, HandleDataChanged, Dispatcher, chart.BarQueue, this.EnableTSE);
