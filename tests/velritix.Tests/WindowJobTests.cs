@@ -88,14 +88,19 @@ namespace velritix.Tests
             string xml = File.ReadAllText(state);
             Assert.Equal(1, xml.Split(new[] { "key=\"k1\"" }, StringSplitOptions.None).Length - 1);
             Assert.Contains("key=\"k2\"", xml);
-            // The value is kept only through the cipher, whose key is a placeholder: the page gets "".
-            Assert.DoesNotContain("v1", xml);
+            // The value is kept only through the cipher. PutVar stores it under the app-state key and
+            // GetVar reads it under the encryption key; the two placeholders differ, so the page gets "".
+            Assert.DoesNotContain("value=\"v", xml);
             Api(form, "GetVar", "{\"Key\":\"k1\",\"CallbackFn\":\"got({0})\"}");
-            Api(form, "EncryptData", "{\"Text\":\"secret\",\"CallbackFn\":\"enc({0})\"}");
-            Api(form, "DecryptData", "{\"Text\":\"abc\",\"CallbackFn\":\"dec({0})\"}");
             Assert.Contains("[script] got(\"\")", Scripts());
-            Assert.Contains("[script] enc(\"\")", Scripts());
-            Assert.Contains("[script] dec(\"\")", Scripts());
+
+            Api(form, "EncryptData", "{\"Text\":\"zeta\",\"CallbackFn\":\"enc({0})\"}");
+            string enc = Scripts().Split('\n').Last(l => l.StartsWith("[script] enc(\"")).Substring("[script] enc(\"".Length).TrimEnd(')', '"');
+            Api(form, "DecryptData", "{\"Text\":\"" + enc + "\",\"CallbackFn\":\"dec({0})\"}");
+            Assert.Contains("[script] dec(\"zeta\")", Scripts());
+            // A text that was never encrypted decodes to "".
+            Api(form, "DecryptData", "{\"Text\":\"zeta\",\"CallbackFn\":\"bad({0})\"}");
+            Assert.Contains("[script] bad(\"\")", Scripts());
 
             Api(form, "RemoveVar", "{\"Key\":\"k1\"}");
             xml = File.ReadAllText(state);

@@ -1,5 +1,4 @@
-// Registry helpers for the program's settings, and the two text ciphers whose algorithm and key
-// are not in the tree.
+// Registry helpers for the program's settings.
 using System;
 using System.Text;
 using Microsoft.Win32;
@@ -41,28 +40,5 @@ namespace velritix
                 return "";
             }
         }
-    }
-}
-
-namespace EncryptionModule
-{
-    /// <summary>
-    /// The app-state and page-data cipher. Its algorithm and key are not in the tree, so it encodes
-    /// and decodes nothing: null, which the callers treat as empty.
-    /// </summary>
-    public static class Encryption
-    {
-        public static string EncodeText(string strText, string strKey) { return null; }
-        public static string DecodeText(string strText, string strKey) { return null; }
-    }
-}
-
-namespace GennerateAuthenKey
-{
-    /// <summary>The web authentication cipher; as EncryptionModule, its algorithm and key are not in the tree.</summary>
-    public static class Encryption
-    {
-        public static string EncodeText(string strText, string strKey) { return null; }
-        public static string DecodeText(string strText, string strKey) { return null; }
     }
 }
