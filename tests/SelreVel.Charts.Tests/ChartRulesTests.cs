@@ -72,10 +72,10 @@ public class ChartRulesTests
 
         var fields = t.GetFieldList(1, 0);
         Assert.Equal(new[] { "MA", "Ref" }, fields.ConvertAll(f => f.FieldName));
-        Assert.Equal(ChartTableFieldTemplate.FieldType.STUDY_DATA, fields[0].Type);
+        Assert.Equal(ChartTableFieldTemplate.FieldType.StudyLine, fields[0].Type);
         Assert.Equal("MA 10", fields[0].LineLabel);
-        Assert.Equal(ChartTableFieldTemplate.FieldType.BAR_WINDOW_REF_TIME, fields[1].Type);
-        Assert.Equal(ChartTableFieldTemplate.FieldType.GROUP_SCALE, Assert.Single(t.GetFieldList(2, 4)).Type);
+        Assert.Equal(ChartTableFieldTemplate.FieldType.RefBarTime, fields[1].Type);
+        Assert.Equal(ChartTableFieldTemplate.FieldType.Scale, Assert.Single(t.GetFieldList(2, 4)).Type);
         Assert.Null(t.GetFieldList(1, 4));
         Assert.Null(t.GetFieldList(3, 0));
     }

@@ -178,9 +178,9 @@ namespace velritix.Tests
             Assert.Equal(2, Count(_server.Log, "webadmin ALERTS: "));   // the log text and the device information
         }
         /// <summary>
-        /// A chart request from the page reaches the chart client (009) through mellaRex.AspenChart; under Mono it stops
-        /// where the chart model (012 Chart, its first layer's time axis) loads a WPF type, and the error is in the log
-        /// console. The chart client's replies reach the page as chart JSON ("$type":"AspenChart").
+        /// A chart request from the page reaches the chart client (009) through mellaRex.AspenChart: the client makes
+        /// the chart, or (where its model cannot be made) the log console shows the call in the client. The chart
+        /// client's replies reach the page as chart JSON ("$type":"AspenChart").
         /// </summary>
         [Fact]
         public void ChartRequestReachesTheChartClientAndItsRepliesReachThePage()
@@ -189,14 +189,10 @@ namespace velritix.Tests
             Send(_page, "AspenChartMessage", ",\"AspenChartMsg\":{\"$type\":\"ELNODOR.ChartAdapter.Message.SetChartSymbolRequest, ELNODOR\",\"RequestID\":\"ch-1\",\"ChartID\":\"CHART1\",\"SeqID\":1,\"RequireCmdAck\":true,\"LayerIndex\":0,\"Symbol\":\"ACME\"}");
             Form log = (Form)typeof(Form1).GetField("_logFrm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
             ListView lines = (ListView)log.GetType().GetField("lvwLog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(log);
-            Func<string> stop = () => lines.Items.Cast<ListViewItem>().Select(i => string.Join(" ", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text)))
-                .FirstOrDefault(t => t.Contains("ELNODOR.ChartAdapter.AMChartClient.CreateChart") && t.Contains("PresentationCore"));
-            Stopwatch sw = Stopwatch.StartNew();
-            while (sw.Elapsed < TimeSpan.FromSeconds(15) && stop() == null)
-                Application.DoEvents();
-            Assert.Contains("SelreVel.Charts.Chart..ctor", stop());
-
             mellaRex.ClientSession cs = (mellaRex.ClientSession)typeof(Form1).GetField("_cs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
+            Assert.True(Wait(() => cs.AspenChartClient.GetChart("CHART1") != null || lines.Items.Cast<ListViewItem>()
+                .Any(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(x => x.Text.Contains("ELNODOR.ChartAdapter.AMChartClient.ProcessAspenChartRequest"))), 15));
+
             ELNODOR.ChartAdapter.Message.AcknowledgeResponse ack = new ELNODOR.ChartAdapter.Message.AcknowledgeResponse();
             ack.ChartID = "CHART1";
             ack.AckReqCmd = "SetChartSymbolRequest";

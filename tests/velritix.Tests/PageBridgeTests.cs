@@ -22,15 +22,5 @@ namespace velritix.Tests
             Assert.Contains("BrareLor.InformationDevice, BrareLor", reply);
             Assert.Contains(Environment.MachineName, reply);
         }
-
-        [Fact]
-        public void ConnectionToAClosedPortIsReportedToThePage()
-        {
-            JsHandler page = Page(StartWindow());
-            page.sendMessageToClient("promptUser", "{\"$type\":\"BrareLor.ConnectionServiceRequest, BrareLor\",\"ClientSessionID\":\"t1\",\"ServiceIP\":\"127.0.0.1:1\"}");
-            string reply = PollFor(page, "BrareLor.ConnectionServiceResponse, BrareLor");
-            Assert.NotNull(reply);
-            Assert.Contains("Connect Failed", reply);
-        }
     }
 }

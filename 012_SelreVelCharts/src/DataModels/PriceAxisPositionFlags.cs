@@ -10,8 +10,6 @@ namespace SelreVel.Charts.DataModels
   {
     NONE,
     RIGHT,
-    LEFT,
-    // Spelling used by the chart client requests.
-    Right = RIGHT
+    LEFT
   }
 }

@@ -3,7 +3,6 @@ namespace SelreVel.Charts.DataModels
   /// <summary>
   /// How far a data update reaches, from a full rebuild to clearing.
   /// </summary>
-  [System.Flags]
   public enum UpdateFlag
   {
     Full,

@@ -7,10 +7,7 @@ namespace SelreVel.Charts.Models
         /// <summary>
         /// Values are cast from ints in AddField, so the member order must not change.
         /// </summary>
-        public enum FieldType { StudyLine, TriggerPrice, TriggerTrend, RefBarTime, TradingDate, NextOpenTime, Scale,
-            // Names the chart manager uses, same values.
-            STUDY_DATA = StudyLine, TRIGGER_PRICE = TriggerPrice, TRIGGER_TREND = TriggerTrend, BAR_WINDOW_REF_TIME = RefBarTime,
-            INTRADAY_TRADING_DATE = TradingDate, INTRADAY_NEXT_OPENING_TIME = NextOpenTime, GROUP_SCALE = Scale };
+        public enum FieldType { StudyLine, TriggerPrice, TriggerTrend, RefBarTime, TradingDate, NextOpenTime, Scale};
         public string FieldName;
         public FieldType Type;
         public string LineLabel;
