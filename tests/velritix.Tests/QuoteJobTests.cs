@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using static velritix.Tests.TestWindow;
 
@@ -10,9 +11,9 @@ namespace velritix.Tests
     /// <summary>
     /// Quotes from the page (issue 17) through Form1 and ServerHandler to the stand-in server, whose
     /// output names each request's service: RegisterQuoteSymbol, UnRegisterSymbol and
-    /// ClearAllRegisterQuoteSymbol up to the WPF step. The field values for the page are built
-    /// through the core's price fields, which hold a WPF Color that Mono can't load, so no
-    /// NotifyQuoteSymbol reaches the page here. Runs under Xvfb.
+    /// ClearAllRegisterQuoteSymbol up to the WPF step (the core's price fields, which hold a WPF
+    /// Color, build the field values). Values put in the session's quote table reach the page as
+    /// NotifyQuoteSymbol when it polls. Runs under Xvfb.
     /// </summary>
     public class QuoteJobTests : IDisposable
     {
@@ -59,6 +60,28 @@ namespace velritix.Tests
             Assert.True(Wait(() => Regex.IsMatch(_server.Log, "stop updates (ACME,GLOBX|GLOBX,ACME)\\r?\\n"), 10));
             Assert.Equal(1, Requests(14));   // StopUpdates
             Assert.Empty(handler.GetSymbolCollection());
+        }
+
+        private static string[] Fields(string reply)
+        {
+            JObject o = JObject.Parse(reply);
+            Assert.Equal("handleNativeEvent", (string)o["key"]);
+            return o["msg"]["FieldValuePair"]["$values"].Select(v => (string)v).ToArray();
+        }
+
+        [Fact]
+        public void QuoteTableValuesReachThePageOneMessageASymbolAsItPolls()
+        {
+            JsHandler page = LoggedIn(_server.Port, out Form1 form);
+            mellaRex.ServerHandler handler = Get<mellaRex.ClientSession>(form, "_cs").Server;
+            handler.AddFieldToQuoteTable("ACME", "006", "12.5");
+            handler.AddFieldToQuoteTable("GLOBX", "006", "7.25");
+            handler.AddFieldToQuoteTable("ACME", "255", "10:30");
+
+            List<string> seen = new List<string>();
+            Assert.Equal(new[] { "00612.5", "25510:30" }, Fields(PollFor(page, seen, "BrareLor.NotifyQuoteSymbol", "\"Symbol\":\"ACME\"")));
+            Assert.Equal(new[] { "0067.25" }, Fields(PollFor(page, seen, "BrareLor.NotifyQuoteSymbol", "\"Symbol\":\"GLOBX\"")));
+            Assert.Null(PollFor(page, seen, 2, "BrareLor.NotifyQuoteSymbol"));
         }
     }
 }

@@ -69,7 +69,7 @@ namespace mellaRex
         }
 
         /// <summary>
-        /// Quote-hub answers for the page: field updates join the quote table the sender thread
+        /// Quote-hub answers for the page: field updates join the quote table the page's poll
         /// drains (as NotifyQuoteSymbol, field ids "000"), symbol states become GetSymbolResponse.
         /// </summary>
         internal static void SendQuoteResponseToClient(object sender, BaseQuoteMessage resp)

@@ -174,6 +174,7 @@ namespace velritix
             _browser.BrowserSettings.BackgroundColor = ScreenForm.ColorToUInt(Color.Black);
             _browser.FrameLoadEnd += _browser_FrameLoadEnd;
             _jsHandler = new JsHandler(this, _browser, RecieveMsgFromWeb);
+            _jsHandler._evtGetMessage += GetNotifyQuoteMessage;
             _browser.JavascriptObjectRepository.Settings.LegacyBindingEnabled = true;
             _browser.JavascriptObjectRepository.ResolveObject += (s, ev) =>
             {
@@ -184,6 +185,21 @@ namespace velritix
 
             _tSendMessageToWSA = new Thread(jsonToObjectFromWeb) { IsBackground = true, Name = "jsonToObjectFromWeb" };
             _tSendMessageToWSA.Start();
+        }
+
+        /// <summary>
+        /// Answers the page's poll when its message queue is empty: one pending symbol of the session's
+        /// quote table as a NotifyQuoteSymbol, nothing once the table is empty.
+        /// </summary>
+        private void GetNotifyQuoteMessage(ref string strMsg)
+        {
+            if (_cs == null || _cs.Server == null || _cs.Server._quoteNotifyTable.Count() == 0)
+                return;
+            NotifyQuoteSymbol notify = null;
+            _cs.Server._quoteNotifyTable.GetNotifyQuoteMessage(ref notify);
+            notify.ClientSessionID = _cs.Server._quoteNotifyTable._ClientID;
+            string strError = null;
+            strMsg = "{ \"key\": \"" + FN_HANDLENATIVEEVENT + "\", \"msg\": " + JSONTools.ObjectToJSON(notify, ref strError, true) + " }";
         }
 
         private void Form1_LocationChanged(object sender, EventArgs e)
