@@ -611,8 +611,8 @@ namespace StubServer
             Program.Log("blackbox " + type + (lzw ? " (LZW)" : "") + ": " + (request.Length > 200 ? request.Substring(0, 200) + "..." : request));
             if (type == 43) type = 44;   // the time-series service (TSS) answers its requests (43) as type 44
             var file = data.P("blackbox", type + ".json");
-            JToken answer = null;
-            if (File.Exists(file))
+            JToken answer = Computed(type, request);   // types 1, 24, 35 and 44 (TsnsServices.cs)
+            if (answer == null && File.Exists(file))
             {
                 var table = DataStore.Json(File.ReadAllText(file));
                 answer = table is JObject o ? (o[request] ?? o["*"]) : table;

@@ -143,19 +143,21 @@ namespace velritix.Tests
             Assert.Contains("\"Success\":false", PollFor(_page, _seen, "BrareLor.FileServiceResponse, BrareLor", "cd-9"));
         }
 
+        /// <summary>The page's symbol search (blackbox 1) over the server's symbols: asked in two parts, then compressed.</summary>
         [Fact]
         public void BlackboxRequestsAreJoinedPerRequestIdAndCompressedWhenAsked()
         {
-            File.WriteAllText(Path.Combine(_server.Data, "blackbox", "7.json"), "{\"{\\\"Q\\\":\\\"caf\u00e9 caf\u00e9 caf\u00e9\\\"}\":{\"Answer\":\"keyed \u00e9t\u00e9\"},\"*\":{\"Answer\":\"any\"}}");
+            string symbols = Path.Combine(_server.Data, "symbols.json");
+            File.WriteAllText(symbols, File.ReadAllText(symbols).Replace("Acme Industries", "Acme Caf\u00e9 Industries"));
             _page = LoggedIn(_server.Port, out _form, "DEMO", "demo123", _seen);
-            Send(_page, "BlackboxRequest", ",\"RequestID\":\"bb-1\",\"TypeOfService\":7,\"Data\":\"{\\\"Q\\\":\\\"caf\u00e9 \",\"IsLast\":false");
-            Send(_page, "BlackboxRequest", ",\"RequestID\":\"bb-1\",\"TypeOfService\":7,\"Data\":\"caf\u00e9 caf\u00e9\\\"}\",\"IsLast\":true");
-            Assert.NotNull(PollFor(_page, _seen, "BrareLor.BlackboxResponse, BrareLor", "bb-1", "keyed \u00e9t\u00e9"));
+            Send(_page, "BlackboxRequest", ",\"RequestID\":\"bb-1\",\"TypeOfService\":1,\"Data\":\"{\\\"Query\\\":\\\"caf\u00e9 \",\"IsLast\":false");
+            Send(_page, "BlackboxRequest", ",\"RequestID\":\"bb-1\",\"TypeOfService\":1,\"Data\":\"acme\\\"}\",\"IsLast\":true");
+            Assert.Contains("[{\\\"Symbol\\\":\\\"ACME\\\",\\\"Name\\\":\\\"Acme Caf\u00e9 Industries\\\"}]", PollFor(_page, _seen, "BrareLor.BlackboxResponse, BrareLor", "bb-1"));
 
-            Send(_page, "BlackboxRequest", ",\"RequestID\":\"bb-2\",\"TypeOfService\":7,\"Data\":\"{\\\"Q\\\":\\\"caf\u00e9 caf\u00e9 caf\u00e9\\\"}\",\"IsLast\":true,\"IsCompress\":true");
+            Send(_page, "BlackboxRequest", ",\"RequestID\":\"bb-2\",\"TypeOfService\":1,\"Data\":\"{\\\"Query\\\":\\\"caf\u00e9 caf\u00e9 caf\u00e9\\\"}\",\"IsLast\":true,\"IsCompress\":true");
             string packed = PollFor(_page, _seen, "BrareLor.BlackboxResponse, BrareLor", "bb-2");
             Assert.Contains("\"IsCompress\":true", packed);
-            Assert.Contains("keyed \u00e9t\u00e9", packed);
+            Assert.Contains("[{\\\"Symbol\\\":\\\"ACME\\\",\\\"Name\\\":\\\"Acme Caf\u00e9 Industries\\\"}]", packed);
         }
 
         [Fact]

@@ -43,12 +43,12 @@ namespace velritix.Tests
 
         /// <summary>
         /// At login the chart client checks its cache with the server (TimeSeries/ValidateLastEdit, blackbox 43);
-        /// the server's type-44 reply goes to SQLiteManager.HandleTSSResponse, which drops the symbols it names.
+        /// the server names the symbols whose bars changed since the last edit the cache holds for them (type 44),
+        /// and SQLiteManager.HandleTSSResponse drops them.
         /// </summary>
         [Fact]
         public void TheServersTssReplyAtLoginReachesTheLocalBarCache()
         {
-            File.WriteAllText(Path.Combine(_server.Data, "blackbox", "44.json"), "{\"*\":{\"ErrCode\":0,\"ClearSymbols\":[\"ACME\"]}}");
             Form1 form = new Form1();
             form.Show();
             JsHandler page = (JsHandler)typeof(Form1).GetField("_jsHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
@@ -60,13 +60,15 @@ namespace velritix.Tests
             foreach (string symbol in new[] { "ACME", "GLOBX" })
             {
                 Assert.Null(earlier.LookupLocalDB(Daily(symbol)));
-                earlier.StoreDB(Daily(symbol), new GetBarsResponseMessage { Bars = Enumerable.Range(0, 3).Select(i => new TSSBarResponse { D = DateTime.UtcNow.Date.AddDays(i - 2), O = 10, H = 11, L = 9, C = 10 + i, V = 100 }).ToList() });
+                // the last edit as the server gives it with the bars: its bars file's
+                earlier.StoreDB(Daily(symbol), new GetBarsResponseMessage { LastEditTime = File.GetLastWriteTimeUtc(Path.Combine(_server.Data, "bars", symbol + ".daily.csv")), Bars = Enumerable.Range(0, 3).Select(i => new TSSBarResponse { D = DateTime.UtcNow.Date.AddDays(i - 2), O = 10, H = 11, L = 9, C = 10 + i, V = 100 }).ToList() });
                 Stopwatch wait = Stopwatch.StartNew();
                 while (wait.Elapsed < TimeSpan.FromSeconds(10) && earlier.QueryLocalDBStudyCache(Daily(symbol), true, false, true) == null)
                     Thread.Sleep(50);
             }
             Thread.Sleep(300);   // the map writer saves the symbols
             earlier.Dispose();
+            File.SetLastWriteTimeUtc(Path.Combine(_server.Data, "bars", "ACME.daily.csv"), DateTime.UtcNow);   // ACME's bars change
 
             string key = (string)typeof(Form1).GetField("ENCODE_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             string coded = (string)typeof(Form1).GetMethod("DecryptText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { key, "demo123" });

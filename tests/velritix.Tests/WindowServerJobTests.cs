@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using static velritix.Tests.TestWindow;
 
@@ -137,7 +138,7 @@ namespace velritix.Tests
         [Fact]
         public void SendNotificationPushesAndBroadcastsOnlyWhereIsAdminAllows()
         {
-            LoggedIn(_server.Port, out Form1 form);
+            JsHandler page = LoggedIn(_server.Port, out Form1 form);
             string refused = null;
             bool broadcast = false;
             Timer timer = new Timer { Interval = 100 };
@@ -162,6 +163,15 @@ namespace velritix.Tests
             MethodInfo menu = typeof(Form1).GetMethod("notificationToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance);
             menu.Invoke(form, new object[] { null, EventArgs.Empty });
             Assert.True(Wait(() => { lock (_server.Log) return _server.Log.ToString().Contains("Hello from the test"); }, 20), _server.Log.ToString());
+            // The push reaches the named user's (here the sender's) sessions as a desktop notice, which the page's
+            // GetNotification gives.
+            string alert = null;
+            for (Stopwatch sw = Stopwatch.StartNew(); alert == null && sw.Elapsed < TimeSpan.FromSeconds(20);)
+            {
+                page.sendMessageToClient("ControlApplicationAPI", "{\"GetNotification\":\"\"}");
+                alert = PollFor(page, 1, "Hello from the test");
+            }
+            Assert.Contains("aps", alert);
             // A broadcast goes out only where IsAdmin allows it (Mono maps the administrator role to root):
             // otherwise it is refused and not sent.
             broadcast = true;
@@ -181,6 +191,12 @@ namespace velritix.Tests
         [Fact]
         public void NotificationLogShowsTokensLogAndSettings()
         {
+            string file = Path.Combine(_server.Data, "notifications.json");
+            JObject records = JObject.Parse(File.ReadAllText(file));
+            foreach (string[] m in new[] { new[] { "DEMO", "PriceAlert", "Last", "ZETA crossed 12.00", "-26" }, new[] { "DEMO", "BroadCast", "SETSummary", "Market closes higher", "-2" },
+                new[] { "DEMO", "BroadCast", "Holiday", "Closed on Friday", "-1" }, new[] { "DEMO", "PriceAlert", "Last", "Old alert", "-200" }, new[] { "ADMIN", "PriceAlert", "Last", "Admin's alert", "-1" } })
+                ((JArray)records["Log"]).Add(new JObject { ["Login"] = m[0], ["Type"] = m[1], ["SubType"] = m[2], ["Message"] = m[3], ["SentTime"] = DateTime.Now.AddHours(int.Parse(m[4])) });
+            File.WriteAllText(file, records.ToString());
             LoggedIn(_server.Port, out Form1 form);
             string tokens = null, log = null, settings = null;
             Timer timer = new Timer { Interval = 200 };
@@ -205,19 +221,20 @@ namespace velritix.Tests
             };
             timer.Start();
             typeof(Form1).GetMethod("notifcationLogToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
-            // An administrator asks for every user's tokens and settings, anyone else for their own.
+            // An administrator asks for every user's tokens and settings, anyone else for their own; the login
+            // subscribed this desktop (its APPID) as DEMO's.
             if (Form1.IsAdmin())
             {
-                Assert.Equal("tok-demo-1/DEMO,tok-admin-1/ADMIN Total = 2 token(s)", tokens);
+                Assert.Equal("tok-demo-1/DEMO,tok-admin-1/ADMIN," + Form1.APPID + "/DEMO Total = 3 token(s)", tokens);
                 Assert.Equal("DEMO/False,ADMIN/False Total = 2 username(s)", settings);
             }
             else
             {
-                Assert.Equal("tok-demo-1/DEMO Total = 1 token(s)", tokens);
+                Assert.Equal("tok-demo-1/DEMO," + Form1.APPID + "/DEMO Total = 2 token(s)", tokens);
                 Assert.Equal("DEMO/False Total = 1 username(s)", settings);
             }
-            Assert.Contains("Message : ACME crossed 105.00", log);
-            Assert.Contains("SentTime : 20260105 17:00:00", log);
+            // DEMO's messages of the last 7 days, of the types and subtypes the window asks for, newest first.
+            Assert.Equal(new[] { "Market closes higher", "ZETA crossed 12.00" }, log.Split('\n').Where(l => l.StartsWith("Message : ")).Select(l => l.Substring(10).TrimEnd('\r')));
             Assert.EndsWith("Username[DEMO],Total = 2 message(s)", log);
         }
 
