@@ -598,7 +598,7 @@ namespace StubServer
             Send(b);
         }
 
-        // ---- blackbox: answers from blackbox/<type>.json, keyed by the request text ("*" = any) ----
+        // ---- blackbox: the window services (41, 9, 28, 45) computed in WindowServices.cs; the others from blackbox/<type>.json, keyed by the request text ("*" = any) ----
         void Blackbox(byte[] r, int seq)
         {
             int type = r[17];
@@ -611,7 +611,7 @@ namespace StubServer
             Program.Log("blackbox " + type + (lzw ? " (LZW)" : "") + ": " + (request.Length > 200 ? request.Substring(0, 200) + "..." : request));
             if (type == 43) type = 44;   // the time-series service (TSS) answers its requests (43) as type 44
             var file = data.P("blackbox", type + ".json");
-            JToken answer = null;
+            JToken answer = WindowAnswer(type, request);
             if (File.Exists(file))
             {
                 var table = DataStore.Json(File.ReadAllText(file));
@@ -723,12 +723,12 @@ namespace StubServer
             }
         }
 
-        /// <summary>One packet: (id | fields&lt;&lt;12), inum, then symbol (string), trade (float), volume (long).</summary>
+        /// <summary>One packet: (id | fields&lt;&lt;12), inum, then symbol and description (string), trade (float), volume (long).</summary>
         static byte[] TickerNotice(int id, Quote q)
         {
             var d = new List<byte>();
             var h = new byte[4]; Wire.P2(h, 0, (id & 0xFFF) | (4 << 12)); Wire.P2(h, 2, q.Inum & 0x1FFF); d.AddRange(h);
-            d.Add((byte)(0 | (6 << 5))); d.AddRange(Encoding.ASCII.GetBytes(q.Exchange + "\0" + q.Symbol + "\0"));
+            d.Add((byte)(0 | (6 << 5))); d.AddRange(Encoding.ASCII.GetBytes(q.Symbol + "\0" + q.Description + "\0"));   // read as symbol, then description
             d.Add((byte)(1 | (2 << 5))); var p = new byte[4]; Wire.P4(p, 0, q.Scaled(q.Last)); d.AddRange(p);   // trade, scaled long
             d.Add((byte)(4 | (1 << 5))); var side = new byte[2]; Wire.P2(side, 0, q.LastSide); d.AddRange(side);  // bate (side)
             d.Add((byte)(13 | (2 << 5))); var v = new byte[4]; Wire.P4(v, 0, q.Volume); d.AddRange(v);

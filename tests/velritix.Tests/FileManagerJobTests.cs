@@ -134,8 +134,8 @@ namespace velritix.Tests
         {
             LoggedIn(_server.Port, out Form1 form);
             Directory.CreateDirectory(Path.Combine(_local, "Data"));
-            File.WriteAllText(Path.Combine(_local, "Data", "all.txt"), "acme\n");
-            File.WriteAllText(Path.Combine(_local, "Data", "Volume.csv"), "ACME,40000\n");
+            File.WriteAllText(Path.Combine(_local, "Data", "all.txt"), "globx\n");
+            File.WriteAllText(Path.Combine(_local, "Data", "Volume.csv"), "GLOBX,131500\n");
             string cwd = Environment.CurrentDirectory;
             bool sent = false, done = false;
             Timer timer = new Timer { Interval = 200 };
@@ -176,9 +176,11 @@ namespace velritix.Tests
                 Environment.CurrentDirectory = cwd;
             }
             Assert.True(done, "the batch did not end; server: " + _server.Log);
-            Assert.Contains("\"MsgType\":\"VAPRequest\",\"UpdRealtime\":\"Subscribe\",\"Data\":{\"Symbol\":\"ACME\"", _server.Log);
-            Assert.Equal(new[] { "104.5,12000,8000,500,20500", "104.55,3000,4500,0,7500", "105,1000,9000,1500,11500" }, File.ReadAllLines(Path.Combine(_local, "VAPS", "_ACME.csv")));
-            Assert.StartsWith("ACME: MTAB[40,000] - VAPS[39,500] Diff: 500", File.ReadAllText(Path.Combine(_local, "Result.txt")));
+            Assert.Contains("\"MsgType\":\"VAPRequest\",\"UpdRealtime\":\"Subscribe\",\"Data\":{\"Symbol\":\"GLOBX\"", _server.Log);
+            // GLOBX's ticks (stubs/Server/data/ticks/GLOBX.csv) by price: sell, buy, auction, total.
+            Assert.Equal(new[] { "101.38,1900,0,0,1900", "101.42,2000,1700,0,3700", "101.46,5800,100,0,5900", "101.5,6500,12500,0,19000", "101.54,7500,19700,0,27200",
+                "101.58,5900,21900,0,27800", "101.62,9100,15000,0,24100", "101.66,800,19200,0,20000", "101.7,0,1400,0,1400" }, File.ReadAllLines(Path.Combine(_local, "VAPS", "_GLOBX.csv")));
+            Assert.StartsWith("GLOBX: MTAB[131,500] - VAPS[131,000] Diff: 500", File.ReadAllText(Path.Combine(_local, "Result.txt")));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -61,19 +62,25 @@ namespace velritix.Tests
         public void XTickerSendsTradesWithTheirSideUntilUnregistered()
         {
             JsHandler page = LoggedIn(_server.Port, out _, settle: true);
-            const string ticker = ",\"XTickerID\":7,\"RefreshTimer\":0,\"InstConflactionTimer\":0,\"CoalesceTimer\":0,\"Type\":0,\"InstList\":\"ACME,GLOBX\"";
+            const string ticker = ",\"XTickerID\":7,\"RefreshTimer\":0,\"InstConflactionTimer\":0,\"CoalesceTimer\":0,\"Type\":0,\"InstList\":\"ZETA,OMEGA\"";
             Send(page, "RegisterXTicker", ticker + ",\"Flags\":3,\"RequestID\":\"xt-1\"");
             string reply = PollFor(page, "BrareLor.XTickerResponse, BrareLor", "\"xt-1\"");
             Assert.NotNull(reply);
             Assert.Contains("\"ErrorCode\":0,\"Flags\":3,\"XTickerID\":7", reply);
 
-            // The server replays a tick every 5 s; the trade is the scaled price (ACME 2 decimals, GLOBX 2).
-            string notice = PollFor(page, "BrareLor.NotifyXTicker, BrareLor");
-            Assert.NotNull(notice);
-            Assert.Contains("\"XTickerID\":7", notice);
-            Assert.Matches("\"Trade\":\"(2[45]\\d\\d|10[01]\\d\\d)\"", notice);
-            Assert.Matches("\"TradeSide\":\"[BS]\"", notice);
-            Assert.Matches("\"Volume\":\"\\d+\"", notice);
+            // The server replays a tick of each symbol every 5 s; each trade names its symbol and carries its
+            // scaled price (2 decimals: ZETA 9.80-10.00, OMEGA 50.00-52.40).
+            List<string> seen = new List<string>();
+            string zeta = PollFor(page, seen, "BrareLor.NotifyXTicker, BrareLor", "\"Symbol\":\"ZETA\"");
+            string omega = PollFor(page, seen, "BrareLor.NotifyXTicker, BrareLor", "\"Symbol\":\"OMEGA\"");
+            Assert.NotNull(zeta);
+            Assert.NotNull(omega);
+            Assert.Contains("\"XTickerID\":7", zeta);
+            Assert.Matches("\"Trade\":\"(9[89]\\d|1000)\"", zeta);
+            Assert.Matches("\"Trade\":\"(5[01]\\d\\d|52[0-4]\\d)\"", omega);
+            Assert.Matches("\"TradeSide\":\"[BS]\"", zeta);
+            Assert.Matches("\"Volume\":\"\\d+\"", zeta);
+            Assert.All(seen.Where(m => m.Contains("BrareLor.NotifyXTicker, BrareLor")), m => Assert.Matches("\"Symbol\":\"(ZETA|OMEGA)\"", m));
 
             Send(page, "UnRegisterXTicker", ticker + ",\"Flags\":3,\"RequestID\":\"xt-2\"");
             reply = PollFor(page, "BrareLor.XTickerResponse, BrareLor", "\"xt-2\"");

@@ -208,7 +208,7 @@ namespace velritix.Tests
 
         /// <summary>
         /// Market screen and PSIMS send the request typed in as a blackbox request of their service (9 and 28) and show
-        /// the server's reply (stubs/Server/data/blackbox/9.json and 28.json).
+        /// the server's reply (computed from symbols.json and psims/Holdings.csv).
         /// </summary>
         [Fact]
         public void MarketScreenAndPSIMSSendToTheirServicesAndShowTheReply()
@@ -241,14 +241,17 @@ namespace velritix.Tests
                 Click(form, handler);
                 return reply;
             };
-            string screen = send("MarketScreenToolStripMenuItem_Click", "{\"$type\":\"BrareLor.MarketScreenRequest, BrareLor\",\"Type\":\"TopGainers\",\"IsGetCommand\":true}");
+            string screen = send("MarketScreenToolStripMenuItem_Click", "{\"$type\":\"BrareLor.MarketScreenRequest, BrareLor\",\"RequestID\":\"ms-7\",\"Type\":\"TopGainers\",\"Query\":\"Exchange=1\",\"IsGetCommand\":true}");
             string psims = send("pSIMSToolStripMenuItem_Click", "{\"$type\":\"BrareLor.PSIMSRequest, BrareLor\",\"PageName\":\"Holdings\",\"Params\":[\"DEMO\"]}");
-            Assert.Contains("blackbox 9: {\"$type\":\"BrareLor.MarketScreenRequest, BrareLor\",\"Type\":\"TopGainers\"", _server.Log);
+            Assert.Contains("blackbox 9: {\"$type\":\"BrareLor.MarketScreenRequest, BrareLor\",\"RequestID\":\"ms-7\"", _server.Log);
             Assert.Contains("blackbox 28: {\"$type\":\"BrareLor.PSIMSRequest, BrareLor\",\"PageName\":\"Holdings\"", _server.Log);
-            Assert.StartsWith("Market Screen Service: {\"$type\":\"BrareLor.MarketScreenResponse, BrareLor\",\"Type\":\"TopGainers\"", screen);
-            Assert.Contains("\"Rows\":[[\"ACME\",\"105.00\",\"2.44\"],[\"GLOBX\",\"48.20\",\"1.05\"]]", screen);
+            Assert.StartsWith("Market Screen Service: {\"$type\":\"BrareLor.MarketScreenResponse, BrareLor\",\"Type\":\"TopGainers\",\"RequestID\":\"ms-7\"", screen);
+            // symbols.json's exchange-1 symbols that gained against Prev, the biggest gain first (ZETA fell)
+            Assert.Contains("\"Rows\":[[\"OMEGA\",\"52.40\",\"2.40\",\"4.80\",\"310000\"],[\"ACME\",\"25.50\",\"0.50\",\"2.00\",\"1250000\"],[\"GLOBX\",\"102.75\",\"1.25\",\"1.23\",\"640000\"]]", screen);
+            // psims/Holdings.csv's rows of the user named in Params
             Assert.StartsWith("PSIMS: {\"$type\":\"BrareLor.PSIMSResponse, BrareLor\",\"ErrorCode\":0,", psims);
-            Assert.Contains("Holdings", psims);
+            Assert.Equal("[{\"TableName\":\"Holdings\",\"RowCount\":2,\"Columns\":[\"User\",\"Symbol\",\"Volume\",\"AvgCost\"],\"Rows\":[[\"DEMO\",\"ACME\",\"1000\",\"24.10\"],[\"DEMO\",\"ZETA\",\"5000\",\"10.40\"]]}]",
+                (string)Newtonsoft.Json.Linq.JObject.Parse(psims.Substring("PSIMS: ".Length))["Data"]);
         }
     }
 }

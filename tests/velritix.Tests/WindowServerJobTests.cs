@@ -15,7 +15,7 @@ namespace velritix.Tests
     /// Window jobs that need a session (issue 19), on the stand-in server (stubs/Server, a copy of its data in
     /// a temp dir): the File Manager lists the user's client data and shows a file; the session's state calls;
     /// the FF Library, Notification log, Send Notification and Volume at price windows, opened as their menus
-    /// open them, over the blackbox (answers in stubs/Server/data/blackbox; the server's log shows the requests).
+    /// open them, over the blackbox (the server's log shows the requests).
     /// </summary>
     public class WindowServerJobTests : IDisposable
     {
@@ -108,7 +108,7 @@ namespace velritix.Tests
                     tree = string.Join("|", tv.Nodes.Cast<TreeNode>().Select(n => n.Text + "[" + n.Nodes.Count + "]")) + " " + Get<ToolStripStatusLabel>(ff, "lblTreeStatus").Text;
                     pages = Get<ToolStripStatusLabel>(ff, "lblFFAllResult").Text;
                     ids = Get<ToolStripStatusLabel>(ff, "lblTotalPageID").Text;
-                    Get<ToolStripTextBox>(ff, "txtInputText").Text = "bond";
+                    Get<ToolStripTextBox>(ff, "txtInputText").Text = "acme";
                     typeof(FFLibraryForm).GetMethod("btnSearch_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ff, new object[] { null, EventArgs.Empty });
                     Get<NumericUpDown>(ff, "numPageID").Value = 101;
                     typeof(FFLibraryForm).GetMethod("btnWriteFFStat_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ff, new object[] { null, EventArgs.Empty });
@@ -127,11 +127,13 @@ namespace velritix.Tests
             timer.Start();
             // The Lite item of the FF Library menu: its text is the permission sent.
             typeof(Form1).GetMethod("ffLibraryToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { Get<ToolStripMenuItem>(form, "liteFFPermisionToolStripMenuItem"), EventArgs.Empty });
-            Assert.Equal("(100 - 102): Bond yields[2]|(200): FX rates[0] 2 Nodes,Page Not found: 1 Pages", tree);
-            Assert.Equal("3 Pages,A=2 pages,B=1 pages", pages);
-            Assert.Equal("3 pages", ids);
+            // Lite sees the range 100-102 of ff/tree.csv (K102 has no file), not 200; the library lists every page.
+            Assert.Equal("(100 - 102): Market pages[3] 1 Nodes,Page Not found: 1 Pages", tree);
+            Assert.Equal("3 Pages,K=3 pages", pages);
+            Assert.Equal("2 pages", ids);
             Assert.Equal("100,101 2 Pages(s)", found);
             Assert.EndsWith(": Write FF stat success", stat);
+            Assert.EndsWith(",DEMO,101,Lite,Direct\n", File.ReadAllText(Path.Combine(_server.Data, "ff", "stats.csv")));
         }
 
         [Fact]
@@ -238,7 +240,8 @@ namespace velritix.Tests
                 if (!sent)
                 {
                     sent = true;
-                    Get<TextBox>(vap, "txtSymbol").Text = "acme";
+                    Get<TextBox>(vap, "txtSymbol").Text = "zeta";
+                    Get<NumericUpDown>(vap, "numDaysBack").Value = 2;
                     typeof(FormVAPClient).GetMethod("btnSendReq_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vap, new object[] { null, EventArgs.Empty });
                 }
                 else if (lv.Items.Count > 0)
@@ -255,9 +258,10 @@ namespace velritix.Tests
             timer.Start();
             typeof(Form1).GetMethod("volumeAtPriceToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
             lock (_server.Log)
-                Assert.Contains("\"MsgType\":\"VAPRequest\",\"UpdRealtime\":\"Subscribe\",\"Data\":{\"Symbol\":\"ACME\"", _server.Log.ToString());
-            Assert.Equal("104.50 12,000 8,000 500 20,500|104.55 3,000 4,500 0 7,500|105.00 1,000 9,000 1,500 11,500", levels);
-            Assert.Equal("39,500 3 (5 days) 0.05", totals);
+                Assert.Contains("\"MsgType\":\"VAPRequest\",\"UpdRealtime\":\"Subscribe\",\"Data\":{\"Symbol\":\"ZETA\",\"DaysBack\":\"2\"", _server.Log.ToString());
+            // ZETA's ticks of its last two trade days (stubs/Server/data/ticks/ZETA.csv) by price: sell, buy, auction, total.
+            Assert.Equal("9.80 0 3,500 0 3,500|9.85 6,000 0 0 6,000|9.90 4,000 1,500 0 5,500|9.95 3,000 2,000 0 5,000|10.00 0 5,000 0 5,000", levels);
+            Assert.Equal("25,000 5 (2 days) 0.05", totals);
         }
     }
 }
