@@ -1,5 +1,5 @@
 // Stand-in for the market-data server (stubs/Server): the data files under the data folder
-// (server.json, users.json, symbols.json, timezones.txt, bars/, ticks/, news/, ff/, blackbox/,
+// (server.json, users.json, symbols.json, timezones.txt, bars/, ticks/, news/, ff/, psims/, notifications.json,
 // clientdata/) and the records built from them (contracts, fundamentals, bars, ticks).
 using System;
 using System.Collections.Generic;
