@@ -92,8 +92,8 @@ namespace StubServer
             var changed = new List<Quote>();
             var stamp = File.GetLastWriteTimeUtc(P("symbols.json"));
             if (stamp == symbolsStamp) return changed;
+            var fresh = Json(File.ReadAllText(P("symbols.json"))).ToObject<List<Quote>>();   // still being written: throws, read at the next scan
             symbolsStamp = stamp;
-            var fresh = Json(File.ReadAllText(P("symbols.json"))).ToObject<List<Quote>>();
             lock (Quotes)
             {
                 foreach (var q in fresh)
@@ -227,8 +227,11 @@ namespace StubServer
             if (!Directory.Exists(P("news"))) return added;
             foreach (var f in Directory.GetFiles(P("news"), "*.json").OrderBy(x => x))
             {
-                if (!newsFiles.Add(f)) continue;
-                var tok = Json(File.ReadAllText(f));
+                if (newsFiles.Contains(f)) continue;
+                JToken tok;
+                try { tok = Json(File.ReadAllText(f)); }
+                catch (JsonException) { continue; }   // still being written: read at the next scan
+                newsFiles.Add(f);
                 var items = tok is JArray ? tok.ToObject<List<NewsItem>>() : new List<NewsItem> { tok.ToObject<NewsItem>() };
                 added.AddRange(items);
             }
