@@ -23,8 +23,20 @@ namespace StubServer
         public int Scaled(double v) => (int)Math.Round(v * Math.Pow(10, Decimals));
     }
 
-    class Bar { public DateTime T; public double O, H, L, C; public long V, OI; }
-    class Tick { public DateTime T; public double P; public long S; public int Bate; }
+    class Bar
+    {
+        public DateTime T; public double O, H, L, C; public long V, OI;
+        /// <summary>The bars joined per period (the key of a bar's time).</summary>
+        public static List<Bar> Group(IEnumerable<Bar> src, Func<DateTime, DateTime> period) => src.GroupBy(x => period(x.T))
+            .Select(g => new Bar { T = g.Key, O = g.First().O, C = g.Last().C, H = g.Max(x => x.H), L = g.Min(x => x.L), V = g.Sum(x => x.V), OI = g.Last().OI })
+            .ToList();
+    }
+    class Tick
+    {
+        public DateTime T; public double P; public long S; public int Bate;
+        /// <summary>The trade side: its bate, else up or level against the price before it is a buy (bid) 553, down a sell (offer) 552.</summary>
+        public int Side(double before) => Bate != 0 ? Bate : P >= before ? 553 : 552;
+    }
     class NewsItem
     {
         public string Id, Source, Headline, Story, Symbol, Categories, Keywords;
@@ -118,7 +130,7 @@ namespace StubServer
             if (ticks.Count == 0) return false;
             var t = ticks[q.TickCursor++ % ticks.Count];
             if (q.TickCursor % ticks.Count == 1) { q.Volume = 0; q.High = q.Low = q.Open = t.P; }
-            q.LastSide = t.Bate != 0 ? t.Bate : t.P >= q.Last ? 553 : 552;   // X-ticker trade side: buy (bid) 553, sell (offer) 552
+            q.LastSide = t.Side(q.Last);   // X-ticker trade side
             q.Last = t.P; q.LastSize = (int)t.S; q.Volume += t.S; q.LastTime = DateTime.Now;
             q.High = Math.Max(q.High, t.P); q.Low = q.Low == 0 ? t.P : Math.Min(q.Low, t.P);
             double step = Math.Pow(10, -q.Decimals);
@@ -200,9 +212,7 @@ namespace StubServer
             if (src.Count > 0) return src;
             src = ReadBars(P("bars", symbol + ".csv"));
             if (!daily && width <= 1) return src;
-            return src.GroupBy(x => daily ? x.T.Date : x.T.Date.AddMinutes(Math.Floor(x.T.TimeOfDay.TotalMinutes / width) * width))
-                .Select(g => new Bar { T = g.Key, O = g.First().O, C = g.Last().C, H = g.Max(x => x.H), L = g.Min(x => x.L), V = g.Sum(x => x.V), OI = g.Last().OI })
-                .ToList();
+            return Bar.Group(src, t => daily ? t.Date : t.Date.AddMinutes(Math.Floor(t.TimeOfDay.TotalMinutes / width) * width));
         }
 
         public List<Tick> Ticks(string symbol)

@@ -139,11 +139,9 @@ namespace StubServer
                     {
                         string symbol = (string)m["Symbol"];
                         int type = (int)m["BarType"], back = (int)m["NumBack"];
-                        var days = data.Bars(symbol, 1440);
                         Func<DateTime, DateTime> period = type == 5 ? d => d.AddDays(-(int)d.DayOfWeek) : type == 6 ? d => new DateTime(d.Year, d.Month, 1)
                             : type == 7 ? d => new DateTime(d.Year, (d.Month - 1) / 3 * 3 + 1, 1) : type == 8 ? (Func<DateTime, DateTime>)(d => new DateTime(d.Year, 1, 1)) : null;
-                        var bars = type == 3 ? data.Bars(symbol, Math.Max(1, (int)m["BarWidth"])) : period == null ? days : days.GroupBy(x => period(x.T))
-                            .Select(g => new Bar { T = g.Key, O = g.First().O, C = g.Last().C, H = g.Max(x => x.H), L = g.Min(x => x.L), V = g.Sum(x => x.V), OI = g.Last().OI }).ToList();
+                        var bars = type == 3 ? data.Bars(symbol, Math.Max(1, (int)m["BarWidth"])) : period == null ? data.Bars(symbol, 1440) : Bar.Group(data.Bars(symbol, 1440), period);
                         DateTime at = (DateTime)m["RefDate"];
                         var hit = (int)m["RequestType"] == 2 ? bars.Where(x => x.T >= (DateTime)m["StartDate"] && x.T <= (DateTime)m["EndDate"]).ToList()
                             : bars.Where(x => x.T <= at).Reverse().Take(back).Reverse().Concat(bars.Where(x => x.T > at).Take((int)m["NumFwd"])).ToList();

@@ -46,8 +46,7 @@ namespace StubServer
             string symbol = (string)d["Symbol"];
             int back = (int)d["DaysBack"];
             var all = data.Ticks(symbol);
-            // a tick's side: its bate (553 buy, 552 sell), else up or level against the tick before it is a buy, down a sell
-            var buys = all.Select((t, i) => t.Bate != 0 ? t.Bate == 553 : t.P >= (i > 0 ? all[i - 1].P : t.P)).ToList();
+            var buys = all.Select((t, i) => t.Side(i > 0 ? all[i - 1].P : t.P) == 553).ToList();   // against the tick before it
             var days = all.Select(t => t.T.Date).Distinct().ToList();
             DateTime from = back > 0 ? days.Skip(Math.Max(0, days.Count - back)).FirstOrDefault() : Epoch.AddMilliseconds((double)d["StartDate"]).ToLocalTime().Date;
             DateTime to = back > 0 ? DateTime.MaxValue : Epoch.AddMilliseconds((double)d["EndDate"]).ToLocalTime().Date;
