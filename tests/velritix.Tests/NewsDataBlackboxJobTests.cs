@@ -169,15 +169,7 @@ namespace velritix.Tests
             Assert.Contains("Done", reply);
             Assert.Contains("\"IsLast\":true", reply);
             Assert.NotNull(PollFor(_page, _seen, "BrareLor.BlackboxResponse, BrareLor", "TriggerType", "Notification"));
-            // GetNotification gives one queued notice a call (the queue is the program's, static: notices an earlier
-            // test's session got may come first).
-            string alert = null;
-            for (Stopwatch poll = Stopwatch.StartNew(); alert == null && poll.Elapsed < TimeSpan.FromSeconds(20);)
-            {
-                _page.sendMessageToClient("ControlApplicationAPI", "{\"GetNotification\":\"\"}");
-                alert = PollFor(_page, _seen, 1, "BrareLor.BlackboxResponse, BrareLor", "ACME crossed 105.00", "aps");
-            }
-            Assert.NotNull(alert);
+            Assert.NotNull(Notification(_page, _seen, "BrareLor.BlackboxResponse, BrareLor", "ACME crossed 105.00", "aps"));
 
             Form log = (Form)typeof(Form1).GetField("_logFrm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
             Stopwatch sw = Stopwatch.StartNew();

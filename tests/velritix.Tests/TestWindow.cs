@@ -160,6 +160,21 @@ namespace velritix.Tests
             return null;
         }
 
+        /// <summary>
+        /// The page's GetNotification, asked until it gives a notice that holds every text (each call gives one queued
+        /// notice; the queue is the program's, static: notices an earlier test's session got may come first); null after 20 s.
+        /// </summary>
+        internal static string Notification(JsHandler page, List<string> seen, params string[] texts)
+        {
+            string alert = null;
+            for (Stopwatch sw = Stopwatch.StartNew(); alert == null && sw.Elapsed < TimeSpan.FromSeconds(20);)
+            {
+                page.sendMessageToClient("ControlApplicationAPI", "{\"GetNotification\":\"\"}");
+                alert = PollFor(page, seen, 1, texts);
+            }
+            return alert;
+        }
+
         /// <summary>The password as the page sends it (the program's own XOR coding, applied twice is none).</summary>
         internal static string PagePassword(Form1 form, string password)
         {

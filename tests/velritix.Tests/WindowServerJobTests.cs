@@ -167,13 +167,7 @@ namespace velritix.Tests
             Assert.True(Wait(() => { lock (_server.Log) return _server.Log.ToString().Contains("Hello from the test"); }, 20), _server.Log.ToString());
             // The push reaches the named user's (here the sender's) sessions as a desktop notice, which the page's
             // GetNotification gives.
-            string alert = null;
-            for (Stopwatch sw = Stopwatch.StartNew(); alert == null && sw.Elapsed < TimeSpan.FromSeconds(20);)
-            {
-                page.sendMessageToClient("ControlApplicationAPI", "{\"GetNotification\":\"\"}");
-                alert = PollFor(page, 1, "Hello from the test");
-            }
-            Assert.Contains("aps", alert);
+            Assert.Contains("aps", Notification(page, null, "Hello from the test"));
             // A broadcast goes out only where IsAdmin allows it (Mono maps the administrator role to root):
             // otherwise it is refused and not sent.
             broadcast = true;
