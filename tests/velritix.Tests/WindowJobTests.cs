@@ -88,11 +88,9 @@ namespace velritix.Tests
             string xml = File.ReadAllText(state);
             Assert.Equal(1, xml.Split(new[] { "key=\"k1\"" }, StringSplitOptions.None).Length - 1);
             Assert.Contains("key=\"k2\"", xml);
-            // The value is kept only through the cipher. PutVar stores it under the app-state key and
-            // GetVar reads it under the encryption key; the two placeholders differ, so the page gets "".
             Assert.DoesNotContain("value=\"v", xml);
             Api(form, "GetVar", "{\"Key\":\"k1\",\"CallbackFn\":\"got({0})\"}");
-            Assert.Contains("[script] got(\"\")", Scripts());
+            Assert.Contains("[script] got(\"v3\")", Scripts());
 
             Api(form, "EncryptData", "{\"Text\":\"zeta\",\"CallbackFn\":\"enc({0})\"}");
             string enc = Scripts().Split('\n').Last(l => l.StartsWith("[script] enc(\"")).Substring("[script] enc(\"".Length).TrimEnd(')', '"');
@@ -105,6 +103,8 @@ namespace velritix.Tests
             Api(form, "RemoveVar", "{\"Key\":\"k1\"}");
             xml = File.ReadAllText(state);
             Assert.DoesNotContain("key=\"k1\"", xml);
+            Api(form, "GetVar", "{\"Key\":\"k1\",\"CallbackFn\":\"gone({0})\"}");
+            Assert.Contains("[script] gone(\"\")", Scripts());
             Assert.Contains("key=\"k2\"", xml);
             Api(form, "RemoveAllVar", "");
             Assert.DoesNotContain("key=\"k2\"", File.ReadAllText(state));

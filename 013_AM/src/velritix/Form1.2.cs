@@ -277,7 +277,7 @@ namespace velritix
                         strGetData = lstVar[strKey];
 
                     if (strGetData != null)
-                        strGetData = EncryptionModule.Encryption.DecodeText(strGetData, "ENCRYPTION_KEY_PLACEHOLDER");
+                        strGetData = EncryptionModule.Encryption.DecodeText(strGetData, "APP_STATE_KEY_PLACEHOLDER");
                     else
                         strGetData = "";
 
