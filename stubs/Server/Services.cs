@@ -707,10 +707,7 @@ namespace StubServer
                     var bytes = Encoding.UTF8.GetBytes(d.Type == JTokenType.String ? (string)d : d.ToString(Newtonsoft.Json.Formatting.None));
                     bool lzw = (bool?)n["Compress"] ?? false;
                     if (lzw) bytes = Wire.Lzw(bytes);
-                    b = Wire.Notice(146, 1 + bytes.Length);
-                    b[5] = (byte)(lzw ? 2 : 0);                 // bit 1: compressed
-                    b[17] = (byte)(int)n["Type"];
-                    bytes.CopyTo(b, 18);
+                    b = Wire.BlackboxNotice((int)n["Type"], bytes, lzw);
                 }
                 Program.Log("notice " + Path.GetFileName(f) + " to " + login);
                 Send(b);

@@ -90,10 +90,7 @@ namespace StubServer
                             ((JArray)r["Log"]).Add(new JObject { ["Login"] = login, ["MessageID"] = m["MessageID"], ["Message"] = m["Content"], ["Type"] = custom["Type"],
                                 ["SubType"] = custom["SubType"], ["CustomData"] = custom.ToString(Formatting.None), ["SentTime"] = DateTime.Now });
                             var notice = new JObject(custom) { ["alert"] = m["Content"], ["MessageID"] = m["MessageID"] };
-                            var bytes = Encoding.UTF8.GetBytes(notice.ToString(Formatting.None));
-                            var b = Wire.Notice(146, 1 + bytes.Length);
-                            b[17] = 34;
-                            bytes.CopyTo(b, 18);
+                            var b = Wire.BlackboxNotice(34, Encoding.UTF8.GetBytes(notice.ToString(Formatting.None)), false);
                             lock (Program.Sessions)
                                 foreach (var s in Program.Sessions.Where(s => string.Equals(s.login, login, StringComparison.OrdinalIgnoreCase))) s.Send(b);
                         }

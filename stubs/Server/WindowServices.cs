@@ -139,11 +139,11 @@ namespace StubServer
         // ---- 45 FF library: the pages in ff/ and the ranges of ff/tree.csv (first page, last page, title, packages) ----
         JToken FFLibrary(string kind, JObject req)
         {
-            var pages = Directory.GetFiles(data.P("ff"), "*.txt").Where(f => int.TryParse(Path.GetFileNameWithoutExtension(f).Substring(1), out _)).Select(f =>
+            var pages = new[] { 0, 1 }.SelectMany(t => data.FFPages(t).Select(id =>   // K pages, then T
             {
-                string n = Path.GetFileNameWithoutExtension(f), text = File.ReadAllText(f);
-                return new FFPage { Id = int.Parse(n.Substring(1)), Type = n.Substring(0, 1), Title = Regex.Split(text.Split('\n')[0].Trim(), @"\s{2,}")[0], Text = text, Time = File.GetLastWriteTime(f) };
-            }).OrderBy(p => p.Type).ThenBy(p => p.Id).ToList();
+                string n = DataStore.FFName(t, id), f = data.P("ff", n), text = File.ReadAllText(f);
+                return new FFPage { Id = id, Type = n.Substring(0, 1), Title = Regex.Split(text.Split('\n')[0].Trim(), @"\s{2,}")[0], Text = text, Time = File.GetLastWriteTime(f) };
+            })).ToList();
             string package = (string)req["PermissionPackageName"] ?? "";
             var ranges = Records(data.P("ff", "tree.csv")).Where(c => c[3].Split(' ').Contains(package, StringComparer.OrdinalIgnoreCase))
                 .Select(c => new { Start = int.Parse(c[0]), End = int.Parse(c[1]), Title = c[2] }).ToList();

@@ -56,6 +56,15 @@ namespace StubServer
             P2(b, 0, b.Length - 2); P2(b, 2, NOTICE); b[4] = (byte)type;
             return b;
         }
+        /// <summary>A blackbox notice (146): byte 5 bit 1 compressed, the service type, then its data.</summary>
+        public static byte[] BlackboxNotice(int type, byte[] data, bool lzw)
+        {
+            var b = Notice(146, 1 + data.Length);
+            b[5] = (byte)(lzw ? 2 : 0);
+            b[17] = (byte)type;
+            data.CopyTo(b, 18);
+            return b;
+        }
 
         /// <summary>
         /// Encodes values in the stream form the client's decoder reads (bits MSB first):

@@ -19,10 +19,9 @@ namespace velritix.Tests
     internal static class TestWindow
     {
         private static int _session;
-
-        /// <summary>Opens the program window and lets it settle.</summary>
         private static readonly List<Form1> _loggedIn = new List<Form1>();
 
+        /// <summary>Opens the program window and lets it settle.</summary>
         internal static Form1 StartWindow()
         {
             Form1 form = new Form1();
