@@ -41,9 +41,9 @@ namespace SelreVel.IO
         {
             if ( Renamed != null && path != null )
             {
-                // The new directory and the old name are passed, in the order RenamedEventArgs
+                // The new directory, the new name and the old name are passed, in the order RenamedEventArgs
                 // expects.
-                Renamed ( this, new RenamedEventArgs ( changeType, Path.GetDirectoryName ( path ), Path.GetDirectoryName ( oldPath ), AspenNode.GetDirectoryName ( oldPath ) ) );
+                Renamed ( this, new RenamedEventArgs ( changeType, Path.GetDirectoryName ( path ), AspenNode.GetDirectoryName ( path ), AspenNode.GetDirectoryName ( oldPath ) ) );
             }
         }
 
