@@ -77,6 +77,7 @@ namespace SelreVel.IO
 						}
 					}
 				}
+				store.DeleteFile(FullName);
 			}
 			catch (Exception ex)
 			{
