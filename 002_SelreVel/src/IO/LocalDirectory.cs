@@ -97,9 +97,9 @@ namespace SelreVel.IO
 				foreach (var info in dirInfo.GetFileSystemInfos())
 				{
 					if ((info.Attributes & FileAttributes.Directory) != 0)
-						list.Add( new LocalDirectory( info.Name));
+						list.Add( new LocalDirectory( info.FullName));
 					else
-						list.Add( new LocalFile( info.Name));
+						list.Add( new LocalFile( info.FullName));
 				}
 			}
 			catch (Exception ex)
