@@ -78,7 +78,7 @@ namespace SelreVel.IO
 				{
 					if ((info.Attributes & FileAttributes.Directory) != 0)
 					{
-						nodes.Add(new LocalDirectory(info.Name));
+						nodes.Add(new LocalDirectory(info.FullName));
 						if (recursive)
 						{
 							var dirs = GetDirectoryListing(info.FullName, true, out errString);
@@ -93,7 +93,7 @@ namespace SelreVel.IO
 						}
 					}
 					else
-						nodes.Add(new LocalFile(info.Name));
+						nodes.Add(new LocalFile(info.FullName));
 				}
 			}
 			catch (Exception ex)
