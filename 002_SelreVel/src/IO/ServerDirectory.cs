@@ -84,6 +84,9 @@ namespace SelreVel.IO
 			}
 			this.branch = branch;
 			this.path = path.TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+			this.isRead = true;
+			this.isWrite = true;
+			this.description = "";
 		}
 		 
 		public override bool IsDirectory { get { return true; } }
@@ -180,7 +183,7 @@ namespace SelreVel.IO
 			try
 			{
 				ServerFilePath fp = new ServerFilePath(FullName);
-				int branch = fp.Branch;
+				int branch = this.branch;
 				ClientDataResponse cdr = fileSystem.ClientDataHandler.ClientDataDir(
 					branch, fp.Path, false);
 				if (!cdr.Success)
