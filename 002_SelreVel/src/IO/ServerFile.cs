@@ -74,6 +74,9 @@ namespace SelreVel.IO
 			}
 			this.branch = branch;
 			this.path = path.Trim(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+			this.isRead = true;
+			this.isWrite = true;
+			this.description = "";
 		}
 		 
 		/// <summary>
