@@ -17,6 +17,8 @@ namespace SelreVel
                 dispatcher = Dispatcher.CurrentDispatcher;
                 Dispatcher.Run();
             });
+            t.IsBackground = true;
+            t.Start();
         }
 
         public Dispatcher Dispatcher
