@@ -396,7 +396,7 @@ namespace SelreVel.Windows
         {
             // Any modifier combination that includes Alt matches, so Ctrl+Alt+F4 also closes the
             // dialog.
-            if (e.Key == Key.F4 && (Keyboard.Modifiers & ModifierKeys.Alt) != 0)
+            if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.F4 && (Keyboard.Modifiers & ModifierKeys.Alt) != 0)
             {
                 result = false;
                 Close();
