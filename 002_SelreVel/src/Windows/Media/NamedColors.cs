@@ -24,7 +24,7 @@ namespace SelreVel.Windows.Media
 		public static Color Blue { get { return FromArgb(255, 0, 0, 255); } }
 		public static Color BlueViolet { get { return FromArgb(255, 138, 43, 226); } }
 		public static Color Brown { get { return FromArgb(255, 165, 42, 42); } }
-		public static Color BurlyWood { get { return FromArgb(255, 22, 184, 135); } }
+		public static Color BurlyWood { get { return FromArgb(255, 222, 184, 135); } }
 		public static Color CadetBlue { get { return FromArgb(255, 95, 158, 160); } }
 		public static Color Chartreuse { get { return FromArgb(255, 127, 255, 0); } }
 		public static Color Chocolate { get { return FromArgb(255, 210, 105, 30); } }
@@ -63,7 +63,7 @@ namespace SelreVel.Windows.Media
 		public static Color Gold { get { return FromArgb(255, 255, 215, 0); } }
 		public static Color Goldenrod { get { return FromArgb(255, 218, 165, 32); } }
 		public static Color Gray { get { return FromArgb(255, 128, 128, 128); } }
-		public static Color Green { get { return FromArgb(255, 0, 255, 0); } }
+		public static Color Green { get { return FromArgb(255, 0, 128, 0); } }
 		public static Color GreenYellow { get { return FromArgb(255, 173, 255, 47); } }
 		public static Color Honeydew { get { return FromArgb(255, 240, 255, 240); } }
 		public static Color HotPink { get { return FromArgb(255, 255, 105, 180); } }
@@ -137,7 +137,7 @@ namespace SelreVel.Windows.Media
 		public static Color Sienna { get { return FromArgb(255, 160, 82, 45); } }
 		public static Color Silver { get { return FromArgb(255, 192, 192, 192); } }
 		public static Color SkyBlue { get { return FromArgb(255, 135, 206, 235); } }
-		public static Color SlateBlue { get { return FromArgb(255, 112, 128, 144); } }
+		public static Color SlateBlue { get { return FromArgb(255, 106, 90, 205); } }
 		public static Color SlateGray { get { return FromArgb(255, 112, 128, 144); } }
 		public static Color Snow { get { return FromArgb(255, 255, 250, 250); } }
 		public static Color SpringGreen { get { return FromArgb(255, 0, 255, 127); } }
