@@ -24,9 +24,8 @@ namespace SelreVel.Charts
 			themeChangedHandler = OnThemeChanged;
 			themePropertyChangedHandler = OnThemePropertyChanged;
 
-			// The first theme is read here but its PropertyChanged is not subscribed until a theme
-			// change arrives.
 			theme = ThemeManager.CurrentTheme;
+			theme.PropertyChanged += themePropertyChangedHandler;
 
 			// The static instance subscribes to this event and is never unsubscribed, so it stays
 			// alive for the application's lifetime.

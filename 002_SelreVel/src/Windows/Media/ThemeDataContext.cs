@@ -33,6 +33,7 @@ namespace SelreVel.Windows.Media
             // Subscription is weak, so it does not keep this object alive after bound screens
             // release it.
             ThemeManager.CurrentThemeChanged += themeChangedHandler;
+            theme.PropertyChanged += themePropertyChangedHandler;
         }
 
         public Brush Black { get { return theme.Black; } }
@@ -75,7 +76,9 @@ namespace SelreVel.Windows.Media
 
         void OnThemeChanged(object sender, EventArgs e)
         {
+            theme.PropertyChanged -= themePropertyChangedHandler;
             theme = ThemeManager.CurrentTheme;
+            theme.PropertyChanged += themePropertyChangedHandler;
             // A null property name tells bindings that every property changed, so all brushes are
             // re-read from the new theme.
             NotifyPropertyChanged(null);
