@@ -16,8 +16,8 @@ namespace SelreVel.Ribbon {
         private Popup _dropDownPopup;
 
         static RibbonDropDown( ) {
-            DropDownOpenedEvent = EventManager.RegisterRoutedEvent( "DropDownOpened", RoutingStrategy.Bubble, typeof( RoutedEventHandler ), typeof( RibbonDropDown ) );
-            DropDownClosedEvent = EventManager.RegisterRoutedEvent( "DropDownClosed", RoutingStrategy.Bubble, typeof( RoutedEventHandler ), typeof( RibbonDropDown ) );
+            DropDownOpenedEvent = EventManager.RegisterRoutedEvent( "DropDownOpened", RoutingStrategy.Bubble, typeof( EventHandler ), typeof( RibbonDropDown ) );
+            DropDownClosedEvent = EventManager.RegisterRoutedEvent( "DropDownClosed", RoutingStrategy.Bubble, typeof( EventHandler ), typeof( RibbonDropDown ) );
 
             // Default DefaultStyleKey for control to be of its own type
             DefaultStyleKeyProperty.OverrideMetadata( typeof( RibbonDropDown ), new FrameworkPropertyMetadata( typeof( RibbonDropDown ) ) );
