@@ -59,11 +59,10 @@ namespace SelreVel.Logging.Log4Net
             log.Debug(message);
 
 			// The echo is sent only when the level is enabled, so the console shows the same
-			// entries as the file. A null message throws here after log4net has already written
-			// it.
+			// entries as the file. A null message is echoed as an empty string.
 			if (log.IsDebugEnabled && AddConsoleMessageEvent != null)
 			{
-				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(message.ToString()));
+				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(Convert.ToString(message)));
 			}
         }
 
@@ -85,9 +84,9 @@ namespace SelreVel.Logging.Log4Net
 
 			if (log.IsDebugEnabled && AddConsoleMessageEvent != null)
 			{
-				// Joins the two strings directly with no separator, and throws if either one is
-				// null.
-				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(message.ToString() + exception.ToString()));
+				// Joins the two strings directly with no separator; a null one is treated as
+				// empty.
+				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(Convert.ToString(message) + Convert.ToString(exception)));
 			}
 		}
 
@@ -97,7 +96,7 @@ namespace SelreVel.Logging.Log4Net
 
 			if (log.IsInfoEnabled && AddConsoleMessageEvent != null)
 			{
-				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(message.ToString()));
+				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(Convert.ToString(message)));
 			}
         }
 
@@ -117,7 +116,7 @@ namespace SelreVel.Logging.Log4Net
 
 			if (log.IsInfoEnabled && AddConsoleMessageEvent != null)
 			{
-				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(message.ToString() + exception.ToString()));
+				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(Convert.ToString(message) + Convert.ToString(exception)));
 			}
 		}
 
@@ -127,7 +126,7 @@ namespace SelreVel.Logging.Log4Net
 
 			if (log.IsWarnEnabled && AddConsoleMessageEvent != null)
 			{
-				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(message.ToString()));
+				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(Convert.ToString(message)));
 			}
         }
 
@@ -147,7 +146,7 @@ namespace SelreVel.Logging.Log4Net
 
 			if (log.IsWarnEnabled && AddConsoleMessageEvent != null)
 			{
-				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(message.ToString() + exception.ToString()));
+				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(Convert.ToString(message) + Convert.ToString(exception)));
 			}
 		}
 
@@ -157,7 +156,7 @@ namespace SelreVel.Logging.Log4Net
 
 			if (log.IsErrorEnabled && AddConsoleMessageEvent != null)
 			{
-				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(message.ToString()));
+				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(Convert.ToString(message)));
 			}
         }
 
@@ -177,7 +176,7 @@ namespace SelreVel.Logging.Log4Net
 
 			if (log.IsErrorEnabled && AddConsoleMessageEvent != null)
 			{
-				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(message.ToString() + exception.ToString()));
+				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(Convert.ToString(message) + Convert.ToString(exception)));
 			}
 		}
 
@@ -187,7 +186,7 @@ namespace SelreVel.Logging.Log4Net
 
 			if (log.IsFatalEnabled && AddConsoleMessageEvent != null)
 			{
-				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(message.ToString()));
+				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(Convert.ToString(message)));
 			}
         }
 
@@ -207,7 +206,7 @@ namespace SelreVel.Logging.Log4Net
 
 			if (log.IsFatalEnabled && AddConsoleMessageEvent != null)
 			{
-				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(message.ToString() + exception.ToString()));
+				AddConsoleMessageEvent(this, new AddConsoleMessageEventArgs(Convert.ToString(message) + Convert.ToString(exception)));
 			}
 		}
 
