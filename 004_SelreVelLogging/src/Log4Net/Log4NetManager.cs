@@ -65,13 +65,14 @@ namespace SelreVel.Logging.Log4Net
 		#endregion
 
 		/// <summary>
-		/// Both All and None fall through to Off, so asking for All switches logging off rather
-		/// than on.
+		/// All maps to All; None and any other value fall through to Off.
 		/// </summary>
 		static Level GetLog4NetLevel(LogLevel level)
 		{
 			switch (level)
 			{
+				case LogLevel.All:
+					return Level.All;
 				case LogLevel.Debug:
 					return Level.Debug;
 				case LogLevel.Info:
