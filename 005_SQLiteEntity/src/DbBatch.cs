@@ -126,6 +126,7 @@ namespace SQLiteEntity
             // The file is deleted only after the loop ends, so no command is still using it.
             if (this._delete)
             {
+                this._dbConnection.Close();
                 File.Delete(this._dbSource);
                 this._delete = false;
             }
@@ -212,6 +213,7 @@ namespace SQLiteEntity
             catch (Exception ex)
             {
                 Console.WriteLine("[DbBatch] RemoveItem error:{0}", ex.Message);
+                this._dbConnection.Rollback();
                 status = false;
             }
 
@@ -269,6 +271,7 @@ namespace SQLiteEntity
             {
                 status = false;
                 Console.WriteLine("[DbBatch] Execute error:{0}", ex.Message);
+                this._dbConnection.Rollback();
             }
 
             return status;
@@ -279,9 +282,12 @@ namespace SQLiteEntity
             this._runningBatch = false;
             this._batchEvent.Set();
 
-            // Gives the worker a short time to leave its loop before the connection closes under
-            // it.
-            Thread.Sleep(50);
+            // Waits for the worker to leave its loop before the connection closes under it; when
+            // called on the worker itself there is nothing to wait for.
+            if (Thread.CurrentThread != this._batchThread)
+            {
+                this._batchThread.Join();
+            }
 
             this._dbConnection.Close();
         }
