@@ -370,12 +370,14 @@ namespace SQLiteEntity
         /// </summary>
         private void ProcessDbBatchThread()
         {
-            while (_runningBatch)
+            bool running = true;
+            while (running)
             {
+                // The flag is read before the drain, so items queued before Dispose are still
+                // written on the last pass.
+                running = _runningBatch;
                 DbMapBatchContext dbCtx = null;
-                // _runningBatch is checked per item, so once Dispose clears it the remaining items
-                // are left unwritten.
-                while (_mapQueue.TryDequeue(out dbCtx) && _runningBatch)
+                while (_mapQueue.TryDequeue(out dbCtx))
                 {
                     if (dbCtx.State == BatchState.Add || dbCtx.State == BatchState.Update)
                     {
@@ -387,7 +389,10 @@ namespace SQLiteEntity
                     }
                 }
 
-                _batchEvent.WaitOne();
+                if (running)
+                {
+                    _batchEvent.WaitOne();
+                }
             }
 
             _mapQueue = null;
@@ -483,7 +488,10 @@ namespace SQLiteEntity
                     _fileBatch.TryRemove(dbCtx.FileItem.FileId, out dbBatch);
                     // Queues a delete of the whole cache file for that file id, then drops the
                     // file row from the map.
-                    dbBatch.EnqueueItem(0, null, null, null, BatchState.Delete);
+                    if (dbBatch != null)
+                    {
+                        dbBatch.EnqueueItem(0, null, null, null, BatchState.Delete);
+                    }
                     rowAffected = _dbMapConnection.Table<FileEntity>().Delete(fileItem => fileItem.FileId == dbCtx.FileItem.FileId);
                 }
                 _dbMapConnection.SaveTransactionPoint();
@@ -491,7 +499,7 @@ namespace SQLiteEntity
             }
             catch (Exception ex)
             {
-                Console.WriteLine("[DbMapBatch] RemoveItem {0} error:{1}", DbUtilities.DecryptSymbol(dbCtx.SymbolMapItem.EncryptSymbol), ex.Message);
+                Console.WriteLine("[DbMapBatch] RemoveItem {0} error:{1}", dbCtx.SymbolMapItem != null ? DbUtilities.DecryptSymbol(dbCtx.SymbolMapItem.EncryptSymbol) : "", ex.Message);
             }
             return rowAffected > 0;
         }
@@ -582,7 +590,7 @@ namespace SQLiteEntity
                     fileId = (byte)symbolId;
                     symbolCounter = 1;
                 }
-                else if (_symbolEntities.Count() >= MAX_SYMBOLS_IN_CACHE)
+                else if (_symbolEntities.Count() >= MAX_SYMBOLS_IN_CACHE && !_symbolEntities.ContainsKey(encryptSymbol))
                 {
                     // Prefer the least recently looked-up symbol that nobody is watching.
                     SymbolInfoEntity removeSymbolInfo = _symbolInfoEntites
@@ -894,13 +902,14 @@ namespace SQLiteEntity
         }
 
         /// <summary>
-        /// Stops the writer thread and disposes every per-file batch. The short sleep gives the
-        /// thread time to leave its loop before the connection it uses is closed.
+        /// Stops the writer thread and disposes every per-file batch. It waits for the thread to
+        /// write what is queued and leave its loop before the connection it uses is closed.
         /// </summary>
         public void Dispose()
         {
             _runningBatch = false;
             _batchEvent.Set();
+            _batchThread.Join();
 
             if (_fileBatch != null)
             {
