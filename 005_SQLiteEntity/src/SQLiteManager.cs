@@ -347,11 +347,15 @@ namespace SQLiteEntity
                     dbStudyCache = null;
             }
 
-            // A returned cache counts as a lookup hit. LastLookUped is stamped for it.
+            // A returned cache counts as a lookup hit. LastLookUped is stamped for it when its map
+            // entry is known.
             if (dbStudyCache != null)
             {
-                symbolInfoEntity.LastLookUped = DateTime.UtcNow;
-                _dbMapBatch.UpdateSymbolInfoEntity(symbolInfoEntity);
+                if (symbolInfoEntity != null)
+                {
+                    symbolInfoEntity.LastLookUped = DateTime.UtcNow;
+                    _dbMapBatch.UpdateSymbolInfoEntity(symbolInfoEntity);
+                }
             }
             else
             {
