@@ -35,10 +35,9 @@ namespace SelreVel.SQLiteEntity.Message
             tseExtendBar.BarWidthVal = getBarsReq.BarWidth;
             tseExtendBar.LastTimeUpdate = getBarsResp.LastTimeUpdate;
             // With no bars only the symbol, width and update time are filled in.
-            if (getBarsResp.Bars != null)
+            if (getBarsResp.Bars != null && getBarsResp.Bars.Any())
             {
-                // Bars is assumed non-empty here; an empty list gives a null bar and the next line
-                // throws.
+                // Bars is non-empty here, so the last bar is present.
                 TSSBarResponse bar = getBarsResp.Bars.LastOrDefault();
                 tseExtendBar.BarDateTime = bar.D;
                 if (bar.V != null)
@@ -91,7 +90,8 @@ namespace SelreVel.SQLiteEntity.Message
             // The bar time is taken only when the buy and sell series are non-empty and of equal
             // length; it is indexed by the buy count, so TimeSeries needs at least that many
             // entries.
-            if (dbStudyCache.TimeSeries != null && dbStudyCache.BuyVolumeSeries.Count > 0 &&
+            if (dbStudyCache.TimeSeries != null && dbStudyCache.BuyVolumeSeries != null &&
+                dbStudyCache.SellVolumeSeries != null && dbStudyCache.BuyVolumeSeries.Count > 0 &&
                 dbStudyCache.BuyVolumeSeries.Count == dbStudyCache.SellVolumeSeries.Count)
             {
                 tseExtendBar.BarDateTime = dbStudyCache.TimeSeries[dbStudyCache.BuyVolumeSeries.Count - 1];
