@@ -384,11 +384,7 @@ namespace TSNS
     [DataContract]
     public class BroadcastMessageLogs : BaseNotificationMessage
     {
-        /// <summary>
-        /// No [DataMember], so ErrorCode is left out of DataContract serialization and arrives as 0
-        /// on the receiving side; Name2Sent further down is the same case.
-        /// </summary>
-        public int ErrorCode;
+        [DataMember] public int ErrorCode;
         [DataMember] public List<BroadcastMessageLog> Logs = new List<BroadcastMessageLog>();
     }
     
@@ -474,7 +470,7 @@ namespace TSNS
     [DataContract]
     public class RestartPushNotificationService : BaseNotificationMessage
     {
-        public string Name2Sent;
+        [DataMember] public string Name2Sent;
     }
 
     [Serializable]
