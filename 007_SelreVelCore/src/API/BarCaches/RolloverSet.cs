@@ -64,6 +64,9 @@ namespace SelreVel.Core.API.BarCaches {
         internal RolloverSet(SerializationInfo info, StreamingContext context) {
             int readVersion = info.GetInt32(SERIALIZE_VERSION_STR);
             int count = info.GetInt32(SERIALIZE_COUNT_STR);
+            if (!initializedFromStore) {
+                GetFromStore();
+            }
             for (int i = 0; i < count; i++) {
                 RolloverRules rule = (info.GetValue(SERIALIZE_STR + i, typeof(RolloverRules)) as RolloverRules);
                 rolloverRulesList[i] = rule;
