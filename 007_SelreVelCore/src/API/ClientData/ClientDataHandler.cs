@@ -79,8 +79,8 @@ namespace SelreVel.Core.API.ClientData {
                 while (response == null) {
                     System.Threading.Thread.Sleep(2);
                 }
+                return response;
             }
-            return response;
         }
         public ClientDataResponse ClientDataWriteFile(int branch, string path, byte[] data) {
             if (log.IsDebugEnabled)
@@ -89,12 +89,14 @@ namespace SelreVel.Core.API.ClientData {
         }
         /// <summary>
         /// Runs on the core thread. A failure while sending sets a failed reply so the waiting
-        /// caller is released. Returning early after disposal sets nothing.
+        /// caller is released. Returning early after disposal sets a failed reply.
         /// </summary>
         private void DoClientDataWriteFile(IAspenDisposable sender, Object parms) {
             try {
-                if (this.isDisposed)
+                if (this.isDisposed) {
+                    this.response = new ClientDataResponse(false);
                     return;
+                }
 
                 var paramsArray = (Object[])parms;
                 int branch = (int)paramsArray[0];
@@ -121,8 +123,10 @@ namespace SelreVel.Core.API.ClientData {
         }
         private void DoClientDataGetFile(IAspenDisposable sender, Object parms) {
             try {
-                if (this.isDisposed)
+                if (this.isDisposed) {
+                    this.response = new ClientDataResponse(false);
                     return;
+                }
                 var paramsArray = (Object[])parms;
                 int branch = (int)paramsArray[0];
                 string path = (string)paramsArray[1];
@@ -144,8 +148,10 @@ namespace SelreVel.Core.API.ClientData {
         }
         private void DoClientDataGetFileInfo(IAspenDisposable sender, Object parms) {
             try {
-                if (this.isDisposed)
+                if (this.isDisposed) {
+                    this.response = new ClientDataResponse(false);
                     return;
+                }
                 var paramsArray = (Object[])parms;
                 int branch = (int)paramsArray[0];
                 string path = (string)paramsArray[1];
@@ -170,7 +176,10 @@ namespace SelreVel.Core.API.ClientData {
             try
             {
                 if (this.isDisposed)
+                {
+                    this.response = new ClientDataResponse(false);
                     return;
+                }
                 var paramsArray = (Object[])parms;
                 int branch = (int)paramsArray[0];
                 string path = (string)paramsArray[1];
@@ -193,8 +202,10 @@ namespace SelreVel.Core.API.ClientData {
         }
         private void DoClientDataRename(IAspenDisposable sender, Object parms) {
             try {
-                if (this.isDisposed)
+                if (this.isDisposed) {
+                    this.response = new ClientDataResponse(false);
                     return;
+                }
                 var paramsArray = (Object[])parms;
                 int branch = (int)paramsArray[0];
                 string sourcePath = (string)paramsArray[1];
@@ -217,8 +228,10 @@ namespace SelreVel.Core.API.ClientData {
         }
         private void DoClientDataDir(IAspenDisposable sender, Object parms) {
             try {
-                if (this.isDisposed)
+                if (this.isDisposed) {
+                    this.response = new ClientDataResponse(false);
                     return;
+                }
                 var paramsArray = (Object[])parms;
                 int branch = (int)paramsArray[0];
                 string path = (string)paramsArray[1];
@@ -240,8 +253,10 @@ namespace SelreVel.Core.API.ClientData {
         }
         private void DoClientDataCreateDir(IAspenDisposable sender, Object parms) {
             try {
-                if (this.isDisposed)
+                if (this.isDisposed) {
+                    this.response = new ClientDataResponse(false);
                     return;
+                }
                 var paramsArray = (Object[])parms;
                 int branch = (int)paramsArray[0];
                 string path = (string)paramsArray[1];
@@ -334,13 +349,14 @@ namespace SelreVel.Core.API.ClientData {
         }
 
         /// <summary>
-        /// Only sets the flag. Queued work that runs later sees it and returns without doing
-        /// anything, which also means it sets no reply.
+        /// Sets the flag and a failed reply, so a caller waiting on the current request is
+        /// released. Queued work that runs later sees the flag and returns without sending.
         /// </summary>
         public void Dispose() {
             if (this.isDisposed == true)
                 return;
             this.isDisposed = true;
+            this.response = new ClientDataResponse(false);
         }
     }
 
