@@ -177,7 +177,7 @@ namespace SelreVel.Core.API.Exchange {
 		/// A <see cref="System.Int32"/> that is a hash code for this instance.
 		/// </returns>
 		public override int GetHashCode () {
-			return base.GetHashCode ();
+			return this.exchange.GetHashCode ();
 		}
 
 		#region IComparable implementation
