@@ -805,7 +805,7 @@ namespace SelreVel.Core.API.FFPage {
         public override string ToString()
         {
             return "ReutersObject ObjectID: " + ObjectID + ", ReutersID: " + ReutersID + ", Length: " + Length
-                + ", Rows: " + Rows + ", Columns: " + Columns + ", Body count: " + Body.Length;
+                + ", Rows: " + Rows + ", Columns: " + Columns + ", Body count: " + (Body == null ? 0 : Body.Length);
         }
     }
 }
