@@ -55,8 +55,8 @@ namespace SelreVel.Core.API.FFPage
                     for (int i = 0; i < this.count; i++)
                     {
                         // Updates have variable length, so each one starts where the previous one
-                        // ended. One update that fails to parse puts every later offset in the
-                        // wrong place.
+                        // ended. One update that fails to parse ends the parse, and the object
+                        // falls back to count 0.
                         this.updates[i] = new IndividualUpdate(data, offset);       //side effect of constructor also advances the offset
                         offset = this.updates[i].NextOffset;
                     }
@@ -68,6 +68,7 @@ namespace SelreVel.Core.API.FFPage
                 this.count = 0;
                 this.cycle = 0;
                 this.time = DateTime.MinValue;
+                this.updates = null;
             }
         }
 
@@ -226,6 +227,7 @@ namespace SelreVel.Core.API.FFPage
                     this.column = 0;
                     this.length = 0;
                     this.flags = 0;
+                    throw;
                 }
             }
 

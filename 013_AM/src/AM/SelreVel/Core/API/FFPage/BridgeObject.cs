@@ -52,6 +52,7 @@ namespace AM.SelreVel.Core.API.FFPage
                 count = 0;
                 cycle = 0;
                 time = DateTime.MinValue;
+                updates = null;
             }
         }
 
@@ -172,8 +173,8 @@ namespace AM.SelreVel.Core.API.FFPage
                         updateOffset += QuoteV300X.BytesLength - 1;
                     }
 
-                    // One past the last consumed byte. After an exception this stays 0, so the
-                    // next update re-reads from the packet start.
+                    // One past the last consumed byte. An exception is passed on, so the packet
+                    // falls back to count 0.
                     this.nextOffset = updateOffset + 1;
                 }
                 catch (Exception)
@@ -182,6 +183,7 @@ namespace AM.SelreVel.Core.API.FFPage
                     column = 0;
                     length = 0;
                     flags = 0;
+                    throw;
                 }
             }
 
