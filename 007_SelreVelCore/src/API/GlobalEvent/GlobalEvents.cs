@@ -161,10 +161,9 @@ namespace SelreVel.Core.API.GlobalEvent
                     this.eventTable.Add(myParms.WhichEvent, eoList);
                 }
 
-                // Contains uses EventObject equality. EventObject does not override Equals, so
-                // this compares references, and a newly built wrapper never matches one already in
-                // the list.
-                if (!eoList.Contains(myEO))
+                // An entry counts as already present when both its caller and its delegate match,
+                // so the same caller registering the same delegate again adds nothing.
+                if (!eoList.Exists(e => Object.Equals(e.Caller, myParms.ObjectToCall) && Object.Equals(e.CallerDelegate, myParms.EventDelegate)))
                 {
                     eoList.Add(myEO);
                 }
