@@ -48,7 +48,16 @@ namespace SelreVel.Core.API.Instruments {
 
         // To keep Resharper from complaining...
         public override int GetHashCode() {
-            return base.GetHashCode();
+            unchecked {
+                int hash = 17;
+                hash = hash * 31 + Low;
+                hash = hash * 31 + Open;
+                hash = hash * 31 + High;
+                hash = hash * 31 + Close;
+                hash = hash * 31 + Ticks.GetHashCode();
+                hash = hash * 31 + Time;
+                return hash;
+            }
         }
 
         public int Low {

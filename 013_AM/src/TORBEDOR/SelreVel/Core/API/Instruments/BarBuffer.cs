@@ -44,10 +44,10 @@ namespace TORBEDOR.SelreVel.Core.API.Instruments {
                 && Time == other.Time;
         }
         /// <summary>
-        /// The hash comes from object identity, not from the compared fields.
+        /// The hash comes from the compared fields.
         /// </summary>
         public override int GetHashCode() {
-            return base.GetHashCode();
+            unchecked { return ((((Low * 31 + Open) * 31 + High) * 31 + Close) * 31 + Ticks) * 31 + Time; }
         }
 
         #region Accessor functions
