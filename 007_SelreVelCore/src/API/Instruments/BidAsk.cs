@@ -50,7 +50,7 @@ namespace SelreVel.Core.API.Instruments {
 
         // To keep Resharper from complaining...
         public override int GetHashCode() {
-            return base.GetHashCode();
+            unchecked { return ((Delta * 31 + Size.GetHashCode()) * 31 + TOD) * 31 + Best.GetHashCode(); }
         }
 
         public int Delta { get; internal set; }

@@ -50,10 +50,10 @@ namespace TORBEDOR.SelreVel.Core.API.Instruments {
                   && TOD == other.TOD;
         }
         /// <summary>
-        /// The hash is identity-based and not derived from the compared fields.
+        /// The hash is derived from the compared fields.
         /// </summary>
         public override int GetHashCode() {
-            return base.GetHashCode();
+            unchecked { return ((Delta * 31 + Size) * 31 + TOD) * 31 + Best.GetHashCode(); }
         }
     }
 }
