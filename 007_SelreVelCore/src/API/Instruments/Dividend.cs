@@ -31,7 +31,12 @@ namespace SelreVel.Core.API.Instruments {
 
         // To keep Resharper from complaining...
         public override int GetHashCode() {
-            return base.GetHashCode();
+            unchecked {
+                int hash = cents;
+                hash = hash * 31 + doc;
+                hash = hash * 31 + yield.GetHashCode();
+                return hash;
+            }
         }
 
         public int Cents {

@@ -30,10 +30,10 @@ namespace TORBEDOR.SelreVel.Core.API.Instruments {
                 && Yield == other.Yield;
         }
         /// <summary>
-        /// The hash comes from object identity, not from the compared values.
+        /// The hash comes from the compared values.
         /// </summary>
         public override int GetHashCode() {
-            return base.GetHashCode();
+            unchecked { return (Cents * 31 + Doc) * 31 + Yield.GetHashCode(); }
         }
         public int Cents {
             get { return cents; }
