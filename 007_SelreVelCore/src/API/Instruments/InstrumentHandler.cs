@@ -213,7 +213,8 @@ namespace SelreVel.Core.API.Instruments
                 BaseInst baseInst = (BaseInst)parms;
 
                 baseInst.AddInstHandler(this);
-                watchedInstruments[baseInst.Id] = baseInst;
+                lock (watchedInstruments)
+                    watchedInstruments[baseInst.Id] = baseInst;
 
                 InstEventArgs instArgs = new InstEventArgs(baseInst, baseInst.State, "");
 
@@ -265,7 +266,7 @@ namespace SelreVel.Core.API.Instruments
                 } 
                 else
                 {
-                    isQMacroBackStyleSymbol = symbol.IndexOf('.', i) > 0;  //there must be another dot
+                    isQMacroBackStyleSymbol = i > 0 && symbol.IndexOf('.', i) > 0;  //there must be another dot
                 }
 
                 if (isQMacroBackStyleSymbol)
@@ -278,7 +279,7 @@ namespace SelreVel.Core.API.Instruments
                         break;
                 }
 
-                if (k >= symbol.Length - 1)
+                if (k == 0 || k >= symbol.Length - 1)
                     return false;
 
                 return symbol.IndexOf('@', k) > 0;  //there must be another @
@@ -564,7 +565,8 @@ namespace SelreVel.Core.API.Instruments
                     baseInst.RemoveInstHandler(this);
                     idToBitFields.Remove(baseInst.Id);
                     instToInstFields.Remove(baseInst);
-                    watchedInstruments.Remove(baseInst.Id);
+                    lock (watchedInstruments)
+                        watchedInstruments.Remove(baseInst.Id);
 
                     baseInst.RemoveInstFieldWatcher(this);
                 }
@@ -616,16 +618,19 @@ namespace SelreVel.Core.API.Instruments
             {
                 // watchedInstruments and instToInstFields are separate sets: one holds found
                 // instruments, the other watched fields, so both are walked.
-                foreach (KeyValuePair<int, BaseInst> keyValue in watchedInstruments)
+                lock (watchedInstruments)
                 {
-                    BaseInst baseInst = keyValue.Value;
-                    baseInst.RemoveInstHandler(this);
+                    foreach (KeyValuePair<int, BaseInst> keyValue in watchedInstruments)
+                    {
+                        BaseInst baseInst = keyValue.Value;
+                        baseInst.RemoveInstHandler(this);
 
-                    if (log.IsDebugEnabled)
-                        log.Debug("Removed InstHandler:" + baseInst);
+                        if (log.IsDebugEnabled)
+                            log.Debug("Removed InstHandler:" + baseInst);
+                    }
+
+                    watchedInstruments.Clear();
                 }
-
-                watchedInstruments.Clear();
 
                 foreach (KeyValuePair<BaseInst, IQuoteField[]> keyValue in instToInstFields)
                 {
