@@ -77,9 +77,15 @@ namespace SelreVel.Core.API.Instruments
         /// </summary>
         public override int GetHashCode()
         {
-            // Uses the reference hash, so equal packets can have different hash codes and do not
-            // match as keys in a hash-based collection.
-            return base.GetHashCode();
+            // Combines price, size and time of day, so equal packets have equal hash codes.
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + Delta;
+                hash = hash * 31 + Size;
+                hash = hash * 31 + TOD;
+                return hash;
+            }
         }
 
         #endregion public methods
