@@ -169,9 +169,11 @@ namespace SelreVel.Core.API.Instruments
         /// </summary>
         public override int GetHashCode()
         {
-            // Reference hash, which disagrees with value-based Equals; hash-keyed lookups only
-            // succeed with the same instance.
-            return base.GetHashCode();
+            // Value hash over the same fields that Equals compares.
+            unchecked
+            {
+                return (openTime * 397) ^ (closeTime * 31) ^ tz;
+            }
         }
 
         #endregion public methods
@@ -205,11 +207,14 @@ namespace SelreVel.Core.API.Instruments
                 closeTime = reader.ReadElementContentAsInt();
 
                 tz = reader.ReadElementContentAsInt();
+
+                // Consumes the wrapper end element.
+                reader.ReadEndElement();
             }
             catch
             {
                 // Any read failure gives zeros and no exception. The reader may be left partway
-                // into the element, and the wrapper end element is not consumed even on success.
+                // into the element.
                 openTime = 0;
                 closeTime = 0;
                 tz = 0;
