@@ -70,8 +70,8 @@ namespace SelreVel.Core.API.Instruments
         /// </summary>
         private List<IInstrument> instrumentArray;
         /// <summary>
-        /// Null until the first handler is added. SendEvent, PresumeRealTime and ToString all
-        /// enumerate or count it without a null check.
+        /// Null until the first handler is added. SendEvent, PresumeRealTime and ToString treat
+        /// null as no handlers.
         /// </summary>
         private List<InstrumentHandlerI> instrumentHandlers;
 
@@ -120,7 +120,7 @@ namespace SelreVel.Core.API.Instruments
         {
             if (specifiedHandler == null)
             {
-                foreach (InstrumentHandlerI instHandler in this.instrumentHandlers)
+                foreach (InstrumentHandlerI instHandler in this.instrumentHandlers ?? new List<InstrumentHandlerI>())
                 {
                     coreMain.CoreDQ.Enqueue(instHandler.QMacroChangedDelegate, this, args);
                 }
@@ -179,8 +179,7 @@ namespace SelreVel.Core.API.Instruments
                 this.foundState,
                 this, msg);
 
-            // Sends to every handler and throws if none were ever added, because
-            // instrumentHandlers is still null.
+            // Sends to every handler; nothing is sent if none were ever added.
             SendEvent(args, null);
         }
 
@@ -309,8 +308,8 @@ namespace SelreVel.Core.API.Instruments
         {
             get
             {
-                // Throws NullReferenceException if no handler was ever added.
-                foreach (InstrumentHandlerI instHandler in this.instrumentHandlers)
+                // Returns false if no handler was ever added.
+                foreach (InstrumentHandlerI instHandler in this.instrumentHandlers ?? new List<InstrumentHandlerI>())
                 {
                     if (instHandler.PresumeRealTime())
                     {
@@ -373,10 +372,9 @@ namespace SelreVel.Core.API.Instruments
         /// <returns></returns>
         public override String ToString()
         {
-            // Throws NullReferenceException if no handler was ever added, because
-            // instrumentHandlers is null.
+            // Reports zero handlers if no handler was ever added.
             StringBuilder sb = new StringBuilder("QMacro " + this.id + ", sym:" + this.symbol + ", state:" + this.foundState + 
-                ", numInstHandlers:" + this.instrumentHandlers.Count + ", numInsts:" + this.instrumentArray.Count);
+                ", numInstHandlers:" + (this.instrumentHandlers == null ? 0 : this.instrumentHandlers.Count) + ", numInsts:" + this.instrumentArray.Count);
 
             return sb.ToString();
         }
@@ -518,8 +516,7 @@ namespace SelreVel.Core.API.Instruments
             }
 
             // Building the string is skipped unless debug logging is on. qMacro.ToString is
-            // reached from here, so a macro with no handlers throws while the event is being
-            // constructed.
+            // reached from here.
             if (log.IsDebugEnabled)
             {
                 log.Debug(ToString());
