@@ -304,6 +304,12 @@ namespace SelreVel.Core.API.Instruments
                     return false;
                 }
 
+                // Width 0 means time and sales: the row goes out as a tick instead of a packed bar.
+                if (barWidthNum == 0)
+                {
+                    return UpdateTicks(inst, scale, new List<DateTime> { time }, tscDescriptors, new List<List<PriceWithBate>> { values });
+                }
+
                 ApplyBarsDataRqst.PackedBar bar = BuildPackedBar(
                     time
                     , scale
@@ -317,7 +323,7 @@ namespace SelreVel.Core.API.Instruments
                     return false;
                 }
 
-                // barWidthNum comes from CheckValues, so it is 1440, the intraday width, or 0
+                // barWidthNum comes from CheckValues, so it is 1440 or the intraday width
                 // here.
                 bInst.SendApplyBarsRqstSingle(bar, barWidthNum);
                 return true;
