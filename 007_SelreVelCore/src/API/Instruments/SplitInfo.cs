@@ -48,7 +48,12 @@ namespace SelreVel.Core.API.Instruments {
 
         // To keep Resharper from complaining...
         public override int GetHashCode() {
-            return base.GetHashCode();
+            unchecked {
+                int hash = ratio1.GetHashCode();
+                hash = hash * 31 + ratio2.GetHashCode();
+                hash = hash * 31 + date.GetHashCode();
+                return hash;
+            }
         }
 
         public float Ratio1 {
