@@ -52,8 +52,8 @@ namespace SelreVel.Core.API.Instruments
         }
 
         /// <summary>
-        /// Equality compares all five fields, but GetHashCode stays reference-based, so equal legs
-        /// can hash differently in dictionaries and sets.
+        /// Equality compares all five fields, and GetHashCode combines the same fields, so equal legs
+        /// hash alike in dictionaries and sets.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -68,7 +68,16 @@ namespace SelreVel.Core.API.Instruments
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + uinum;
+                hash = hash * 31 + strike;
+                hash = hash * 31 + expire;
+                hash = hash * 31 + count;
+                hash = hash * 31 + flags;
+                return hash;
+            }
         }
 
 
