@@ -155,7 +155,7 @@ namespace SelreVel.Core.API.Main
         /// </summary>
         private static void BuildInvariantStrings()
         {
-            // Looks up resources named after the AGError type, in the user's interface culture.
+            // Looks up resources named after the AGError type, in the invariant culture.
             ResourceManager rm = new ResourceManager(typeof(AGError));
             try
             {
@@ -165,7 +165,7 @@ namespace SelreVel.Core.API.Main
 
                     // The resource key is the enum member's name, so renaming a member breaks its
                     // lookup until the resource entry is renamed too.
-                    String str = rm.GetString(ecd.ToString(), UberMgr.Instance.UICultureInfo);
+                    String str = rm.GetString(ecd.ToString(), System.Globalization.CultureInfo.InvariantCulture);
                     // A missing resource entry is logged and the member name is used, so
                     // InvariantString is never null after this step.
                     if (str == null)
@@ -194,8 +194,8 @@ namespace SelreVel.Core.API.Main
             ResourceManager rm = new ResourceManager(typeof(AGError));
             foreach (AGError agError in allErrors)
             {
-                // Reads the same key and culture as BuildInvariantStrings, falling back to the
-                // member name when the entry is missing.
+                // Reads the same key as BuildInvariantStrings in the user's interface culture,
+                // falling back to the member name when the entry is missing.
                 String localizedStr = rm.GetString(agError.errorCode.ToString(), UberMgr.Instance.UICultureInfo);
                 if (localizedStr == null)
                 {
