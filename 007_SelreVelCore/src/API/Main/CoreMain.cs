@@ -143,9 +143,9 @@ namespace SelreVel.Core.API.Main
             clientDataHandler = new ClientDataHandler(this);
             fileSystem = FileSystemManager.CreateServerFileSystem(clientDataHandler);
 
-            // userDir is empty here, so userPersonalDir becomes a path that starts at the
-            // separator and ends with the documents directory name, e.g. "\Contoso Charts".
-            string userDir = "";
+            // userDir is the user's documents folder, so userPersonalDir becomes that folder
+            // followed by the documents directory name.
+            string userDir = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
             userPersonalDir = userDir + System.IO.Path.DirectorySeparatorChar + ASPEN_DOC_DIR;
 
             // With no queue passed in, a new queue is created whose thread is named
