@@ -138,12 +138,11 @@ namespace SelreVel.Core.API.News {
     }
     
     /// <summary>
-    /// BeginInvoke does not wait, so handlers run later on the dispatcher thread. The this argument
-    /// is passed as the delegate's first argument and parms as the rest, so parms must not hold the
-    /// sender again.
+    /// BeginInvoke does not wait, so handlers run later on the dispatcher thread. The entries of
+    /// parms are passed as the delegate's arguments, so parms must hold the sender first.
     /// </summary>
     private void InvokeControlDelegate(Delegate theDelegate, object[] parms) {
-      this.objectToNotify.Dispatcher.BeginInvoke(DispatcherPriority.Normal, theDelegate, this, (object[]) parms);
+      this.objectToNotify.Dispatcher.BeginInvoke(theDelegate, DispatcherPriority.Normal, parms);
     }
 
     /* -------- Implementations -------------------*/
@@ -330,7 +329,7 @@ namespace SelreVel.Core.API.News {
      * is set to a max size, but we don't want an index out of bounds exception
      */
     private void RequestNextHistorical() {
-      historicalFinalBatchIndex += maxBatchSize - 1;
+      historicalFinalBatchIndex = historicalCurrentResponseIndex + maxBatchSize - 1;
       if (historicalFinalBatchIndex >= historicalStoryIDs.Length) {
         historicalFinalBatchIndex = historicalStoryIDs.Length - 1;
       }
