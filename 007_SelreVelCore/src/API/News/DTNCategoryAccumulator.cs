@@ -38,7 +38,7 @@ namespace SelreVel.Core.API.News {
         if (firstMessage) {
           firstMessage = false;
           expectedMessages = resp.TotalEntries;
-          return false;
+          return expectedMessages == 0;
         }
         NewsCategory existing = null;
         // Rows that repeat a code add their name as another shortcut. The first row's name becomes
@@ -53,8 +53,7 @@ namespace SelreVel.Core.API.News {
                                               new List<String>());
           categories.Add(cat.Code, cat);
         }
-        // Finishes when the counted rows match TotalEntries. If TotalEntries is 0 this is never
-        // true, because the count reaches 1 at the first row.
+        // Finishes when the counted rows match TotalEntries.
         return ++currentMessage == expectedMessages;
       }
       catch (Exception ex) {
