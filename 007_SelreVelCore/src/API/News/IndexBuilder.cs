@@ -131,9 +131,8 @@ namespace SelreVel.Core.API.News {
         }
         Array.Copy(compressedData, 0, compressedAttributeBytes, compressedIndex, compressedData.Length);
         compressedIndex += compressedData.Length;
-        // The switch to the index buffer happens one byte short of the attribute size, so the last
-        // segment has to end exactly there, not at the full size.
-        if (compressedIndex == compressedAttributeSize - 1) {
+        // The switch to the index buffer happens once the attribute buffer is exactly full.
+        if (compressedIndex == compressedAttributeSize) {
           addToIndex = true;
           compressedIndex = 0;
         }
