@@ -90,15 +90,14 @@ namespace SelreVel.Core.API.News
             }
             foreach (MenuToCategory cat in categories)
             {
-                // Menu keys are stored lower-cased but compared here as given, so a mixed-case
-                // duplicate of an existing key is not caught.
-                if (cat.Menu.Equals(category.MenuString))
+                // Menu keys are stored lower-cased, so they are compared here lower-cased too.
+                if (cat.Menu.Equals(category.MenuString.ToLower()))
                 {
                     return false;
                 }
                 foreach (string shortcut in category.Shortcuts)
                 {
-                    if (cat.Menu.Equals(shortcut))
+                    if (cat.Menu.Equals(shortcut.ToLower()))
                     {
                         return false;
                     }
