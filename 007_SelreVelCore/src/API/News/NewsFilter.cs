@@ -183,9 +183,9 @@ namespace SelreVel.Core.API.News
             /// </summary>
             private enum NodeType
             {
-                AND,
-                ANDNOT,
                 OR,
+                ANDNOT,
+                AND,
                 LITERAL
             }
 
@@ -380,9 +380,9 @@ namespace SelreVel.Core.API.News
                     else if (!inQuote && isOp(chr) && depth == 0)
                     {
                         NodeType nodeType = CharToNodeType(chr);
-                        // Strict < keeps the first operator of the lowest-precedence type, so
-                        // "a,b,c" splits as a OR (b,c), nesting to the right.
-                        if (nodeType < type)
+                        // <= keeps the last operator of the lowest-precedence type, so
+                        // "a,b,c" splits as (a,b) OR c, nesting to the left.
+                        if (nodeType <= type)
                         {
                             type = nodeType;
                             pivotPoint = i;
