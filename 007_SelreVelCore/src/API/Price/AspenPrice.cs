@@ -498,14 +498,14 @@ namespace SelreVel.Core.API.Price
             isGap = false;
             whole = feedPrice;
             sign = 1;
-            if (feedPrice < 0)
+            if (doubleVal < 0)
             {
                 sign = -1;
                 whole *= -1;
             }
             denominator1 = scale.Denominator1;
             denominator2 = scale.Denominator2;
-            double numerator = doubleVal - (int)doubleVal;
+            double numerator = Math.Abs(doubleVal - (int)doubleVal);
             numerator1 = (int)(denominator1 * numerator);
             // Second numerator takes what the first truncation left. Example: 0.3 with
             // denominators 4 and 2 gives numerator1 1, then 2*(1.2-1), truncated to 0.
@@ -612,14 +612,14 @@ namespace SelreVel.Core.API.Price
                 if (!doubleValCalculated)
                 {
                     doubleVal = whole;
-                    if (scale.Denominator1 != 0)
+                    if (denominator1 != 0)
                     {
-                        doubleVal += (double)numerator1 / (double)scale.Denominator1;
-                        if (scale.Denominator2 != 0)
+                        doubleVal += (double)numerator1 / (double)denominator1;
+                        if (denominator2 != 0)
                         {
                             // numerator2 counts units of 1/(Denominator1*Denominator2). Example: 3
                             // 1/4 plus 1/2 of a quarter gives 3.25 + 1/8 = 3.375.
-                            doubleVal += (double)numerator2 / (double)(scale.Denominator1 * scale.Denominator2);
+                            doubleVal += (double)numerator2 / (double)(denominator1 * denominator2);
                         }
                     }
                     doubleVal *= sign;
@@ -815,7 +815,7 @@ namespace SelreVel.Core.API.Price
 
         public override object ToPrimitiveObject()
         {
-            if (IsGap)
+            if (IsGap || feedPrice == -2147483639)
             {
                 return 0;
             }
