@@ -467,6 +467,7 @@ namespace SelreVel.Core.API.Price
 				string strScale = reader.ReadElementContentAsString();
 				// Case-sensitive parse of the enum name written by WriteXml.
 				myScale = (InstEnums.ScaleFactors) Enum.Parse(typeof(InstEnums.ScaleFactors), strScale, false);
+				reader.ReadEndElement();
 			}
 			catch
 			{
