@@ -94,7 +94,7 @@ namespace SelreVel.Core.API.TSC
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return bwType.GetHashCode();
 		}
 
 

@@ -50,8 +50,8 @@ namespace AM.SelreVel.Core.API.TSC
 		#region Overriding {
 
 		/// <summary>
-		/// Equality depends only on the bar width type, not on names or range, while GetHashCode is
-		/// by reference.
+		/// Equality depends only on the bar width type, not on names or range, and so does
+		/// GetHashCode.
 		/// </summary>
 		public override bool Equals (object obj)
 		{
@@ -64,7 +64,7 @@ namespace AM.SelreVel.Core.API.TSC
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode ();
+			return bwType.GetHashCode ();
 		}
 
 		public override string ToString()
