@@ -442,7 +442,11 @@ namespace SelreVel.Core.API.TSC
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			if (barWidthType == BarWidthType.POINT_AND_FIGURE || barWidthType == BarWidthType.RENKO || barWidthType == BarWidthType.KAGI || barWidthType == BarWidthType.LINEBREAK)
+			{
+				return ((((int)barWidthType * 31) + (int)pfMethod) * 31 + pfBoxSize.GetHashCode()) * 31 + pfReversal;
+			}
+			return ((int)barWidthType * 31) + barWidth;
 		}
 		/// <summary>
 		/// Prints out the values of this BarWidthValue
@@ -757,6 +761,7 @@ namespace SelreVel.Core.API.TSC
 				{
 					openPercent = reader.ReadElementContentAsInt();
 				}
+				reader.ReadEndElement();
 			}
 			catch
 			{
@@ -783,7 +788,7 @@ namespace SelreVel.Core.API.TSC
 			writer.WriteElementString("BarWidth", barWidth.ToString());
 			writer.WriteElementString("BarWidthType", barWidthType.ToString());
 			writer.WriteElementString("PFMethod", pfMethod.ToString());
-			writer.WriteElementString("PFBoxSize", pfBoxSize.ToString());
+			writer.WriteElementString("PFBoxSize", XmlConvert.ToString(pfBoxSize));
 			writer.WriteElementString("PFReversal", pfReversal.ToString());
 			if (barWidthType == BarWidthType.RENKO)
 			{
