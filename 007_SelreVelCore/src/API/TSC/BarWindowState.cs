@@ -100,7 +100,13 @@ namespace SelreVel.Core.API.TSC
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode(); 
+			unchecked
+			{
+				int hash = refBarTime.GetHashCode();
+				hash = hash * 31 + barsBack;
+				hash = hash * 31 + barsForward;
+				return hash;
+			}
 		}
 		/// <summary>
 		/// Prints object state
