@@ -231,7 +231,7 @@ namespace SelreVel.Core.API.TSC
 		private void printSeriesUpdate(SeriesUpdateCollection suColl, int indx)
 		{
 			bool found = false;
-			StringBuilder sb = new StringBuilder(eventType.ToString() + " " + timeArray[indx].ToString());
+			StringBuilder sb = new StringBuilder(eventType.ToString() + " " + (indx >= 0 && indx < timeArray.Count ? timeArray[indx].ToString() : ""));
 			foreach (SeriesUpdate su in suColl.Values)
 			{
 				// A series is skipped when it has no value at this index. The line is logged only
