@@ -327,12 +327,19 @@ namespace SelreVel.Core.API.TSC
 
             // WriteXml always emits a UserSession element, left empty when there is no session. A
             // non empty element means a session was saved.
+            reader.MoveToContent();
             if ( !reader.IsEmptyElement )
             {
                // The placeholder time is overwritten by the nested ReadXml.
                userSession = new OpenCloseTime( 0, 0, 0 );
                ( ( IXmlSerializable )userSession ).ReadXml( reader );
             }
+            else
+            {
+               reader.Read();
+            }
+
+            reader.ReadEndElement();
          }
          catch
          {
