@@ -248,14 +248,19 @@ namespace SelreVel.Core.API.TSC
       {
          get
          {
-            // Takes the smallest non negative bar across all series. Negative values from a
-            // series, such as -1, are skipped. With no qualifying series the result is
-            // int.MinValue.
+            // Takes the smallest non negative bar across all series. A series reporting -1
+            // makes the result -1; other negative values are skipped. With no qualifying
+            // series the result is int.MinValue.
             int curBar = int.MaxValue;
 
             foreach ( SeriesUpdate seriesUpdateNode in seriesUpdates.Values )
             {
                int nodeBar = seriesUpdateNode.CurBar;
+
+               if ( nodeBar == -1 )
+               {
+                  return ( -1 );
+               }
 
                if ( nodeBar >= 0 && nodeBar < curBar )
                {
