@@ -25,6 +25,11 @@ namespace SelreVel.Core.API.TSC
             {
                int nodeBar = instUpdate.CurBar;
 
+               if ( nodeBar == -1 )
+               {
+                  return ( -1 );
+               }
+
                if ( nodeBar >= 0 && nodeBar < curBar )
                {
                   curBar = nodeBar;
