@@ -59,7 +59,7 @@ namespace SelreVel.Core.API.TSC
 
 		public override int GetHashCode()
 		{
- 			return base.GetHashCode();
+ 			return pfMethod.GetHashCode();
 		}
 		/// <summary>
 		/// Gets the localized string of the <code>DisplayName</code> 
