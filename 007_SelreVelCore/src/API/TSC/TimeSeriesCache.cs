@@ -808,9 +808,8 @@ namespace SelreVel.Core.API.TSC
 		{
 			if (log.IsDebugEnabled)
 				log.Debug("RefreshData called");
-			// A refresh goes on the core queue rather than OwnQueue, so it may run alongside bar
-			// work if the two queues differ.
-			coreMain.CoreDQ.Enqueue(RefreshDelegate, this, null);
+			// A refresh goes on OwnQueue, so it runs in order with the other bar work.
+			OwnQueue.Enqueue(RefreshDelegate, this, null);
 		}
 
 		private DQDelegate RefreshDelegate;
