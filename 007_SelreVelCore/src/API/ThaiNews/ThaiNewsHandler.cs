@@ -99,7 +99,7 @@ namespace SelreVel.Core.API.ThaiNews
 
         private void InvokeControlDelegate(Delegate theDelegate, System.Object[] parms)
         {
-            objectToNotify.Dispatcher.BeginInvoke(DispatcherPriority.Normal, theDelegate, this, parms);
+            objectToNotify.Dispatcher.BeginInvoke(theDelegate, DispatcherPriority.Normal, parms);
         }
 
         private void OnNewsNotice(IAspenDisposable sender, System.Object parms)
