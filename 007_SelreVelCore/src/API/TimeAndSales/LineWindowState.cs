@@ -110,8 +110,7 @@ namespace SelreVel.Core.API.TimeAndSales
          }
          else
          {
-            // Equals compares fields, but GetHashCode is by reference, so equal instances can hash
-            // differently.
+            // Equals compares fields, and GetHashCode uses the same fields.
             return (this.RefBarTime == that.RefBarTime &&
                this.LinesForward == that.LinesForward &&
                this.LinesBack == that.LinesBack &&
@@ -120,7 +119,14 @@ namespace SelreVel.Core.API.TimeAndSales
       }
       public override int GetHashCode()
       {
-         return base.GetHashCode();
+         unchecked
+         {
+            int hash = RefBarTime.GetHashCode();
+            hash = hash * 31 + LinesForward;
+            hash = hash * 31 + LinesBack;
+            hash = hash * 31 + MaxTicksPerLine;
+            return hash;
+         }
       }
       #endregion Object Overrides
    }
