@@ -422,9 +422,11 @@ namespace SelreVel.Core.API.TimeServices
             else
             {
                 AspenTimeZoneInfo compareObject = (AspenTimeZoneInfo)obj;
-                // Equality compares only StdName, while GetHashCode uses the zone number, so equal
-                // zones with different numbers hash differently.
-                return this.StdName.Equals(compareObject.StdName);
+                // Equality compares the zone number, StdName and Name, so equal zones share the
+                // zone number that GetHashCode uses.
+                return this.aspenTimeZone == compareObject.aspenTimeZone
+                    && this.StdName.Equals(compareObject.StdName)
+                    && this.Name.Equals(compareObject.Name);
             }
         }
 

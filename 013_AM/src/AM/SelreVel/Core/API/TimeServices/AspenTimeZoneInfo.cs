@@ -386,8 +386,11 @@ namespace AM.SelreVel.Core.API.TimeServices
             if (obj == null) return false;
             if (this.GetType() != obj.GetType()) return false;
             AspenTimeZoneInfo other = (AspenTimeZoneInfo)obj;
-            // Equality compares StdName only, while GetHashCode uses the zone number.
-            return this.StdName.Equals(other.StdName);
+            // Equality compares the zone number, StdName and Name, so equal zones share the
+            // zone number that GetHashCode uses.
+            return this.aspenTimeZone == other.aspenTimeZone
+                && this.StdName.Equals(other.StdName)
+                && this.Name.Equals(other.Name);
         }
 
         public override int GetHashCode()
