@@ -243,9 +243,8 @@ namespace SelreVel.Core.API.Util
 		/// that it is -NaN. </returns>
 		public static bool IsNotANumber(long number)
 		{
-			// Everything below MIN_NUM counts except the NoNumLong marker, so NoNumLong returns
-			// false even though it is negative.
-			return (number < MIN_NUM && number != long.MaxValue && number != NoNumLong);
+			// Everything below MIN_NUM counts, and the NoNumLong marker returns true as well.
+			return ((number < MIN_NUM && number != long.MaxValue) || number == NoNumLong);
 		}
 		
 		/// <summary>
