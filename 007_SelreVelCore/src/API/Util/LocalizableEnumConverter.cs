@@ -33,9 +33,9 @@ namespace SelreVel.Core.API.Util
 				string text2 = resourceManager.GetString(text);
 				if (text2 != null)
 				{
-					// Add throws if two enum values have the same ToString, such as aliased
-					// members.
-					this.dictionary.Add(text, text2);
+					// Two enum values can have the same ToString, such as aliased members,
+					// so the entry is set rather than added.
+					this.dictionary[text] = text2;
 				}
 			}
 			resourceManager.ReleaseAllResources();
