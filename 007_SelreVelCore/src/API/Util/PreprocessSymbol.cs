@@ -291,6 +291,9 @@ namespace SelreVel.Core.API.Util
 			string workSym = symbolIn;
 			string retSym = symbolIn;
 
+			if( symbolIn.Length == 0 )
+				return symbolIn;
+
 			// A quoted symbol is unwrapped before parsing and wrapped again on return, so callers
 			// get back the same format they passed in.
 			if( symbolIn[0] == '\"' && symbolIn.Length > 2 )
@@ -305,6 +308,8 @@ namespace SelreVel.Core.API.Util
 				workSym = BEQSymbolToAspen( workSym, false );
 				if( isQuoted )
 					retSym = "\"" + workSym + "\"";
+				else
+					retSym = workSym;
 			}
 
 			// Macros ('$') and prospectus commands are left as they are
