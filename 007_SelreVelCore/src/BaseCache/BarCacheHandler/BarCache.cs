@@ -263,6 +263,10 @@ namespace SelreVel.Core.BaseCache.BarCacheHandler
                         }
                     }
                 }
+                else if (fullCache[curStart].Time < startTime)
+                {
+                    curStart++;
+                }
 
                 var curEnd = fullCache.IndexClosestToDate(endTime);
                 // IndexClosestToDate returns 0 both for a match at the first bar and for a time
@@ -375,11 +379,11 @@ namespace SelreVel.Core.BaseCache.BarCacheHandler
                     // we want to return only bars that are within range [startIndex, endIndex]
                     if (this[startIndex].Time < startingTime)
                     {
-                        // When both indexes land on the same bar before the start, the end moves
-                        // too so the next bar is still considered.
+                        // When both indexes land on the same bar before the start, no bar lies
+                        // within the range.
                         if (endIndex == startIndex)
                         {
-                            endIndex += 1;
+                            return null;
                         }
                         startIndex += 1;
                     }
