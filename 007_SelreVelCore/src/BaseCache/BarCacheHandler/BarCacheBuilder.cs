@@ -1491,11 +1491,11 @@ namespace SelreVel.Core.BaseCache.BarCacheHandler
         private BarCacheEventArgs BuildOneMinuteBar(InstrumentType instType,
             TimeAndSalesTick tick, InstEnums.TradeRules trule, BarCacheEventArgs barCacheEventArgs)
         {
-            // Only ticks that the trade rules accept feed the one-minute cache. The tick time is
-            // used as the bar key exactly as given.
+            // Only ticks that the trade rules accept feed the one-minute cache. The tick time,
+            // truncated to its minute, is used as the bar key.
             if (oneMinuteCache != null && InstEnums.TRuleBate(tick.Bate, trule))
             {
-                DateTime time = tick.Time;
+                DateTime time = AspenDate.TruncateToMinute(tick.Time);
                 PlainBar curBar = (PlainBar)OneMinuteCache.BarExactlyOnDate(time);
                 double size = Double.NaN;
                 if (!InstEnums.IsNotANumber(tick.Size))
