@@ -158,7 +158,7 @@ namespace SelreVel.Core.BaseCache.BarCacheHandler
                     if (!hadConflation)
                     {
                         // if not reaching conflation interval then push out the old conflation and assign new to be conflated
-                        SendBarCacheUpdate(i, newConflatedBars[i]);
+                        SendBarCacheUpdate(i, m_barConflates != null ? m_barConflates[i] : null);
                         // removed it from push list since we don't want to push out the previous conflation (not matter it is empty or not)
                         newConflatedBars[i] = null;  
                     }
