@@ -277,8 +277,16 @@ namespace SelreVel.Core.BaseCache.BarCacheHandler
                     }
                 }
             }
+            if (reverse && isFinal)        // Data Path Option 'Reverse Order'
+            {
+                for (int ii = curMinTicks.Count - 1; ii >= 0; ii--)
+                {
+                    this.batchBarCache.AddBar(curMinTicks[ii]);
+                }
+                this.curMinTicks.Clear();
+            }
             // Ticks left in curMinTicks survive Reset. They are added when the next group starts
-            // in a later batch, or they are dropped by Clear.
+            // in a later batch or when a final batch ends, or they are dropped by Clear.
             Reset();
         }
 
