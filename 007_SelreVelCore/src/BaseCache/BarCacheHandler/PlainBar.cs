@@ -156,10 +156,10 @@ namespace SelreVel.Core.BaseCache.BarCacheHandler
         internal override BaseBar AddAdjustmentFactory(int adjustment)
         {
             PlainBar clone = new PlainBar(this.Time);
-            clone.open = this.open + adjustment;
-            clone.high = this.high + adjustment;
-            clone.low = this.low + adjustment;
-            clone.close = this.close + adjustment;
+            clone.open = this.open == Int32.MinValue ? Int32.MinValue : this.open + adjustment;
+            clone.high = this.high == Int32.MinValue ? Int32.MinValue : this.high + adjustment;
+            clone.low = this.low == Int32.MinValue ? Int32.MinValue : this.low + adjustment;
+            clone.close = this.close == Int32.MinValue ? Int32.MinValue : this.close + adjustment;
             clone.ticksOrVol = ticksOrVol;
             clone.openInt = openInt;
             clone.buyVol = buyVol;

@@ -495,15 +495,15 @@ namespace AM.SelreVel.Core.BaseCache.BarCacheHandler
 
         /// <summary>
         /// Shifts only the price fields by the adjustment. Volume and open interest are copied
-        /// unchanged, and so is an Int32.MinValue price, which gets shifted too.
+        /// unchanged, and so is an Int32.MinValue price, which stays unset.
         /// </summary>
         internal override BaseBar AddAdjustmentFactory(int adjustment)
         {
             PlainBar bar = new PlainBar(Time);
-            bar.open = open + adjustment;
-            bar.high = high + adjustment;
-            bar.low = low + adjustment;
-            bar.close = close + adjustment;
+            bar.open = open == Int32.MinValue ? Int32.MinValue : open + adjustment;
+            bar.high = high == Int32.MinValue ? Int32.MinValue : high + adjustment;
+            bar.low = low == Int32.MinValue ? Int32.MinValue : low + adjustment;
+            bar.close = close == Int32.MinValue ? Int32.MinValue : close + adjustment;
             bar.ticksOrVol = ticksOrVol;
             bar.openInt = openInt;
 
