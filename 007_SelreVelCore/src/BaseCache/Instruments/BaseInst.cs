@@ -390,8 +390,7 @@ namespace SelreVel.Core.BaseCache.Instruments
             tradeDateFieldUpdate[0] = new InstFieldUpdate(InstField.TRADE_DATE, updateField);
             BitArray tradeDateFieldUpdateBits = InstField.buildBitArray(tradeDateFieldUpdate);
 
-            // Only the first watcher whose fields include TRADE_DATE is notified. The return exits
-            // the whole loop, so later watchers get nothing from this call.
+            // Every watcher whose fields include TRADE_DATE is notified.
             lock (instFieldWatchers)
             {
                 foreach (IInstrumentWatcher watcher in instFieldWatchers)
@@ -413,7 +412,7 @@ namespace SelreVel.Core.BaseCache.Instruments
                                     coreMain.CoreDQ.Enqueue(watcher.InstrumentChangedDelegate, this, new InstEventArgs(this, this.State, tradeDateFieldUpdate, String.Empty));
                                 else
                                     watcher.OwnQueue.Enqueue(watcher.InstrumentChangedDelegate, this, new InstEventArgs(this, this.State, tradeDateFieldUpdate, String.Empty));
-                                return;
+                                continue;
                             }
                         }
                     }
@@ -1714,16 +1713,15 @@ namespace SelreVel.Core.BaseCache.Instruments
 
         internal bool isDisableHistorical(PrimitiveBarWidth barWidth)
         {
-            // PERM_CHART_ENABLE_ALL is 0, and (x & 0) == 0 always holds, so this returns false for
-            // every permission value. Width checks below are never reached through this method.
-            if (checkChartPermission(PERM_CHART_ENABLE_ALL))
+            // PERM_CHART_ENABLE_ALL is 0, so no disable bit set means every width is permitted.
+            if (this.historicalChartPermission == PERM_CHART_ENABLE_ALL)
                 return false;
 
             if (barWidth == PrimitiveBarWidth.DAILY)
                 return checkChartPermission(PERM_CHART_DISABLE_DAILY);
-            else if (barWidth == PrimitiveBarWidth.INTRADAY || barWidth == PrimitiveBarWidth.ONE_MINUTE || barWidth == PrimitiveBarWidth.TIME_AND_SALES)
+            else if (barWidth == PrimitiveBarWidth.INTRADAY || barWidth == PrimitiveBarWidth.ONE_MINUTE || barWidth == PrimitiveBarWidth.TIME_AND_SALES || barWidth == PrimitiveBarWidth.ZERO_MINUTE)
                 return checkChartPermission(PERM_CHART_DISABLE_INTRADAY);
-            // ZERO_MINUTE, and any value past DAILY, counts as disabled here.
+            // Any value past DAILY counts as disabled here.
             return true;
 
         }
