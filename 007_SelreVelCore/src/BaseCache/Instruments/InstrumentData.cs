@@ -618,7 +618,7 @@ namespace SelreVel.Core.BaseCache.Instruments
         /// <summary>
         /// Returns the value <code>NoNum</code> if either, the Bid or Ask
         /// are <emp>not</emp> set. Otherwise it computes it as:<BR>
-        /// <code>Bid + (Ask/2)</code>
+        /// <code>(Bid + Ask)/2</code>
         /// </summary>
         public int MidBidAsk
 
@@ -631,7 +631,7 @@ namespace SelreVel.Core.BaseCache.Instruments
                 }
                 else
                 {
-                    return this.Bid + Ask / 2;
+                    return (int)(((long)this.Bid + Ask) / 2);
                 }
             }
         }
