@@ -85,7 +85,7 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy
     {
       get
       {
-        return (Open2 == InstrumentData.NoNum && Close << 16 == InstrumentData.NoNum << 16) ? InstrumentData.NoNumLong : BytePacker.unpack2ByteNum(myRawData, BID5_SIZE_OFFSET);
+        return (Open2 == InstrumentData.NoNum && Close << 16 == InstrumentData.NoNum << 16) ? InstrumentData.NoNumLong : BytePacker.unpack4ByteNum(myRawData, BID5_SIZE_OFFSET);
       }
     }
 
@@ -103,7 +103,7 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy
     {
       get
       {
-        return (Close >> 16 == InstrumentData.NoNum >> 16 && Close2 == InstrumentData.NoNum) ? InstrumentData.NoNumLong : BytePacker.unpack2ByteNum(myRawData, ASK5_SIZE_OFFSET);
+        return (Close >> 16 == InstrumentData.NoNum >> 16 && Close2 == InstrumentData.NoNum) ? InstrumentData.NoNumLong : BytePacker.unpack4ByteNum(myRawData, ASK5_SIZE_OFFSET);
       }
     }
 

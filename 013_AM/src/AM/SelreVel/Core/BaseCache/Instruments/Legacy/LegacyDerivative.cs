@@ -95,8 +95,8 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
             {
                 if (Open2 == InstEnums.NoNum && Close == InstEnums.NoNum && Close2 == InstEnums.NoNum)
                     return 0;
-                // Only 2 of the 4 bytes set aside for the size are read.
-                return BytePacker.unpack2ByteNum(myRawData, BID5_SIZE_OFFSET);
+                // All 4 bytes set aside for the size are read.
+                return BytePacker.unpack4ByteNum(myRawData, BID5_SIZE_OFFSET);
             }
         }
         public override int Ask5Price
@@ -114,7 +114,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
             {
                 if (Open2 == InstEnums.NoNum && Close == InstEnums.NoNum && Close2 == InstEnums.NoNum)
                     return 0;
-                return BytePacker.unpack2ByteNum(myRawData, ASK5_SIZE_OFFSET);
+                return BytePacker.unpack4ByteNum(myRawData, ASK5_SIZE_OFFSET);
             }
         }
 
