@@ -1569,8 +1569,8 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy
                     lock (tmpBuf)
                     {
                         inst.copyTicksTo(inst.TickCnt, tmpBuf, fill);
-                        for (int inx = 0; inx < inst.TickCnt; ++inx) inst.copyTick(fill + inx, inx);
-                        inst.copyTicksFrom(tmpBuf, inst.TickCnt, fill);
+                        for (int inx = inst.TickCnt - 1; inx >= 0; --inx) inst.copyTick(inx, fill + inx);
+                        inst.copyTicksFrom(tmpBuf, 0, fill);
                     }
                 }
             }
@@ -1858,7 +1858,7 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy
                 var ext = BytePacker.unpack2ByteNum(myRawData, TRADE_FLAGS_OFFSET);
                 return (ext & 0x8000) == 0x8000 ? ext & MAX_BID_ASK_DELTA : 0;
             }
-            set => BytePacker.pack2ByteNum(myRawData, TRADE_FLAGS_OFFSET, value & MAX_BID_ASK_DELTA);
+            set => BytePacker.pack2ByteNum(myRawData, TRADE_FLAGS_OFFSET, (value & MAX_BID_ASK_DELTA) | 0x8000);
         }
 
         public override InstEnums.TradeRules TradeRules
@@ -2976,6 +2976,8 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy
                 xlists |= 0x0200;
             else
                 xlists &= ~0x0200;
+
+            flushXlistsField();
         }
 
         public override bool Low52Alert
@@ -2996,6 +2998,8 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy
                 xlists |= 0x0400;
             else
                 xlists &= ~0x0400;
+
+            flushXlistsField();
         }
 
         public override bool InBasket
