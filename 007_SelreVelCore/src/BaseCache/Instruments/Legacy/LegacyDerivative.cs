@@ -187,9 +187,9 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy
         initDeriv();
         return (pmonths_flds >> 12 & 3);
       }
-      // The setter overwrites the whole packed word, clearing the months, multiplier and scale
-      // bits.
-      set { BytePacker.pack4ByteNum(myRawData, PMONTHS_FLDS_OFFSET, value << 12); }
+      // The setter replaces bits 12-13 of the packed word, keeping the months, multiplier and
+      // scale bits.
+      set { BytePacker.pack4ByteNum(myRawData, PMONTHS_FLDS_OFFSET, (BytePacker.unpack4ByteNum(myRawData, PMONTHS_FLDS_OFFSET) & ~0x3000) | (value << 12)); }
     }
 
     public override int Multiplier

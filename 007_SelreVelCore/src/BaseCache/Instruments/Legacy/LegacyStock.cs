@@ -172,9 +172,9 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy
             }
             set
             {
-                // The whole word is written, so its lower 14 bits (dividend type, market center,
-                // bid tick indicator) become zero.
-                BytePacker.pack2ByteNum(myRawData, DIV_TYPE_OFFSET, (value << 14));
+                // The whole word is written, keeping its lower 14 bits (dividend type, market
+                // center, bid tick indicator).
+                BytePacker.pack2ByteNum(myRawData, DIV_TYPE_OFFSET, (BytePacker.unpack2ByteNum(myRawData, DIV_TYPE_OFFSET) & 0x3FFF) | (value << 14));
             }
         }
 
@@ -335,6 +335,7 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy
                 // 0x05 becomes 123405, and with 0xFE (-2) it becomes 123398. VWAPScale must use
                 // the same test.
                 if (avgPrice != NoNum
+                    && UberMgr.Instance.CoreMain.ConInfo.ConnectedServerVersion != null
                     && UberMgr.Instance.CoreMain.ConInfo.ConnectedServerVersion.Use4DigitVWAP()
                     && (!this.IsExtensionSymbol))//update vwap by scale for new daily summary format
                 {
@@ -358,7 +359,8 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy
         {
             get
             {
-                if (!(UberMgr.Instance.CoreMain.ConInfo.ConnectedServerVersion.Use4DigitVWAP())
+                if (UberMgr.Instance.CoreMain.ConInfo.ConnectedServerVersion == null
+                    || !(UberMgr.Instance.CoreMain.ConInfo.ConnectedServerVersion.Use4DigitVWAP())
                     || (this.IsExtensionSymbol))
                 {
                     return this.Scale;
