@@ -656,11 +656,11 @@ namespace SelreVel.Core.BaseCache.Instruments
         }
 
         /// <summary>
-        /// A fixed nonzero count is returned even though getTick only ever produces empty ticks.
+        /// No ticks are reported, matching a tick buffer length of zero; getTick only ever produces empty ticks.
         /// </summary>
         public override int TickCnt
         {
-            get { return 12; }
+            get { return 0; }
             set { }
         }
 
