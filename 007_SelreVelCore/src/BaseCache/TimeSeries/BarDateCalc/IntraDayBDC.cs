@@ -249,6 +249,11 @@ namespace SelreVel.Core.BaseCache.TimeSeries.BarDateCalc
                 startIdx++;
             }
 
+            if (nextDate.DayOfWeek == DayOfWeek.Sunday)
+            {
+                return timeArray.Count - startIdx;
+            }
+
             int endIdx = timeArray.BinarySearch(nextDate, DOWComparer);
             if (endIdx < 0)
             {
@@ -341,10 +346,10 @@ namespace SelreVel.Core.BaseCache.TimeSeries.BarDateCalc
             int timeIndex = this.timeArray.BinarySearch(time, DOWComparer);
             if (timeIndex < 0)
             {
-                timeIndex = ~timeIndex;
+                timeIndex = ~timeIndex - 1;
             }
 
-            if (timeIndex == 0 && time < this.timeArray[0])
+            if (timeIndex < 0)
             {
                 timeIndex = this.timeArray.Count - 1;
             }
@@ -414,13 +419,22 @@ namespace SelreVel.Core.BaseCache.TimeSeries.BarDateCalc
                 int startIdx = this.FindIndex(ref startDate);
                 int endIdx = this.FindIndex(ref endDate);
 
-                // Within one week and with no wrap past Saturday, the count is just the difference
-                // of template indexes. Otherwise: the rest of the start day, plus whole days
+                // Within one week and with no wrap past Saturday, the count is the difference
+                // of template indexes less the bars of holidays between. Otherwise: the rest of the start day, plus whole days
                 // between, plus the end day up to and including the end bar.
                 if ((endDate.Ticks - startDate.Ticks) < 7 * TimeSpan.TicksPerDay
                     && ((int)endDate.DayOfWeek >= (int)startDate.DayOfWeek))
                 {
-                    return (endIdx - startIdx) * mult;
+                    int count = endIdx - startIdx;
+                    for (DateTime d = startDate.Date.AddDays(1); d < endDate.Date; d = d.AddDays(1))
+                    {
+                        if (IsHoliday(d))
+                        {
+                            count -= this.BarsPerDay(d.DayOfWeek);
+                        }
+                    }
+
+                    return count * mult;
                 }
 
                 int sum = this.BarsLeftInDay(startIdx) + this.BarsBeforeInDay(endIdx);
@@ -503,7 +517,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries.BarDateCalc
                     curDate = newDate;
 
                     // Steps landing on a holiday move the date but do not use up the offset.
-                    if (!IsHoliday(newDate))
+                    if (!IsHoliday(refTime.AddTicks(delta)))
                     {
                         offset--;
                     }
