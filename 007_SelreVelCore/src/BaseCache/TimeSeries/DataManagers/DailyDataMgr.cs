@@ -303,7 +303,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers
                 }
 
                 // fill to max
-                while (doubleVals.Count < maxTimeIndx)
+                while (doubleVals.Count <= maxTimeIndx)
                 {
                     doubleVals.Add(double.NaN);
                 }
