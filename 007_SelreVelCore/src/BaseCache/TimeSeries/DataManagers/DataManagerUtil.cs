@@ -149,7 +149,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers {
                 else {
                     /* The assumption here is that if this is not a derivative then an oi of - is always used */
                     /* for sides and + is used for aggressors */
-                    if(instType.Type == InstrumentType.BATCH && newBar.TicksOrVol < 0) {
+                    if(instType.Type == InstrumentType.BATCH && barOpenInterest < 0) {
                         price_volumeoi = barOpenInterest; /* Overwrite if less then 0 for sides */
                     } 
                     else {
@@ -565,12 +565,13 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers {
 
                     // The trade value is volume times doublePrice, truncated to int and added to
                     // the held value. For example, 0 plus 10 at 2.5 gives 25.
-                    price = price + (int)(volume * doublePrice);
+                    double tradeValue = price + Math.Truncate(volume * doublePrice);
                     // The cap scales with the price. With maxVolume 1000 and doublePrice 2.5,
-                    // values above 2500 become 2500.
-                    if (price > maxVolume * doublePrice) {
-                        price = (int)(maxVolume * doublePrice);
+                    // values above 2500 become 2500. No value goes past int.MaxValue.
+                    if (tradeValue > maxVolume * doublePrice) {
+                        tradeValue = maxVolume * doublePrice;
                     }
+                    price = (int)Math.Min(tradeValue, int.MaxValue);
                     trade_value1 = price;
                 }
 
