@@ -129,7 +129,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers {
       DateTime maxTime = tsc.timeMgr.TimeArray[maxTimeIndx];
       DateTimePair dtPair;
       // End one second after the last mapped bar so its final minute falls inside the range.
-      if (dtValues.TryGetValue(maxTime, out dtPair))
+      if (dtValues.TryGetValue(maxTime, out dtPair) && dtPair != null)
         maxTime = dtPair.EndDate.AddSeconds(1);
       else
         maxTime = maxTime.AddMinutes(barInterval);
@@ -197,7 +197,8 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers {
           DateTimePair dtPairValue = null;
           if (usePriceChache == false) {
             DateTime currTime = tsc.timeMgr.TimeArray[timeIndx];
-            dtValues.TryGetValue(currTime, out dtPairValue);
+            if (dtValues.TryGetValue(currTime, out dtPairValue) && dtPairValue != null)
+              dtPairValue = new DateTimePair(dtPairValue.StartDate, dtPairValue.EndDate, dtPairValue.RecheckVocv);
           }
           if (series.Descriptor == TSCDescriptor.DOT_TICK) {
             if (usePriceChache) { // The bar cache is empty
@@ -205,8 +206,8 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers {
             } else if (dtPairValue == null) {
               multiPriceList.Add(MultiPrice.Gap);
             } else {
-              // Clamp the range to the cache span. This changes the shared pair in dtValues, so
-              // series handled later see the clamped range.
+              // Clamp the range to the cache span. This changes a copy of the pair, so series
+              // handled later still see the full range.
               if (dtPairValue.StartDate < inst.ZeroMinuteCache.OldestBar.Time)
                 dtPairValue.StartDate = inst.ZeroMinuteCache.OldestBar.Time;
               if (dtPairValue.EndDate > inst.ZeroMinuteCache.NewestBar.Time)
@@ -462,10 +463,10 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers {
         newPrices.Add(price);
         return true;
       }
-      int barIndex = newPrices.IndexOf(price);
+      int barIndex = newPrices.BinarySearch(price);
       if (barIndex < 0) {
-        // IndexOf returns -1 when the price is missing, so ~barIndex is 0 and the price goes to
-        // the front.
+        // BinarySearch returns the complement of the insertion point when the price is missing,
+        // so ~barIndex keeps the prices in ascending order.
         barIndex = ~barIndex;
         newPrices.Insert(barIndex, price);
         return true;
