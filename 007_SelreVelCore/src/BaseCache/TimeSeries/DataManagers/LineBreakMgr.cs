@@ -248,10 +248,10 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers
 
             if (bar.Dir == Direction.UP)
             {
-                if (curAmt > bar.Close)
+                if (curAmt > bar.HighBox)
                 {
                     DateTime newTime = SetTickTime(tick, bar);
-                    bar = new PriceUnitBar(newTime, curAmt, bar.Close, Direction.UP, bar.Close, curAmt);
+                    bar = new PriceUnitBar(newTime, curAmt, bar.HighBox, Direction.UP, bar.HighBox, curAmt);
                     return ChangedVals.NEW_BAR_ADDED;
                 }
                 else if (curAmt < reversal)
@@ -263,10 +263,10 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers
             }
             else
             {
-                if (curAmt < bar.Close)
+                if (curAmt < bar.LowBox)
                 {
                     DateTime newTime = SetTickTime(tick, bar);
-                    bar = new PriceUnitBar(newTime, bar.Close, curAmt, Direction.DOWN, bar.Close, curAmt);
+                    bar = new PriceUnitBar(newTime, bar.LowBox, curAmt, Direction.DOWN, bar.LowBox, curAmt);
                     return ChangedVals.NEW_BAR_ADDED;
                 }
                 else if (curAmt > reversal)
