@@ -114,8 +114,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers
                 lastLowBox = bar.LowBox - openAmt;
             }
 
-            // The high side triggers at exactly the limit (>=), but the low side needs a strict
-            // move past it (<).
+            // Both sides trigger at exactly the limit (>= on the high side, <= on the low side).
             if (close >= lastHighBox)
             {
                 DateTime newDate = curBar.Time;
@@ -136,7 +135,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers
                 return ChangedVals.NEW_BAR_ADDED;
             }
 
-            if (close < lastLowBox)
+            if (close <= lastLowBox)
             {
                 DateTime newDate = curBar.Time;
 
@@ -263,7 +262,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers
                 return ChangedVals.NEW_BAR_ADDED;
             }
 
-            if (curTick.Price < lastLowBox)
+            if (curTick.Price <= lastLowBox)
             {
                 DateTime newDate = SetTickTime(curTick, bar);
 
