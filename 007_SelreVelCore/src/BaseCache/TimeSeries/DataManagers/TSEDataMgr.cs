@@ -384,7 +384,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers
                                 if (oneMinBar.Time >= nextBarWidthTime)
                                     break;
                                 else if ((oneMinBar.Time >= barWidthTime) &&
-                                         (oneMinBar.Time > accState.EndCombineBarTime))
+                                         (resetPrevBar || (oneMinBar.Time > accState.EndCombineBarTime)))
                                 {
                                     tmpActualBuyVolume += oneMinBar.ActualBuyVolume;
                                     tmpActualSellVolume += oneMinBar.ActualSellVolume;
