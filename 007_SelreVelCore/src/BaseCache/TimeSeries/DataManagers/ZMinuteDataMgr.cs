@@ -384,7 +384,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers
                                     }
 
                                     double multiplier = inst.InstData.GetMultDoubleValue();
-                                    double tickVal = new AspenPrice(curTick.Price, AspenScale.scaleFactory(inst.InstData.Scale)).DoubleValue * multiplier;
+                                    double tickVal = new AspenPrice(curBarTick.Price, AspenScale.scaleFactory(inst.InstData.Scale)).DoubleValue * multiplier;
                                     bool haveFirstPrice;
 
                                     computedPrice = DataManagerUtil.MergeTSTick(curBarTick, tickVol, computedPrice, tickVal, series.Descriptor, out haveFirstPrice, (int)barVolume);
@@ -563,7 +563,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries.DataManagers
                                     long tickVol = curBarTick.Size;
 
                                     double multiplier = inst.InstData.GetMultDoubleValue();
-                                    double tickVal = new AspenPrice(curTick.Price, AspenScale.scaleFactory(inst.InstData.Scale)).DoubleValue * multiplier;
+                                    double tickVal = new AspenPrice(curBarTick.Price, AspenScale.scaleFactory(inst.InstData.Scale)).DoubleValue * multiplier;
                                     bool haveFirstPrice;
 
                                     computedPrice = DataManagerUtil.MergeTSTick(curBarTick, tickVol, computedPrice, tickVal, series.Descriptor, out haveFirstPrice, (int)barVolume);
