@@ -620,6 +620,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries
             if ( toRemove > 0)
                 {
                 timeMgr.TimeArray.RemoveRange(0, toRemove);
+                timeMgr.ClearRefBarCache();
                 foreach ( BaseInst openInst in instToSeries.Keys )
                     {
                     foreach(TSCSeries series in this.instToSeries[openInst])

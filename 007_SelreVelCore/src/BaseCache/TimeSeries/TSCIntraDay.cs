@@ -845,6 +845,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries
             if (removeCnt > 0)
             {
                 timeMgr.TimeArray.RemoveRange(0, removeCnt);
+                timeMgr.ClearRefBarCache();
 
                 foreach (BaseInst inst in instToSeries.Keys)
                 {
