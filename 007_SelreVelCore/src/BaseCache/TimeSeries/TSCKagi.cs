@@ -136,7 +136,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries
       }
       // Forward bars matter only when the window is anchored to a fixed time; a window ending at
       // the current time has nothing ahead to fetch.
-      if ((this.BarWindow.RefBarTime != DateTime.MaxValue && this.BarWindow.BarsForward > this.barsForwardFound ? (barsForward ? 1 : 0) : 0) != 0)
+      if ((this.BarWindow.RefBarTime != DateTime.MaxValue && this.BarWindow.BarsForward > this.barsForwardFound ? (barsForward ? 1 : 0) : 0) != 0 && this.barsForwardMultiplier < MAX_BARS_BACK_MULTIPLIER)
       {
         this.barsForwardMultiplier *= 2;
         flag1 = true;

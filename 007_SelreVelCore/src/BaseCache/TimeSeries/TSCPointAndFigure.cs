@@ -160,7 +160,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries
 			bool btTooFew = BarWindow.BarsBack > barsBackFound && btRequest && barsBackMultiplier < MAX_BARS_BACK_MULTIPLIER;
 			// Forward bars matter only when the window is anchored to a fixed time;
 			// DateTime.MaxValue means the window ends at now, so there is nothing ahead to fetch.
-			bool bfTooFew = BarWindow.RefBarTime != DateTime.MaxValue && BarWindow.BarsForward > barsForwardFound && bfRequest;
+			bool bfTooFew = BarWindow.RefBarTime != DateTime.MaxValue && BarWindow.BarsForward > barsForwardFound && bfRequest && barsForwardMultiplier < MAX_BARS_BACK_MULTIPLIER;
 
 			bool reRequest = false;
 			if (btTooFew)
