@@ -205,8 +205,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries
             oldBarsForwardFound = barsForwardFound;
 
             bool reRequestNeeded = false;
-            // Only the back side is bounded by MAX_BARS_BACK_MULTIPLIER. The forward side has no
-            // multiplier cap and relies only on the growth check.
+            // Both sides are bounded by MAX_BARS_BACK_MULTIPLIER as well as the growth check.
             if ((BarWindow.BarsBack > barsBackFound) && previousCountBalksBack && (barsBackMultiplier < MAX_BARS_BACK_MULTIPLIER))
             {
                 barsBackMultiplier *= 2;
@@ -214,7 +213,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries
             }
             // A RefBarTime of DateTime.MaxValue means the window is anchored at the newest data,
             // so there is nothing forward to fetch.
-            if ((BarWindow.RefBarTime != DateTime.MaxValue && BarWindow.BarsForward > barsForwardFound) && previousCountBalksForward)
+            if ((BarWindow.RefBarTime != DateTime.MaxValue && BarWindow.BarsForward > barsForwardFound) && previousCountBalksForward && (barsForwardMultiplier < MAX_BARS_BACK_MULTIPLIER))
             {
                 barsForwardMultiplier *= 2;
                 reRequestNeeded = true;
