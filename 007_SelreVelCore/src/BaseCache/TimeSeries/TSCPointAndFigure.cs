@@ -771,7 +771,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries
 						// We don't need to worry about specific request ids here, as they're all in this object 
 						if (eventArgs.RequestID == 0)
 						{
-							RebuildData();
+							HandleDataResponse();
 						}
                         break;
 					}
