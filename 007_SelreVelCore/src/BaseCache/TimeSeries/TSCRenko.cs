@@ -180,7 +180,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries {
 			// Forward data is only re-requested when the window is anchored to a fixed time.
 			// DateTime.MaxValue means the newest bar is the reference, and nothing can exist after
 			// it.
-			if ((BarWindow.RefBarTime != DateTime.MaxValue) && (BarWindow.BarsForward > this.barsForwardFound) && (foreImproved)) {
+			if ((BarWindow.RefBarTime != DateTime.MaxValue) && (BarWindow.BarsForward > this.barsForwardFound) && (foreImproved) && (this.barsForwardMultiplier < MAX_BARS_BACK_MULTIPLIER)) {
 				// we need more forward / same time when we started out
 				this.barsForwardMultiplier *= 2;
 				dataRequired = true;
@@ -510,12 +510,15 @@ namespace SelreVel.Core.BaseCache.TimeSeries {
 			bool postChange = false;
 			bool relevantChange = true;
 			// A single tick can produce several changes in sequence, so AddTick is called
-			// repeatedly until it reports NONE. An ERROR or NONE on any pass returns with no
+			// repeatedly until it reports NONE. An ERROR on any pass returns with no
 			// event.
 			do {
 				changedVals = renkoMgr.AddTick(ref pub, tick, BarWidth.PFMethod, feedPrice, reversalAmount, cutoffAmount);
-				if (changedVals == RenkoMgr.ChangedVals.ERROR || changedVals == RenkoMgr.ChangedVals.NONE) {
+				if (changedVals == RenkoMgr.ChangedVals.ERROR) {
 					return null;
+				}
+				if (changedVals == RenkoMgr.ChangedVals.NONE) {
+					break;
 				}
 				if (changedVals == RenkoMgr.ChangedVals.NEW_BAR_ADDED) {
 					this.lastBarSet[instIndex] = pub;
@@ -661,7 +664,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries {
 							// round and is handled through REQUEST_SATISFIED. Only unsolicited
 							// replacements rebuild the data here.
 							if (bcea.RequestID == 0) {
-								this.RebuildData();
+								this.HandleDataResponse();
 							}
 							break;
 						}
