@@ -162,9 +162,9 @@ namespace SelreVel.Core.BaseCache.TimeSeries.TimeManagers
 
                     while (idx < vocvQ.Length) {
                         // it is advanced while the next slot still starts at or before the session
-                        // open. The slot that contains the open is counted once, then the walk
-                        // moves on.
-                        while (it.UtcDateTime <= ((VOCV)vocvQ[idx]).Open) {
+                        // open. Every slot from the one that contains the open up to the close is
+                        // counted once, then the walk moves on.
+                        while (it.UtcDateTime < ((VOCV)vocvQ[idx]).Close) {
                             DateTimeOffset nextIt = incrementDate(it, barWidthVal);
 
                             if (nextIt.UtcDateTime <= ((VOCV)vocvQ[idx]).Open) {
