@@ -43,6 +43,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries.TimeManagers
             if (remove > 0)
             {
                 timeArray.RemoveRange(0, remove);
+                ClearRefBarCache();
             }
 
             midpt = RefBarIndex;
@@ -117,9 +118,8 @@ namespace SelreVel.Core.BaseCache.TimeSeries.TimeManagers
             barSet = null;
         }
         /// <summary>
-        /// Takes up to barbacks of the newest distinct times from each set and merges them. Stops
-        /// adding from a set once the array passes barbacks, and clears barSet, so this can run
-        /// only once.
+        /// Takes up to barbacks of the newest distinct times from each set and merges them, and
+        /// clears barSet, so this can run only once.
         /// </summary>
         private void BuildAllTimes(int barbacks)
         {
@@ -135,10 +135,6 @@ namespace SelreVel.Core.BaseCache.TimeSeries.TimeManagers
                         if (!timeArray.Contains(beneathBarSet[i]))
                         {
                             timeArray.Add(beneathBarSet[i]);
-                            if (timeArray.Count > barbacks)
-                            {
-                                break;
-                            }
                         }
                     }
                 }
