@@ -120,6 +120,8 @@ namespace SelreVel.Core.BaseCache.TimeSeries.TimeManagers
                             firstTickLeftover = accumVol - TargetBarVolume;
                             prevBar = prevBarCandTime;
                             prevBarCandTime = DateTime.MaxValue;
+                            if (firstTickLeftover > 0)
+                                currIndx--;
                         }
                     } else {
                         // Goes to next day, force new tick no matter what.  Need to
