@@ -63,8 +63,8 @@ namespace SelreVel.Core.Msg.asapClientRqst {
 				return BytePacker.unpackString(Bytes, SYMBOL_OFFSET);
 			}
 			set {
-				// The last argument is EXCHANGE_OFFSET (19), not SYMBOL_LEN (20).
-				BytePacker.writeString(Bytes, value, SYMBOL_OFFSET, EXCHANGE_OFFSET);
+				// The last argument is the symbol field length, SYMBOL_LEN (20).
+				BytePacker.writeString(Bytes, value, SYMBOL_OFFSET, SYMBOL_LEN);
 			}
 		}
 
