@@ -29,8 +29,8 @@ namespace SelreVel.Core.Msg.asapNotice
 
         internal AlertNotice(byte[] msg) : base(msg) 
         {
-            // Short messages, or messages whose first text byte is DISPLAY_NOTICE, carry no text.
-            if (Bytes.Length <= TEXT_OFFSET || Bytes[TEXT_OFFSET] == DISPLAY_NOTICE)
+            // Short messages carry no text.
+            if (Bytes.Length <= TEXT_OFFSET)
             {
                 text = String.Empty;
                 return;
