@@ -44,8 +44,8 @@ namespace SelreVel.Core.Msg.asapServerResp
         {
             get
             {
-                // This offset does not skip the name's null terminator.
-                return BytePacker.unpackString(this.Bytes, NAME_OFFSET+this.Name.Length);
+                // This offset skips the name's null terminator.
+                return BytePacker.unpackString(this.Bytes, NAME_OFFSET+this.Name.Length+1);
             }
         }
 
