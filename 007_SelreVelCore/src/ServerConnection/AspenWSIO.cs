@@ -252,7 +252,17 @@ namespace SelreVel.Core.ServerConnection
                         return;
                 }
                 
-                WebServiceRqst wsRqst = new WebServiceRqst(msgBytes, sessionID, sequenceNumber);
+                byte[] payload = msgBytes;
+                if (byteCount == 0)
+                {
+                    payload = null;
+                }
+                else if (msgBytes != null && msgBytes.Length > byteCount)
+                {
+                    payload = new byte[byteCount];
+                    Array.Copy(msgBytes, payload, byteCount);
+                }
+                WebServiceRqst wsRqst = new WebServiceRqst(payload, sessionID, sequenceNumber);
 				
 				String sreq = wsRqst.DataString;
                 if (sreq == null) 
