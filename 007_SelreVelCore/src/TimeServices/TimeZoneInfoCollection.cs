@@ -248,9 +248,10 @@ namespace SelreVel.Core.TimeServices
         private void SetLocalTZArrayZero()
         {
             TimeZoneInfo localInfo = TimeZoneInfo.Local;
-            // The local base offset is converted to minutes, e.g. UTC-5:30 gives -330. The sign is
-            // then dropped, so +330 and -330 both compare as 330.
+            // The local base offset is converted to minutes, e.g. UTC-5:30 gives -330. The signed
+            // value is kept for the comparison, so +330 and -330 are distinct.
             int localUTCTwosComplement = localInfo.BaseUtcOffset.Hours*60+localInfo.BaseUtcOffset.Minutes;
+            int localUTCOffsetMinutes = localUTCTwosComplement;
             if (localUTCTwosComplement < 0)
             {
                 // Flip sign back to positive...
@@ -264,7 +265,7 @@ namespace SelreVel.Core.TimeServices
                 AspenTimeZoneInfo atzi = aspenTimeZoneSet[i];
                 // Both the offset and whether daylight time is observed must agree. A same-offset
                 // zone with a different daylight setting is skipped.
-                if (localUTCTwosComplement == atzi.BaseUtcOffset
+                if (localUTCOffsetMinutes == atzi.BaseUtcOffset
                     && localInfo.SupportsDaylightSavingTime == atzi.ObservesDaylightTime)
 			    {
                     aspenTimeZoneSet[0] = new AspenTimeZoneInfo(atzi.AspenTimeZone,
