@@ -195,10 +195,10 @@ namespace SelreVel.Core.Util
                     {
                         // The index is found in the substring from 1, so the increment maps it
                         // back to the full symbol and points at the underscore itself; the suffix
-                        // then includes the underscore.
+                        // then includes the underscore, while the month is read after it.
                         idx = symbol.Substring(1).IndexOf('_');
                         if (idx >= 0)
-                            idx++;
+                            idx += isExtension ? 1 : 2;
                         else if (symbol.Length > 2)
                         {
                             idx = 0;
