@@ -1060,8 +1060,8 @@ namespace ELNODOR.ChartAdapter {
                 } else if ((rqst is GetStudyRequest)) {
                     GetStudyRequest cmds = (GetStudyRequest)rqst;
 
-                    // If the study does not exist, data is null and the AddStudy branch throws
-                    // when it reads data.Lines.
+                    // If the study does not exist, data is null and the AddStudy branch adds the
+                    // study without lines.
                     StudyData data = (StudyData)GetStudy(cmds.ChartID, cmds.StudyID);
                     // A non-negative PanelIndex means the study is copied onto that panel with
                     // auto-period parameters, and nothing is sent back. A negative PanelIndex
@@ -1080,7 +1080,7 @@ namespace ELNODOR.ChartAdapter {
                             ((StudyParameters)addRequest.Params).AutoPeriod = true;
                         }
 
-                        addRequest.Lines = data.Lines as List<StudyLineFullUpdate>;
+                        addRequest.Lines = data != null ? data.Lines as List<StudyLineFullUpdate> : null;
 
                         addRequest.LayerIndex = cmds.LayerIndex;
                         addRequest.PanelIndex = cmds.PanelIndex;
