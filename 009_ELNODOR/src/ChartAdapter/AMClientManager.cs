@@ -79,8 +79,12 @@ namespace ELNODOR.ChartAdapter
         {
             AMClient client;
             if (!_clients.TryGetValue (id, out client)) {
-                client = new AMClient (id);
-                _clients.Add (id, client);
+                lock (_clients) {
+                    if (!_clients.TryGetValue (id, out client)) {
+                        client = new AMClient (id);
+                        _clients.Add (id, client);
+                    }
+                }
             }
             return client;
         }
