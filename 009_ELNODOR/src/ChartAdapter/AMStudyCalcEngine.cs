@@ -256,6 +256,8 @@ namespace ELNODOR.ChartAdapter
                     {
                         expression.StudyGroups[k].Calculate(expressionCache);
                     }
+
+                    expressionCache.Release();
                 }
                 else // Single tick chart, DailyChart
                 {
