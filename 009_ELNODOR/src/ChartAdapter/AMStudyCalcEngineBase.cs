@@ -156,11 +156,11 @@ namespace ELNODOR.ChartAdapter
                 }
                 else
                 {
-                    // An empty cache only receives times, leaving the value series shorter than
-                    // TimeSeries.
+                    // An empty cache receives each time with NaN in every value series, keeping
+                    // them aligned with TimeSeries.
                     foreach (DateTime dt in addTimeSeriesValues)
                     {
-                        studyCache.TimeSeries.Add(dt);
+                        AddData(studyCache, dt);
                     }
                 }
             }
