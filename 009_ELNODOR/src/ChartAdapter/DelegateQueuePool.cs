@@ -151,16 +151,19 @@ namespace ELNODOR.ChartAdapter
         {
             lock (m_mainBarQueue)
             {
-                while (m_mainBarQueue.Count > 0)
+                for (int n = 0; n < m_mainBarQueue.Count; n++)
                 {
                     if (nextMainBarQueueIdx >= m_mainBarQueue.Count)
                         nextMainBarQueueIdx = 0;
                     if (m_mainBarQueue[nextMainBarQueueIdx].IsReady() == true)
                         return m_mainBarQueue[nextMainBarQueueIdx++];
+                    nextMainBarQueueIdx++;
                 }
-                // Only reached when the list is empty. The pool is rebuilt with the last size and
-                // the bar priority.
+                // Only reached when no queue in the list is ready. The pool is rebuilt with the last
+                // size and the bar priority.
                 internalInitMainBarQueuePool(numMainBarQueue, thPriorityBar);
+                if (m_mainBarQueue.Count == 0)
+                    return null;
                 return m_mainBarQueue[nextMainBarQueueIdx++];
             }
         }
@@ -169,14 +172,17 @@ namespace ELNODOR.ChartAdapter
         {
             lock (m_extraBarQueue)
             {
-                while (m_extraBarQueue.Count > 0)
+                for (int n = 0; n < m_extraBarQueue.Count; n++)
                 {
                     if (nextExtraBarQueueIdx >= m_extraBarQueue.Count)
                         nextExtraBarQueueIdx = 0;
                     if (m_extraBarQueue[nextExtraBarQueueIdx].IsReady() == true)
                         return m_extraBarQueue[nextExtraBarQueueIdx++];
+                    nextExtraBarQueueIdx++;
                 }
                 internalInitExtraBarQueuePool(numExtraBarQueue, thPriorityBar);
+                if (m_extraBarQueue.Count == 0)
+                    return null;
                 return m_extraBarQueue[nextExtraBarQueueIdx++];
             }
         }
