@@ -284,6 +284,14 @@ namespace ELNODOR.MatrixAdapter {
 					foreach (HashChartItem tmp in hcIds) {
 						foreach (ChartItem ci in tmp.ChartIDs) {
 							if (object.ReferenceEquals(mg, ci.StudyGroup)) {
+								if (tmp.Symbols.Count == 0 && data.CData.ContainsKey(ci.ChartID)) {
+									CacheData oldTable;
+									data.CData.TryRemove(ci.ChartID, out oldTable);
+									_chartId2Data.Remove(ci.ChartID);
+									RemoveChartRequest remRqst = new RemoveChartRequest();
+									remRqst.ChartID = ci.ChartID;
+									_chartClient.ProcessAspenChartRequest(remRqst);
+								}
 								if (tmp.Symbols.Count > 0) {
 									Boolean isNewChart = false;
 									// The cache table is always rebuilt, so a re-sent table starts
