@@ -372,11 +372,11 @@ namespace ELNODOR.QuoteAdapter
             {
                 foreach (string symbol in removeSymbols)
                 {
-                    if (instFiedsOfSymbol.ContainsKey(symbol))
+                    if (instFiedsOfSymbol.ContainsKey(symbol) && symbols.Contains(symbol))
                     {
                         List<IQuoteField> fields = instFiedsOfSymbol[symbol];
-                        // This throws if the symbol is still in the field map but is no longer in
-                        // the base symbol collection.
+                        // A symbol that is in the field map but not in the base symbol
+                        // collection is skipped.
                         NotifyAllWatchedFieldsInMTABAndFund(symbols[symbol], fields.ToArray());
                     }
                 }
