@@ -420,9 +420,9 @@ namespace SelreVel.WebServer
 
                     if (direction != null && direction.DirectionArray != null)
                     {
-                        // The capacity assumes chgBar is no greater than the array count; unlike
-                        // the text and data branches, there is no check here.
-                        List<double> directions = new List<double>(direction.DirectionArray.Count - chgBar);
+                        // The capacity is clamped at zero, so when chgBar is past the end of the
+                        // array the line gets an empty direction list.
+                        List<double> directions = new List<double>(Math.Max(0, direction.DirectionArray.Count - chgBar));
                         lineData.Data = directions;
                         for (int jj = chgBar; jj < direction.DirectionArray.Count; jj++)
                         {
