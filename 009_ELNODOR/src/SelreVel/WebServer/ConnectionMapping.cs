@@ -23,16 +23,19 @@ namespace SelreVel.WebServer
 
 		public void Add(T key, string connectionId)
 		{
-			HashSet<string> connections;
-			if (!_connections.TryGetValue(key, out connections))
+			lock (_connections)
 			{
-				connections = new HashSet<string>();
-				_connections.Add(key, connections);
-			}
+				HashSet<string> connections;
+				if (!_connections.TryGetValue(key, out connections))
+				{
+					connections = new HashSet<string>();
+					_connections.Add(key, connections);
+				}
 
-			lock (connections)
-			{
-				connections.Add(connectionId);
+				lock (connections)
+				{
+					connections.Add(connectionId);
+				}
 			}
 		}
 
@@ -42,7 +45,10 @@ namespace SelreVel.WebServer
 			if (_connections.TryGetValue(key, out connections))
 			{
 				// Returns a copy so callers can enumerate while other threads add or remove ids.
-				return connections.ToArray();
+				lock (connections)
+				{
+					return connections.ToArray();
+				}
 			}
 
 			return Enumerable.Empty<string>();
@@ -50,21 +56,24 @@ namespace SelreVel.WebServer
 
 		public void Remove(T key, string connectionId)
 		{
-			HashSet<string> connections;
-			if (!_connections.TryGetValue(key, out connections))
+			lock (_connections)
 			{
-				return;
-			}
+				HashSet<string> connections;
+				if (!_connections.TryGetValue(key, out connections))
+				{
+					return;
+				}
 
-			lock (connections)
-			{
-				connections.Remove(connectionId);
-			}
+				lock (connections)
+				{
+					connections.Remove(connectionId);
+				}
 
-			// An emptied set drops its key, so Count reflects keys with at least one connection.
-			if (connections.Count == 0)
-			{
-				_connections.Remove(key);
+				// An emptied set drops its key, so Count reflects keys with at least one connection.
+				if (connections.Count == 0)
+				{
+					_connections.Remove(key);
+				}
 			}
 		}
 	}
