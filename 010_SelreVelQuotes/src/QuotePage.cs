@@ -431,9 +431,9 @@ namespace SelreVel.Quotes
                         switch (e.State)
                         {
                             case SelreVel.Core.API.Instruments.QMacro.QMacroState.FOUND:
-                                // Ready events for macros not in the pending set are ignored. This
-                                // assumes pendingSymbols is non-null when the event arrives.
-                                if (pendingSymbols.Contains(qmacro.Symbol))
+                                // Ready events for macros not in the pending set are ignored, as
+                                // are those arriving when no set is pending.
+                                if (pendingSymbols != null && pendingSymbols.Contains(qmacro.Symbol))
                                 {
                                     Symbol symbol = pendingSymbols[qmacro.Symbol];
                                     List<IInstrument> insts = new List<IInstrument>(e.SortedInstruments.Count);
