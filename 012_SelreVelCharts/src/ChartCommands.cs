@@ -65,8 +65,8 @@ namespace SelreVel.Charts {
 		}
 
 		/// <summary>
-		/// Static initialisers run in text order, so lookupByID must already exist here even though
-		/// it is declared further down.
+		/// Static initialisers run in text order, before lookupByID's declaration further down, so
+		/// CommandFactory creates the table on first use.
 		/// </summary>
 		public static RibbonCommand AddLayer = CommandFactory("AddLayer");
 		/// <summary>
@@ -176,15 +176,17 @@ namespace SelreVel.Charts {
 
 			CommandParser.AddCommand(key, c);
 
+			if (lookupByID == null)
+				lookupByID = new Dictionary<string, RoutedCommand>();
 			lookupByID.Add(key, c);
 
 			return c;
 		}
 
 		/// <summary>
-		/// This must stay declared and initialised above all the command fields, or CommandFactory
-		/// will call Add on a null dictionary.
+		/// Created by CommandFactory on first use; it carries no initialiser here, since one would
+		/// replace the filled table with an empty one after the command fields run.
 		/// </summary>
-		private static Dictionary<string, RoutedCommand> lookupByID = new Dictionary<string, RoutedCommand>();
+		private static Dictionary<string, RoutedCommand> lookupByID;
 	}
 }
