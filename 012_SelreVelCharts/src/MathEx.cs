@@ -3,15 +3,14 @@ namespace SelreVel.Charts
 	public class MathEx
 	{
 		/// <summary>
-		/// With a non-negative div below 0.5 the upward shift is smaller than div, so not every
-		/// positive n rounds up; the cast to int also truncates toward zero and overflows for large
-		/// quotients.
+		/// Positive n is rounded up to the next multiple of div; for other n the cast to int
+		/// truncates toward zero and overflows for large quotients.
 		/// </summary>
 		public static double Ceiling(double n, double div)
 		{
 			if (n > 0)
 			{
-				n += div - 0.5;
+				return System.Math.Ceiling(n / div) * div;
 			}
 			return ((int)(n / div)) * div;
 		}
@@ -42,7 +41,7 @@ namespace SelreVel.Charts
 		{
 			if (n < 0)
 			{
-				n += 0.5 - div;
+				return System.Math.Floor(n / div) * div;
 			}
 			return ((int)(n / div)) * div;
 		}
