@@ -627,9 +627,10 @@ namespace SelreVel.Charts.Models
             }
             catch (Exception)
             {
+                return null;
                
             }
-           // Any exception is swallowed, and the partly built cache is still returned.
+           // An exception yields null rather than a partly built cache.
            return newCache;
         }
 

@@ -251,6 +251,8 @@ namespace SelreVel.Charts.Models
       if (expression != null && expression.IsValid)
       {
         StudyCache cache = expression.MergeStudyCache(layerCurbar);
+        if (cache == null)
+          return;
         this.Calculate(cache);
         cache.Release();
       }
@@ -262,6 +264,8 @@ namespace SelreVel.Charts.Models
       if (expression != null && expression.IsValid && studies.Contains(study))
       {
         StudyCache cache = expression.MergeStudyCache(layerCurbar);
+        if (cache == null)
+          return;
         cache.FirstStudy = studies[0];
         using (StudyDispose sd = new StudyDispose())
         {
@@ -278,6 +282,8 @@ namespace SelreVel.Charts.Models
       if (expression != null && expression.IsValid && index >= 0 && index < studies.Count)
       {
         StudyCache cache = expression.MergeStudyCache(layerCurbar);
+        if (cache == null)
+          return;
         cache.FirstStudy = studies[0];
         studies[index].Calculate(cache);
         cache.Release();
