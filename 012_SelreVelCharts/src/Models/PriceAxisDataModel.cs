@@ -10,8 +10,8 @@ namespace SelreVel.Charts.Models
     {
 
         /// <summary>
-        /// Defaults here hold for new objects only. The DataContract serializer skips constructors
-        /// and initializers, so members missing from stored data come back as false or zero.
+        /// The DataContract serializer skips constructors and initializers, so SetDefaults gives
+        /// members missing from stored data these same defaults.
         /// </summary>
         private bool autoScale = true;
         [DataMember]
@@ -60,6 +60,15 @@ namespace SelreVel.Charts.Models
         {
             get { return percentBaseIndex; }
             set { percentBaseIndex = value; }
+        }
+
+        [OnDeserializing]
+        void SetDefaults(StreamingContext context)
+        {
+            autoScale = true;
+            center = 1.0D;
+            decibels = 1.0D;
+            scaleIndex = 18;
         }
     }
 }

@@ -8,8 +8,8 @@ using SelreVel.Charts.DataModels;
 namespace SelreVel.Charts.Models
 {
 	/// <summary>
-	/// Serialisable time-axis settings; the field initialisers give the defaults used when a value
-	/// is absent.
+	/// Serialisable time-axis settings; the field initialisers and SetDefaults give the defaults used
+	/// when a value is absent.
 	/// </summary>
 	[DataContract]
 	public class TimeAxisDataModel
@@ -66,6 +66,16 @@ namespace SelreVel.Charts.Models
 
 		public TimeAxisDataModel()
 		{
+		}
+
+		[OnDeserializing]
+		void SetDefaults(StreamingContext context)
+		{
+			alignment = AlignmentX.Right;
+			autoScale = true;
+			barIndex = -1;
+			barPitch = 10;
+			refTime = DateTime.MaxValue;
 		}
 	}
 }
