@@ -516,6 +516,9 @@ namespace SelreVel.Charts.ViewModels
         /// </summary>
         protected override void OnDispose()
         {
+            ThemeManager.CurrentThemeChanged -= themeChangedHandler;
+            UberMgr.Instance.FormulaMgr.GetType().GetEvent("FormulasChanged").RemoveEventHandler(UberMgr.Instance.FormulaMgr, formulasChangedHandler);
+
             if (symbols != null)
                 RemoveSymbols();
             if (expressions != null)
@@ -678,7 +681,7 @@ namespace SelreVel.Charts.ViewModels
                         ts = TimeSpan.FromMinutes(tsc.BarWidth.BarWidth);
                         break;
                     case BarWidthVal.BarWidthType.MONTHLY:
-                        ts = TimeSpan.FromHours(tsc.BarWidth.BarWidth);
+                        ts = DateTime.MinValue.AddMonths(tsc.BarWidth.BarWidth) - DateTime.MinValue;
                         break;
                 }
                 return ts;
@@ -2289,7 +2292,7 @@ namespace SelreVel.Charts.ViewModels
                 {
                     if (e.State == QMacro.QMacroState.FOUND)
                     {
-                        if (pendingSymbols.Contains(qmacro.Symbol))
+                        if (pendingSymbols != null && pendingSymbols.Contains(qmacro.Symbol))
                         {
                             Symbol symbol = pendingSymbols[qmacro.Symbol];
                             List<IInstrument> qinsts = new List<IInstrument>(e.SortedInstruments.Count);
