@@ -323,9 +323,9 @@ namespace SelreVel.Core.API.Instruments
         {
             get
             {
-                // T_FUT_OPT is 0x81, so any code with bit 0x1 set counts as expiring, including FX
-                // (0x3), MORT (0x5) and the other odd base codes.
-                return type != T_JACC_PSEUDO && ((type & T_FUT_OPT) != 0);
+                // True for a future or any code with the option bit; FX (0x3), MORT (0x5) and the
+                // other odd base codes do not expire.
+                return type != T_JACC_PSEUDO && ((type & T_OPT) != 0 || type == T_FUT);
             }
         }
 

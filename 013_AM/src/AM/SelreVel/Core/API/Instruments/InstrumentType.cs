@@ -225,9 +225,9 @@ namespace AM.SelreVel.Core.API.Instruments
         {
             get
             {
-                // True when the code has the option bit or the future bit, e.g. FUT (1), STK_CALL
+                // True when the code has the option bit or is a future, e.g. FUT (1), STK_CALL
                 // (130) or FX_PUT (195).
-                return type != T_JACC_PSEUDO && (type & T_FUT_OPT) != 0;
+                return type != T_JACC_PSEUDO && ((type & T_OPT) != 0 || type == T_FUT);
             }
         }
 
