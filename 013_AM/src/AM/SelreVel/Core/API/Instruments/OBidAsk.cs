@@ -33,12 +33,19 @@ namespace AM.SelreVel.Core.API.Instruments
         }
 
         /// <summary>
-        /// Equals compares by value but the hash is by reference, so equal instances can hash
-        /// differently and will not match as dictionary keys.
+        /// Equals compares by value and the hash is built from the same fields, so equal instances
+        /// hash alike and match as dictionary keys.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + delta;
+                hash = hash * 31 + size;
+                hash = hash * 31 + tod;
+                return hash;
+            }
         }
 
         public int Delta
