@@ -79,12 +79,18 @@ namespace AM.SelreVel.Core.API.Instruments
         }
 
         /// <summary>
-        /// Hash is by reference while Equals is by value, so equal values do not collide as hash
-        /// keys.
+        /// Hash is by value, matching Equals, so equal values collide as hash keys.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + openTime;
+                hash = hash * 31 + closeTime;
+                hash = hash * 31 + tz;
+                return hash;
+            }
         }
 
 
@@ -107,6 +113,7 @@ namespace AM.SelreVel.Core.API.Instruments
                 openTime = reader.ReadElementContentAsInt();
                 closeTime = reader.ReadElementContentAsInt();
                 tz = reader.ReadElementContentAsInt();
+                reader.ReadEndElement();
             }
             catch
             {
