@@ -53,7 +53,7 @@ namespace SelreVel.Core.API.Instruments
         }
 
         /// <summary>
-        /// These markers mark XStat symbols only when they follow at least one character.
+        /// These markers mark XStat symbols wherever they occur in the symbol.
         /// </summary>
         private const string Gainers_str = "@GAINERS";
         private const string Losers_str = "@LOSERS";
@@ -100,11 +100,11 @@ namespace SelreVel.Core.API.Instruments
         /// </summary>
         public static bool IsXStatSymbol(string symbol)
         {
-            // IndexOf > 0 rather than >= 0, so a symbol that starts with "@GAINERS" is not treated
-            // as XStat. A null symbol throws.
-            if ( symbol.ToUpper().IndexOf(Gainers_str) > 0 ||
-                symbol.ToUpper().IndexOf(Losers_str) > 0 ||
-                symbol.ToUpper().IndexOf(Active_str) > 0)
+            // A marker at index 0 counts too, so a symbol that starts with "@GAINERS" is XStat. A
+            // null symbol throws.
+            if ( symbol.ToUpper().IndexOf(Gainers_str) >= 0 ||
+                symbol.ToUpper().IndexOf(Losers_str) >= 0 ||
+                symbol.ToUpper().IndexOf(Active_str) >= 0)
             {
                 return true;
             }

@@ -45,8 +45,8 @@ namespace AM.SelreVel.Core.API.Instruments
 
         public static Boolean IsXStatSymbol(String symbol)
         {
-            return (symbol.ToUpper().IndexOf(Gainers_str) > 0 || symbol.ToUpper().IndexOf(Losers_str) > 0
-                || symbol.ToUpper().IndexOf(Active_str) > 0);
+            return (symbol.ToUpper().IndexOf(Gainers_str) >= 0 || symbol.ToUpper().IndexOf(Losers_str) >= 0
+                || symbol.ToUpper().IndexOf(Active_str) >= 0);
         }
 
 
