@@ -37,12 +37,21 @@ namespace AM.SelreVel.Core.API.Instruments
         }
 
         /// <summary>
-        /// Reference hash alongside value Equals, so equal legs are not found as the same key in
-        /// hash collections.
+        /// Value hash over all five fields, consistent with Equals, so equal legs are found as the
+        /// same key in hash collections.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + uinum;
+                hash = hash * 31 + strike;
+                hash = hash * 31 + expire;
+                hash = hash * 31 + count;
+                hash = hash * 31 + flags;
+                return hash;
+            }
         }
 
         public int Uinum
