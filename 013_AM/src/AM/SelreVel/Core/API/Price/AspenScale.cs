@@ -398,6 +398,7 @@ namespace AM.SelreVel.Core.API.Price
             // The factor is stored by enum name, so renaming an enum member breaks reading
             // previously saved XML.
             myScale = (ScaleFactors)Enum.Parse(typeof(ScaleFactors), sc);
+            reader.ReadEndElement();
          }
          catch
          {
