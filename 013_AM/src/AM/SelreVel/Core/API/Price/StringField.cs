@@ -44,7 +44,7 @@ namespace SelreVel.Core.API.Price
 			if (p2 == null) return base.CompareTo(o);
 			else if (IsGap && !p2.IsGap) return -1;
 			else if (!IsGap && p2.IsGap) return 1;
-			else return StringValue.CompareTo(p2.StringValue);
+			else return String.Compare(StringValue, p2.StringValue);
 		}
 
 		#endregion
