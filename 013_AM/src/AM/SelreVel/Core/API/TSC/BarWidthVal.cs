@@ -311,12 +311,13 @@ namespace AM.SelreVel.Core.API.TSC
 		}
 
 		/// <summary>
-		/// Equal values can produce different hash codes here, so instances do not behave as value
-		/// keys in hashed collections.
+		/// Hashes the same fields that Equals compares, so equal values give equal hash codes.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode ();
+			if (barWidthType == BarWidthType.POINT_AND_FIGURE)
+				return barWidthType.GetHashCode() ^ pfMethod.GetHashCode() ^ pfBoxSize.GetHashCode() ^ pfReversal.GetHashCode();
+			return barWidthType.GetHashCode() ^ barWidth.GetHashCode();
 		}
 
 		public override string  ToString()
@@ -485,8 +486,8 @@ namespace AM.SelreVel.Core.API.TSC
 		public void ReadXml(XmlReader reader)
 		{
 			// Observe that reader is already at the outer most tag.
-			// It is our job to read until on our last element so when our container calls
-			// Read will the reader be at the first element.
+			// It is our job to read past our end tag so the container's reader is at the
+			// element that follows.
 			try
 			{
 				// Steps past the outer start tag onto the first child element.
@@ -496,6 +497,7 @@ namespace AM.SelreVel.Core.API.TSC
 				string pfMethodStr = reader.ReadElementContentAsString();		// PFMethod
 				pfBoxSize = reader.ReadElementContentAsDecimal();		// PFBoxSize
 				pfReversal = reader.ReadElementContentAsInt();			// PFReversal
+				reader.ReadEndElement();
 				// Enums are parsed after all elements are read, so a bad type name still leaves
 				// the element values assigned before the catch resets only width and type.
 				barWidthType = (BarWidthType) Enum.Parse(typeof(BarWidthType), barWidthTypeStr, false);
@@ -520,7 +522,7 @@ namespace AM.SelreVel.Core.API.TSC
 			writer.WriteElementString("BarWidth", barWidth.ToString());
 			writer.WriteElementString("BarWidthType", barWidthType.ToString());
 			writer.WriteElementString("PFMethod", pfMethod.ToString());
-			writer.WriteElementString("PFBoxSize", pfBoxSize.ToString());
+			writer.WriteElementString("PFBoxSize", XmlConvert.ToString(pfBoxSize));
 			writer.WriteElementString("PFReversal", pfReversal.ToString());
 		}
 
