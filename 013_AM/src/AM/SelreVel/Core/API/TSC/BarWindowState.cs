@@ -61,7 +61,7 @@ namespace AM.SelreVel.Core.API.TSC
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode ();
+			return BarsBack.GetHashCode() ^ (BarsForward.GetHashCode() << 16) ^ RefBarTime.GetHashCode();
 		}
 
 		public override string ToString()
