@@ -32,7 +32,7 @@ namespace AM.SelreVel.Core.API.TSC
 		#region Overriding {
 
 		/// <summary>
-		/// GetHashCode stays reference-based, so equal objects may hash differently.
+		/// GetHashCode is based on the method alone, matching Equals.
 		/// </summary>
 		public override bool Equals (object obj)
 		{
@@ -45,7 +45,7 @@ namespace AM.SelreVel.Core.API.TSC
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode ();
+			return pfMethod.GetHashCode ();
 		}
 
 		public override string ToString()
