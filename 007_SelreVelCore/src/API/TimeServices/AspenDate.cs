@@ -202,9 +202,15 @@ namespace SelreVel.Core.API.TimeServices {
             if (minsSince1900 == MIN_MINS_SINCE_1900) {
                 return DateTime.MinValue;
             }
-            // Unlike the one-argument overload, this result is not clamped to the DateTime range,
-            // so seconds pushing it past MaxValue throw.
-            return new DateTime((minsSince1900 + BASE_MINUTES) * TimeSpan.TicksPerMinute + seconds * TimeSpan.TicksPerSecond + ((long)0), DateTimeKind.Utc);
+            // Like the one-argument overload, this result is clamped to the DateTime range.
+            long ticks = (minsSince1900 + BASE_MINUTES) * TimeSpan.TicksPerMinute + seconds * TimeSpan.TicksPerSecond + ((long)0);
+            if (ticks < DateTime.MinValue.Ticks) {
+                return DateTime.MinValue;
+            }
+            if (ticks > DateTime.MaxValue.Ticks) {
+                return DateTime.MaxValue;
+            }
+            return new DateTime(ticks, DateTimeKind.Utc);
         }
 
         internal static DateTime daysSince1900Factory(int daysSince1900) {

@@ -248,11 +248,19 @@ namespace AM.SelreVel.Core.API.TimeServices
                 return DateTime.MinValue;
             }
 
-            // Unlike the overloads above, this one does not clamp the ticks before building the
+            // Like the overloads above, this one clamps the ticks before building the
             // DateTime.
             long ticks
                 = ( minsSince1900 + BASE_MINUTES ) * 60L * HundredNanosPerSecond
                   + ( seconds * HundredNanosPerSecond );
+            if (ticks < DateTime.MinValue.Ticks)
+            {
+                return DateTime.MinValue;
+            }
+            if (ticks > DateTime.MaxValue.Ticks)
+            {
+                return DateTime.MaxValue;
+            }
 
             DateTime t = new DateTime(ticks);
             return t;
