@@ -221,6 +221,8 @@ namespace AM.SelreVel.Core.BaseCache.BarCacheHandler
                         return false;
                 }
             }
+            else if (fullCache[firstIndex].Time < startTime)
+                firstIndex++;
 
             int lastIndex = fullCache.IndexClosestToDate(endTime);
             // Index 0 can also mean every bar in the full cache is later than endTime; in that
