@@ -52,7 +52,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
         /// <summary>
         protected bool watchingFundamentals = false;
 
-        private List<IInstrumentWatcher> instFieldWatchers;
+        private List<IInstrumentWatcher> instFieldWatchers = new List<IInstrumentWatcher>();
 
         // A unique ID for this Instrument instance.  Separate from ServerInum, since Instrument objects
         // units of unique state.
@@ -567,6 +567,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
                 {
                     changedFields1[field.Id] = true;
                 }
+                changedFields1[InstField.TIMEANDSALESTICKS.Id] = false;
                 NotifyChangedInstFields(changedFields1, newData.Symbol, null, null, oldData, newData);
             }
             else
@@ -705,9 +706,9 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
 
         private void ProcessFieldChange(InstFieldUpdate[] fieldUpdateArray)
         {
-           // This raises the event directly, so a notification with no subscribers throws a
-           // NullReferenceException.
-           _eOnNotifyFieldChange(fieldUpdateArray);
+           // This raises the event only when a handler is subscribed.
+           OnFieldChanged handler = _eOnNotifyFieldChange;
+           if (handler != null) handler(fieldUpdateArray);
         }
 
         /// <summary>Given an InstField, return the value as a proper typed boxed value that the UI 
