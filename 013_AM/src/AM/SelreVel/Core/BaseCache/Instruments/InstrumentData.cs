@@ -2061,6 +2061,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
         }
 
         private List<TimeAndSalesTick> mtTicks;
+        private int mtTicksTickCnt;
 
         /// <summary>
         /// Rebuilds the ring buffer in newest-first order. It reads back from TickCnt - 1 to slot
@@ -2071,12 +2072,12 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
         {
             get
             {
-                // The list is built once and kept. Later reads return the same instance, and
-                // nothing in this class resets mtTicks.
-                if (mtTicks != null)
+                // The list is kept and returned again until TickCnt changes, when it is rebuilt.
+                if (mtTicks != null && mtTicksTickCnt == TickCnt)
                 {
                     return mtTicks;
                 }
+                mtTicksTickCnt = TickCnt;
                 mtTicks = new List<TimeAndSalesTick>();
                 for (int i = TickCnt - 1; i >= 0; i--)
                 {
@@ -2130,12 +2131,12 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
         {
             int tickCount = oldData.TickCnt;
             int newTickCount;
-            // TickCnt went down, which the code treats as the write position having wrapped. Only
-            // the slots from 0 up to the new TickCnt are taken; slots written before the wrap,
-            // near the end of the buffer, are not returned.
+            // TickCnt went down, which the code treats as the write position having wrapped. The
+            // slots from the old TickCnt to the end of the buffer are taken, then 0 up to the new
+            // TickCnt.
             if (TickCnt < tickCount)
             {
-                newTickCount = TickCnt;
+                newTickCount = TickCnt + TickBufLen - tickCount;
             }
             else if (TickCnt == tickCount && tickCount == 1)
             {
@@ -2160,7 +2161,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments
             // MasterTableTicks lists them newest first.
             for (int index = TickCnt - newTickCount; index < TickCnt; index++)
             {
-                TimeAndSalesTick newTat = getTick(index);
+                TimeAndSalesTick newTat = getTick(index < 0 ? index + TickBufLen : index);
                 if (newTat.Price != NoNum)
                 {
                     newTicks.Add(newTat);
