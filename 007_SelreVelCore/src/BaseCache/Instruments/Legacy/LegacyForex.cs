@@ -36,9 +36,8 @@ namespace SelreVel.Core.BaseCache.Instruments.Legacy
 
     public override string Bank
     {
-      // The four bank bytes become chars one for one, and a fifth '\0' is kept inside the returned
-      // string.
-      get { return new string(new char[] {(char)myRawData[235], (char)myRawData[236], (char)myRawData[237], (char)myRawData[238], '\0'}); }
+      // The four bank bytes become chars one for one.
+      get { return new string(new char[] {(char)myRawData[235], (char)myRawData[236], (char)myRawData[237], (char)myRawData[238]}); }
     }
 
     public override int FxDOC

@@ -53,9 +53,8 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
         {
             get
             {
-                // The array holds five characters but only four are filled, so the returned string
-                // ends in a '\0' character.
-                char[] c = new char[5];
+                // The array holds exactly the four bank code characters.
+                char[] c = new char[BANK_LEN];
                 // Each byte is mapped directly to a character, with no text decoding.
                 c[0] = (char)myRawData[BANK_OFFSET];
                 c[1] = (char)myRawData[BANK_OFFSET + 1];
