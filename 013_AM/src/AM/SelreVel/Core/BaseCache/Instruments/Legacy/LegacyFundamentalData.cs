@@ -800,11 +800,11 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
         }
 
         /// <summary>
-        /// The position passed here is always tDivDateOffset, whatever i is.
+        /// Entry i is read at tDivDateOffset + 4 * i.
         /// </summary>
         protected override DateTime DivDate(int i)
         {
-            return AspenDate.minsSince1900Factory(BytePacker.unpack4ByteNum(myData, tDivDateOffset));
+            return AspenDate.minsSince1900Factory(BytePacker.unpack4ByteNum(myData, tDivDateOffset + FD_SMALL * i));
         }
 
         /// <summary>
@@ -1040,7 +1040,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
         }
 
         /// <summary>
-        /// Unlike DivDate, this method does step by i, reading at 522 + 4 * i.
+        /// Like DivDate, this method steps by i, reading at 522 + 4 * i.
         /// </summary>
         protected override DateTime SplitDate(int i)
         {
