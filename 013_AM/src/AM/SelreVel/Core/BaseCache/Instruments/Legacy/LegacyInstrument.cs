@@ -944,7 +944,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
         /// </summary>
         private static void rbid(LegacyInstrument newInst, FlexPriceNotice notice) {
             int price = newInst.Bid;
-            int size = newInst.BidSize;
+            int size = BytePacker.unpack2ByteNum(newInst.myRawData, BID_SIZE_OFFSET);
             int exch = newInst.BidExch;
             int time = newInst.BidTOD;
 
@@ -981,7 +981,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
         /// </summary>
         private static void rask(LegacyInstrument newInst, FlexPriceNotice notice) {
             int price = newInst.Ask;
-            int size = newInst.AskSize;
+            int size = BytePacker.unpack2ByteNum(newInst.myRawData, ASK_SIZE_OFFSET);
             int exch = newInst.AskExch;
             int time = newInst.AskTOD;
 
@@ -2299,6 +2299,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
 
         private void packHigh52Alert(int value) {
             if (value != 0) xlists |= HIGH52_ALERT_MASK; else xlists &= ~HIGH52_ALERT_MASK;
+            flushXlistsField();
         }
 
         public override bool Low52Alert {
@@ -2310,6 +2311,7 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
 
         private void packLow52Alert(int value) {
             if (value != 0) xlists |= LOW52_ALERT_MASK; else xlists &= ~LOW52_ALERT_MASK;
+            flushXlistsField();
         }
 
         public override bool InBasket {
