@@ -189,9 +189,8 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
             }
             set
             {
-                // The setter writes the whole 4-byte word, so any other bits stored in it are
-                // cleared.
-                BytePacker.pack4ByteNum(myRawData, UNUSED_OFFSET, value << 12);
+                // Only bits 12-13 of the 4-byte word are replaced, so its other bits are kept.
+                BytePacker.pack4ByteNum(myRawData, UNUSED_OFFSET, (BytePacker.unpack4ByteNum(myRawData, UNUSED_OFFSET) & ~0x3000) | (value << 12));
             }
         }
         #endregion

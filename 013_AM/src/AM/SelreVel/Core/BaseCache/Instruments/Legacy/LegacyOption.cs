@@ -293,12 +293,17 @@ namespace AM.SelreVel.Core.BaseCache.Instruments.Legacy
 		}
 		public override int TradeSide
 		{
-			// The getter reloads div_type first, because the setter writes only the raw bytes and
-			// the cached copy would otherwise return the old side.
+			// The getter reloads div_type first, so the raw bytes are always the source of the
+			// side.
 			get { initStock(); return (div_type>>14) & 0x3; }
-			// This writes the whole 2-byte field, so DivType, MarketCenter and BidTickInd become
-			// zero after it. The cached div_type keeps the old bits until initStock runs again.
-			set { BytePacker.pack2ByteNum(myRawData, DIV_TYPE_OFFSET, value<<14); }
+			// Only bits 14-15 are replaced, so DivType, MarketCenter and BidTickInd are kept. The
+			// cached div_type and the raw bytes are updated together.
+			set
+			{
+				initStock();
+				div_type = (div_type & 0x3FFF) | ((value & 0x3) << 14);
+				BytePacker.pack2ByteNum(myRawData, DIV_TYPE_OFFSET, div_type);
+			}
 		}
 
 		protected override Dividend getDividend(int indx)
