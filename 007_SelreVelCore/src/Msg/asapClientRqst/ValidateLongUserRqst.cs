@@ -106,12 +106,12 @@ namespace SelreVel.Core.Msg.asapClientRqst
             {
                 byte[] b = System.Text.Encoding.ASCII.GetBytes(value.ToCharArray());
                 // The same bytes go to two places, the AM info area at 513 and the legacy area at
-                // 299. Each copy is capped at 255 bytes.
+                // 299. The first copy is capped at 255 bytes, the legacy one at the port field.
                 Array.Copy(b, 0, Bytes, URL_SERVER_OFFSET, Math.Min(b.Length, AM_INFO_LEN));
 
                 // not changing jacc server to accomodate a new offset position for data
                 // that already exists in AMInfo on server, so client must accomodate it here.
-                Array.Copy(b, 0, Bytes, URL_SERVER_LEGACY_OFFSET, Math.Min(b.Length, AM_INFO_LEN));
+                Array.Copy(b, 0, Bytes, URL_SERVER_LEGACY_OFFSET, Math.Min(b.Length, PORT_OFFSET - URL_SERVER_LEGACY_OFFSET));
             }
         }
 

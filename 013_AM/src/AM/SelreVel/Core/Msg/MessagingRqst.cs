@@ -433,7 +433,7 @@ namespace AM.SelreVel.Core.Msg
                     // the Url to the old field, we can remove this as soon as we get rid of the AuthMagV1 messages, but as before
                     // we are currently overloading the same message type with both message formats the only way to pass the Url in
                     // V1 mode is by copying it to both fields
-                    Array.Copy(b, 0, Bytes, URL_SERVER_LEGACY_OFFSET, Math.Min(b.Length, AM_INFO_LEN));
+                    Array.Copy(b, 0, Bytes, URL_SERVER_LEGACY_OFFSET, Math.Min(b.Length, PORT_OFFSET - URL_SERVER_LEGACY_OFFSET));
 
                 }
             }
