@@ -831,7 +831,7 @@ namespace AM.SelreVel.Core.Msg
                 // Everything from DATA_OFFSET to the end of the buffer is treated as the service
                 // string.
                 int dataLen = Bytes.Length - DATA_OFFSET;
-                if (dataLen > 0)
+                if (dataLen >= 0)
                 {
                     responseData = new byte[dataLen];
                     for (int i = 0; i < dataLen; i++)

@@ -48,7 +48,7 @@ namespace AM.SelreVel.Core.Msg
         {
             int byteCount = this.Bytes.Length - DATA_OFFSET;
 
-            if (byteCount > 0)
+            if (byteCount >= 0)
             {
                 responseData = new byte[byteCount];
                 for (int i = 0; i < byteCount; i++)

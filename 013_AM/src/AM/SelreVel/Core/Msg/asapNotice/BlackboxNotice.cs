@@ -70,13 +70,12 @@ namespace AM.SelreVel.Core.Msg.asapNotice
         #endregion
         #region Private
         /// <summary>
-        /// When there are no bytes past DATA_OFFSET, the argument is returned unchanged. Data
-        /// passes the whole packet in that case and would decode it as text.
+        /// When there are no bytes past DATA_OFFSET, an empty array is returned.
         /// </summary>
         private byte[] getResponseData(byte[] responseData)
         {
             int len = Bytes.Length - DATA_OFFSET;
-            if (len > 0)
+            if (len >= 0)
             {
                 responseData = new byte[len];
                 for (int i = 0; i < len; i++)

@@ -63,13 +63,13 @@ namespace AM.SelreVel.Core.Msg.asapServerResp
         }
         
         /// <summary>
-        /// Copies everything after DATA_OFFSET; when no bytes follow it, the array passed in is
-        /// returned as is.
+        /// Copies everything after DATA_OFFSET; when no bytes follow it, an empty array is
+        /// returned.
         /// </summary>
         private byte[] getResponseData(byte[] responseData)
 		{
 			int dataOffset = (this.Bytes.Length - BlackboxResp.DATA_OFFSET);
-			if (dataOffset > 0)
+			if (dataOffset >= 0)
 			{
 				responseData = new byte[dataOffset];
 				for (int i = 0; i < dataOffset; i++)
