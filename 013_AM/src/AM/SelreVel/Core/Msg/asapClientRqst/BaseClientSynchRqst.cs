@@ -243,12 +243,12 @@ namespace AM.SelreVel.Core.Msg.asapClientRqst
                 if (timer == null)
                 {
                     TimerCallback t = new TimerCallback(NotifyOfTimeout);
-                    // After the first timeout, the timer repeats every 60 seconds until cancelled.
-                    timer = new Timer(t, null, timerDuration(), 1000 * 60);
+                    // The timer fires once per arming and does not repeat.
+                    timer = new Timer(t, null, timerDuration(), Timeout.Infinite);
                 }
                 else
                 {
-                    timer.Change(timerDuration(), 1000 * 60);
+                    timer.Change(timerDuration(), Timeout.Infinite);
                 }
             }
         }
