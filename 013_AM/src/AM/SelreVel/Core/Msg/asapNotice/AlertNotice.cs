@@ -38,7 +38,7 @@ namespace AM.SelreVel.Core.Msg.asapNotice
                 text="";
 			
             //case no text must be erased
-			else if(Bytes[TEXT_OFFSET]==DISPLAY_NOTICE)
+			else if(Bytes[TEXT_OFFSET]==ERASE_NOTICE)
 			{
 				text="";
 			}
