@@ -44,7 +44,7 @@ namespace AM.SelreVel.Core.Msg.asapServerResp
         {
             get
             {
-                return BytePacker.unpackString(Bytes, NAME_OFFSET + Name.Length);
+                return BytePacker.unpackString(Bytes, NAME_OFFSET + 1 + Name.Length);
             }
         }
 
