@@ -74,9 +74,9 @@ namespace StubServer
                 lock (Program.Sessions)
                     foreach (var s in Program.Sessions)
                         if (s != this && s.login == login) { var n = Wire.Notice(10, 32); Wire.S(n, 17, "Logged in elsewhere", 32); s.Send(n); }
-            var b = Wire.Resp(seq, 21);
+            var b = Wire.Resp(seq, 20);
             Wire.P4(b, 17, (long)(user["FeatureBits"] ?? 0x207F));
-            Wire.S(b, 22, (string)user["Profile"] ?? "", 16);   // the client reads the label from 22
+            Wire.S(b, 21, (string)user["Profile"] ?? "", 16);
             Send(b);
         }
 

@@ -33,9 +33,9 @@ namespace AM.SelreVel.Core.Msg.asapServerResp
         internal uint FeatureBits => (uint) BytePacker.unpack4ByteNum(Bytes, FEATURE_OFFSET);
 
         /// <summary>
-        /// Reading starts one byte past LABEL_OFFSET.
+        /// Reading starts at LABEL_OFFSET.
         /// </summary>
-        internal string ProfileLabel => BytePacker.unpackString(Bytes, LABEL_OFFSET + 1);
+        internal string ProfileLabel => BytePacker.unpackString(Bytes, LABEL_OFFSET);
 
         public override string ToString()
         {
