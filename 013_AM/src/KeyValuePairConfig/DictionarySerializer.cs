@@ -21,7 +21,7 @@ namespace KeyValuePairConfig
         {
             Dictionary<TKey, TValue> result;
             // FileMode.Open throws if the file does not exist; the caller must handle that.
-            using (FileStream stream = new FileStream(filename, FileMode.Open))
+            using (FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read))
             using (XmlReader reader = XmlReader.Create(stream))
             {
                 Item[] items = (Item[])_serializer.Deserialize(reader);
