@@ -528,7 +528,7 @@ namespace TORBEDOR.SelreVel.Core.API.Price
             whole = feedPrice;
             sign = 1;
 
-            if (feedPrice < 0)
+            if (doubleVal < 0)
             {
                 sign = -1;
                 whole *= -1;
@@ -539,7 +539,7 @@ namespace TORBEDOR.SelreVel.Core.API.Price
 
             // The fraction is split by the scale's denominators. Example: 12.375 with Denominator1
             // 8 gives whole 12 and numerator1 3.
-            double fraction = doubleVal - (int)doubleVal;
+            double fraction = System.Math.Abs(doubleVal - (int)doubleVal);
             numerator1 = (int)(denominator1 * fraction);
             numerator2 = (int)(denominator2 * (denominator1 * fraction - numerator1));
         }
@@ -661,12 +661,12 @@ namespace TORBEDOR.SelreVel.Core.API.Price
                 if (!doubleValCalculated)
                 {
                     doubleVal = whole;
-                    if (scale.Denominator1 != 0)
+                    if (denominator1 != 0)
                     {
-                        doubleVal += ((double)numerator1) / scale.Denominator1;
-                        if (scale.Denominator2 != 0)
+                        doubleVal += ((double)numerator1) / denominator1;
+                        if (denominator2 != 0)
                         {
-                            doubleVal += ((double)numerator2) / (scale.Denominator1 * scale.Denominator2);
+                            doubleVal += ((double)numerator2) / (denominator1 * denominator2);
                         }
                     }
                     doubleVal = doubleVal * sign;
@@ -916,7 +916,7 @@ namespace TORBEDOR.SelreVel.Core.API.Price
 
         public override Object ToPrimitiveObject()
         {
-            if(IsGap)
+            if(IsGap || feedPrice == -2147483639)
             {
                 return (int)0;
             }
