@@ -226,12 +226,20 @@ namespace mellaRex
         }
 
         /// <summary>
-        /// Clears without taking the writer lock, unlike the other members.
+        /// Clears under the writer lock, like the other members.
         /// </summary>
         public void Clear()
         {
-            _kvText.Clear();
-            lstOfValue.Clear();
+            try
+            {
+                _rw.AcquireWriterLock(-1);
+                _kvText.Clear();
+                lstOfValue.Clear();
+            }
+            finally
+            {
+                _rw.ReleaseWriterLock();
+            }
         }
     }
 
