@@ -584,7 +584,7 @@ namespace mellaRex
                 if(_resp.TypeOfService == 44)
                 {
                     if(this.ClientSession.AspenChartClient != null)this.ClientSession.AspenChartClient.SQLiteMgr.HandleTSSResponse(clireq.Service, _resp.Data, serResp.IsLast);
-                    return _resp.IsLast;
+                    return serResp.IsLast;
                 }
                 // Byte 5 of the raw message holds the flags: bit 0 means last chunk and bit 1
                 // means compressed. BitArray numbers bits from the least significant one, so a
