@@ -570,7 +570,7 @@ namespace mellaRex
                 _resp.TypeOfService = serResp.Type_Service;
                 _resp.Data = serResp.Service;
                 _resp.RequestID = clireq.RequestID;
-                if(_TableBBMultipleSeqRequest.ContainsKey(clireq.RequestID))
+                if(clireq.RequestID != null && _TableBBMultipleSeqRequest.ContainsKey(clireq.RequestID))
                     _TableBBMultipleSeqRequest.Remove(clireq.RequestID);
                 // Type 8 replies are acknowledged here without being forwarded to the browser
                 // view. Returning true lets the caller drop the sequence number.
@@ -616,7 +616,7 @@ namespace mellaRex
                 SendDataJsonToNative(this.ClientSession, _resp);
                 // Type 1 chunks are joined per RequestID in _SILMsg until the last chunk arrives.
                 // Each chunk is still forwarded on its own before that.
-                if (serResp.Type_Service == 1)
+                if (serResp.Type_Service == 1 && _resp.RequestID != null)
                 {
                     if (!_SILMsg.ContainsKey(_resp.RequestID))
                         _SILMsg.Add(_resp.RequestID, _resp.Data);

@@ -441,16 +441,16 @@ namespace mellaRex
                     thairesp.HeadlineText = thairesp.HeadlineText.Replace("\u00A0", "");
                     thairesp.ProductName = storyResp.Source;
                     thairesp.StoryText = storyResp.Story;
-                    thairesp.StoryText = thairesp.StoryText.Replace("\u00A0", "");
                     thairesp.Symbol = storyResp.Symbol;
                     thairesp.Categories = storyResp.Categories;
                     thairesp.Keywords = storyResp.Keywords;
                     // The download tag is looked for before the story hilites are inserted.
                     // Otherwise the control characters could break the pattern match.
-                    this.FindDownloadTagInStory(thairesp.StoryText, ref thairesp.DownloadFileSource, ref thairesp.DownloadFilename);
-                    // The story's non-breaking spaces are already removed here, so the hilite
-                    // positions apply to the cleaned text rather than the text as sent.
+                    this.FindDownloadTagInStory(thairesp.StoryText.Replace("\u00A0", ""), ref thairesp.DownloadFileSource, ref thairesp.DownloadFilename);
+                    // The story is highlighted before the non-breaking spaces are removed, so the
+                    // hilite positions apply to the text as sent.
                     this.ReplaceHiliteText(ref thairesp.StoryText, storyResp.HilitesStory);
+                    thairesp.StoryText = thairesp.StoryText.Replace("\u00A0", "");
 
                     thairesp.IsUseFixedFont = storyResp.IsUseFixedFont;
                     thairesp.HeadlineDisplayTime = GetDateFromTime_T(storyResp.DisplayTime);
@@ -898,7 +898,11 @@ namespace mellaRex
 
                 // All chunks of one RequestID share the seqnum of the first chunk. Entries are
                 // never removed here, so a reused RequestID keeps its old seqnum.
-                if (!_TableBBMultipleSeqRequest.ContainsKey(bbRqst.RequestID))
+                if (bbRqst.RequestID == null)
+                {
+                    bbRqst.Seqnum = GenerateSeqNumForBlackbox(bbRqst);
+                }
+                else if (!_TableBBMultipleSeqRequest.ContainsKey(bbRqst.RequestID))
                 {
                     var seqnum = GenerateSeqNumForBlackbox(bbRqst);
                     _TableBBMultipleSeqRequest.Add(bbRqst.RequestID, seqnum);
