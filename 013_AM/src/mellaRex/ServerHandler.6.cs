@@ -487,7 +487,7 @@ namespace mellaRex
 					xminiBars = (PlainBar)xMinute[Index];
 					if (dtStart < xMinute[Index].Time) dtStart = xMinute[Index].Time;
 
-					if (xMinute[Index].Time == dtStart)
+					if (xMinute[Index].Time == dtStart && (dtStart <= dtEnd || barIndex + 1 >= lstofDateTime.Count))
 					{
 						// int.MinValue in Open marks a bar not yet filled. The first matching
 						// minute bar seeds both Open and Low.
@@ -501,7 +501,8 @@ namespace mellaRex
 							bars.Low = xminiBars.Low;
 						}
 						bars.Close = xminiBars.Close;
-						bars.TicksOrVol = xminiBars.TicksOrVol;
+						if (InstEnums.IsNotANumber(bars.TicksOrVol)) bars.TicksOrVol = xminiBars.TicksOrVol;
+						else if (!InstEnums.IsNotANumber(xminiBars.TicksOrVol)) bars.TicksOrVol += xminiBars.TicksOrVol;
 						bars.OpenInterest = xminiBars.OpenInterest;
 					}
 
