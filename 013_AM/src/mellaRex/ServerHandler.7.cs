@@ -325,6 +325,10 @@ namespace mellaRex
 
                     MultiFindBatchElement entry = new MultiFindBatchElement(baseInst, isFind, realTime, getFund);
                     multiFindMap.Add(id, entry);
+                    if (entry.InstrumentSet.Count == quoteReq.symbol.Count)
+                    {
+                        sendMultiFind(id);
+                    }
                 }
             }
             catch (Exception)
@@ -866,6 +870,16 @@ namespace mellaRex
             if (!findMultipleResp.wasSuccessful())
             {
                 string error = findMultipleResp.errorString();
+                foreach (Instrument failedInst in multiFindMap[rqst.FindID].InstrumentSet)
+                {
+                    if (failedInst == null)
+                    {
+                        continue;
+                    }
+                    failedInst.FindInstRqstOutstanding = false;
+                    failedInst.GetConRqstOutstanding = false;
+                    HandleBadGetConResponse(null, failedInst);
+                }
                 multiFindMap.Remove(rqst.FindID);
                 return true;
             }
