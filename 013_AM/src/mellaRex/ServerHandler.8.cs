@@ -202,8 +202,9 @@ namespace mellaRex
                 }
 
                 inst.SetWatching();
-                // A handler is added on every successful contract response, so repeated responses
-                // for one instrument attach repeated subscriptions.
+                // Any existing handler is removed before it is added, so repeated responses for one
+                // instrument keep a single subscription.
+                inst._eOnNotifyFieldChange -= new AM.SelreVel.Core.BaseCache.Instruments.BaseInst.OnFieldChanged(baseInst__eOnNotifyFieldChange);
                 inst._eOnNotifyFieldChange += new AM.SelreVel.Core.BaseCache.Instruments.BaseInst.OnFieldChanged(baseInst__eOnNotifyFieldChange);
                 inst.SetInstrumentData(instData);
                 // The success reply goes to the client only when the originating lookup asked for
