@@ -77,5 +77,26 @@ namespace SQLiteEntity.Tests
                 }
             }
         }
+
+        [Fact]
+        public void SymbolsMappedRightBeforeDisposeAreSaved()
+        {
+            using (var folder = new CacheFolder())
+            {
+                var mgr = new SQLiteManager();
+                try
+                {
+                    for (int i = 0; i < 40; i++)
+                        Assert.Null(mgr.LookupLocalDB(CacheFolder.DailyRequest("SYM" + i, 3)));
+                }
+                finally
+                {
+                    mgr.Dispose();
+                }
+
+                using (var conn = new SQLiteConnection(Path.Combine(folder.DbFolder, ".items.db"), true))
+                    Assert.Equal(40, conn.ExecuteScalar<int>("select count(*) from SSS"));
+            }
+        }
     }
 }

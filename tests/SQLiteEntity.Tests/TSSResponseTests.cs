@@ -60,5 +60,34 @@ namespace SQLiteEntity.Tests
                 }
             }
         }
+
+        [Fact]
+        public void EmptyChartReplyWithNoBarsStillReachesTheWatcher()
+        {
+            using (var folder = new CacheFolder())
+            {
+                var mgr = new SQLiteManager();
+                try
+                {
+                    var calls = new List<Tuple<TSSRequestMessage, WatcherDbInfo>>();
+                    mgr.RegisterResponseCallback((request, closure) => calls.Add(Tuple.Create(request, (WatcherDbInfo)closure)));
+
+                    var req = CacheFolder.DailyRequest("BBL", 3);
+                    Assert.Null(mgr.LookupLocalDB(req));
+                    mgr.AddWatcher(new WatcherDbInfo { ChartID = "C1", LayerIndex = 0, Request = req });
+
+                    string reply = "{\"RequestId\":\"" + req.RequestId + "\",\"ErrCode\":2,\"ErrMsg\":\"\",\"Bars\":[],\"LastEditTime\":\"2026-01-05T00:00:00Z\"}";
+                    mgr.HandleTSSResponse(req.GetData(), reply, true);
+
+                    Assert.Equal(2, calls.Count);
+                    Assert.Equal("BBL", Assert.IsType<LastTimeUpdateMessage>(calls[0].Item1).TseBar.Symbol);
+                    Assert.Equal(TSSErrCode.EMPTY_CHART, ((GetBarsRequestMessage)calls[1].Item2.Request).ResponseTSSErrCode);
+                }
+                finally
+                {
+                    mgr.Dispose();
+                }
+            }
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using SelreVel.Core.API.Instruments;
 using SelreVel.Core.API.Main;
 using Xunit;
 
@@ -30,6 +31,15 @@ namespace SelreVel.Core.Tests
                 Assert.True(WaitFor(() => core.ConInfo.ConnectedServerInfo.ServerName == "STANDIN"));
                 Assert.True(WaitFor(() => Math.Abs((core.TimeKeeper.UtcNow - DateTime.UtcNow).TotalMinutes) < 2));
             }
+        }
+
+        [Fact]
+        public void QMacroNotFound_BeforeAnyHandler_TakesTheState()
+        {
+            QMacro macro = new QMacro(UberMgr.Instance.CoreMain, "@NOSUCH.MAIN");
+            macro.SetNotFound("not found");
+            Assert.Equal(QMacro.QMacroState.NOT_FOUND, macro.State);
+            Assert.False(macro.PresumeRealTime);
         }
     }
 }

@@ -1,7 +1,13 @@
 using System;
 using System.Text;
+using SelreVel.Core.API.FFPage;
+using SelreVel.Core.API.News;
+using SelreVel.Core.API.Util;
+using SelreVel.Core.BaseCache.Instruments;
+using SelreVel.Core.BaseCache.Instruments.Legacy;
 using SelreVel.Core.Msg;
 using SelreVel.Core.Msg.asapClientRqst;
+using SelreVel.Core.Msg.asapNotice;
 using SelreVel.Core.Msg.asapServerResp;
 using SelreVel.Core.Util;
 using Xunit;
@@ -115,6 +121,122 @@ namespace SelreVel.Core.Tests
             Assert.True(resp.SignalBit);
             b[4] = (byte)SystemRetCode.SYSTEM_REJECT;
             Assert.False(new GetServerInfoResp(b).wasSuccessful());
+        }
+
+        [Fact]
+        public void Notice_Alert_KeepsTheTextAfterTheStatusBarFlag()
+        {
+            byte[] b = new byte[28];
+            BytePacker.pack2ByteNum(b, 0, b.Length - 2);
+            BytePacker.pack4ByteNum(b, 17, 7);                 // handle
+            b[21] = 1;                                          // status-bar flag
+            BytePacker.writeString(b, "Hello", 22, 6);
+            AlertNotice notice = new AlertNotice(b);
+            Assert.True(notice.DisplayOnStatusBar);
+            Assert.Equal("Hello", notice.Text);
+        }
+
+        [Fact]
+        public void Reply_DTNNewsCategory_ReadsTheMenuChoiceAfterTheName()
+        {
+            byte[] b = new byte[32];
+            BytePacker.pack2ByteNum(b, 0, b.Length - 2);
+            BytePacker.pack2ByteNum(b, 2, VSPConstants.ASAPC_SERVER_SYNC_RESPONSE);
+            BytePacker.pack2ByteNum(b, 17, 3);                  // category
+            BytePacker.writeString(b, "Stocks", 19, 7);
+            BytePacker.writeString(b, "M12", 26, 4);
+            GetDTNNewsCategoriesResp resp = new GetDTNNewsCategoriesResp(b);
+            Assert.Equal("Stocks", resp.Name);
+            Assert.Equal("M12", resp.MenuChoice);
+        }
+
+        private static byte[] Reply(int size)
+        {
+            byte[] b = new byte[size];
+            BytePacker.pack2ByteNum(b, 0, b.Length - 2);
+            BytePacker.pack2ByteNum(b, 2, VSPConstants.ASAPC_SERVER_SYNC_RESPONSE);
+            b[5] = 1;
+            return b;
+        }
+
+        [Fact]
+        public void Reply_DTNCategories_WithZeroEntries_FinishAtTheFirstReply()
+        {
+            DTNCategoryAccumulator acc = new DTNCategoryAccumulator();
+            Assert.True(acc.AddMessage(new GetDTNNewsCategoriesResp(Reply(19))));
+            Assert.Empty(acc.Categories);
+        }
+
+        [Fact]
+        public void Reply_NewsIndex_SwitchesToTheIndexOnceTheAttributesFillTheirBuffer()
+        {
+            byte[] first = Reply(23);
+            BytePacker.pack2ByteNum(first, 19, 3);              // compressed index size
+            BytePacker.pack2ByteNum(first, 21, 2);              // compressed attribute size
+            IndexBuilder builder = new IndexBuilder(null);
+            Assert.False(builder.AddNextMessage(new GetNewsIndexResp(first)));
+            Assert.False(builder.AddNextMessage(new GetNewsIndexResp(Reply(17 + 2))));
+            Assert.True(builder.AddNextMessage(new GetNewsIndexResp(Reply(17 + 3))));
+        }
+
+        [Fact]
+        public void NewsFilter_OrBindsLoosest_AndAndNotChainsToTheLeft()
+        {
+            string error = null;
+            Assert.True(NewsFilter.NewsFilterFactory("oil,gas&gold", ref error).SearchKeywords(new[] { "oil" }));
+            Assert.False(NewsFilter.NewsFilterFactory("oil%gas%gold", ref error).SearchKeywords(new[] { "oil", "gas", "gold" }));
+            Assert.True(NewsFilter.NewsFilterFactory("oil%gas%gold", ref error).SearchKeywords(new[] { "oil" }));
+        }
+
+        [Fact]
+        public void BridgeObject_TruncatedUpdate_GivesNoUpdates()
+        {
+            byte[] b = new byte[20];
+            BytePacker.pack2ByteNum(b, 0, 3);                   // three updates announced
+            BytePacker.pack2ByteNum(b, 2, 1);
+            BytePacker.pack4ByteNum(b, 4, 60000000);
+            byte[] first = { 1, 2, 2, 0, (byte)'A', (byte)'B' };
+            Array.Copy(first, 0, b, 8, first.Length);
+            byte[] second = { 3, 4, 5, 0, (byte)'C', (byte)'D' }; // five text bytes, two sent
+            Array.Copy(second, 0, b, 14, second.Length);
+            BridgeObject bo = new BridgeObject(b);
+            Assert.Equal(0, bo.Count);
+            Assert.Null(bo.Updates);
+        }
+
+        [Fact]
+        public void BridgeSymbol_BlankIsKept_AndSigilIsConvertedWithItsPrefix()
+        {
+            Assert.Equal("", PreprocessSymbol.Process("  ", "", "", AspenFeed.BRIDGE));
+            Assert.Equal("US\\BRK" + PreprocessSymbol.KeyWhenIssued, PreprocessSymbol.Process("US\\BRK=", "", "", AspenFeed.BRIDGE));
+        }
+
+        [Fact]
+        public void CreateContractRqst_SendsANineteenCharacterSymbolWhole()
+        {
+            // The symbol field is 20 bytes, zero-terminated: 19 characters fit.
+            CreateContractRqst rqst = new CreateContractRqst(1, 2, 2, "ABCDEFGHIJKLMNOPQRS", "desc", null);
+            Assert.Equal("ABCDEFGHIJKLMNOPQRS", rqst.Symbol);
+            Assert.Equal("desc", rqst.Description);
+        }
+
+        [Fact]
+        public void LegacyStock_TradeSide_KeepsDividendTypeAndMarketCenter()
+        {
+            byte[] raw = new byte[512];
+            BytePacker.pack2ByteNum(raw, 317, 0x0123);  // dividend type 3, market center 0x12
+            LegacyStock stock = new LegacyStock(raw);
+            stock.TradeSide = 2;
+            Assert.Equal(2, stock.TradeSide);           // rereads the word
+            Assert.Equal(3, stock.DivType);
+            Assert.Equal(0x12, stock.MarketCenter);
+        }
+
+        [Fact]
+        public void NoDataInstrument_HasNoTicks()
+        {
+            NoDataInstrument inst = new NoDataInstrument("ABC", "");
+            Assert.Empty(inst.MasterTableTicks);
         }
     }
 }

@@ -160,6 +160,15 @@ namespace velritix.Tests
             Assert.Contains("[{\\\"Symbol\\\":\\\"ACME\\\",\\\"Name\\\":\\\"Acme Caf\u00e9 Industries\\\"}]", packed);
         }
 
+        /// <summary>A last part with no RequestID is sent on its own, and its answer reaches the page.</summary>
+        [Fact]
+        public void BlackboxRequestWithoutRequestIdIsAnswered()
+        {
+            _page = LoggedIn(_server.Port, out _form, "DEMO", "demo123", _seen);
+            Send(_page, "BlackboxRequest", ",\"TypeOfService\":1,\"Data\":\"{\\\"Query\\\":\\\"acme\\\"}\",\"IsLast\":true");
+            Assert.NotNull(PollFor(_page, _seen, 20, "BrareLor.BlackboxResponse, BrareLor", "\\\"Symbol\\\":\\\"ACME\\\""));
+        }
+
         [Fact]
         public void ServerNoticesReachThePageTheLogWindowAndTheServer()
         {
