@@ -596,11 +596,11 @@ namespace mellaRex
                     {
                         //pad the operation thai character        
                         int pageNum = pageHolder.Page;
-                        // Pages above 10 drop the first two digits of their number and add the pad
+                        // Pages above 99 drop the first two digits of their number and add the pad
                         // text in front. Example: page 12005 with pad "X" gives "X5", because the
-                        // leading zeros go when the text is parsed as Int16. Page numbers from 11
-                        // to 99 leave an empty string here, which Int16.Parse rejects.
-                        if (pageNum > 10)
+                        // leading zeros go when the text is parsed as Int16. Lower page numbers
+                        // keep their whole number after the pad text.
+                        if (pageNum > 99)
                         {
                             string ThaiNewsPage = pageNum.ToString().Substring(2, pageNum.ToString().Length - 2);
                             short newsPage = Int16.Parse(ThaiNewsPage);
