@@ -578,7 +578,7 @@ namespace velritix {
 			// session cannot have timed out.
 			if(_timeSinceBackground == DateTime.MinValue) return false;
 			bool checkHomeURL = true;
-			this.BeginInvoke(new MethodInvoker(
+			this.Invoke(new MethodInvoker(
 				delegate() {
 					if(_currentURL.ToLower().IndexOf("login.aspx") > -1){
 						_timeSinceBackground = DateTime.MinValue;
