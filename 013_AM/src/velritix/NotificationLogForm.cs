@@ -64,7 +64,7 @@ namespace velritix
 
             // All replies share one buffer, so the chunks of one reply must not interleave with
             // another reply's chunks. The buffer is cleared only after a reply's last chunk has
-            // been parsed.
+            // been parsed, or has failed to be.
             _strPartOfBlackBoxMsg.Append(bbResp.Data);
             if (bbResp.IsLast)
                 _hReqID.Remove(bbResp.RequestID);
@@ -75,11 +75,14 @@ namespace velritix
             {
                 // Invoke marshals the parse and the list updates onto the UI thread, since replies
                 // may arrive on another thread. Exceptions are swallowed, so a reply that lands
-                // while the form is closing or disposed is dropped without an error.
+                // while the form is closing or disposed is dropped without an error, and its text
+                // is cleared so that the next reply starts on an empty buffer.
                 this.Invoke(new MethodInvoker(ProcessBlackBoxMessage));
             }
             catch (Exception)
-            { }
+            {
+                _strPartOfBlackBoxMsg.Clear();
+            }
 
             return true;
         }
