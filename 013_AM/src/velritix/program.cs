@@ -83,14 +83,25 @@ namespace velritix
             }
 
             // 5. บันทึกจัดการให้ .NET เปลี่ยนโครงสร้างลายไฟที่ Cache แรม
-            runtimeSection.SectionInformation.SetRawXml(doc.DocumentElement.OuterXml);
-            // Only changed sections are written back, and to the exe's .config file beside it. The
-            // running process has already bound its assemblies, so a newly added redirect affects
-            // the next start, not this one.
-            config.Save(System.Configuration.ConfigurationSaveMode.Modified);
-            // Drops the cached runtime section so later reads in this process see the saved XML
-            // rather than the copy loaded at start-up.
-            System.Configuration.ConfigurationManager.RefreshSection("runtime");
+            try
+            {
+                runtimeSection.SectionInformation.SetRawXml(doc.DocumentElement.OuterXml);
+                // Only changed sections are written back, and to the exe's .config file beside it. The
+                // running process has already bound its assemblies, so a newly added redirect affects
+                // the next start, not this one.
+                config.Save(System.Configuration.ConfigurationSaveMode.Modified);
+                // Drops the cached runtime section so later reads in this process see the saved XML
+                // rather than the copy loaded at start-up.
+                System.Configuration.ConfigurationManager.RefreshSection("runtime");
+            }
+            catch (System.Configuration.ConfigurationErrorsException ex)
+            {
+                Console.WriteLine("App.config could not be saved: " + ex.Message);
+            }
+            catch (UnauthorizedAccessException ex)
+            {
+                Console.WriteLine("App.config could not be saved: " + ex.Message);
+            }
             Console.WriteLine("\n[เสร็จสิ้น] ไฟล์ App.config ถูกแก้ไขโครงสร้างเสร็จสมบูรณ์ร้อยแล้ว");
 
             Console.WriteLine("App.config successfully updated at runtime.");
