@@ -190,9 +190,9 @@ namespace NORRORIX.Logger
             {
                 backfile = _fileName + "_" + thDateStr; //put a date after file name
             }
-            // The new file is created empty (append is false), and old files are pruned only after
-            // switching to it.
-            Open(backfile, false);
+            // The new file is created empty unless its name equals the current file, which is kept
+            // and appended to; old files are pruned only after switching to it.
+            Open(backfile, string.Equals(backfile, _currentFile, StringComparison.OrdinalIgnoreCase));
             _currentFile = backfile;
             DeleteFileExpireInDay();
         }
