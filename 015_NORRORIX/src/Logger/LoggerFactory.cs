@@ -73,9 +73,8 @@ namespace NORRORIX.Logger
             }
             catch (Exception)
             {
-                // This writes to the shared _logParams, not theParam, so theParam._folder stays
-                // null after a failure.
-                _logParams._folder = string.Empty;
+                // A missing or invalid folder falls back to the current directory.
+                theParam._folder = Directory.GetCurrentDirectory();
             }
             
             theParam._fileName = AppConfigReader.GetAppSetting(prefix + "LogFileName");
@@ -176,8 +175,8 @@ namespace NORRORIX.Logger
 
             // Settings are applied after the loggers only when they differ from the static cache.
             // That cache is shared across modules, so a second module with identical values skips
-            // these calls on its own handler.
-            if (_logParams._monitorLevel != logParams._monitorLevel)
+            // the remaining calls on its own handler; levels are always set on a separate handler.
+            if (_logParams._monitorLevel != logParams._monitorLevel || logHdl != _logHandler)
             {
                 _logParams._monitorLevel = logParams._monitorLevel;
                 logHdl.SetMonitoredLevels(_logParams._monitorLevel, ":");
