@@ -50,12 +50,16 @@ namespace NORRORIX.Logger
         }
 
         /// <summary>
-        /// This constructor creates no timers, so _flushOnce is null here and Flush(int) would
-        /// throw on it.
+        /// Only the given logger is registered, and flushing starts on a 1-second period.
+        /// _flushOnce stays idle until Flush(int) triggers it.
         /// </summary>
         public MessageHandler(ILogger log)
         {
             AddLogger(log);
+            SetTimer(_flushSecondInterval);
+            FlushProperties fp = new FlushProperties();
+            fp.fromUser = true;
+            _flushOnce = new Timer(Flush, fp, Timeout.Infinite, Timeout.Infinite);
         }
 
         ~MessageHandler()
@@ -100,14 +104,15 @@ namespace NORRORIX.Logger
         }
 
         /// <summary>
-        /// An interval of zero or less flushes once and leaves the periodic timer stopped. Its old
-        /// value is kept in _flushSecondInterval, so Send goes on buffering.
+        /// An interval of zero or less flushes once and leaves the periodic timer stopped. It is
+        /// stored in _flushSecondInterval, so Send then writes lines directly.
         /// </summary>
         public void SetTimer(int secInterval)
         {
             RemoveTimer();
             if (secInterval <= 0)
             {
+                _flushSecondInterval = secInterval;
                 Flush();
                 return;
             }
