@@ -100,9 +100,8 @@ namespace NORRORIX.Logger
                 }
                 if (component.Length > 0)
                 {
-                    // Hashtable.Add throws on a duplicate key, so a name listed twice, such as
-                    // "A,A", raises an exception partway through parsing.
-                    _components.Add(component, "");
+                    // A name listed twice, such as "A,A", is kept once.
+                    _components[component] = "";
                 }
                 if (index <= 0) break;
                 components = components.Substring(index + 1);

@@ -53,59 +53,59 @@ namespace NORRORIX.Monitor
                 switch (val)
                 {
                     case "LOGIN":
-                        _eventHash.Add(EventType.SESS_LOGIN, "");
+                        _eventHash[EventType.SESS_LOGIN] = "";
                         break;
 
                     case "LOGOUT":
-                        _eventHash.Add(EventType.SESS_LOGOUT, "");
+                        _eventHash[EventType.SESS_LOGOUT] = "";
                         break;
 
                     case "APPSTART":
-                        _eventHash.Add(EventType.APP_START, "");
+                        _eventHash[EventType.APP_START] = "";
                         break;
 
                     case "APPINFO":
-                        _eventHash.Add(EventType.APP_INFO, "");
+                        _eventHash[EventType.APP_INFO] = "";
                         break;
 
                     case "APPSTOP":
-                        _eventHash.Add(EventType.APP_STOP, "");
+                        _eventHash[EventType.APP_STOP] = "";
                         break;
 
                     case "APPUSAGE":
-                        _eventHash.Add(EventType.APP_USAGE, "");
+                        _eventHash[EventType.APP_USAGE] = "";
                         break;
 
                     case "SERVER_INFO":
-                        _eventHash.Add(EventType.SERVER_INFO, "");
+                        _eventHash[EventType.SERVER_INFO] = "";
                         break;
 
                     case "CLIENT_PERM_INFO":
-                        _eventHash.Add(EventType.CLIENT_PERM_INFO, "");
+                        _eventHash[EventType.CLIENT_PERM_INFO] = "";
                         break;
 
                     case "CONNECTION_UP":
-                        _eventHash.Add(EventType.CONNECTION_UP, "");
+                        _eventHash[EventType.CONNECTION_UP] = "";
                         break;
 
                     case "CONNECTION_DOWN":
-                        _eventHash.Add(EventType.CONNECTION_DOWN, "");
+                        _eventHash[EventType.CONNECTION_DOWN] = "";
                         break;
 
                     case "SERVER_IN":
-                        _eventHash.Add(EventType.MSG_FROM_SERVER, "");
+                        _eventHash[EventType.MSG_FROM_SERVER] = "";
                         break;
 
                     case "SERVER_OUT":
-                        _eventHash.Add(EventType.MSG_TO_SERVER, "");
+                        _eventHash[EventType.MSG_TO_SERVER] = "";
                         break;
 
                     case "CLIENT_IN":
-                        _eventHash.Add(EventType.MSG_FROM_CLIENT, "");
+                        _eventHash[EventType.MSG_FROM_CLIENT] = "";
                         break;
 
                     case "CLIENT_OUT":
-                        _eventHash.Add(EventType.MSG_TO_CLIENT, "");
+                        _eventHash[EventType.MSG_TO_CLIENT] = "";
                         break;
                 }
 
@@ -123,6 +123,8 @@ namespace NORRORIX.Monitor
         bool isFilteredOut(EventType type)
         {
             if (_event_verbose) return false;
+
+            if (!_stat_enabled) return true;
 
             //If stat hash is set and the type is not found in hash, filter it out
             if ((_eventHash.Count > 0) && (!_eventHash.Contains(type))) return true;
