@@ -289,8 +289,10 @@ namespace NORRORIX.Monitor
             }
             theParam._udpMAddr = AppConfigReader.GetAppSetting(prefix + "StatMulticastAddr");
             // Path.GetFullPath resolves a relative folder against the current directory, which
-            // GetLogStatHandler sets to the application base first.
-            theParam._folder = Path.GetFullPath(AppConfigReader.GetAppSetting(prefix + "StatFolder"));
+            // GetLogStatHandler sets to the application base first. A missing folder falls back
+            // to that directory.
+            var statFolder = AppConfigReader.GetAppSetting(prefix + "StatFolder");
+            theParam._folder = String.IsNullOrEmpty(statFolder) ? Directory.GetCurrentDirectory() : Path.GetFullPath(statFolder);
             theParam._fileName = AppConfigReader.GetAppSetting(prefix + "StatFileName");
             if (theParam._fileName == "") theParam._fileName = "AppStat";
             theParam._fileSuffixFormat = AppConfigReader.GetAppSetting(prefix + "StatFileSuffixFormat");
@@ -347,10 +349,9 @@ namespace NORRORIX.Monitor
             if (statParams._mode.Contains("UDP"))
             {
                 UDPLogger theUdplog = null;
-                // A UDP logger is built only when the port changes to a positive value, or when
-                // construction fails. Otherwise theUdplog stays null and null is added to the
-                // logger list.
-                if (_statParams._udpport != statParams._udpport && statParams._udpport > 0)
+                // A UDP logger is built whenever the port is positive. If the port is not positive
+                // or construction fails, theUdplog stays null and null is added to the logger list.
+                if (statParams._udpport > 0)
                 {
                     _statParams._udpport = statParams._udpport;
                     _statParams._udpMAddr = statParams._udpMAddr;
