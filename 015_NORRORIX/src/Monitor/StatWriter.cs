@@ -37,13 +37,13 @@ namespace NORRORIX.Monitor
         public StatWriter()
         {
             SetTimer(_flushSecondInterval);
-            // Only the parameterless constructor creates _flushOnce. A writer built with a logger
-            // alone has no timers, and calling Flush() on it would dereference null.
+            // Only the parameterless constructor creates _flushOnce. The logger constructor
+            // chains to this one, so every writer has both timers.
             _flushOnce = new Timer(new TimerCallback(Flush), null, Timeout.Infinite, Timeout.Infinite);
         }
 
         /// <summary> Parameterized constructor </summary>
-        public StatWriter(ILogger log)
+        public StatWriter(ILogger log) : this()
         {
             AddLogger(log);
         }
@@ -82,10 +82,10 @@ namespace NORRORIX.Monitor
         {
             RemoveTimer();
             // A non-positive interval disables periodic flushing. Send then flushes on every
-            // event, because _flushSecondInterval keeps its old value only when the interval is
-            // positive.
+            // event, because _flushSecondInterval then holds the non-positive interval.
             if (secInterval <= 0)
             {
+                _flushSecondInterval = secInterval;
                 Flush();
                 return;
             }
