@@ -287,8 +287,8 @@ namespace SelreVel.Controls
 				{
 					tcpServer = value;
 					// A new TCP address resets any earlier fallback, so the next Login tries TCP
-					// again.
-					useWebService = false;
+					// again unless the mode is WebService.
+					useWebService = connectMode == ConnectionMode.WebService;
 					RaisePropertyChanged("TcpServer");
 				}
 			}
@@ -414,8 +414,8 @@ namespace SelreVel.Controls
 
 		public void Connect(string tcpServer, string webServer, string username, string password, ConnectionMode mode)
 		{
-			// TcpServer must be set before ConnectionMode: its setter clears useWebService, which
-			// the mode setter then sets again for WebService.
+			// TcpServer is set before ConnectionMode: its setter resets useWebService from the
+			// current mode, which the mode setter then updates for the new mode.
 			this.TcpServer = tcpServer;
 			this.WebServer = webServer;
 			this.Username = username;
