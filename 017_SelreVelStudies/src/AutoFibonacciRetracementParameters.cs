@@ -6,6 +6,7 @@ namespace SelreVel.Studies
     /// <summary>
     /// Represents an AutoFibonacciRetracement Parameters.
     /// </summary>
+    [DataContract]
     public class AutoFibonacciRetracementParameters : StudyParameters
     {
         /// <summary>
