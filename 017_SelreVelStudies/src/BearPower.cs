@@ -170,7 +170,7 @@ namespace SelreVel.Studies
 					} else {
 						if (prev > o) {
 						  list.Add(Math.Max(prev - o, h - l));
-						} else if (prev < 0) {
+						} else if (prev < o) {
 						  list.Add(Math.Max(o - l, h - c));
 						} else {
 						  list.Add(h - l);
