@@ -163,9 +163,9 @@ namespace SelreVel.Studies
 							list.Add(Math.Max(o - prev, h - l));
 						}
 					} else {
-						if (prev > 0) {
+						if (prev > o) {
 						  list.Add(Math.Max(h - o, c - l));
-						} else if (prev > 0) {
+						} else if (prev < o) {
 						  list.Add(Math.Max(o - prev, h - l));
 						} else {
 						  list.Add(h - l);
