@@ -59,9 +59,9 @@ namespace SelreVel.Studies
         double cvit;
         if (!double.IsNaN(average))
         {
-          // Once rocPeriod valid averages are seen, each later bar compares with the valid average
-          // rocPeriod - 1 valid bars back; NaN entries are skipped by readIndex.
-          if (++numElements >= rocPeriod)
+          // Once more than rocPeriod valid averages are seen, each later bar compares with the valid average
+          // rocPeriod valid bars back; NaN entries are skipped by readIndex.
+          if (++numElements > rocPeriod)
           {
             double avgTemp;
             do
