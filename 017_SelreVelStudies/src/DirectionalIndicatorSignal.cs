@@ -125,6 +125,9 @@ namespace SelreVel.Studies
             // short-circuit test below never reads it.
             if (parameters.CheckADXRange)
             {
+                DirectionalMovementParameters adxparam = (DirectionalMovementParameters)ADX.Parameters;
+                adxparam.AverageType = parameters.AverageType;
+                adxparam.Period = parameters.Period;
                 ADX.Calculate(cache);
                 adx = ADX.Line.DataArray;
             }
