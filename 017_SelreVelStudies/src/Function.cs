@@ -104,11 +104,11 @@ namespace SelreVel.Studies
 			// A positive shift starts i below zero, so shift leading NaNs are written before
 			// input[0]; the values past count - shift fall off the end.
 			int i = 0 - shift;
-			for (; i < 0; i++)
+			for (; i < 0 && results.Count < count; i++)
 			{
 				results.Add(Double.NaN);
 			}
-			for (; i < count; i++)
+			for (; i < count && results.Count < count; i++)
 			{
 				results.Add(input[i]);
 			}
