@@ -76,14 +76,11 @@ namespace SelreVel.Studies
                                 result1 = ((close - prevClose) * onevalue) * vol * (1 - (System.Math.Abs(oi - prevOpen) / maxOI));
                             }
 
-                            // Blends the previous raw value towards the current one by mulFactor,
-                            // then scales down by 100000. With the default factor of 10 the step
-                            // overshoots rather than smooths.
-                            value = (prevVal + (result1 - prevVal) * mulFactor) / 100000;
-
-                            // The raw value is stored, not the smoothed one, so each output
-                            // depends on only two raw values.
-                            prevVal = result1;
+                            // Blends the previous index value towards the current raw one by
+                            // mulFactor percent (the default 10 is a 0.1 step), then scales down by
+                            // 100000. The smoothed value is stored, so the index accumulates over all bars.
+                            prevVal = prevVal + (result1 - prevVal) * mulFactor / 100;
+                            value = prevVal / 100000;
                         }
                         else
                         {
