@@ -139,7 +139,7 @@ namespace SelreVel.Studies
             IList<double> low = cache.LowSeries;
 
             // When a required series is missing, all markers are cleared.
-            if ( tenkan  == null || kijun  == null || spana == null || high  == null || low == null)
+            if ( tenkan  == null || kijun  == null || spana == null || spanb == null || high  == null || low == null)
             {
                 this.TextLine.TextArray = null;
                 return;
