@@ -218,11 +218,11 @@ namespace SelreVel.Studies
 
 				if (method == LinearRegressionMethod.Quadratic)
 				{
-					Xtotal3 += i * i * i;
+					Xtotal3 += (double)i * i * i;
 					// Despite its name, Xtotal4 holds the sum of y·x². P_1_Xtotal4 holds the sum
 					// of x⁴.
 					Xtotal4 += val * i * i;
-					P_1_Xtotal4 += i * i * i * i;
+					P_1_Xtotal4 += (double)i * i * i * i;
 				}
 
 				// Once the window has Period valid values, a value is emitted and then the oldest
@@ -312,10 +312,9 @@ namespace SelreVel.Studies
 
 					if (method == LinearRegressionMethod.Quadratic)
 					{
-						// Integer products can overflow for large bar indices; i⁴ passes
-						// int.MaxValue once i is above 215.
-						Xtotal3 -= p_1_Index * p_1_Index * p_1_Index;
-						P_1_Xtotal4 -= p_1_Index * p_1_Index * p_1_Index * p_1_Index;
+						// Products are taken in double so that large bar indices stay in range.
+						Xtotal3 -= (double)p_1_Index * p_1_Index * p_1_Index;
+						P_1_Xtotal4 -= (double)p_1_Index * p_1_Index * p_1_Index * p_1_Index;
 						Xtotal4 -= vl * p_1_Index * p_1_Index;
 					}
 				}
@@ -433,7 +432,7 @@ namespace SelreVel.Studies
 
 				for (int i = 0; i < inputLine.Count; i++)
 				{
-					double x = i;
+					double x = i + 1;
 
 					// Calculate value, store values in lines
 					vl = 0;
@@ -577,9 +576,9 @@ namespace SelreVel.Studies
 
 					// Walks back from i, taking `period` valid values. i3 counts NaNs skipped so
 					// far, and each NaN widens the window by one more step back.
-					for (i2 = i; i2 - i3 >= 0 && i2 > i - i3 - period; i2--)
+					for (i2 = i; i2 >= 0 && i2 > i - i3 - period; i2--)
 					{
-						firstValue = input[i2 - i3];
+						firstValue = input[i2];
 						if (!double.IsNaN(firstValue))
 						{
 							value2 -= 1.0;
@@ -695,9 +694,8 @@ namespace SelreVel.Studies
 				}
 				else
 				{
-					// The fit uses x = i, but the output is evaluated at i + 1, which shifts the
-					// line forward by one bar.
-					double num5 = m * (i + 1) + b;
+					// The line is evaluated at the same x = i that the fit uses.
+					double num5 = m * i + b;
 					result.Add(num5);
 				}
 			}
@@ -706,7 +704,7 @@ namespace SelreVel.Studies
 
 		private void ReplaceNaN(int startIndex, int count)
 		{
-			for (int i = startIndex; i < count; i++)
+			for (int i = startIndex; i < count && i < Line.DataArray.Count; i++)
 			{
 				// This writes into the arrays that Calculate just assigned. TopLine and BottomLine
 				// come from whichever method ran.
