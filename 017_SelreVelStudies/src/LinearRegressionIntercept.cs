@@ -91,7 +91,7 @@ namespace SelreVel.Studies
                     denominator = (xy[nSizeLoop] * x[nSizeLoop]) - (xx[nSizeLoop] * xx[nSizeLoop]);
                     numerator = (xy[nSizeLoop] * result[nSizeLoop]) - (xx[nSizeLoop] * yy[nSizeLoop]);
 
-                    if (numerator != 0 && denominator != 0)
+                    if (denominator != 0)
                     {
                         value = numerator / denominator;
                     }

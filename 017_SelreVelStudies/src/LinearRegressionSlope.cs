@@ -73,14 +73,14 @@ namespace SelreVel.Studies
 					continue;
 				}
 
-				// Both a zero numerator and a zero denominator become NaN. So an exactly flat
-				// window shows as a gap rather than as a slope of 0.
+				// A zero denominator becomes NaN; a zero numerator is a slope of 0, so an exactly
+				// flat window shows a slope of 0.
 				if (x[i] != 0)
 				{
 					double denom = x[i]*y[i] - xx[i]*xx[i];
 					double numer = x[i]*ysrc[i] - xx[i]*xy[i];
 
-					if (numer != 0 && denom != 0)
+					if (denom != 0)
 					{
 						output.Add(numer / denom);
 						continue;
