@@ -210,19 +210,23 @@ namespace SelreVel.Studies
         }
 
   
+        [DataMember]
         public double RSIOverBought  {
             get { return this.rsiOverBought; }
             set { this.rsiOverBought = value; }
         }
+        [DataMember]
         public double RSIOverSold {
             get { return this.rsiOverSold; }
             set { this.rsiOverSold = value; }
         }
 
+        [DataMember]
         public double MACDOverBought {
             get { return this.macdOverBought; }
             set { this.macdOverBought = value; }
         }
+        [DataMember]
         public double MACDOverSold {
             get { return this.macdOverSold; }
             set { this.macdOverSold = value; }
@@ -274,6 +278,14 @@ namespace SelreVel.Studies
         public override string GetParamValueLabel()
         {
             return "";
+        }
+        [OnDeserializing]
+        private void OnDeserializingThresholds(StreamingContext context)
+        {
+            rsiOverBought = 73.3d;
+            rsiOverSold = 26.6d;
+            macdOverBought = 2;
+            macdOverSold = -1.7d;
         }
     }
 }
