@@ -122,7 +122,7 @@ namespace SelreVel.Studies
 					{
 						posIn = value;
                         beIn = posIn;
-                        beOut = negOut;
+                        negOut = beOut;
 					}
 					else
 					{
