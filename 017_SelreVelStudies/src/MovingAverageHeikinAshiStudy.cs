@@ -97,9 +97,8 @@ namespace SelreVel.Studies
                 //Step-2: Calculate Heikin Ashi Bars
                 if (calcInThisBarType)
                 {
-                    // Receives HA low and close, so bar colour compares low to close, not open to
-                    // close.
-                    CalculateHeikinAshiBars(haLowSeries, haCloseSeries, timeArray, parameters.Months);
+                    // Receives HA open and close, so bar colour compares open to close.
+                    CalculateHeikinAshiBars(haOpenSeries, haCloseSeries, timeArray, parameters.Months);
                 }
 
                 //Step-3: Calculate Close Cross MAV
