@@ -242,7 +242,8 @@ namespace SelreVel.Studies
             List<OpenCloseTime> ocaList = cache.Instrument != null ? cache.Instrument.InstData.OpenCloseTimes : null;
             // ReSharper restore PossibleNullReferenceException
 
-            if (highs == null || lows == null || closes == null || dateTimes == null || ocaList == null)
+            if (highs == null || lows == null || closes == null || dateTimes == null || ocaList == null ||
+                (ocaList.Count == 0 && (method == PivotType.Exchange || method == PivotType.TradeDay || method == PivotType.NoSunday)))
             {
                 ResistanceLine1.DataArray = null;
                 ResistanceLine2.DataArray = null;
