@@ -55,13 +55,18 @@ namespace SelreVel.Studies
             List<double> pvtResult = new List<double>(count);
             double pvtValue;
             double previousPVT = 0;
-            // Only a placeholder. Index 0 never reaches the formula, so the first valid
-            // calculation divides by this 1 against a previous PVT of 0.
+            // Only a placeholder. Index 0 never reaches the formula, but its close is stored
+            // here so the first valid calculation compares against it with a previous PVT of 0.
             double previousClose = 1;
             for (int index = 0; index < count; index++)
             {
                 double close = closes[index];
                 double volume = volumes[index];
+                if (index == 0 && !double.IsNaN(close))
+                {
+                    previousClose = close;
+                }
+
                 // Index 0 is always NaN. Later NaN bars are skipped and leave previousClose and
                 // previousPVT unchanged.
                 if (!double.IsNaN(close) && !double.IsNaN(volume) && index > 0)
