@@ -108,6 +108,16 @@ namespace SelreVel.Studies
 
         #region - Methods
         /// <summary>
+        /// Restores the defaults of the members that are not serialized.
+        /// </summary>
+        [OnDeserializing]
+        private void OnRenkoDeserializing(StreamingContext context)
+        {
+            this.reversalPercent = 100;
+            this.openPercent = 100;
+        }
+
+        /// <summary>
         /// Returns a string representing the Parameter of this object
         /// </summary>
         /// <returns>A string representing the label of this object.</returns>
