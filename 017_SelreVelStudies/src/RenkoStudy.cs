@@ -193,7 +193,7 @@ namespace SelreVel.Studies
                         // Reversal and open thresholds are percentages of the box, truncated by
                         // integer division. For example, a 20-unit box at 50% gives 10.
                         var reversal = instBoxSize * param.ReversalPercent / 100;
-                        var openAmt = instBoxSize * param.OpenPercent / 100;
+                        var openAmt = Math.Max(1, instBoxSize * param.OpenPercent / 100);
                         var priceUnitBars = BuildBarsFromPlainBars(cache, 0, lastIndex: cache.CloseSeries.Count, boxSize: instBoxSize, reversal: reversal, openPercent: openAmt, scale: scale);
                         CompleteOutput(cache, priceUnitBars, barTime, instBoxSize, scale, this.High, this.Low, this.Direction);
                         matched = true;

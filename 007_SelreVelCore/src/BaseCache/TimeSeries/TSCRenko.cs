@@ -408,7 +408,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries {
 						AspenScale scale = AspenScale.scaleFactory(inst.InstData.Scale);
 						int feedPrice = PointAndFigureMgr.ComputeFeedPrice(BarWidth.PFBoxSize, scale);
 						int reversalAmount = (feedPrice * BarWidth.PFReversal / 100);
-						int cutoffAmount = (feedPrice * BarWidth.OpenPercent / 100);
+						int cutoffAmount = Math.Max(1, feedPrice * BarWidth.OpenPercent / 100);
 
 						fullBarSet.Add(renkoMgr.BuildBarsFromCache(inst.DailyCache, oldBarIndex, refBarIndex,
 							BarWidth.PFMethod, feedPrice, reversalAmount, cutoffAmount));
@@ -459,7 +459,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries {
 						AspenScale scale = AspenScale.scaleFactory(inst.InstData.Scale);
 						int feedPrice = PriceUnitBar.ComputeFeedPrice(BarWidth.PFBoxSize, scale);
 						int reversalAmount = (feedPrice * BarWidth.PFReversal / 100);
-						int cutoffAmount = (feedPrice * BarWidth.OpenPercent / 100);
+						int cutoffAmount = Math.Max(1, feedPrice * BarWidth.OpenPercent / 100);
 
 						fullBarSet.Add(renkoMgr.BuildBarsFromCache(inst.ZeroMinuteCache, oldBarIndex, refBarIndex, 
 							BarWidth.PFMethod, feedPrice, reversalAmount, cutoffAmount));
@@ -503,7 +503,7 @@ namespace SelreVel.Core.BaseCache.TimeSeries {
 			AspenScale scale = AspenScale.scaleFactory(inst.InstData.Scale);
 			int feedPrice = PointAndFigureMgr.ComputeFeedPrice(BarWidth.PFBoxSize, scale);
 			int reversalAmount = (feedPrice * BarWidth.PFReversal / 100);
-			int cutoffAmount = (feedPrice * BarWidth.OpenPercent / 100);
+			int cutoffAmount = Math.Max(1, feedPrice * BarWidth.OpenPercent / 100);
 			RenkoMgr.ChangedVals changedVals;
 
 			int oldRefBarIndex = this.timeMgr.RefBarIndex;
