@@ -421,6 +421,13 @@ namespace SelreVel.Studies
         /// NaN means no trigger price has been set.
         /// </summary>
         private double _triggerPrice = double.NaN;
+
+        [OnDeserializing]
+        private void InitTriggerPriceOnDeserializing ( StreamingContext context )
+        {
+            _triggerPrice = double.NaN;
+        }
+
         [Browsable(false)]
         public double TriggerPrice
         {
