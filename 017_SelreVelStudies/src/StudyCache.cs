@@ -88,6 +88,8 @@ namespace SelreVel.Studies
         {
             MasterCache        = masterCache;
             inst               = masterCache.Instrument;
+            barDateCalc        = masterCache.BarDateCalculator;
+            barDateCalcChanged = masterCache.BarDateCalculatorChanged;
             barWidth           = masterCache.BarWidth;
             // Reads the master's field directly; the result matches the BarWindow property, which
             // returns the same field.
