@@ -240,6 +240,7 @@ namespace SelreVel.Studies
 			{
 				// Copies the array into a new collection, so later edits to the array don't alter
 				// the style.
+				if (dashStyle.IsFrozen) dashStyle = dashStyle.Clone();
 				dashStyle.Dashes = new DoubleCollection(dashes);
 				RaisePropertyChanged("DashStyle");
 			}
@@ -267,6 +268,7 @@ namespace SelreVel.Studies
 				// it later.
 				if (dashStyle != null && dashStyle.Offset != value)
 				{
+					if (dashStyle.IsFrozen) dashStyle = dashStyle.Clone();
 					dashStyle.Offset = value;
 					RaisePropertyChanged("DashStyle");
 				}
