@@ -714,7 +714,7 @@ namespace SelreVel.Studies
                   {
                      num4--;
                   }
-                  num5 = 100 * ((x - tmpSeries[num4]) / tmpSeries[i - lookback]);
+                  num5 = 100 * ((x - tmpSeries[num4]) / tmpSeries[num4]);
                   tmpResult1.Add(num5);
                }
                else
