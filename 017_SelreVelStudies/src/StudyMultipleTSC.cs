@@ -381,7 +381,7 @@ namespace SelreVel.Studies
 
                 if (this is GainersLosers)
                 {
-                    if (symbol.EndsWith("LOSE"))
+                    if (!symbol.Contains("GAIN") && symbol.Contains("LOSE"))
                     {
                         inst = InstUpdateList[1];
                     }
