@@ -471,6 +471,13 @@ namespace SelreVel.Studies
 					// (prev * (period - 1) + TR) / period.
 					if (first)
 					{
+						if (Double.IsNaN(input[i]))
+						{
+							start++;
+							atrVal = Double.NaN;
+							results.Add(atrVal);
+							continue;
+						}
 						first = false;
 						running += input[i];
 					}
