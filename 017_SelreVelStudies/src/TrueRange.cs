@@ -96,8 +96,8 @@ namespace SelreVel.Studies
                     value = MathEx.Max(range, diffHigh, diffLow);
                 }
 
-                trueHigh.Add(high);
-                trueLow.Add(low);
+                trueHigh.Add(Double.IsNaN(prevClose) ? high : Math.Max(high, prevClose));
+                trueLow.Add(Double.IsNaN(prevClose) ? low : Math.Min(low, prevClose));
                 result.Add(value);
 
                 // A NaN close is skipped, so the last valid close carries forward over gaps.
