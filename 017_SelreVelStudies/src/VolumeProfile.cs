@@ -142,7 +142,7 @@ namespace SelreVel.Studies
             this.CandleStateLine.DataArray = resultState;
 			// Stored as separate lists, so this data does not follow later changes to the cache
 			// series.
-			this.VolumeLine.DataArray = cache.VolumeSeries.ToList();
+			this.VolumeLine.DataArray = cache.VolumeSeries == null ? null : cache.VolumeSeries.ToList();
             this.CloseLine.DataArray = cache.CloseSeries.ToList();
 		}
 

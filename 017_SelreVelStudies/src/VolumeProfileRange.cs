@@ -84,7 +84,7 @@ namespace SelreVel.Studies
 
             this.CandleStateLine.DataArray = directionArray;
             // Copies are taken so later changes to the cache series do not alter the lines.
-            this.VolumeLine.DataArray = cache.VolumeSeries.ToList();
+            this.VolumeLine.DataArray = cache.VolumeSeries == null ? null : cache.VolumeSeries.ToList();
             this.CloseLine.DataArray = cache.CloseSeries.ToList();
         }
     }
