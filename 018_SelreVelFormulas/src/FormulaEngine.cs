@@ -63,6 +63,7 @@ namespace SelreVel.Formulas
             if (!isDisposed)
             {
                 formulaManager.UnregisterEngine(this);
+                engine.Dispose();
                 isDisposed = true;
             }
         }
@@ -71,6 +72,10 @@ namespace SelreVel.Formulas
 
         void Initialize()
         {
+            if (engine != null)
+            {
+                engine.Dispose();
+            }
             engine = runtime.GetScriptEngine();
             engine.AddHostObject("agcore", new CoreFunctions(this));
             Evaluate(coreScript);
