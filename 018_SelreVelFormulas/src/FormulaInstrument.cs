@@ -147,6 +147,7 @@ namespace SelreVel.Formulas
             {
                 instruments.Clear();
                 instUpdate.SeriesUpdates.Clear();
+                state = default(InstState);
 
 
                 // Define output for this step.
@@ -267,7 +268,12 @@ namespace SelreVel.Formulas
         {
             get 
             { 
-                foreach(IInstrument inst in instruments)
+                List<IInstrument> insts;
+                lock (lockObj)
+                {
+                    insts = new List<IInstrument>(instruments);
+                }
+                foreach(IInstrument inst in insts)
                 {
                     if (inst.State == InstState.INVALID)
                     {
@@ -282,9 +288,18 @@ namespace SelreVel.Formulas
         {
             get 
             {
+                List<IInstrument> insts;
+                lock (lockObj)
+                {
+                    if (this.state == InstState.INVALID)
+                    {
+                        return InstState.INVALID;
+                    }
+                    insts = new List<IInstrument>(instruments);
+                }
                 InstState result = default(InstState);
                 int valid = 0;
-                foreach (IInstrument inst in instruments)
+                foreach (IInstrument inst in insts)
                 {
                     InstState state = inst.State;
                     switch (state)
@@ -305,7 +320,7 @@ namespace SelreVel.Formulas
                     {
                         break;
                     }
-                    if(valid == instruments.Count)
+                    if(valid == insts.Count)
                     {
                         result = InstState.ON;
                     }

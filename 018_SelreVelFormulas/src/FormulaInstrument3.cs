@@ -155,6 +155,7 @@ namespace SelreVel.Formulas
             instrumentList.Clear();
             instruments.Clear();
             instUpdate.SeriesUpdates.Clear();
+            state = default(InstState);
 
             List<double> output = new List<double>();
             if (!formula.IsCompiled)
@@ -330,11 +331,15 @@ namespace SelreVel.Formulas
 
         public InstState State
         {
-            // INVALID wins at the first invalid instrument; ON only when every instrument is ON,
-            // LOADING or PENDING; otherwise the default. With no instruments the default is
-            // returned.
+            // A formula that failed is INVALID; otherwise INVALID wins at the first invalid
+            // instrument; ON only when every instrument is ON, LOADING or PENDING; otherwise the
+            // default. With no instruments the default is returned.
             get
             {
+                if (this.state == InstState.INVALID)
+                {
+                    return InstState.INVALID;
+                }
                 InstState result = default(InstState);
                 int valid = 0;
                 foreach (IInstrument inst in instruments)
