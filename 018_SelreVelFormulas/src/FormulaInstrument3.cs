@@ -173,9 +173,9 @@ namespace SelreVel.Formulas
                 // Upper bound only; GetInstrument lowers it to the smallest bar count of any
                 // instrument the script touches.
                 barCount = int.MaxValue;
-                // Inclusive bound, so once barCount is lowered to N the script runs N+1 times,
-                // indices 0 through N.
-                for (int i = 0; i <= barCount; i++)
+                // Exclusive bound, so once barCount is lowered to N the script runs N times,
+                // indices 0 through N-1.
+                for (int i = 0; i < barCount; i++)
                 {
                     Object result = engine.Evaluate(formula.Script);
                     // Any non-numeric result, including undefined or null, becomes NaN so output
