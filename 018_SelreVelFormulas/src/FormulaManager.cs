@@ -133,12 +133,12 @@ namespace SelreVel.Formulas
         {
             // Returns a snapshot copy; changes to the returned list do not affect the stored
             // formulas.
-            get { return formulas.Values.ToList(); }
+            get { lock (lockObj) { return formulas.Values.ToList(); } }
         }
 
         public List<FormulaScript> FormulaStudies
         {
-            get { return formulaStudies.Values.ToList<FormulaScript>(); }
+            get { lock (lockObj) { return formulaStudies.Values.ToList<FormulaScript>(); } }
         }
 
         internal void RegisterEngine(FormulaEngine engine)
@@ -202,7 +202,10 @@ namespace SelreVel.Formulas
         /// </summary>
         public Boolean CheckFormulaName(string name)
         {
-            return ((!formulas.ContainsKey(name) && !formulaStudies.ContainsKey(name)));
+            lock (lockObj)
+            {
+                return ((!formulas.ContainsKey(name) && !formulaStudies.ContainsKey(name)));
+            }
         }
 
         public void AddFormula(string name, string code)
@@ -226,14 +229,13 @@ namespace SelreVel.Formulas
             {
                 throw new ArgumentException("Formula name is missing.");
             }
-            if (!CheckFormulaName(formula.Name))
-            {
-                throw new ArgumentException("Formula name already exists.");
-            }
-
-            // Only the insert is locked; the name check above runs outside the lock.
+            // The name check and the insert run under one lock.
             lock (lockObj)
             {
+                if (!CheckFormulaName(formula.Name))
+                {
+                    throw new ArgumentException("Formula name already exists.");
+                }
                 formulas.Add(formula.Name, formula);
             }
         }
@@ -251,7 +253,10 @@ namespace SelreVel.Formulas
         {
             FormulaScript formula = null;
             // Returns null for an unknown name.
-            formulas.TryGetValue(name, out formula);
+            lock (lockObj)
+            {
+                formulas.TryGetValue(name, out formula);
+            }
             return formula;
         }
 
@@ -260,19 +265,25 @@ namespace SelreVel.Formulas
             // An unknown name yields an empty formula with null name and code rather than null.
             Formula fo = new Formula();
             FormulaScript f = null;
-            if (formulas.TryGetValue(name, out f))
+            lock (lockObj)
             {
-                fo.Name = f.Name;
-                fo.Code = f.Code;
+                if (formulas.TryGetValue(name, out f))
+                {
+                    fo.Name = f.Name;
+                    fo.Code = f.Code;
+                }
             }
             return fo;
         }
 
         public void RemoveFormula(string name)
         {
-            if (formulas.ContainsKey(name))
+            lock (lockObj)
             {
-                formulas.Remove(name);
+                if (formulas.ContainsKey(name))
+                {
+                    formulas.Remove(name);
+                }
             }
             // Removal from storage is asked for even if the name was not held in memory.
             formulaIO.RemoveFormula(name);
@@ -282,7 +293,12 @@ namespace SelreVel.Formulas
         {
             FormulaScript formula = null;
             // Unknown names are ignored; nothing is saved and no engine reset happens.
-            if (formulas.TryGetValue(name, out formula))
+            bool found;
+            lock (lockObj)
+            {
+                found = formulas.TryGetValue(name, out formula);
+            }
+            if (found)
             {
                 formula.Code = code;
                 formulaIO.SaveFormula(formula);
@@ -312,11 +328,6 @@ namespace SelreVel.Formulas
             {
                 throw new ArgumentException("Formula name is missing.");
             }
-            if (!CheckFormulaName(data.Name))
-            {
-                throw new ArgumentException("Formula name already exists.");
-            }
-
             // A new script object is built from the data, so later changes to the data object do
             // not reach the stored study.
             FormulaStudyScript fs = new FormulaStudyScript();
@@ -326,6 +337,10 @@ namespace SelreVel.Formulas
 
             lock (lockObj)
             {
+                if (!CheckFormulaName(data.Name))
+                {
+                    throw new ArgumentException("Formula name already exists.");
+                }
                 formulaStudies.Add(fs.Name, fs);
             }
 
@@ -335,7 +350,12 @@ namespace SelreVel.Formulas
         {
             FormulaStudyScript formula = null;
             // Returns null when no study has that name.
-            if (formulaStudies.TryGetValue(name, out formula))
+            bool found;
+            lock (lockObj)
+            {
+                found = formulaStudies.TryGetValue(name, out formula);
+            }
+            if (found)
             {
                 return new FormulaStudy(this, formula);
             }
@@ -347,20 +367,26 @@ namespace SelreVel.Formulas
             // An unknown id yields an empty data object with default overlay false.
             Models.FormulaData fd = new Models.FormulaData();
             FormulaStudyScript fs = null;
-            if (formulaStudies.TryGetValue(id, out fs))
+            lock (lockObj)
             {
-                fd.Name = fs.Name;
-                fd.Code = fs.Code;
-                fd.Overlay = fs.Overlay;
+                if (formulaStudies.TryGetValue(id, out fs))
+                {
+                    fd.Name = fs.Name;
+                    fd.Code = fs.Code;
+                    fd.Overlay = fs.Overlay;
+                }
             }
             return fd;
         }
 
         public void RemoveFormulaStudy(string name)
         {
-            if (formulaStudies.ContainsKey(name))
+            lock (lockObj)
             {
-                formulaStudies.Remove(name);
+                if (formulaStudies.ContainsKey(name))
+                {
+                    formulaStudies.Remove(name);
+                }
             }
             formulaIO.RemoveStudy(name);
         }
@@ -381,7 +407,12 @@ namespace SelreVel.Formulas
             FormulaStudyScript formula = null;
             // Memory is updated first, then storage, then engines reset, so running studies reload
             // the saved code.
-            if (formulaStudies.TryGetValue(name, out formula))
+            bool found;
+            lock (lockObj)
+            {
+                found = formulaStudies.TryGetValue(name, out formula);
+            }
+            if (found)
             {
                 formula.Code = code;
                 formula.Overlay = overlay;
