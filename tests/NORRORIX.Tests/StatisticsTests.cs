@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Threading;
+using NORRORIX.Logger;
 using NORRORIX.Monitor;
 using Xunit;
 
@@ -65,6 +66,43 @@ namespace NORRORIX.Tests
 
             Assert.Equal("{\"StatType\":\"open\"}", System.Text.Encoding.UTF8.GetString(WaitForFile(file)));
             Directory.Delete(Path.GetDirectoryName(file), true);
+        }
+
+        static BaseEvent Login()
+        {
+            return StatFactory.CreateSessionEvent(EventType.SESS_LOGIN, "s1", "alice", "app", "inst", "linux", "pc", "lan");
+        }
+
+        [Fact]
+        public void AWriterGivenALoggerFlushesItsEvents()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "norrorix-stat-" + Guid.NewGuid().ToString("N") + ".bin");
+            var writer = new StatWriter(new FileLogger(file)) { WriteOnlyCustomUsageToFile = false };
+            writer.Send(Login());
+            writer.Flush();
+            Assert.NotEmpty(WaitForFile(file));
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void AnEventListedTwiceIsAccepted()
+        {
+            var handler = new LogStatHandler();
+            handler.SetMonitoredEvents("LOGIN:LOGIN", ":");
+            Assert.True(handler.IsEnabled());
+        }
+
+        [Fact]
+        public void AMissingStatFolderIsTheCurrentDirectory()
+        {
+            StatParams param = StatFactory.ReadAppLogConfig("NoSuchModule");
+            param._mode = "File";
+            param._fileName = "norrorix-stat-" + Guid.NewGuid().ToString("N") + ".bin";
+            param._fileSuffixFormat = "";
+            StatFactory.LoadStatParams(param);
+            string file = Path.Combine(param._folder, param._fileName);
+            Assert.True(File.Exists(file));
+            File.Delete(file);
         }
     }
 }

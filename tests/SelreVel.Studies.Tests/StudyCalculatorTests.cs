@@ -150,5 +150,107 @@ namespace SelreVel.Studies.Tests
             // A crosses above B at index 2 and below at 3; the first bar has no previous one
             Near(new[] { N, 0, 1, -1 }, Function.Cross(new double[] { 1, 1, 3, 1 }, new double[] { 2, 2, 2, 2 }));
         }
+
+        [Fact]
+        public void GimelfarbPowerOnADojiComparesThePreviousCloseWithTheOpen()
+        {
+            // bar 1 is a doji (open = close 10, high 12, low 8) after a close of 9, below the open:
+            // bear max(o - l, h - c) = 2, bull max(o - prev, h - l) = 4; bar 0 has no previous close
+            var cache = new StudyCacheDynamic();
+            cache.SetOpenSeries(new double[] { 9, 10 });
+            cache.SetHighSeries(new double[] { 9, 12 });
+            cache.SetLowSeries(new double[] { 9, 8 });
+            cache.SetCloseSeries(new double[] { 9, 10 });
+            var parms = new BearBullPowerParameters { Method = BearBullPowerType.Gimelfarb };
+            Near(new[] { N, 2 }, BearPower.Calculate(cache, parms));
+            Near(new[] { N, 4 }, BullPower.Calculate(cache, parms));
+        }
+
+        [Fact]
+        public void ShiftArrayKeepsTheInputLength()
+        {
+            var x = new double[] { 1, 2, 3, 4 };
+            Near(new[] { N, N, 1, 2 }, Function.ShiftArray(x, 2));
+            Near(new[] { 3, 4, N, N }, Function.ShiftArray(x, -2));
+        }
+
+        [Fact]
+        public void LinearRegressionWindowsReachBackOverAGap()
+        {
+            // period 3, the gap at index 3 widens the window by one bar: 3,2,5 and 2,5,1 as in
+            // LinearRegressionSlopeAndInterceptOverTheWindow
+            var x = new double[] { 1, 3, 2, N, 5, 1 };
+            Near(new[] { N, N, N, N, 1, -0.5 }, LinearRegressionSlope.Calculate(x, 3));
+            Near(new[] { N, N, N, N, 4 / 3.0, 11 / 3.0 }, LinearRegressionIntercept.Calculate(x, 3));
+            // y = i + 1 over indexes 0..3 is fitted and drawn at the same x
+            Near(new double[] { 1, 2, 3, 4, N }, LinearRegression.SimplePoint2PointRegression(new double[] { 1, 2, 3, 4, 9 }, 0, 3));
+        }
+
+        [Fact]
+        public void LinearRegressionOfAFlatWindowHasSlopeZeroAndItsMean()
+        {
+            var x = new double[] { 2, 2, 2, 2 };
+            Near(new[] { N, N, N, 0 }, LinearRegressionSlope.Calculate(x, 3));
+            Near(new[] { N, N, N, 2 }, LinearRegressionIntercept.Calculate(x, 3));
+            Near(new[] { N, N, N, 2 }, TimeSeriesForecast.Calculate(x, 3));
+        }
+
+        [Fact]
+        public void MeldaTorNodvelleMexThresholdsSurviveALayoutLoad()
+        {
+            // a layout holding only the RSI oversold level; the other levels keep their defaults
+            var xml = "<MeldaTorNodvelleMexParameters xmlns=\"http://schemas.datacontract.org/2004/07/SelreVel.Studies\">"
+                + "<RSIOverSold>20</RSIOverSold></MeldaTorNodvelleMexParameters>";
+            var serializer = new System.Runtime.Serialization.DataContractSerializer(typeof(MeldaTorNodvelleMexParameters));
+            var parms = (MeldaTorNodvelleMexParameters)serializer.ReadObject(new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml)));
+            Assert.Equal(20, parms.RSIOverSold);
+            Assert.Equal(73.3, parms.RSIOverBought);
+            Assert.Equal(-1.7, parms.MACDOverSold);
+        }
+
+        [Fact]
+        public void TimeAndMoneyVolatilityMeasuresAGapAgainstTheAverageFound()
+        {
+            var parms = new TimeAndMoneyParameters { AverageType = MovingAverageType.Simple, AveragePeriod = 1, LookBack = 1 };
+            // the 1-bar average is the price (hidden at index 0, a gap at 2); index 3 looks back past
+            // the gap to index 1: 100 * (4 - 2) / 2 = 100, then (5 - 4) / 4 = 25 and (6 - 5) / 5 = 20 percent;
+            // each p becomes sqrt(|(p * p + 50) / 50 - ((p + 50) / 50)^2|)
+            var tmv = TimeAndMoneyVolatility.Calculate(new double[] { 1, 2, N, 4, 5, 6 }, parms);
+            Near(new[] { N, N, N, System.Math.Sqrt(192), System.Math.Sqrt(11.25), System.Math.Sqrt(7.04) }, tmv);
+        }
+
+        [Fact]
+        public void RenkoParametersReloadWithFullBoxReversalAndOpen()
+        {
+            // reversal and open percent are not saved; a reloaded layout must get the full box back,
+            // not 0 (a 0 open amount never moves past the brick and the build never ends)
+            var serializer = new System.Runtime.Serialization.DataContractSerializer(typeof(RenkoParameters));
+            var stream = new System.IO.MemoryStream();
+            serializer.WriteObject(stream, new RenkoParameters { BoxSize = 2 });
+            stream.Position = 0;
+            var loaded = (RenkoParameters)serializer.ReadObject(stream);
+            Assert.Equal(2m, loaded.BoxSize);
+            Assert.Equal(100, loaded.ReversalPercent);
+            Assert.Equal(100, loaded.OpenPercent);
+        }
+
+        [Fact]
+        public void TrueHighAndLowReachThePreviousClose()
+        {
+            List<double> trueHigh, trueLow;
+            // bar 1 lies above the previous close 9: true low 9; bar 2 below the previous close 12:
+            // true high 12; the true range is true high minus true low
+            var tr = TrueRange.Calculate(new double[] { 9, 12, 10 }, new double[] { 10, 11, 11.5 }, new double[] { 8, 10, 9.5 }, out trueHigh, out trueLow);
+            Near(new[] { 2, 2, 2.5 }, tr);
+            Near(new double[] { 10, 11, 12 }, trueHigh);
+            Near(new double[] { 8, 9, 9.5 }, trueLow);
+        }
+
+        [Fact]
+        public void AverageTrueRangeSeedSkipsAGapWhereItStarts()
+        {
+            // period 2: the gap at the seed point pushes it back: (1+2)/2, then (1.5+3)/2, (2.25+4)/2
+            Near(new[] { N, N, 1.5, 2.25, 3.125 }, AverageTrueRange.Calculate(new double[] { 1, N, 2, 3, 4 }, 2));
+        }
     }
 }

@@ -99,6 +99,29 @@ namespace velritix.Tests
         }
 
         [Fact]
+        public void APaddedPageUnderAHundredKeepsItsWholeNumber()
+        {
+            _page = LoggedIn(_server.Port, out _form, "DEMO", "demo123", _seen);
+            // The server's reply for Thai page 12 (pad "T"): the 154-byte page header (page @2, flags @14: a text
+            // page, pad @20) and its text, packed as one byte phase of 160 bytes (stream header 0x89 0xF8).
+            byte[] holder = new byte[160];
+            holder[2] = 12; holder[14] = 1; holder[20] = (byte)'T';
+            Encoding.ASCII.GetBytes("PAGE12").CopyTo(holder, 154);
+            byte[] reply = new byte[23 + holder.Length];
+            reply[17] = 12; reply[19] = 2 + 160; reply[21] = 0x89; reply[22] = 0xF8;
+            holder.CopyTo(reply, 23);
+            Assembly app = typeof(Form1).Assembly;
+            object rqst = Activator.CreateInstance(app.GetType("AM.SelreVel.Core.Msg.asapClientRqst.GetFFRqst"), BindingFlags.NonPublic | BindingFlags.Instance, null,
+                new object[] { 12, 0, new SelreVel.Core.API.Util.BTSearchType(SelreVel.Core.API.Util.BTSearchType.ScanType.BTEQ), 12, 0 }, null);
+            rqst.GetType().GetField("RequestID").SetValue(rqst, "ff-12");
+            object resp = Activator.CreateInstance(app.GetType("AM.SelreVel.Core.Msg.asapServerResp.GetFFResp"), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { reply }, null);
+            resp.GetType().GetProperty("Rqst", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(resp, rqst);
+            mellaRex.ServerHandler server = Get<mellaRex.ClientSession>(_form, "_cs").Server;
+            typeof(mellaRex.ServerHandler).GetMethod("HandleFFResponse", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(server, new[] { resp });
+            Assert.NotNull(PollFor(_page, _seen, "BrareLor.GetFFResponse, BrareLor", "ff-12", "\"PageNo\":\"T12\"", "PAGE12"));
+        }
+
+        [Fact]
         public void ClientDataRequestsWorkOnTheServersFolder()
         {
             _page = LoggedIn(_server.Port, out _form, "DEMO", "demo123", _seen);

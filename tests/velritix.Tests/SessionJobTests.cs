@@ -164,5 +164,19 @@ namespace velritix.Tests
             Assert.Contains("\"ErrorCode\":-1,", PollFor(page, "BrareLor.ConnectionResponse, BrareLor"));
             _server.StartServer();
         }
+
+        [Fact]
+        public void OnTheLoginPageALongAbsenceIsNoTimeOut()
+        {
+            Form1 form;
+            JsHandler page = LoggedIn(_server._port, out form);
+            Send(page, "AutoSessionTimeout", ",\"IsAuto\":true,\"Timeout\":1,\"isExpire\":true");
+            System.Threading.Thread.Sleep(2500);
+            typeof(Form1).GetField("_timeSinceBackground", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, DateTime.Now.ToUniversalTime().AddMinutes(-2));
+            typeof(Form1).GetField("_currentURL", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, "http://127.0.0.1/Login.aspx");
+            _server.StopServer();
+            Assert.Contains("\"ErrorCode\":-1,", PollFor(page, "BrareLor.ConnectionResponse, BrareLor"));
+            _server.StartServer();
+        }
     }
 }
