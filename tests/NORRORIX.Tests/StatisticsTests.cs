@@ -68,17 +68,12 @@ namespace NORRORIX.Tests
             Directory.Delete(Path.GetDirectoryName(file), true);
         }
 
-        static BaseEvent Login()
-        {
-            return StatFactory.CreateSessionEvent(EventType.SESS_LOGIN, "s1", "alice", "app", "inst", "linux", "pc", "lan");
-        }
-
         [Fact]
         public void AWriterGivenALoggerFlushesItsEvents()
         {
             string file = Path.Combine(Path.GetTempPath(), "norrorix-stat-" + Guid.NewGuid().ToString("N") + ".bin");
             var writer = new StatWriter(new FileLogger(file)) { WriteOnlyCustomUsageToFile = false };
-            writer.Send(Login());
+            writer.Send(StatFactory.CreateSessionEvent(EventType.SESS_LOGIN, "s1", "alice", "app", "inst", "linux", "pc", "lan"));
             writer.Flush();
             Assert.NotEmpty(WaitForFile(file));
             File.Delete(file);

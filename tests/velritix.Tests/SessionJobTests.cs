@@ -134,49 +134,44 @@ namespace velritix.Tests
             Assert.Contains("\"LogoutCode\":\"-1\"", reply);
         }
 
-        [Fact]
-        public void AutoSessionTimeoutStartsTheTimerAndALongAbsenceTurnsALostLineIntoATimeOut()
+        // Logs in, turns the automatic session timeout on (one minute, expiry as given, which the form
+        // keeps) and, once its timer runs, puts the last activity two minutes back, past that limit, optionally on another
+        // page, and drops the line: the page's reply to the lost line.
+        string ReplyToALostLineAfterALongAbsence(bool isExpire, string currentURL = null)
         {
             Form1 form;
             JsHandler page = LoggedIn(_server._port, out form);
-            Send(page, "AutoSessionTimeout", ",\"IsAuto\":true,\"Timeout\":1,\"isExpire\":true");
+            Send(page, "AutoSessionTimeout", ",\"IsAuto\":true,\"Timeout\":1,\"isExpire\":" + (isExpire ? "true" : "false"));
             System.Threading.Thread.Sleep(2500);
             Assert.NotEqual(DateTime.MinValue, Get<DateTime>(form, "_timeSinceBackground"));
-            Assert.True(Get<bool>(form, "_AutoSessionTimeout"));
-            // Two minutes gone by: past the page's one-minute limit.
+            Assert.Equal(isExpire, Get<bool>(form, "_AutoSessionTimeout"));
             typeof(Form1).GetField("_timeSinceBackground", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, DateTime.Now.ToUniversalTime().AddMinutes(-2));
+            if (currentURL != null)
+                typeof(Form1).GetField("_currentURL", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, currentURL);
             _server.StopServer();
             string reply = PollFor(page, "BrareLor.ConnectionResponse, BrareLor");
+            _server.StartServer();
+            return reply;
+        }
+
+        [Fact]
+        public void AutoSessionTimeoutStartsTheTimerAndALongAbsenceTurnsALostLineIntoATimeOut()
+        {
+            string reply = ReplyToALostLineAfterALongAbsence(true);
             Assert.Contains("\"ErrorCode\":-2,", reply);
             Assert.Contains("Session Time out", reply);
-            _server.StartServer();
         }
 
         [Fact]
         public void WithoutExpiryALostLineStaysAConnectionDown()
         {
-            Form1 form;
-            JsHandler page = LoggedIn(_server._port, out form);
-            Send(page, "AutoSessionTimeout", ",\"IsAuto\":true,\"Timeout\":1,\"isExpire\":false");
-            System.Threading.Thread.Sleep(2500);
-            typeof(Form1).GetField("_timeSinceBackground", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, DateTime.Now.ToUniversalTime().AddMinutes(-2));
-            _server.StopServer();
-            Assert.Contains("\"ErrorCode\":-1,", PollFor(page, "BrareLor.ConnectionResponse, BrareLor"));
-            _server.StartServer();
+            Assert.Contains("\"ErrorCode\":-1,", ReplyToALostLineAfterALongAbsence(false));
         }
 
         [Fact]
         public void OnTheLoginPageALongAbsenceIsNoTimeOut()
         {
-            Form1 form;
-            JsHandler page = LoggedIn(_server._port, out form);
-            Send(page, "AutoSessionTimeout", ",\"IsAuto\":true,\"Timeout\":1,\"isExpire\":true");
-            System.Threading.Thread.Sleep(2500);
-            typeof(Form1).GetField("_timeSinceBackground", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, DateTime.Now.ToUniversalTime().AddMinutes(-2));
-            typeof(Form1).GetField("_currentURL", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, "http://127.0.0.1/Login.aspx");
-            _server.StopServer();
-            Assert.Contains("\"ErrorCode\":-1,", PollFor(page, "BrareLor.ConnectionResponse, BrareLor"));
-            _server.StartServer();
+            Assert.Contains("\"ErrorCode\":-1,", ReplyToALostLineAfterALongAbsence(true, "http://127.0.0.1/Login.aspx"));
         }
     }
 }
