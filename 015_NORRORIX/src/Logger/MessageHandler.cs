@@ -43,10 +43,7 @@ namespace NORRORIX.Logger
         public MessageHandler()
         {
             _loggers.Add(LoggerFactory.CreateConsoleLogger());
-            SetTimer(_flushSecondInterval);
-            FlushProperties fp = new FlushProperties();
-            fp.fromUser = true;
-            _flushOnce = new Timer(Flush, fp, Timeout.Infinite, Timeout.Infinite);
+            StartTimers();
         }
 
         /// <summary>
@@ -56,6 +53,14 @@ namespace NORRORIX.Logger
         public MessageHandler(ILogger log)
         {
             AddLogger(log);
+            StartTimers();
+        }
+
+        /// <summary>
+        /// Starts the periodic flush and creates the idle one-shot flush of both constructors.
+        /// </summary>
+        private void StartTimers()
+        {
             SetTimer(_flushSecondInterval);
             FlushProperties fp = new FlushProperties();
             fp.fromUser = true;
